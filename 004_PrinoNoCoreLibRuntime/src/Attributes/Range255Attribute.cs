@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace PrinoNo.CoreLib.Runtime.Attributes
+{
+	/// <summary>
+	/// Marker with no data; its behaviour depends on whatever drawer reads it.
+	/// </summary>
+	public class Range255Attribute : PropertyAttribute
+	{
+	}
+}

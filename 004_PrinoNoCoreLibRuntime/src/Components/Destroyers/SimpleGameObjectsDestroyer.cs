@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace PrinoNo.CoreLib.Runtime.Components.Destroyers
+{
+  [AddComponentMenu("PrinoNo/SimpleGameObjectsDestroyer")]
+  public class SimpleGameObjectsDestroyer : BaseGameObjectsDestroyer
+  {
+    /// <summary>
+    /// Runs on each enable.
+    /// </summary>
+    private void OnEnable()
+    {
+      DestroyAll();
+    }
+  }
+}

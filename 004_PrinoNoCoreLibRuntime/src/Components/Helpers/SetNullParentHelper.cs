@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace PrinoNo.CoreLib.Runtime.Components.Helpers
+{
+  public class SetNullParentHelper : MonoBehaviour
+  {
+    private void Awake()
+    {
+      transform.SetParent(null, true);
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace PrinoNo.CoreLib.Runtime.Enumerations
+{
+	public enum WindowStyle : byte
+	{
+		Unknown,
+		Default,
+		DefaultFullScreen,
+		Borderless,
+		Titled
+	}
+}

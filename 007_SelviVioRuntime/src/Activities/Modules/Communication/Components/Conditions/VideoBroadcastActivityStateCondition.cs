@@ -1,0 +1,9 @@
+using SelviVio.Runtime.Activities.Modules.Communication.Entities;
+using SelviVio.Runtime.Activities.Modules.Communication.Model.Data;
+
+namespace SelviVio.Runtime.Activities.Modules.Communication.Components.Conditions {
+	/// <summary>
+	/// Video broadcast variant, so it supports the optional questions-allowed requirement.
+	/// </summary>
+	public class VideoBroadcastActivityStateCondition : BaseBroadcastActivityStateCondition<VideoBroadcastSettings, VideoBroadcastActivity> { }
+}

@@ -1,0 +1,9 @@
+using SelviVio.Runtime.Activities.Components.Conditions;
+using SelviVio.Runtime.Activities.Modules.Communication.Entities;
+
+namespace SelviVio.Runtime.Activities.Modules.Communication.Components.Conditions {
+	/// <summary>
+	/// Video zone variant, which checks only the activity state and has no questions requirement.
+	/// </summary>
+	public class VideoZoneActivityStateCondition : BaseActivityStateCondition<VideoZoneActivity> { }
+}

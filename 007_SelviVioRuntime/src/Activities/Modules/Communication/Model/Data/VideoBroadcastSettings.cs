@@ -1,0 +1,24 @@
+using Firebase.Firestore;
+using SelviVio.Runtime.Core.Models.Communication.Data;
+
+namespace SelviVio.Runtime.Activities.Modules.Communication.Model.Data
+{
+    /// <summary>
+    ///     Данные активности для трансляции в видео-формате.
+    /// </summary>
+    [FirestoreData]
+    public class VideoBroadcastSettings : BaseBroadcastSettings
+    {
+        /// <summary>
+        ///     Данные об параметрах входа на трансляцию для голоса.
+        /// </summary>
+        [FirestoreProperty]
+        public VoiceOptionsData Voice { get; set; } = new VoiceOptionsData();
+
+        /// <summary>
+        ///     Данные об параметрах входа на трансляцию для видео.
+        /// </summary>
+        [FirestoreProperty]
+        public VideoOptionsData Video { get; set; } = new VideoOptionsData();
+    }
+}

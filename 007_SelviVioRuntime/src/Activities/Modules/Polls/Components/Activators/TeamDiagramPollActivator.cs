@@ -1,0 +1,14 @@
+using UnityEngine;
+using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
+
+namespace SelviVio.Runtime.Activities.Modules.Polls.Components.Activators
+{
+    public class TeamDiagramPollActivator : MonoBehaviour
+    {
+        private void OnEnable()
+        {
+            // Starts the poll one frame after enabling, not during OnEnable.
+            this.CallNextFrame(PollsModule.StartTeamDiagramPoll);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common
+{
+    public class ThemeData
+    {
+        public string Title { get; set; }
+        public string Theme { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data;
+
+namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.EditorAvatars.Components.Items
+{
+    /// <summary>
+    /// Body piece item with no behaviour of its own.
+    /// </summary>
+    public class BodyPiece : BaseAvatarItem<AvatarsAssetsData.BodyPieceData>
+    {
+    }
+}

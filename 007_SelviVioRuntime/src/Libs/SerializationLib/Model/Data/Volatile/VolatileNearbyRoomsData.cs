@@ -1,0 +1,14 @@
+using Firebase.Firestore;
+using SelviVio.Runtime.Libs.SerializationLib.Model.Enumerations;
+
+namespace SelviVio.Runtime.Libs.SerializationLib.Model.Data.Volatile
+{
+    /// <summary>
+    /// Transient message distributed at the NearbyRooms level.
+    /// </summary>
+    [FirestoreData]
+    public abstract class VolatileNearbyRoomsData : VolatileSerializedData
+    {
+        public override VolatileLevel Level => VolatileLevel.NearbyRooms;
+    }
+}

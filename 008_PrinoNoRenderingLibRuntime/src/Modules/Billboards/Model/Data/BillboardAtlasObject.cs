@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace PrinoNo.RenderingLib.Runtime.Modules.Billboards.Model.Data
+{
+    public class BillboardAtlasObject : ScriptableObject
+    {
+        public BillboardAtlasData _data = new BillboardAtlasData();
+    }
+}
