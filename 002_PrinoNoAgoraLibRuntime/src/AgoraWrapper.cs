@@ -184,9 +184,30 @@ namespace PrinoNo.AgoraLib.Runtime
             }
             private abstract class LogEventHandler : IRtcEngineEventHandler
             {
+                private const string FormatLog = "Agora {0}: {1}";
+
                 #region Methods
 
                 protected LogEventHandler() { }
+
+                private static void Log(string name, string details) => Debug.Log(string.Format(FormatLog, name, details));
+
+                #endregion
+
+                #region Events
+
+                public override void OnAudioVolumeIndication(RtcConnection connection, AudioVolumeInfo[] speakers, uint speakerNumber, int totalVolume)
+                    => Log(nameof(OnAudioVolumeIndication), $"{connection.channelId} {speakerNumber} {totalVolume}");
+                public override void OnRemoteVideoStateChanged(RtcConnection connection, uint remoteUid, REMOTE_VIDEO_STATE state, REMOTE_VIDEO_STATE_REASON reason, int elapsed)
+                    => Log(nameof(OnRemoteVideoStateChanged), $"{connection.channelId} {remoteUid} {state} {reason}");
+                public override void OnUserJoined(RtcConnection connection, uint remoteUid, int elapsed)
+                    => Log(nameof(OnUserJoined), $"{connection.channelId} {remoteUid}");
+                public override void OnUserOffline(RtcConnection connection, uint remoteUid, USER_OFFLINE_REASON_TYPE reason)
+                    => Log(nameof(OnUserOffline), $"{connection.channelId} {remoteUid} {reason}");
+                public override void OnConnectionStateChanged(RtcConnection connection, CONNECTION_STATE_TYPE state, CONNECTION_CHANGED_REASON_TYPE reason)
+                    => Log(nameof(OnConnectionStateChanged), $"{connection.channelId} {state} {reason}");
+                public override void OnVideoPublishStateChanged(VIDEO_SOURCE_TYPE source, string channel, STREAM_PUBLISH_STATE oldState, STREAM_PUBLISH_STATE newState, int elapseSinceLastState)
+                    => Log(nameof(OnVideoPublishStateChanged), $"{channel} {source} {oldState} {newState}");
 
                 #endregion
             }
@@ -574,6 +595,16 @@ namespace PrinoNo.AgoraLib.Runtime
                 _rtcEx.DisableVideo();
                 _rtcEx.Dispose();
                 _rtcEx = null;
+            }
+
+            private static void InitDeviceManagers()
+            {
+                _deviceManagerAudio = _rtcEx.GetAudioDeviceManager();
+                _deviceManagerVideo = _rtcEx.GetVideoDeviceManager();
+                _funcDevicesAudio = _deviceManagerAudio.EnumerateRecordingDevices;
+                _funcDevicesVideo = _deviceManagerVideo.EnumerateVideoDevices;
+                _funcSetDeviceAudio = _deviceManagerAudio.SetRecordingDevice;
+                _funcSetDeviceVideo = _deviceManagerVideo.SetDevice;
             }
 
             private static void UpdateDevice(string name, Func<DeviceInfo[]> funcDevices, Func<string, int> funcSet)

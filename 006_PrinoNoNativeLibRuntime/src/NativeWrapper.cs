@@ -35,17 +35,17 @@ namespace PrinoNo.NativeLib.Runtime
 
             PermissionStatus INativeImpl.GetCameraStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             PermissionStatus INativeImpl.GetMicrophoneStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             PermissionStatus INativeImpl.GetStorageWriteStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             void INativeImpl.RequestCamera(Action onSuccess, Action onFail)
@@ -91,7 +91,7 @@ namespace PrinoNo.NativeLib.Runtime
 
             WindowLevel INativeImpl.GetWindowLevel()
             {
-                return WindowLevel.Default;
+                return WindowLevel.Normal;
             }
 
             WindowStyle INativeImpl.GetWindowStyleMask()
@@ -205,17 +205,17 @@ namespace PrinoNo.NativeLib.Runtime
 
             PermissionStatus INativeImpl.GetCameraStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             PermissionStatus INativeImpl.GetMicrophoneStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             PermissionStatus INativeImpl.GetStorageWriteStatus()
             {
-                return PermissionStatus.NotDetermined;
+                return PermissionStatus.Unknown;
             }
 
             /// <summary>
@@ -284,7 +284,7 @@ namespace PrinoNo.NativeLib.Runtime
 
             WindowLevel INativeImpl.GetWindowLevel()
             {
-                return WindowLevel.Default;
+                return WindowLevel.Normal;
             }
 
             WindowStyle INativeImpl.GetWindowStyleMask()
@@ -297,7 +297,7 @@ namespace PrinoNo.NativeLib.Runtime
 
             void INativeImpl.SetWindowLevel(WindowLevel level)
             {
-                var ptrValue = level == WindowLevel.AlwaysOnTop ? PtrTopmost : PtrNoTopmost;
+                var ptrValue = level == WindowLevel.Floating ? PtrTopmost : PtrNoTopmost;
                 // NoMove and NoSize make the zero position and size arguments ignored, so only the
                 // z-order changes.
                 SetWindowPos(_ptrWindow, ptrValue, 0, 0, 0, 0, FlagsSetLevel);
@@ -468,7 +468,7 @@ namespace PrinoNo.NativeLib.Runtime
         {
             return Application.HasUserAuthorization(authorization)
                 ? PermissionStatus.Authorized
-                : PermissionStatus.NotDetermined;
+                : PermissionStatus.Unknown;
         }
 
         private static async void Request(UserAuthorization authorization, Action onSuccess, Action onFail)
@@ -491,7 +491,7 @@ namespace PrinoNo.NativeLib.Runtime
             var status = getStatus();
             switch (status)
             {
-                case PermissionStatus.NotDetermined:
+                case PermissionStatus.Unknown:
                 {
                     // When the status is not determined, request permission
                     request(

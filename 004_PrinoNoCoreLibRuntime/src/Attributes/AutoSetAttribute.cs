@@ -34,7 +34,7 @@ namespace PrinoNo.CoreLib.Runtime.Attributes
 			foreach (var (field, instance, _) in autoSetEntries)
 			{
 				var fieldType = field.FieldType;
-				var componentToSet = fieldType == GameObjectType ? gameObject : gameObject.GetOrAddComponent(fieldType);
+				var componentToSet = fieldType == GameObjectType ? (UnityEngine.Object)gameObject : gameObject.GetOrAddComponent(fieldType);
 				field.SetValue(instance, componentToSet);
 			}
 		}

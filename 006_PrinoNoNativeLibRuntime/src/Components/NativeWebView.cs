@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WWebView;
 
 namespace PrinoNo.NativeLib.Runtime.Components
 {

@@ -7,7 +7,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
 {
     public static class CollectionsUtil
     {
-        public static void CopyTo<T>(List<T> to, IEnumerable<T> from)
+        public static void CopyTo<T>(this List<T> to, IEnumerable<T> from)
         {
             to.Clear();
             to.AddRange(@from);
@@ -82,6 +82,12 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         {
             return dictionary.TryGetValue(key, out var val) ? val : null;
         }
+
+        public static TValue GetOrNull<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key) where TValue : class
+            => GetOrNull(key, dictionary);
+
+        public static TValue GetOrAddNew<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key) where TValue : new()
+            => GetOrAddNew(key, dictionary);
         
         public static TValue GetOrDefault<TKey, TValue>(TKey key, IReadOnlyDictionary<TKey, TValue> dictionary)
         {
@@ -93,7 +99,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return dictionary.TryGetValue(key0, key1, out var val) ? val : default;
         }
 
-        public static T GetLast<T>(IReadOnlyList<T> collection)
+        public static T GetLast<T>(this IReadOnlyList<T> collection)
         {
             return collection[collection.Count - 1];
         }
@@ -103,13 +109,13 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return collection.Count > 0 ? GetLast(collection) : null;
         }
 
-        public static T GetOrDefault<T>(IReadOnlyList<T> collection, int index, T defaultValue = default)
+        public static T GetOrDefault<T>(this IReadOnlyList<T> collection, int index, T defaultValue = default)
         {
             return collection != null && HasElementAt(collection, index) ?
                 collection[index] : defaultValue;
         }
         
-        public static bool HasElementAt<T>(IReadOnlyList<T> collection, int index)
+        public static bool HasElementAt<T>(this IReadOnlyList<T> collection, int index)
         {
             return index >= 0 && index < collection.Count;
         }
@@ -145,7 +151,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return value;
         }
         
-        public static void RemoveRangeIfCan<T>(List<T> list, int index, int count)
+        public static void RemoveRangeIfCan<T>(this List<T> list, int index, int count)
         {
             if (index < 0 || count <= 0 || index + count > list.Count)
                 return;

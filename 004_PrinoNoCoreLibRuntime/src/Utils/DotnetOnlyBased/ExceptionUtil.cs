@@ -8,7 +8,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         /// Follows InnerException at most maxDepth steps, so a deep chain can stop short of the
         /// innermost exception; null input returns null.
         /// </summary>
-        public static Exception GetBaseException(AggregateException exception, int maxDepth = 10)
+        public static Exception GetBaseException(this AggregateException exception, int maxDepth = 10)
         {
             Exception inner = exception;
 			

@@ -64,7 +64,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			SafeInvokeAndClear(actions, FuncActionSuccess);
 		}
 
-		public static void SafeInvoke(Action action)
+		public static void SafeInvoke(this Action action)
 		{
 			try
 			{
@@ -79,7 +79,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SafeInvoke<T>(Action<T> action, T t)
+		public static void SafeInvoke<T>(this Action<T> action, T t)
 		{
 			try
 			{
@@ -91,7 +91,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SafeInvoke<T0, T1>(Action<T0, T1> action, T0 t0, T1 t1)
+		public static void SafeInvoke<T0, T1>(this Action<T0, T1> action, T0 t0, T1 t1)
 		{
 			try
 			{
@@ -103,7 +103,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SafeInvoke<T0, T1, T2>(Action<T0, T1, T2> action, T0 t0, T1 t1, T2 t2)
+		public static void SafeInvoke<T0, T1, T2>(this Action<T0, T1, T2> action, T0 t0, T1 t1, T2 t2)
 		{
 			try
 			{

@@ -6,7 +6,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 {
 	public static class ComponentUtil
 	{
-		public static void SetState(Behaviour behaviour, bool enabled)
+		public static void SetState(this Behaviour behaviour, bool enabled)
 		{
 			// Null, including a destroyed Unity object, is ignored; the collection overloads have
 			// no such check.
@@ -16,7 +16,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SetState<T>(IEnumerable<T> behaviours, bool enabled) where T : Behaviour
+		public static void SetState<T>(this IEnumerable<T> behaviours, bool enabled) where T : Behaviour
 		{
 			foreach (T behaviour in behaviours)
 			{
@@ -32,7 +32,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static T GetOrAddComponent<T>(GameObject gameObject) where T : Component
+		public static T GetOrAddComponent<T>(this GameObject gameObject) where T : Component
 		{
 			// TryGetComponent avoids adding a duplicate when one is already present.
 			if (gameObject.TryGetComponent<T>(out var component) == false)
@@ -43,7 +43,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return component;
 		}
 
-		public static Component GetOrAddComponent(GameObject gameObject, Type type)
+		public static Component GetOrAddComponent(this GameObject gameObject, Type type)
 		{
 			if (gameObject.TryGetComponent(type, out var component) == false)
 			{

@@ -50,7 +50,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		/// Waits numFrames yields; a value of 0 or less runs the action at the coroutine's first
 		/// step.
 		/// </summary>
-		public static void CallAfterFrames(MonoBehaviour coroutineHolder, Action action, int numFrames = 3)
+		public static void CallAfterFrames(this MonoBehaviour coroutineHolder, Action action, int numFrames = 3)
 		{
 			if (coroutineHolder.isActiveAndEnabled)
 			{

@@ -37,7 +37,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return gameObject.activeSelf;
 		}
 
-		public static void EnsureState(GameObject gameObject, bool state)
+		public static void EnsureState(this GameObject gameObject, bool state)
 		{
 			if (gameObject != null)
 			{
@@ -59,7 +59,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SetState(List<GameObject> gameObjects, bool state)
+		public static void SetState(this List<GameObject> gameObjects, bool state)
 		{
 			foreach (GameObject go in gameObjects)
 			{
@@ -70,7 +70,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void DestroyChildren(GameObject parent)
+		public static void DestroyChildren(this GameObject parent)
 		{
 			Transform tr = parent.transform;
 

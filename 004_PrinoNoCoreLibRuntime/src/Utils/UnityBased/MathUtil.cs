@@ -89,7 +89,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return result;
 		}
 
-		public static float Round(float value, float step)
+		public static float Round(this float value, float step)
 		{
 			// Math.Round uses banker's rounding, so 0.5 with step 1 gives 0. A step of 0 gives
 			// NaN.

@@ -4,7 +4,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 {
 	public static class ObjectUtil
 	{
-		public static void Destroy(Object obj)
+		public static void Destroy(this Object obj)
 		{
 			if (obj != null)
 			{
@@ -21,7 +21,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static T InstantiateKeepName<T>(T obj) where T : Object
+		public static T InstantiateKeepName<T>(this T obj) where T : Object
 		{
 			T instance = Object.Instantiate(obj);
 			// Instantiate appends "(Clone)" to the name; this restores the source name.

@@ -4,12 +4,12 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 {
 	public static class PoseUtil
 	{
-		public static Pose GetPose(Transform transform)
+		public static Pose GetPose(this Transform transform)
 		{
 			return new Pose(transform.position, transform.rotation);
 		}
 
-		public static void SetPose(Transform transform, Pose pose)
+		public static void SetPose(this Transform transform, Pose pose)
 		{
 			transform.SetPositionAndRotation(pose.position, pose.rotation);
 		}
@@ -42,7 +42,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return new Pose(transform.localPosition, transform.localRotation);
 		}
 
-		public static void SetLocalPose(Transform transform, Pose pose)
+		public static void SetLocalPose(this Transform transform, Pose pose)
 		{
 			transform.localPosition = pose.position;
 			transform.localRotation = pose.rotation;

@@ -9,7 +9,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 	{
 		private static Random.State _stateBeforeSeed;
 
-		public static T GetRandomFrom<T>(IReadOnlyList<T> collection)
+		public static T GetRandomFrom<T>(this IReadOnlyList<T> collection)
 		{
 			// Max is exclusive for ints; an empty list throws.
 			return collection[Random.Range(0, collection.Count)];

@@ -37,7 +37,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             return copy;
         }
         
-        public static void Copy(RenderTexture source, Texture2D destination, int destinationX = 0, int destinationY = 0)
+        public static void Copy(this RenderTexture source, Texture2D destination, int destinationX = 0, int destinationY = 0)
         {
             var active = RenderTexture.active;
             RenderTexture.active = source;

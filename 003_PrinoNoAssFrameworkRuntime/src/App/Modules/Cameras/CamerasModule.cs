@@ -104,6 +104,12 @@ namespace PrinoNo.AssFramework.Runtime.App.Modules.Cameras
 			? mainCameraData._camera
 			: Camera.main;
 
+		public static bool TryGetMainCamera(out Camera camera)
+		{
+			camera = GetMainCamera();
+			return camera != null;
+		}
+
 		public static CameraData GetCameraData(CameraKind kind)
 		{
 			TryGetCameraData(kind, out CameraData cameraData);

@@ -225,12 +225,12 @@ namespace PrinoNo.AssFramework.Runtime.App.Modules.Window
         private static void ApplyToWindow(FloatingMode mode)
         {
             // Floating modes keep the window topmost; normal mode restores the regular level.
-            var level = mode == FloatingMode.None ? WindowLevel.Cosmic : WindowLevel.Topmost;
+            var level = mode == FloatingMode.None ? WindowLevel.Normal : WindowLevel.Floating;
             var style = mode switch
             {
-                FloatingMode.Default => WindowStyle.BorderlessWindow,
+                FloatingMode.Default => WindowStyle.Titled,
                 FloatingMode.Minimal => WindowStyle.Borderless,
-                _ => Application.isEditor ? WindowStyle.Windowed : Screen.fullScreen ? WindowStyle.FullscreenBorderless : WindowStyle.Windowed
+                _ => Application.isEditor ? WindowStyle.Default : Screen.fullScreen ? WindowStyle.DefaultFullScreen : WindowStyle.Default
             };
 
             NativeWrapper.SetWindowLevel(level);

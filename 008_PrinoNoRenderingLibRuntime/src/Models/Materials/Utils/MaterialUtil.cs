@@ -158,7 +158,7 @@ namespace PrinoNo.RenderingLib.Runtime.Models.Materials.Utils
         /// <summary>
         /// The index selects a slot in the id arrays and must be within their length.
         /// </summary>
-        public static void ChangeBaseColor(Material material, int index, Color color) =>
+        public static void ChangeBaseColor(this Material material, int index, Color color) =>
             ChangeColor(
                 material,
                 color,

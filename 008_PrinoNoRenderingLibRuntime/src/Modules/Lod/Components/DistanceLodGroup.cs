@@ -97,7 +97,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Lod.Components
 		}
 
 		private void InitCamera() {
-			CameraData cameraData = CamerasModule.GetCameraData(CameraKind.Game);
+			CameraData cameraData = CamerasModule.GetCameraData(CameraKind.Main);
 			// Falls back to the main camera when no game camera is registered.
 			Camera camera = cameraData != null ? cameraData._camera : Camera.main;
 			Transform cameraTransform = cameraData != null ? cameraData._transform : camera.transform;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using PrinoNo.CoreLib.Runtime.Extensions.Types.Collections;
 using PrinoNo.CoreLib.Runtime.Patterns.Pool;
 
 namespace PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PrinoNo.CoreLib.Runtime.Extensions.Types.Collections;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 
 namespace PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components

@@ -400,7 +400,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars
             // allows, starting where the previous state stopped; once every avatar is placed,
             // later states get an empty range. The loop runs from Lod0 through Disable, so the
             // enum's order and its integer values must match the table's columns.
-            for (AvatarLodState lodState = AvatarLodState.Lod0; lodState <= AvatarLodState.Disable; lodState++)
+            for (AvatarLodState lodState = AvatarLodState.Lod0; lodState <= AvatarLodState.Invisible; lodState++)
             {
                 // The row is RenderingModel.QualityLevel and the column is the LOD state, so the
                 // quality level must stay within the table's six rows. Example for row 1 with 30

@@ -43,7 +43,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Culling.Model.DataHolders
         /// These filters depend on the declaration order of CullingZoneKind: blocker kinds up to
         /// BlockerSpherical, visibility kinds from VisibilityOneStrict.
         /// </summary>
-        private static bool IsAnyBlocker(CullingZoneData data) => data._kind <= CullingZoneKind.BlockerSpherical;
-        private static bool IsAnyVisibility(CullingZoneData data) => data._kind >= CullingZoneKind.VisibilityOneStrict;
+        private static bool IsAnyBlocker(CullingZoneData data) => data._kind <= CullingZoneKind.BlockerCanBeBlocked;
+        private static bool IsAnyVisibility(CullingZoneData data) => data._kind >= CullingZoneKind.BlockerCanBeBlocked;
     }
 }

@@ -65,7 +65,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Components
                 _ => _transformDefault
             };
             
-            CamerasModule.AddCameraAnchor(CameraKind.Default3D, _lastAnchor);
+            CamerasModule.AddCameraAnchor(CameraKind.Main, _lastAnchor);
         }
         
         private void RemoveLastAnchor()
@@ -77,7 +77,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Components
                 return;
             }
             
-            CamerasModule.RemoveCameraAnchor(CameraKind.Default3D, _lastAnchor);
+            CamerasModule.RemoveCameraAnchor(CameraKind.Main, _lastAnchor);
             _lastAnchor = null;
         }
     }

@@ -49,8 +49,8 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data
 			: Array.Empty<AvatarsAssetsData.HeadData>();
 		
 		public short PrefabIndex { get; set; }
-		public BodyParts SumBodyParts { get; set; } = BodyParts.None;
-		public ClothesFeatures SumClothesFeatures { get; set; } = ClothesFeatures.None;
+		public BodyParts SumBodyParts { get; set; } = default;
+		public ClothesFeatures SumClothesFeatures { get; set; } = default;
 		public bool UseBlendShapes { get; set; }
 		
 		/// <summary>

@@ -53,7 +53,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data
         [Serializable]
         public abstract class BaseAvatarItemData : BaseItemData
         {
-            public BodyParts _bodyParts= BodyParts.None;
+            public BodyParts _bodyParts= default;
             public BillboardPart[] _billboardParts= Array.Empty<BillboardPart>();
             public BlendShapesKind[] _blendShapesKinds = Array.Empty<BlendShapesKind>();
             /// <summary>
@@ -86,7 +86,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data
         [Serializable]
         public class BodyPieceData : BaseAvatarItemData
         {
-            public ClothesFeatures _requiresClothesFeatures = ClothesFeatures.None;
+            public ClothesFeatures _requiresClothesFeatures = default;
         }
 
         /// <summary>
@@ -119,9 +119,9 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data
         [Serializable]
         public class ClothingData : BaseAvatarItemData
         {
-            public ClothingKind _clothingKind = ClothingKind.None;
-            public ClothesFeatures _clothesFeatures = ClothesFeatures.None;
-            public ClothesFeatures _requiresClothesFeatures = ClothesFeatures.None;
+            public ClothingKind _clothingKind = default;
+            public ClothesFeatures _clothesFeatures = default;
+            public ClothesFeatures _requiresClothesFeatures = default;
         }
 
         [Serializable]

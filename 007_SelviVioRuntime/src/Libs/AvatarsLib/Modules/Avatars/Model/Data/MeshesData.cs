@@ -8,7 +8,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data
 	[Serializable]
 	public class MeshesData
 	{
-		public AvatarAnchorMode _mode = AvatarAnchorMode.Top;
+		public AvatarAnchorMode _mode = AvatarAnchorMode.Root;
 		/// <summary>
 		/// Number of materials the mesh expects; indices beyond it have no slot.
 		/// </summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data;
-using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data.MaterialData;
+using static SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data.MaterialData;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Enumerations;
 using PrinoNo.RenderingLib.Runtime.Modules.Billboards.Model.Data;
 using UnityEngine;
@@ -95,7 +95,7 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Utils
 
 					// Only kinds from WearableShoes on use special-kind colours; earlier kinds, or
 					// a special kind with no stored colour, fall back to per-item colours.
-					if (kind >= ColorizeKind.WearableShoes &&
+					if (kind >= ColorizeKind.Skin &&
 					    customization.ColorBySpecialKind.TryGetValue(kind, out var specialColor))
 					{
 						curColor = specialColor;

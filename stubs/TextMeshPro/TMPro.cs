@@ -1,0 +1,153 @@
+// Stand-in for TextMesh Pro (TMPro): texts that hold their text, size and colours; input field and dropdown with their events.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public struct VertexGradient
+    {
+        public Color topLeft;
+        public Color topRight;
+        public Color bottomLeft;
+        public Color bottomRight;
+    }
+
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        string textField = string.Empty;
+        float fontSizeField = 36f;
+        bool enableVertexGradientField;
+        VertexGradient colorGradientField = new VertexGradient { topLeft = Color.white, topRight = Color.white, bottomLeft = Color.white, bottomRight = Color.white };
+
+        public virtual string text
+        {
+            get { return textField; }
+            set
+            {
+                if (textField == value) return;
+                textField = value;
+                SetVerticesDirty();
+            }
+        }
+
+        public float fontSize { get { return fontSizeField; } set { fontSizeField = value; SetVerticesDirty(); } }
+        public bool enableVertexGradient { get { return enableVertexGradientField; } set { enableVertexGradientField = value; SetVerticesDirty(); } }
+        public VertexGradient colorGradient { get { return colorGradientField; } set { colorGradientField = value; SetVerticesDirty(); } }
+    }
+
+    public class TextMeshProUGUI : TMP_Text { }
+
+    public class TMP_InputField : Selectable, ISubmitHandler
+    {
+        public class OnChangeEvent : UnityEvent<string> { }
+        public class SubmitEvent : UnityEvent<string> { }
+        public class SelectionEvent : UnityEvent<string> { }
+
+        string textField = string.Empty;
+        bool focused;
+
+        public OnChangeEvent onValueChanged { get; } = new OnChangeEvent();
+        public SubmitEvent onEndEdit { get; } = new SubmitEvent();
+        public SubmitEvent onSubmit { get; } = new SubmitEvent();
+        public SelectionEvent onSelect { get; } = new SelectionEvent();
+
+        public int caretPosition { get; set; }
+
+        public string text
+        {
+            get { return textField; }
+            set
+            {
+                var v = value ?? string.Empty;
+                if (textField == v) return;
+                textField = v;
+                onValueChanged.Invoke(textField);
+            }
+        }
+
+        public void SetTextWithoutNotify(string value) { textField = value ?? string.Empty; }
+
+        public override void OnSelect(BaseEventData eventData)
+        {
+            focused = true;
+            onSelect.Invoke(textField);
+        }
+
+        public override void OnDeselect(BaseEventData eventData)
+        {
+            if (!focused) return;
+            focused = false;
+            onEndEdit.Invoke(textField);
+        }
+
+        // Submitting (the Enter key) ends the edit.
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            focused = false;
+            onSubmit.Invoke(textField);
+            onEndEdit.Invoke(textField);
+        }
+    }
+
+    public class TMP_Dropdown : Selectable
+    {
+        public class OptionData
+        {
+            public OptionData() { }
+            public OptionData(string text) { this.text = text; }
+            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+
+            public string text { get; set; }
+            public Sprite image { get; set; }
+        }
+
+        public class DropdownEvent : UnityEvent<int> { }
+
+        int valueField;
+
+        public List<OptionData> options { get; } = new List<OptionData>();
+        public DropdownEvent onValueChanged { get; } = new DropdownEvent();
+        public TMP_Text captionText { get; set; }
+
+        public int value
+        {
+            get { return valueField; }
+            set
+            {
+                if (value == valueField || options.Count == 0) return;
+                valueField = Mathf.Clamp(value, 0, options.Count - 1);
+                RefreshShownValue();
+                onValueChanged.Invoke(valueField);
+            }
+        }
+
+        public void RefreshShownValue()
+        {
+            if (captionText == null) return;
+            captionText.text = valueField >= 0 && valueField < options.Count ? options[valueField].text ?? string.Empty : string.Empty;
+        }
+
+        public void AddOptions(List<string> texts)
+        {
+            foreach (var t in texts) options.Add(new OptionData(t));
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<OptionData> newOptions)
+        {
+            options.AddRange(newOptions);
+            RefreshShownValue();
+        }
+
+        public void ClearOptions()
+        {
+            options.Clear();
+            valueField = 0;
+            RefreshShownValue();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for the Unity engine's clock (UnityEngine.Time): advanced by EngineLoop frames, not by the wall clock.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time { get; internal set; }
+        public static float deltaTime { get; internal set; }
+        public static float unscaledTime { get; internal set; }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float realtimeSinceStartup { get; internal set; }
+        public static int frameCount { get; internal set; }
+        public static float timeScale { get; set; } = 1f;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
+            frameCount = 0;
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+        }
+    }
+}

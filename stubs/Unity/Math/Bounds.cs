@@ -1,0 +1,24 @@
+// Stand-in for the Unity engine's Bounds and BoundingSphere value types (UnityEngine): axis-aligned box and sphere.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Bounds
+    {
+        private Vector3 m_Center;
+        private Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+        public Vector3 center { get => m_Center; set => m_Center = value; }
+        public Vector3 extents { get => m_Extents; set => m_Extents = value; }
+    }
+
+    public struct BoundingSphere
+    {
+        public Vector3 position;
+        public float radius;
+
+    }
+}
