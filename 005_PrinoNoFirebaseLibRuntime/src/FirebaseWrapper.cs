@@ -313,6 +313,7 @@ namespace PrinoNo.FirebaseLib.Runtime
 						AuthError.EmailAlreadyInUse => FirebaseFail.EmailAlreadyInUse,
 						AuthError.RequiresRecentLogin => FirebaseFail.RequiresRecentLogin,
 						AuthError.WrongPassword => FirebaseFail.WrongPassword,
+						AuthError.WeakPassword => FirebaseFail.WeakPassword,
 						_ => FirebaseFail.Unknown
 					},
 					StorageException storageeException => storageeException.ErrorCode switch

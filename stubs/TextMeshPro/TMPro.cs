@@ -125,6 +125,13 @@ namespace TMPro
             }
         }
 
+        public void SetValueWithoutNotify(int input)
+        {
+            if (options.Count == 0) return;
+            valueField = Mathf.Clamp(input, 0, options.Count - 1);
+            RefreshShownValue();
+        }
+
         public void RefreshShownValue()
         {
             if (captionText == null) return;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Runtime.ExceptionServices;
+using System.Threading;
 using UnityEngine;
 
 namespace Cysharp.Threading.Tasks
@@ -142,6 +143,28 @@ namespace Cysharp.Threading.Tasks
             {
                 var now = realtime ? Time.unscaledTime : Time.time;
                 if (now - start < seconds)
+                {
+                    return false;
+                }
+
+                promise.TrySetResult();
+                return true;
+            });
+            return new UniTask(promise);
+        }
+
+        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale, PlayerLoopTiming delayTiming, CancellationToken cancellationToken)
+        {
+            return Delay(millisecondsDelay, ignoreTimeScale ? DelayType.Realtime : DelayType.DeltaTime, delayTiming);
+        }
+
+        public static UniTask DelayFrame(int delayFrameCount, PlayerLoopTiming delayTiming, CancellationToken cancellationToken)
+        {
+            var promise = new UniTaskPromise();
+            var frame = Time.frameCount + delayFrameCount;
+            UniTaskLoop.Add(() =>
+            {
+                if (Time.frameCount < frame)
                 {
                     return false;
                 }

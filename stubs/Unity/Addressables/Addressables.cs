@@ -51,7 +51,9 @@ namespace UnityEngine.AddressableAssets
         }
 
         // The key names a scene in SceneManager's registry; the handle completes in the frame the scene is loaded.
-        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single)
+        // The scene is always activated on load, and the priority is not used.
+        public static AsyncOperationHandle<SceneInstance> LoadSceneAsync(object key, LoadSceneMode loadMode = LoadSceneMode.Single,
+            bool activateOnLoad = true, int priority = 100)
         {
             var sceneLoad = key == null ? null : SceneManager.LoadSceneAsync(key.ToString(), loadMode);
             if (sceneLoad == null)
@@ -67,7 +69,28 @@ namespace UnityEngine.AddressableAssets
                     return false;
                 }
 
-                op.Complete(new SceneInstance(), null);
+                op.Complete(new SceneInstance(sceneLoad.scene), null);
+                return true;
+            });
+            return new AsyncOperationHandle<SceneInstance>(op);
+        }
+
+        // Unloads the scene that the handle loaded, then releases that handle; completes on the next tick.
+        public static AsyncOperationHandle<SceneInstance> UnloadSceneAsync(AsyncOperationHandle<SceneInstance> handle)
+        {
+            var load = handle.Op;
+            if (load == null || !load.IsValid || load.Status != AsyncOperationStatus.Succeeded)
+            {
+                return new AsyncOperationHandle<SceneInstance>(Failed("Addressables.UnloadSceneAsync was called on a handle that holds no loaded scene"));
+            }
+
+            var instance = (SceneInstance)load.Result;
+            var op = new ResourceOperation();
+            UniTaskLoop.Add(() =>
+            {
+                SceneManager.Unload(instance.Scene);
+                load.Release();
+                op.Complete(instance, null);
                 return true;
             });
             return new AsyncOperationHandle<SceneInstance>(op);
@@ -199,6 +222,14 @@ namespace UnityEngine.AddressableAssets
 
             Addressables.Release(m_Operation.Op);
             m_Operation = default;
+        }
+    }
+
+    [Serializable]
+    public class AssetReferenceT<TObject> : AssetReference where TObject : Object
+    {
+        public AssetReferenceT(string guid) : base(guid)
+        {
         }
     }
 }

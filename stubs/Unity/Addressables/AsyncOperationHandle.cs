@@ -11,6 +11,14 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         Failed
     }
 
+    // Assets are registered in memory, so no bytes are ever downloaded.
+    public struct DownloadStatus
+    {
+        public bool IsDone;
+
+        public float Percent => IsDone ? 1f : 0f;
+    }
+
     internal sealed class ResourceOperation
     {
         private readonly List<(Delegate Key, Action Run)> _callbacks = new List<(Delegate Key, Action Run)>();
@@ -125,6 +133,13 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public bool IsDone => Op == null || !Op.IsValid || Op.IsDone;
+
+        public bool IsValid() => Op != null && Op.IsValid;
+
+        // Nothing is downloaded or loaded in steps here: the operation is either not done or done.
+        public float PercentComplete => AsyncOperationHandle.Checked(Op).IsDone ? 1f : 0f;
+
+        public DownloadStatus GetDownloadStatus() => new DownloadStatus { IsDone = AsyncOperationHandle.Checked(Op).IsDone };
 
         public AsyncOperationStatus Status => AsyncOperationHandle.Checked(Op).Status;
 

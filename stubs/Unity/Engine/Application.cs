@@ -40,6 +40,9 @@ namespace UnityEngine
             }
         }
 
+        // The program's own folder stands for the player's data folder.
+        public static string dataPath => Path.GetFullPath(AppContext.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar);
+
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 
         public static void Quit()

@@ -71,6 +71,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
+        internal SceneManagement.Scene scene;
         internal void Complete() { isDone = true; }
     }
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
             while (Time.unscaledTime < end && !QuitRequested) Frame(deltaTime);
         }
 
-        static bool inFrame;
+        internal static bool inFrame;
 
         // The main thread's context, as in the engine: awaits resume inside a frame, and an exception that escapes
         // an async void method is logged instead of ending the process.
@@ -123,6 +123,7 @@ namespace UnityEngine
             Time.Reset();
             Cysharp.Threading.Tasks.UniTaskLoop.Clear();
             AddressableAssets.Addressables.Clear();
+            Photon.Pun.PhotonNetwork.Reset();
         }
 
         static void RunStarts()

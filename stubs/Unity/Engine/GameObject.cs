@@ -135,6 +135,7 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
         public T GetComponentInParent<T>(bool includeInactive) { return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().FirstOrDefault(); }
+        public void GetComponentsInParent<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInParent(typeof(T), includeInactive).Cast<T>()); }
         Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             return SelfAndAncestors(includeInactive).SelectMany(g => g.LiveComponents(type)).ToArray();

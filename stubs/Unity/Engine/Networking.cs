@@ -4,7 +4,11 @@ using System;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler { }
+    // Nothing is ever received, so the text is empty.
+    public class DownloadHandler
+    {
+        public string text => string.Empty;
+    }
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
@@ -23,6 +27,8 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; set; }
 
         public UnityWebRequest(string url) { this.url = url; }
+
+        public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri) { downloadHandler = new DownloadHandler() }; }
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {

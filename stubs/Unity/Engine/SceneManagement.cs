@@ -89,12 +89,12 @@ namespace UnityEngine.SceneManagement
             foreach (var load in pending.ToArray())
             {
                 pending.Remove(load);
-                Load(load.name, load.mode);
+                load.op.scene = Load(load.name, load.mode);
                 load.op.Complete();
             }
         }
 
-        static void Load(string name, LoadSceneMode mode)
+        static Scene Load(string name, LoadSceneMode mode)
         {
             int index = registered.FindIndex(p => p.Key == name);
             if (mode == LoadSceneMode.Single)
@@ -112,6 +112,29 @@ namespace UnityEngine.SceneManagement
             try { registered[index].Value(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { loadingScene = null; }
+            return scene;
+        }
+
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (Info(scene) == null || (dontDestroyScene != null && scene == dontDestroyScene.Value)) return false;
+            active = scene;
+            return true;
+        }
+
+        // Destroys the scene's objects; when it was the active scene, another loaded scene becomes active.
+        internal static void Unload(Scene scene)
+        {
+            if (Info(scene) == null) return;
+            EngineLoop.DestroyScene(scene);
+            scenes.Remove(scene.handleField);
+            if (active != scene) return;
+            foreach (var handle in scenes.Keys)
+            {
+                if (dontDestroyScene != null && handle == dontDestroyScene.Value.handleField) continue;
+                active = new Scene(handle);
+                return;
+            }
         }
 
         internal static void Reset()

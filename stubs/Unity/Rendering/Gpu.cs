@@ -79,6 +79,8 @@ namespace UnityEngine
 
     public static class Graphics
     {
+        public static void Blit(Texture source, RenderTexture dest) => Blit(source, dest, Vector2.one, Vector2.zero);
+
         // Draws the source into the target through uv * scale + offset, sampled bilinearly.
         public static void Blit(Texture source, RenderTexture dest, Vector2 scale, Vector2 offset)
         {

@@ -189,6 +189,20 @@ namespace UnityEngine
             S.textureScaleOffsets[nameID] = new Vector4(st.x, st.y, value.x, value.y);
         }
 
+        static readonly int MainTexId = Shader.PropertyToID("_MainTex");
+
+        public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
+        public Vector2 mainTextureScale
+        {
+            get { Vector4 st = GetScaleOffset(MainTexId); return new Vector2(st.x, st.y); }
+            set => SetTextureScale(MainTexId, value);
+        }
+        public Vector2 mainTextureOffset
+        {
+            get { Vector4 st = GetScaleOffset(MainTexId); return new Vector2(st.z, st.w); }
+            set => SetTextureOffset(MainTexId, value);
+        }
+
         public void SetBuffer(int nameID, GraphicsBuffer value) => S.buffers[nameID] = value;
 
         public void SetOverrideTag(string tag, string val)

@@ -96,6 +96,35 @@ namespace UnityEngine
             return t.position + t.rotation * local;
         }
 
+        public Vector3 ViewportToWorldPoint(Vector3 position)
+            => ScreenToWorldPoint(new Vector3(position.x * PixelWidth, position.y * PixelHeight, position.z));
+
+        // x and y from 0 to 1 across the target, z the distance in front of the camera.
+        public Vector3 WorldToViewportPoint(Vector3 position)
+        {
+            Transform t = transform;
+            Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
+            float halfHeight = orthographic
+                ? orthographicSize
+                : (float)Math.Tan(fieldOfView * 0.5f * Math.PI / 180.0) * local.z;
+            if (Math.Abs(halfHeight) < 1e-12f) return new Vector3(0.5f, 0.5f, local.z);
+            return new Vector3(local.x / (halfHeight * Aspect) * 0.5f + 0.5f, local.y / halfHeight * 0.5f + 0.5f, local.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * PixelWidth, v.y * PixelHeight, v.z);
+        }
+
+        // From the near plane through the screen point: away from the eye, or along the view for an orthographic camera.
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            Vector3 origin = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
+            Transform t = transform;
+            return new Ray(origin, orthographic ? t.forward : origin - t.position);
+        }
+
         // World to camera space, looking down -z as the GPU expects (camera scale is ignored).
         internal Matrix4x4 WorldToCameraMatrix()
         {

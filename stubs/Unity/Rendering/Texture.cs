@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's textures (UnityEngine: Texture, Texture2D, RenderTexture, Cubemap, TextureFormat,
+// Stand-in for the Unity engine's textures (UnityEngine: Texture, Texture2D, RenderTexture, Cubemap, TextureFormat, TextureWrapMode,
 // ImageConversion): a texture is an 8-bit RGBA pixel array of its size (row 0 at the bottom); PNG encode/decode is real.
 using System;
 using System.Runtime.InteropServices;
@@ -20,6 +20,13 @@ namespace UnityEngine
         ASTC_12x12 = 53,
     }
 
+    public enum TextureWrapMode
+    {
+        Repeat = 0,
+        Clamp = 1,
+        Mirror = 2,
+    }
+
     public class Texture : Object
     {
         int w, h;
@@ -30,6 +37,9 @@ namespace UnityEngine
         public virtual int width { get => w; set => SetSize(value, h); }
         public virtual int height { get => h; set => SetSize(w, value); }
         public int mipmapCount { get; internal set; } = 1;
+        // Held only: samples here always clamp at the edges.
+        public TextureWrapMode wrapModeU { get; set; }
+        public TextureWrapMode wrapModeV { get; set; }
 
         internal void SetSize(int width, int height)
         {
@@ -159,6 +169,9 @@ namespace UnityEngine
                 };
             }
         }
+
+        // There is no GPU format to compress into: the pixels are kept as they are.
+        public void Compress(bool highQuality) { }
 
         // Mip levels are not kept apart, so there is nothing more to upload.
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }

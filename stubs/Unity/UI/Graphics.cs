@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI graphics (UnityEngine.UI): Graphic, Image, RawImage, mesh building with VertexHelper and mesh effects. Nothing is drawn.
+// Stand-in for the Unity engine's UI graphics (UnityEngine.UI): Graphic, Image, RawImage, Text (legacy), mesh building with VertexHelper and mesh effects. Nothing is drawn.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -154,6 +154,23 @@ namespace UnityEngine.UI
                 if (ReferenceEquals(spriteField, value)) return;
                 spriteField = value;
                 SetAllDirty();
+            }
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        string textField = string.Empty;
+
+        public virtual string text
+        {
+            get { return textField; }
+            set
+            {
+                value = value ?? string.Empty;
+                if (textField == value) return;
+                textField = value;
+                SetVerticesDirty();
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI layout helpers (UnityEngine.UI, UnityEngine): CanvasScaler and AspectRatioFitter hold their settings; RectTransformUtility maps screen points onto rects.
+// Stand-in for the Unity engine's UI layout helpers (UnityEngine.UI, UnityEngine): Canvas, CanvasScaler and AspectRatioFitter hold their settings; RectTransformUtility maps screen points onto rects.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -17,6 +17,11 @@ namespace UnityEngine.UI
 
 namespace UnityEngine
 {
+    public sealed class Canvas : Behaviour
+    {
+        public Camera worldCamera { get; set; }
+    }
+
     public static class RectTransformUtility
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)

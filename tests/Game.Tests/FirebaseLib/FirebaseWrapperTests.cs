@@ -78,7 +78,7 @@ namespace Game.Tests.FirebaseLib
         [InlineData("SignUp", Known, Password, false, FirebaseFail.EmailAlreadyInUse)]
         [InlineData("SignUp", "not-an-email", Password, false, FirebaseFail.InvalidEmail)]
         [InlineData("SignUp", "", Password, false, FirebaseFail.InvalidEmail)]
-        [InlineData("SignUp", "weak@mail.com", "123", false, FirebaseFail.Unknown)]
+        [InlineData("SignUp", "weak@mail.com", "123", false, FirebaseFail.WeakPassword)]
         [InlineData("Reset", "nobody@mail.com", null, false, FirebaseFail.UserNotFound)]
         [InlineData("Delete", null, null, false, FirebaseFail.Unknown)]
         public void AuthFailuresMapToTheirFirebaseFail(string call, string email, string password, bool offline, FirebaseFail expected)

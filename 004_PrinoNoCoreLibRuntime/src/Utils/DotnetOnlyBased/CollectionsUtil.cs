@@ -93,6 +93,9 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         {
             return dictionary.TryGetValue(key, out var val) ? val : default;
         }
+
+        public static TValue GetOrDefault<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key)
+            => GetOrDefault(key, dictionary);
         
         public static TValue GetOrDefault<TKey0, TKey1, TValue>(TKey0 key0, TKey1 key1, Dictionary<TKey0, TKey1, TValue> dictionary)
         {
@@ -120,7 +123,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return index >= 0 && index < collection.Count;
         }
         
-        public static bool EnsureAdded<T>(ICollection<T> source, T item)
+        public static bool EnsureAdded<T>(this ICollection<T> source, T item)
         {
             var changed = !source.Contains(item);
             if (changed)

@@ -27,7 +27,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		/// On a false result the callback is dropped from the collection before onFail runs, so
 		/// onFail sees the collection without it.
 		/// </summary>
-		public static void HandleResult<T>(bool result, ICollection<T> callbacks, T callback, Action onFail)
+		public static void HandleResult<T>(this bool result, ICollection<T> callbacks, T callback, Action onFail)
 		{
 			if (result == false)
 			{
@@ -40,7 +40,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		/// Clears only after every action has run, so actions added during invocation are cleared
 		/// too without being run.
 		/// </summary>
-		public static void SafeInvokeAndClear(List<Action> actions)
+		public static void SafeInvokeAndClear(this List<Action> actions)
 		{
 			SafeInvoke(actions);
 			actions.Clear();
@@ -54,12 +54,12 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			SafeInvokeBuffer();
 		}
 
-		public static void SafeInvokeFailAndClear(List<SuccessFailActions> actions)
+		public static void SafeInvokeFailAndClear(this List<SuccessFailActions> actions)
 		{
 			SafeInvokeAndClear(actions, FuncActionFail);
 		}
 
-		public static void SafeInvokeSuccessAndClear(List<SuccessFailActions> actions)
+		public static void SafeInvokeSuccessAndClear(this List<SuccessFailActions> actions)
 		{
 			SafeInvokeAndClear(actions, FuncActionSuccess);
 		}

@@ -32,7 +32,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return int.TryParse(lodString, out int lodIndex) ? lodIndex : -1;
 		}
 
-		public static bool IsActiveSelf(GameObject gameObject)
+		public static bool IsActiveSelf(this GameObject gameObject)
 		{
 			return gameObject.activeSelf;
 		}

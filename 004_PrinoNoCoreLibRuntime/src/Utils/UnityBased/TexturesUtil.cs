@@ -46,7 +46,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             RenderTexture.active = active;
         }
 
-        public static byte[] EncodeTexture(Texture2D texture, TextureEncoding encoding)
+        public static byte[] EncodeTexture(this Texture2D texture, TextureEncoding encoding)
         {
             return encoding switch
             {

@@ -13,6 +13,7 @@ namespace PrinoNo.FirebaseLib.Runtime.Model.Enumerations
         UserNotFound,
         EmailAlreadyInUse,
         RequiresRecentLogin,
-        WrongPassword
+        WrongPassword,
+        WeakPassword
     }
 }

@@ -23,7 +23,7 @@ namespace SelviVio.Runtime.Core.Subviews
 
 		protected virtual void OnEnable()
 		{
-			if (UIMode != UIMode.Base)
+			if (UIMode != UIMode.Hud)
 			{
 				// Base mode is never pushed, so Base panels do not take input focus from others.
 				InputModule.PushToUIModes(UIMode, gameObject);
@@ -47,7 +47,7 @@ namespace SelviVio.Runtime.Core.Subviews
 		/// </summary>
 		protected virtual void OnDisable()
 		{
-			if (UIMode != UIMode.Base)
+			if (UIMode != UIMode.Hud)
 			{
 				InputModule.PopFromUIModes(gameObject);
 			}

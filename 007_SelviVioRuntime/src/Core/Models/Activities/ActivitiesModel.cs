@@ -228,7 +228,7 @@ namespace SelviVio.Runtime.Core.Models.Activities
         /// </summary>
         public static void FinishActivityRunning (int activityId)
         {
-            if (GetActivityState(activityId) != ActivityState.None)
+            if (GetActivityState(activityId) != ActivityState.Sleeping)
                 ChangeActivityState(activityId, ActivityState.Waking);
         }
 
@@ -250,7 +250,7 @@ namespace SelviVio.Runtime.Core.Models.Activities
                 // from the list goes to sleep. Ids in None are left alone.
                 if (activityState == ActivityState.Sleeping && shouldRun)
                     ChangeActivityState(id, ActivityState.Waking);
-                else if (activityState != ActivityState.None && !shouldRun)
+                else if (activityState != ActivityState.Sleeping && !shouldRun)
                     ChangeActivityState(id, ActivityState.Sleeping);
             }
         }

@@ -61,7 +61,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
         /// </summary>
         private static bool EnsureVideoAddedByUserId(UserVideo userVideo)
         {
-            var isCommon = userVideo.VideoKind == UserVideoKind.Common;
+            var isCommon = userVideo.VideoKind == UserVideoKind.Basic;
             var userVideos = GetUserVideosBy(userVideo.UserId);
             return isCommon && userVideos.EnsureAdded(userVideo);
         }
@@ -77,7 +77,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
         /// </summary>
         private static bool EnsureVideoRemovedByUserId(UserVideo userVideo)
         {
-            var isCommon = userVideo.VideoKind == UserVideoKind.Common;
+            var isCommon = userVideo.VideoKind == UserVideoKind.Basic;
             var userVideos = GetUserVideosBy(userVideo.UserId); ;
             return isCommon && userVideos.Remove(userVideo);
         }

@@ -90,11 +90,11 @@ namespace SelviVio.Runtime.Core.Modules.Localization
         {
             return fail switch
             {
-                FirebaseFail.NetworkError => "cmn.NetworkError",
+                FirebaseFail.Unavailable => "cmn.NetworkError",
                 #region Login
-                FirebaseFail.WrongEmail => "lnch.UseValidEmail",
-                FirebaseFail.UnknownEmail => "lnch.AccountNotRegistered",
-                FirebaseFail.EmailInUse => "lnch.AccountAlreadyRegistered",
+                FirebaseFail.InvalidEmail => "lnch.UseValidEmail",
+                FirebaseFail.UserNotFound => "lnch.AccountNotRegistered",
+                FirebaseFail.EmailAlreadyInUse => "lnch.AccountAlreadyRegistered",
                 FirebaseFail.WrongPassword => "lnch.ReloginRequired",
                 FirebaseFail.WeakPassword => "lnch.TryAnotherPassword",
                 _ => "TryAgain"

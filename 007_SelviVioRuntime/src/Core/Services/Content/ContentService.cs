@@ -41,7 +41,7 @@ namespace SelviVio.Runtime.Core.Services.Content
         private static int CurrentNonSceneStep { get; set; } = -1;
 
         private const float ReferenceLoadTime = 600f;
-        private static SpecialValuesData SpecialValues => LocalModel.GetOrInit<SpecialValuesData>();
+        private static SpecialValuesData SpecialValues => LocalModel.GetOrInit<SpecialValuesData>(DataIds.SpecialValues);
 
         private static float LoadingStartTime { get; set; }
 

@@ -80,7 +80,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
             if (!ExistAuthUser)
                 return;
             
-            FirebaseWrapper.SetServerTime(SignInTimestampRef);
+            FirebaseWrapper.SetServerTime(SignInTimestampRef, null);
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
         private static void HandleIdsUserMapDocFail(FirebaseFail fail, Action<int> onSuccess,
             Action<FirebaseFail> onFail)
         {
-            if (fail == FirebaseFail.NotExist)
+            if (fail == FirebaseFail.ResultIsNull)
             {
                 FindFreeUserId(userId => SetUserId(userId, onSuccess, onFail), onFail);
                 return;
@@ -388,7 +388,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
         
         private static void HandleDocIdFail(FirebaseFail fail, int id, Action<int> onSuccess, Action<FirebaseFail> onFail)
         {
-            if (fail == FirebaseFail.NotExist)
+            if (fail == FirebaseFail.ResultIsNull)
             {
                 onSuccess.SafeInvoke(id);
                 return;
@@ -671,7 +671,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
         }
         
         private static int LastUserId => SpecialValues.LastUserId;
-        private static SpecialValuesData SpecialValues => LocalModel.GetOrInit<SpecialValuesData>();
+        private static SpecialValuesData SpecialValues => LocalModel.GetOrInit<SpecialValuesData>(DataIds.SpecialValues);
 
         #endregion
     }

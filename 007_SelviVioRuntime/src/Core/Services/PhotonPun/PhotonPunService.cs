@@ -11,7 +11,6 @@ using PrinoNo.AssFramework.Runtime.Core.Services;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Services.PhotonPun.Model.Utils;
-using PrinoNo.CoreLib.Runtime.Extensions;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 
 namespace SelviVio.Runtime.Core.Services.PhotonPun

@@ -166,7 +166,7 @@ namespace SelviVio.Runtime.Core.Services.VideoPlayer
             // Play calls wait for that.
             if (texture != null)
             {
-                info.FlipModes = textureProducer.RequiresVerticalFlip() ? FlipModes.Y : FlipModes.None;
+                info.FlipModes = textureProducer.RequiresVerticalFlip() ? FlipModes.Vertical : FlipModes.None;
                 info.State = State.Visible;
                 UpdateTexture(info, texture);
             }

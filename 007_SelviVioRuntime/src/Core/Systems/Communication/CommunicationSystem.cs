@@ -25,13 +25,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
-using PrinoNo.AddressablesLib.Runtime.Services;
 using PrinoNo.AssFramework.Runtime.Core.Systems;
 using PrinoNo.CoreLib.Runtime.Patterns;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 using PrinoNo.FirebaseLib.Runtime.Model;
 using PrinoNo.FirebaseLib.Runtime.Model.Enumerations;
-using PrinoNo.FirebaseLib.Runtime.Services;
 
 namespace SelviVio.Runtime.Core.Systems.Communication
 {
@@ -131,7 +129,7 @@ namespace SelviVio.Runtime.Core.Systems.Communication
         {
             RequestActivity<T>(activityId, dataId, fail =>
             {
-                if (fail == FirebaseFail.OfflineMode) return;
+                if (fail == FirebaseFail.Unavailable) return;
             
                 CoroutinesUtil.CallAfter(tryingInterval, Instance, () => { RequestActivityUntilSuccess<T>(activityId, dataId, tryingInterval); });
             });
@@ -165,7 +163,7 @@ namespace SelviVio.Runtime.Core.Systems.Communication
         {
             RequestShared<T>(dataId, fail =>
             {
-                if (fail == FirebaseFail.OfflineMode) return;
+                if (fail == FirebaseFail.Unavailable) return;
             
                 CoroutinesUtil.CallAfter(tryingInterval, Instance, () => { RequestSharedUntilSuccess<T>(dataId, tryingInterval); });
             });
@@ -180,7 +178,7 @@ namespace SelviVio.Runtime.Core.Systems.Communication
         {
             RequestUser<T>(userId, dataId, fail =>
             {
-                if (fail == FirebaseFail.OfflineMode) return;
+                if (fail == FirebaseFail.Unavailable) return;
             
                 CoroutinesUtil.CallAfter(tryingInterval, Instance, () => { RequestUserUntilSuccess<T>(userId, dataId, tryingInterval); });
             });

@@ -257,7 +257,7 @@ namespace SelviVio.Runtime.Core.Systems.Triggering
         {
             // Nothing is detected, and no handlers run, until a base camera and a character
             // transform both exist.
-            if (CamerasModule.TryGetCameraData(CameraKind.Base, out CameraData cameraData) && NavigationModule.TransformCharacter != null)
+            if (CamerasModule.TryGetCameraData(CameraKind.Main, out CameraData cameraData) && NavigationModule.TransformCharacter != null)
             {
                 UpdateDetectingValues(cameraData);
                 DetectTriggers(out var user, out var one, ResultManyBuffer);

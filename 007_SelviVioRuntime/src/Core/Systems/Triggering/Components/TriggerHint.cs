@@ -1,6 +1,5 @@
 using UnityEngine;
 using PrinoNo.CoreLib.Runtime.Attributes;
-using PrinoNo.CoreLib.Runtime.Maths;
 using PrinoNo.CoreLib.Runtime.Components.Common;
 using PrinoNo.CoreLib.Runtime.Patterns.Pool;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;

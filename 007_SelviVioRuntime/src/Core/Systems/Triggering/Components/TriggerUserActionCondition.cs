@@ -2,7 +2,6 @@ using UnityEngine;
 using PrinoNo.CoreLib.Runtime.Attributes;
 using PrinoNo.CoreLib.Runtime.Components.Conditions;
 using SelviVio.Runtime.Core.Systems.Triggering.Model.DataHolders;
-using static PrinoNo.CoreLib.Runtime.Extensions.Components.ComponentsExtensions;
 
 namespace SelviVio.Runtime.Core.Systems.Triggering.Components
 {

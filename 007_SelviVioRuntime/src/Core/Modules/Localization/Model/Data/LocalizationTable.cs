@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using SelviVio.Runtime.Core.Constants;
-using PrinoNo.CoreLib.Runtime.Extensions.Dictionary;
 
 namespace SelviVio.Runtime.Core.Modules.Localization.Model.Data
 {

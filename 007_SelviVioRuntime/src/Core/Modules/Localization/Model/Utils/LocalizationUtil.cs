@@ -10,7 +10,7 @@ namespace SelviVio.Runtime.Core.Modules.Localization.Model.Utils
         /// </summary>
         public static void LoadLocalizationTo(LocalizationTable localizationTable, string text)
         {
-            string[][] rows = ParsingUtil.ParseTsv(text);
+            var rows = ParsingUtil.ParseTsv(text);
 
             foreach (string[] row in rows)
             {
