@@ -159,7 +159,14 @@ namespace PrinoNo.FirebaseLib.Runtime
 
 			void IImpl.SignIn(string email, string password, Action onSuccess, Action<FirebaseFail> onFail)
 			{
-				ProcessTask(TaskSignIn(email, password), onSuccess, onFail);
+				// A user whose e-mail is not verified stays signed in but is reported as a fail.
+				ProcessTask(TaskSignIn(email, password), () =>
+				{
+					if (_firebaseAuth.CurrentUser.IsEmailVerified)
+						onSuccess.SafeInvoke();
+					else
+						onFail.SafeInvoke(FirebaseFail.UserEmailNotVerified);
+				}, onFail);
 			}
 
 			void IImpl.SignOut()

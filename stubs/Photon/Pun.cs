@@ -60,6 +60,19 @@ namespace Photon.Pun
         internal int ownerActorNr;
 
         public bool IsMine => ownerActorNr == 0 || ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber;
+        // The interest group its updates go to; held only, as this client alone receives them.
+        public byte Group { get; set; }
+
+        public Player Owner
+        {
+            get
+            {
+                // A scene view belongs to the master client, which is this client alone.
+                if (ownerActorNr == 0) return PhotonNetwork.InRoom ? PhotonNetwork.LocalPlayer : null;
+                if (ownerActorNr == PhotonNetwork.LocalPlayer.ActorNumber) return PhotonNetwork.LocalPlayer;
+                return PhotonNetwork.CurrentRoom?.GetPlayer(ownerActorNr);
+            }
+        }
     }
 
     public class ServerSettings
@@ -89,6 +102,8 @@ namespace Photon.Pun
         public static bool IsConnectedAndReady => client.IsConnectedAndReady;
         public static bool InRoom => client.InRoom;
         public static int CountOfPlayers => client.IsConnectedAndReady ? 1 : 0;
+        public static int CountOfPlayersInRooms => client.InRoom ? 1 : 0;
+        public static int CountOfPlayersOnMaster => client.IsConnectedAndReady && !client.InRoom ? 1 : 0;
 
         public static void AddCallbackTarget(object target) { client.AddCallbackTarget(target); }
         public static void RemoveCallbackTarget(object target) { client.RemoveCallbackTarget(target); }

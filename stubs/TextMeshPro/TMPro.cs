@@ -1,5 +1,7 @@
-// Stand-in for TextMesh Pro (TMPro): texts that hold their text, size and colours; input field and dropdown with their events.
+// Stand-in for TextMesh Pro (TMPro): texts that hold their text, size and colours (the text info lists the <link> tags found in the text;
+// nothing is laid out, so no point hits a link); input field and dropdown with their events.
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -34,11 +36,46 @@ namespace TMPro
         }
 
         public float fontSize { get { return fontSizeField; } set { fontSizeField = value; SetVerticesDirty(); } }
+
+        static readonly Regex LinkTag = new Regex("<link=\"?([^\">]*)\"?>");
+
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                var info = new TMP_TextInfo();
+                foreach (Match m in LinkTag.Matches(text ?? string.Empty))
+                    info.linkInfoList.Add(new TMP_LinkInfo(m.Groups[1].Value));
+                return info;
+            }
+        }
         public bool enableVertexGradient { get { return enableVertexGradientField; } set { enableVertexGradientField = value; SetVerticesDirty(); } }
         public VertexGradient colorGradient { get { return colorGradientField; } set { colorGradientField = value; SetVerticesDirty(); } }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
+
+    public struct TMP_LinkInfo
+    {
+        readonly string id;
+
+        internal TMP_LinkInfo(string id) { this.id = id; }
+
+        public string GetLinkID() { return id; }
+    }
+
+    public class TMP_TextInfo
+    {
+        internal readonly List<TMP_LinkInfo> linkInfoList = new List<TMP_LinkInfo>();
+
+        public TMP_LinkInfo[] linkInfo { get { return linkInfoList.ToArray(); } }
+    }
+
+    public static class TMP_TextUtilities
+    {
+        // Nothing is laid out, so no character sits under any point: -1, as for a point off every link.
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera) { return -1; }
+    }
 
     public class TMP_InputField : Selectable, ISubmitHandler
     {
@@ -54,7 +91,19 @@ namespace TMPro
         public SubmitEvent onSubmit { get; } = new SubmitEvent();
         public SelectionEvent onSelect { get; } = new SelectionEvent();
 
+        public enum ContentType { Standard = 0, IntegerNumber = 2, DecimalNumber = 3, Password = 7 }
+
+        int characterLimitField;
+
         public int caretPosition { get; set; }
+        public int stringPosition { get { return caretPosition; } set { caretPosition = value; } }
+        public bool readOnly { get; set; }
+        public bool shouldHideMobileInput { get; set; }
+        public ContentType contentType { get; set; }
+        // 0 means no limit; a longer text is cut to the limit when set.
+        public int characterLimit { get { return characterLimitField; } set { characterLimitField = System.Math.Max(0, value); } }
+
+        public void MoveTextEnd(bool shift) { caretPosition = textField.Length; }
 
         public string text
         {
@@ -62,6 +111,7 @@ namespace TMPro
             set
             {
                 var v = value ?? string.Empty;
+                if (characterLimitField > 0 && v.Length > characterLimitField) v = v.Substring(0, characterLimitField);
                 if (textField == v) return;
                 textField = v;
                 onValueChanged.Invoke(textField);

@@ -133,7 +133,8 @@ namespace Cysharp.Threading.Tasks
         }
 
         // Checked once a frame against Time.time (DeltaTime) or Time.unscaledTime (Realtime); the timing only names the frame phase.
-        public static UniTask Delay(int millisecondsDelay, DelayType delayType = DelayType.DeltaTime, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update)
+        // A cancelled token ends the wait with an OperationCanceledException, checked on the same frame poll.
+        public static UniTask Delay(int millisecondsDelay, DelayType delayType, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
             var promise = new UniTaskPromise();
             var seconds = millisecondsDelay / 1000f;
@@ -141,6 +142,12 @@ namespace Cysharp.Threading.Tasks
             var start = realtime ? Time.unscaledTime : Time.time;
             UniTaskLoop.Add(() =>
             {
+                if (cancellationToken.IsCancellationRequested)
+                {
+                    promise.TrySetException(new OperationCanceledException(cancellationToken));
+                    return true;
+                }
+
                 var now = realtime ? Time.unscaledTime : Time.time;
                 if (now - start < seconds)
                 {
@@ -153,9 +160,9 @@ namespace Cysharp.Threading.Tasks
             return new UniTask(promise);
         }
 
-        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale, PlayerLoopTiming delayTiming, CancellationToken cancellationToken)
+        public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false, PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)
         {
-            return Delay(millisecondsDelay, ignoreTimeScale ? DelayType.Realtime : DelayType.DeltaTime, delayTiming);
+            return Delay(millisecondsDelay, ignoreTimeScale ? DelayType.Realtime : DelayType.DeltaTime, delayTiming, cancellationToken);
         }
 
         public static UniTask DelayFrame(int delayFrameCount, PlayerLoopTiming delayTiming, CancellationToken cancellationToken)

@@ -7,6 +7,9 @@ namespace Unity.VectorGraphics
     public class SVGImage : MaskableGraphic
     {
         Sprite spriteField;
+        bool preserveAspectField;
+
+        public bool preserveAspect { get { return preserveAspectField; } set { if (preserveAspectField == value) return; preserveAspectField = value; SetVerticesDirty(); } }
 
         public Sprite sprite
         {

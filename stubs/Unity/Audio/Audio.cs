@@ -24,5 +24,8 @@ namespace UnityEngine
         public bool mute { get; set; }
         public float panStereo { get => pan; set => pan = Mathf.Clamp(value, -1f, 1f); }
         public float volume { get => level; set => level = Mathf.Clamp01(value); }
+
+        // There is no sound device: playing starts nothing that is heard.
+        public void Play() { }
     }
 }

@@ -27,6 +27,7 @@ namespace UnityEngine
             }
         }
         public static bool isEditor { get { return false; } }
+        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; } = -1;
 
@@ -74,8 +75,16 @@ namespace UnityEngine
         public int height { get; set; }
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+        public const int SystemSetting = -2;
+    }
+
     public static class Screen
     {
+        // Held only: this machine's screen never dims.
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
@@ -102,7 +111,7 @@ namespace UnityEngine
             Screen.height = height;
             fullScreenMode = fullscreenMode;
         }
-        internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.Windowed; }
+        internal static void Reset() { width = 1920; height = 1080; fullScreenMode = FullScreenMode.Windowed; sleepTimeout = SleepTimeout.SystemSetting; }
     }
 
     public class Display

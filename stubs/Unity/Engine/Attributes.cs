@@ -23,6 +23,12 @@ namespace UnityEngine
         public HeaderAttribute(string header) { }
     }
 
+    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
+    public class SpaceAttribute : PropertyAttribute
+    {
+        public SpaceAttribute() { }
+    }
+
     public class TooltipAttribute : PropertyAttribute
     {
         public TooltipAttribute(string tooltip) { }
@@ -34,8 +40,9 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type required;
-        public RequireComponent(Type requiredComponent) { required = requiredComponent; }
+        internal readonly Type[] required;
+        public RequireComponent(Type requiredComponent) { required = new[] { requiredComponent }; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { required = new[] { requiredComponent, requiredComponent2 }; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

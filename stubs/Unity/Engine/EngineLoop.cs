@@ -122,6 +122,8 @@ namespace UnityEngine
             Application.Reset();
             Time.Reset();
             Cysharp.Threading.Tasks.UniTaskLoop.Clear();
+            DG.Tweening.TweenRunner.Clear();
+            GUIUtility.systemCopyBuffer = string.Empty;
             AddressableAssets.Addressables.Clear();
             Photon.Pun.PhotonNetwork.Reset();
         }

@@ -6,6 +6,8 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    public enum PrimitiveType { Quad = 5 }
+
     public sealed class GameObject : Object
     {
         internal static readonly List<GameObject> all = new List<GameObject>();
@@ -71,7 +73,8 @@ namespace UnityEngine
             if (componentType == typeof(RectTransform))
                 return transformField as RectTransform ?? transformField.ReplaceWithRect();
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (req.required != null && GetComponent(req.required) == null) AddComponent(req.required);
+                foreach (var required in req.required)
+                    if (required != null && GetComponent(required) == null) AddComponent(required);
             if (Attribute.IsDefined(componentType, typeof(DisallowMultipleComponent), true) && GetComponent(componentType) != null)
             {
                 Debug.LogWarning("Can't add component '" + componentType.Name + "' to " + name + " because it already has one");
@@ -139,6 +142,16 @@ namespace UnityEngine
         Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             return SelfAndAncestors(includeInactive).SelectMany(g => g.LiveComponents(type)).ToArray();
+        }
+
+        // A unit quad facing -Z: a mesh (only its name and bounds; it is never drawn), a renderer and a collider.
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString(), bounds = new Bounds(Vector3.zero, new Vector3(1f, 1f, 0f)) };
+            go.AddComponent<MeshRenderer>();
+            go.AddComponent<MeshCollider>();
+            return go;
         }
 
         public static GameObject Find(string name)

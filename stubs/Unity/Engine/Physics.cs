@@ -1,13 +1,20 @@
-// Stand-in for the Unity engine's physics types (UnityEngine: Collider, RaycastHit, Ray, Physics): nothing is simulated,
-// so a ray cast hits nothing.
+// Stand-in for the Unity engine's physics types (UnityEngine: Collider, MeshCollider, RaycastHit, Ray, Physics, Rigidbody, ForceMode):
+// nothing is simulated, so a ray cast hits nothing and a body only holds its velocities; moving a body moves its transform.
 namespace UnityEngine
 {
-    public class Collider : Component { }
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public class MeshCollider : Collider { }
 
     public struct RaycastHit
     {
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
     }
 
     public struct Ray
@@ -24,6 +31,8 @@ namespace UnityEngine
 
     public static class Physics
     {
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
@@ -31,5 +40,33 @@ namespace UnityEngine
         }
 
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask) => 0;
+    }
+
+    public enum ForceMode
+    {
+        Impulse = 1,
+    }
+
+    public class Rigidbody : Component
+    {
+        float massField = 1f;
+
+        public bool isKinematic { get; set; }
+        public Vector3 velocity { get; set; }
+        public Vector3 angularVelocity { get; set; }
+        public float mass { get => massField; set => massField = Mathf.Max(value, 1e-7f); }
+
+        public Vector3 position { get => transform.position; set => transform.position = value; }
+        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+
+        public void MovePosition(Vector3 position) => this.position = position;
+        public void MoveRotation(Quaternion rotation) => this.rotation = rotation;
+
+        // An impulse changes the velocity at once by force / mass; a kinematic body is not moved by forces.
+        public void AddForce(Vector3 force, ForceMode mode)
+        {
+            if (isKinematic) return;
+            if (mode == ForceMode.Impulse) velocity += force / massField;
+        }
     }
 }

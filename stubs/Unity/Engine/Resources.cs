@@ -33,6 +33,14 @@ namespace UnityEngine
             return go != null && typeof(Component).IsAssignableFrom(systemTypeInstance) ? go.GetComponent(systemTypeInstance) : null;
         }
 
+        // Loaded assets stay cached (whether something still uses them is not tracked); the operation is done at once.
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            var op = new AsyncOperation();
+            op.Complete();
+            return op;
+        }
+
         internal static void Clear() { builders.Clear(); loaded.Clear(); }
     }
 }

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum Space { World = 0, Self = 1 }
+
     public class Transform : Component, IEnumerable
     {
         internal Transform parentField;
@@ -106,6 +108,11 @@ namespace UnityEngine
 
         public void Translate(float x, float y, float z) { position += TransformDirection(new Vector3(x, y, z)); }
         public void Rotate(float xAngle, float yAngle, float zAngle) { localRotationField = localRotationField * Quaternion.Euler(xAngle, yAngle, zAngle); }
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
+        {
+            if (relativeTo == Space.Self) Rotate(xAngle, yAngle, zAngle);
+            else rotation = Quaternion.Euler(xAngle, yAngle, zAngle) * rotation;
+        }
 
         public Vector3 TransformPoint(Vector3 p)
         {

@@ -22,6 +22,24 @@ namespace UnityEngine
         public static Color Lerp(Color a, Color b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Color LerpUnclamped(Color a, Color b, float t) => new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 
+        public static Color HSVToRGB(float H, float S, float V)
+        {
+            if (S <= 0f) return new Color(V, V, V, 1f);
+            float h = (H - (float)Math.Floor(H)) * 6f;
+            int sector = (int)Math.Floor(h) % 6;
+            float f = h - (float)Math.Floor(h);
+            float p = V * (1f - S), q = V * (1f - S * f), t = V * (1f - S * (1f - f));
+            switch (sector)
+            {
+                case 0: return new Color(V, t, p, 1f);
+                case 1: return new Color(q, V, p, 1f);
+                case 2: return new Color(p, V, t, 1f);
+                case 3: return new Color(p, q, V, 1f);
+                case 4: return new Color(t, p, V, 1f);
+                default: return new Color(V, p, q, 1f);
+            }
+        }
+
         public static void RGBToHSV(Color rgb, out float H, out float S, out float V)
         {
             float max = Math.Max(rgb.r, Math.Max(rgb.g, rgb.b));

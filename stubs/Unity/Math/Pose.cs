@@ -13,6 +13,8 @@ namespace UnityEngine
 
         public static Pose identity => new Pose(Vector3.zero, Quaternion.identity);
 
+        public Vector3 forward => rotation * Vector3.forward;
+
         public static bool operator ==(Pose a, Pose b) => a.position == b.position && a.rotation == b.rotation;
         public static bool operator !=(Pose a, Pose b) => !(a == b);
         public override bool Equals(object obj) => obj is Pose p && position.Equals(p.position) && rotation.Equals(p.rotation);

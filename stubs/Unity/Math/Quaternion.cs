@@ -74,6 +74,34 @@ namespace UnityEngine
             return f >= 360f ? 0f : f + 0f;
         }
 
+        public static float Angle(Quaternion a, Quaternion b)
+        {
+            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
+            return dot > 0.999999f ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
+        }
+
+        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
+        {
+            float cos = Dot(a, b);
+            if (cos < 0f) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); cos = -cos; }
+            float wa, wb;
+            if (cos > 0.9995f) { wa = 1f - t; wb = t; }
+            else
+            {
+                double theta = Math.Acos(cos), sin = Math.Sin(theta);
+                wa = (float)(Math.Sin((1f - t) * theta) / sin);
+                wb = (float)(Math.Sin(t * theta) / sin);
+            }
+            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
+        }
+
+        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
+        {
+            float angle = Angle(from, to);
+            if (angle == 0f) return to;
+            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
+        }
+
         public static Quaternion Inverse(Quaternion q)
         {
             float d = Dot(q, q);

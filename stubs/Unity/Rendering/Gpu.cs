@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine's GPU side (UnityEngine: GraphicsBuffer, Graphics, SystemInfo, QualitySettings, ScaleMode;
-// UnityEngine.Rendering: AsyncGPUReadbackRequest, GraphicsDeviceType, CopyTextureSupport): there is no graphics device,
+// UnityEngine.Rendering: AsyncGPUReadbackRequest, GraphicsDeviceType, CopyTextureSupport, RenderingThreadingMode; FormatUsage): there is no graphics device,
 // so SystemInfo reports none; buffers hold their bytes and texture copies move real pixels.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Unity.Collections;
+using UnityEngine.Experimental.Rendering;
 using UnityEngine.Rendering;
 
 namespace UnityEngine
@@ -113,6 +114,32 @@ namespace UnityEngine
         public static int maxComputeBufferInputsVertex => 0;
         public static int supportedRandomWriteTargetCount => 0;
         public static CopyTextureSupport copyTextureSupport => CopyTextureSupport.None;
+        public static int graphicsMemorySize => 0;
+        public static bool graphicsMultiThreaded => false;
+        public static int graphicsShaderLevel => 0;
+        public static RenderingThreadingMode renderingThreadingMode => RenderingThreadingMode.Direct;
+        // This machine's memory in megabytes.
+        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024));
+        public static bool supportsAsyncCompute => false;
+        public static bool supportsAsyncGPUReadback => false;
+        public static bool supportsGeometryShaders => false;
+        public static bool supportsGpuRecorder => false;
+        public static bool supportsMipStreaming => false;
+        public static bool supportsMultisampleAutoResolve => false;
+        public static bool supportsRayTracing => false;
+        public static bool supportsSetConstantBuffer => false;
+        public static int maxComputeBufferInputsCompute => 0;
+        public static int maxComputeBufferInputsDomain => 0;
+        public static int maxComputeBufferInputsFragment => 0;
+        public static int maxComputeBufferInputsGeometry => 0;
+        public static int maxComputeBufferInputsHull => 0;
+        public static int maxComputeWorkGroupSize => 0;
+        // Textures are pixel arrays in memory here; this is the usual limit of a desktop device.
+        public static int maxTextureSize => 16384;
+        public static int supportedRenderTargetCount => 1;
+
+        // Every format this stand-in's textures know is held as 8-bit RGBA pixels, for any use.
+        public static bool IsFormatSupported(GraphicsFormat format, FormatUsage usage) => format != GraphicsFormat.None;
     }
 
     public static class QualitySettings
@@ -127,8 +154,27 @@ namespace UnityEngine
     }
 }
 
+namespace UnityEngine.Experimental.Rendering
+{
+    public enum FormatUsage
+    {
+        Sample = 0,
+        Linear = 1,
+        Render = 3,
+        Blend = 4,
+        GetPixels = 5,
+        SetPixels = 6,
+        ReadPixels = 8,
+    }
+}
+
 namespace UnityEngine.Rendering
 {
+    public enum RenderingThreadingMode
+    {
+        Direct = 0,
+    }
+
     public enum GraphicsDeviceType
     {
         Null = 4,

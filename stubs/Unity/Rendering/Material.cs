@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
@@ -17,6 +18,7 @@ namespace UnityEngine
 
         // No shader source exists here, so a shader declares no properties of its own.
         readonly List<int> propertyIds = new List<int>();
+        readonly List<ShaderPropertyType> propertyTypes = new List<ShaderPropertyType>();
 
         public static int PropertyToID(string name)
         {
@@ -51,6 +53,12 @@ namespace UnityEngine
 
         public int GetPropertyCount() => propertyIds.Count;
         public int GetPropertyNameId(int propertyIndex) => propertyIds[propertyIndex];
+        public ShaderPropertyType GetPropertyType(int propertyIndex) => propertyTypes[propertyIndex];
+        public string GetPropertyName(int propertyIndex)
+        {
+            int id = propertyIds[propertyIndex];
+            lock (IdsByName) return IdsByName.First(p => p.Value == id).Key;
+        }
     }
 
     public class Material : Object
@@ -190,6 +198,31 @@ namespace UnityEngine
         }
 
         static readonly int MainTexId = Shader.PropertyToID("_MainTex");
+        static readonly int ColorId = Shader.PropertyToID("_Color");
+
+        public Color color { get => GetColor(ColorId); set => SetColor(ColorId, value); }
+
+        public Vector2 GetTextureScale(int nameID)
+        {
+            Vector4 st = GetScaleOffset(nameID);
+            return new Vector2(st.x, st.y);
+        }
+        public Vector2 GetTextureOffset(int nameID)
+        {
+            Vector4 st = GetScaleOffset(nameID);
+            return new Vector2(st.z, st.w);
+        }
+
+        // Floats, colours and vectors held by both materials are set to start + (end - start) * t.
+        public void Lerp(Material start, Material end, float t)
+        {
+            t = Mathf.Clamp01(t);
+            Store s = S, a = start.S, b = end.S;
+            foreach (var p in a.floats.ToList())
+                if (b.floats.TryGetValue(p.Key, out float to)) s.floats[p.Key] = Mathf.LerpUnclamped(p.Value, to, t);
+            foreach (var p in a.vectors.ToList())
+                if (b.vectors.TryGetValue(p.Key, out Vector4 to)) s.vectors[p.Key] = p.Value + (to - p.Value) * t;
+        }
 
         public Texture mainTexture { get => GetTexture(MainTexId); set => SetTexture(MainTexId, value); }
         public Vector2 mainTextureScale
@@ -268,5 +301,18 @@ namespace UnityEngine
             }
             return ~crc;
         }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShaderPropertyType
+    {
+        Color = 0,
+        Vector = 1,
+        Float = 2,
+        Range = 3,
+        Texture = 4,
+        Int = 5,
     }
 }

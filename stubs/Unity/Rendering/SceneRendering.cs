@@ -19,6 +19,17 @@ namespace UnityEngine
             get => (Material[])materials.Clone();
             set => materials = value != null ? (Material[])value.Clone() : Array.Empty<Material>();
         }
+
+        // The first material slot; setting it on a renderer without slots makes one.
+        public Material sharedMaterial
+        {
+            get => materials.Length > 0 ? materials[0] : null;
+            set
+            {
+                if (materials.Length == 0) materials = new Material[1];
+                materials[0] = value;
+            }
+        }
     }
 
     public class MeshRenderer : Renderer
@@ -209,8 +220,14 @@ namespace UnityEngine
     {
     }
 
+    public enum HumanBodyBones
+    {
+        RightHand = 18,
+    }
+
     public class Animator : Behaviour
     {
+        readonly Dictionary<HumanBodyBones, Transform> bones = new Dictionary<HumanBodyBones, Transform>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> integers = new Dictionary<int, int>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
@@ -223,6 +240,23 @@ namespace UnityEngine
         public void SetBool(int id, bool value) => bools[id] = value;
         public void SetTrigger(int id) => triggers.Add(id);
         public void ResetTrigger(int id) => triggers.Remove(id);
+
+        // The CRC-32 of the name's UTF-8 bytes: the same name always gives the same id.
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFFu;
+            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? string.Empty))
+            {
+                crc ^= b;
+                for (int i = 0; i < 8; i++) crc = (crc & 1u) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            return (int)~crc;
+        }
+
+        // No humanoid avatar is imported here: a bone is found only once the start program or a test maps it with
+        // SetBoneTransform (stand-in only); otherwise null, as for a rig without that bone.
+        public Transform GetBoneTransform(HumanBodyBones humanBoneId) => bones.TryGetValue(humanBoneId, out var t) ? t : null;
+        public void SetBoneTransform(HumanBodyBones humanBoneId, Transform bone) => bones[humanBoneId] = bone;
 
         // Rebinding puts the animator back in its default state: the parameters set on it are dropped.
         public void Rebind()

@@ -144,7 +144,26 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
+        public enum Type { Simple = 0, Filled = 3 }
+
         Sprite spriteField;
+        Type typeField;
+        bool preserveAspectField;
+        float fillAmountField = 1f;
+
+        public Type type { get { return typeField; } set { if (typeField == value) return; typeField = value; SetVerticesDirty(); } }
+        public bool preserveAspect { get { return preserveAspectField; } set { if (preserveAspectField == value) return; preserveAspectField = value; SetVerticesDirty(); } }
+        public float fillAmount
+        {
+            get { return fillAmountField; }
+            set
+            {
+                value = Mathf.Clamp01(value);
+                if (fillAmountField == value) return;
+                fillAmountField = value;
+                SetVerticesDirty();
+            }
+        }
 
         public Sprite sprite
         {

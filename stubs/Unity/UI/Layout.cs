@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's UI layout helpers (UnityEngine.UI, UnityEngine): Canvas, CanvasScaler and AspectRatioFitter hold their settings; RectTransformUtility maps screen points onto rects.
+// Stand-in for the Unity engine's UI layout helpers (UnityEngine.UI, UnityEngine): Canvas, CanvasGroup, CanvasScaler, AspectRatioFitter and
+// GridLayoutGroup hold their settings (no layout pass runs, so a rebuild changes nothing); RectTransformUtility maps screen points onto rects.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -13,6 +14,19 @@ namespace UnityEngine.UI
     {
         public float aspectRatio { get; set; } = 1f;
     }
+
+    public class GridLayoutGroup : UIBehaviour
+    {
+        int constraintCountField = 2;
+
+        public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
+        public int constraintCount { get { return constraintCountField; } set { constraintCountField = Mathf.Max(1, value); } }
+    }
+
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot) { }
+    }
 }
 
 namespace UnityEngine
@@ -20,6 +34,14 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
+        public bool overrideSorting { get; set; }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        float alphaField = 1f;
+
+        public float alpha { get { return alphaField; } set { alphaField = Mathf.Clamp01(value); } }
     }
 
     public static class RectTransformUtility

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's UI controls (UnityEngine.UI): Selectable, Button, Toggle with ToggleGroup, Slider.
+// Stand-in for the Unity engine's UI controls (UnityEngine.UI): Selectable, Button, Toggle with ToggleGroup, Slider, Scrollbar.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -124,16 +124,29 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged { get; } = new SliderEvent();
 
+        bool wholeNumbersField;
+
         public float minValue { get { return minValueField; } set { minValueField = value; Set(valueField); } }
         public float maxValue { get { return maxValueField; } set { maxValueField = value; Set(valueField); } }
+        public bool wholeNumbers { get { return wholeNumbersField; } set { wholeNumbersField = value; Set(valueField); } }
         public virtual float value { get { return valueField; } set { Set(value); } }
 
-        void Set(float input)
+        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
+
+        void Set(float input, bool sendCallback = true)
         {
             var clamped = Mathf.Clamp(input, minValueField, maxValueField);
+            if (wholeNumbersField) clamped = (float)System.Math.Round(clamped);
             if (valueField == clamped) return;
             valueField = clamped;
-            onValueChanged.Invoke(clamped);
+            if (sendCallback) onValueChanged.Invoke(clamped);
         }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        float sizeField = 0.2f;
+
+        public float size { get { return sizeField; } set { sizeField = Mathf.Clamp01(value); } }
     }
 }

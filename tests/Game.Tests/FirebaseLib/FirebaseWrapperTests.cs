@@ -61,6 +61,8 @@ namespace Game.Tests.FirebaseLib
                 Assert.False(FirebaseWrapper.ExistAuthUser);
                 Assert.Equal(string.Empty, FirebaseWrapper.AuthEmail);
 
+                Assert.Equal(FirebaseFail.UserEmailNotVerified, Run((ok, fail) => FirebaseWrapper.SignIn("new.user@mail.com", Password, ok, fail)));
+                Firebase.Auth.FirebaseAuth.SetEmailVerified("new.user@mail.com", true);
                 Assert.Null(Run((ok, fail) => FirebaseWrapper.SignIn("new.user@mail.com", Password, ok, fail)));
                 Assert.Equal(userId, FirebaseWrapper.AuthUserId);
                 Assert.Equal(3, authChanges);

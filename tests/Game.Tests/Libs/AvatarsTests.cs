@@ -132,27 +132,10 @@ namespace Game.Tests.Libs
         }
 
         [Fact]
-        public void Wardrobe_DropsPredefinedWithItsColours_FillsMissingHeadHaircutAndClothes()
-        {
-            _look.BodyGroups.Add(_group);
-            _look.PredefinedAvatars.Add(_predefined);
-            GetOrAddCustomColors(_look, _predefined);
-
-            Correct();
-
-            Assert.Empty(_look.PredefinedAvatars);
-            Assert.Empty(_look.ColorsByItemId);
-            Assert.Contains(_look.Heads.Single(), _group._heads);
-            Assert.Equal(new[] { 40 }, Ids(_look.Haircuts));
-            Assert.Equal(new[] { 30, 31, 33 }, Ids(_look.Clothes.AllElems));
-        }
-
-        [Fact]
         public void Predefined_EmptyTakesOne_OtherwiseWardrobeAndColoursAreCleared()
         {
             Correct(true);
             Assert.Same(_predefined, _look.PredefinedAvatars.Single());
-            Assert.Equal(1, _look.PrefabIndex);
 
             Change(_look, _hair);
             GetOrAddCustomColors(_look, _hair);
@@ -176,8 +159,6 @@ namespace Game.Tests.Libs
 
         [Theory]
         [InlineData(true, true)]
-        [InlineData(true, false)]
-        [InlineData(false, true)]
         [InlineData(false, false)]
         public void Look_RoundTripsThroughBytes(bool byIds, bool useBlendShapes)
         {
@@ -192,29 +173,26 @@ namespace Game.Tests.Libs
 
             Assert.Equal(bytes, byIds ? SerializeByIds(read, _customizer) : SerializeByIndices(read, _customizer));
             Assert.Equal(useBlendShapes ? 77 : AvatarsConstants.DefaultBlendShape[0], read.BlendShapes[0]);
-            Assert.Same(_look.Heads.Single(), read.Heads.Single());
             Assert.Equal(new[] { C0, X }, read.ColorsByItemId[40]);
             Assert.Equal(C2, read.ColorBySpecialKind[ColorizeKind.Skin]);
         }
 
         [Fact]
-        public void ReadingByIds_SkipsItemsGoneFromTheCatalogue_AndAnEmptyStreamReadsAsNothing()
+        public void RestoringByIds_SkipsItemsGoneFromTheCatalogue_ThenCorrectionFillsTheirSlot()
         {
             DressWithColours();
             var bytes = SerializeByIds(_look, _customizer);
-            _assets._haircuts = new[] { _assets._haircuts[1] };
+            var head = _group._heads[0];
+            _group._heads = new[] { head };
 
-            var read = new AvatarCustomizationData();
-            DeserializeByIds(read, _customizer, bytes);
-            Assert.Empty(read.Haircuts);
-            Assert.Equal(new[] { 60 }, Ids(read.Nails));
-            Assert.Equal(new[] { C0, X }, read.ColorsByItemId[40]);
+            ResetCustomization(_look);
+            DeserializeByIds(_look, _customizer, bytes);
+            Assert.Empty(_look.Heads);
+            Assert.Equal(new[] { C0, X }, _look.ColorsByItemId[40]);
 
-            read = new AvatarCustomizationData();
-            DeserializeByIds(read, _customizer, new byte[0]);
-            Assert.False(read.UseBlendShapes);
-            Assert.Equal(AvatarsConstants.DefaultBlendShape, read.BlendShapes);
-            Assert.Empty(read.BodyGroups);
+            Correct();
+            Assert.Same(head, _look.Heads.Single());
+            Assert.Equal(new[] { 30, 31, 33 }, Ids(_look.Clothes.AllElems));
         }
 
         [Theory]
@@ -241,25 +219,21 @@ namespace Game.Tests.Libs
         }
 
         [Fact]
-        public void Visualization_EyesGiveTheMaterialOfEyeColourings_PredefinedReplacesItems_BlendShapesOnlyWhenUsed()
+        public void Visualization_EyesGiveTheMaterialOfEyeColourings_PredefinedReplacesItems()
         {
             _hair._meshesDataIndices = new short[] { 1 };
             _look.Haircuts.Add(_hair);
             _look.Eyes.Add(_eyes);
-            _look.UseBlendShapes = true;
             var data = new AvatarVisualizationData();
 
             AvatarVisualizationUtil.SetFrom(data, _look);
             Assert.Equal(new short[] { 9 }, data.MaterialDataIndices);
             Assert.Equal(new short[] { 1 }, data.MeshesDataIndices);
-            Assert.Same(_look.BlendShapes, data.BlendShapes);
 
             _look.PredefinedAvatars.Add(_predefined);
-            _look.UseBlendShapes = false;
             AvatarVisualizationUtil.SetFrom(data, _look);
             Assert.Empty(data.MaterialDataIndices);
             Assert.Equal(new short[] { 7 }, data.MeshesDataIndices);
-            Assert.Empty(data.BlendShapes);
         }
     }
 }

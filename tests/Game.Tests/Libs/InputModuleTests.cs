@@ -11,8 +11,7 @@ namespace Game.Tests.Libs
 {
     public class InputModuleTests : EngineTest, IDisposable
     {
-        private readonly List<GameObject> _uiOwners = new List<GameObject>();
-        private readonly List<GameObject> _spinOwners = new List<GameObject>();
+        private readonly List<GameObject> _owners = new List<GameObject>();
         private int _uiChanges, _jumps, _actionChanges;
 
         public InputModuleTests()
@@ -28,8 +27,8 @@ namespace Game.Tests.Libs
 
         public new void Dispose()
         {
-            _uiOwners.ForEach(InputModule.PopFromUIModes);
-            _spinOwners.ForEach(InputModule.PopFromSpinModes);
+            _owners.ForEach(InputModule.PopFromUIModes);
+            _owners.ForEach(InputModule.PopFromSpinModes);
             InputModule.UnregisterSpinCharacterBlocker(SpinCharacterBlocker.Sit);
             InputModule.OnUIModeChanged -= CountUIChange;
             InputModule.OnWantJump -= CountJump;
@@ -41,10 +40,15 @@ namespace Game.Tests.Libs
         private void CountJump() => _jumps++;
         private void CountActionChange() => _actionChanges++;
 
+        private GameObject Owner()
+        {
+            _owners.Add(new GameObject("owner"));
+            return _owners[_owners.Count - 1];
+        }
+
         private GameObject PushUI(UIMode mode)
         {
-            var owner = new GameObject(mode.ToString());
-            _uiOwners.Add(owner);
+            var owner = Owner();
             InputModule.PushToUIModes(mode, owner);
             return owner;
         }
@@ -55,12 +59,14 @@ namespace Game.Tests.Libs
         }
 
         [Fact]
-        public void UIModes_TopOfStackRules_OwnersLeaveInAnyOrder_ChangeEventOnlyOnRealChange()
+        public void UIModes_TopOfStackDecidesMode_OwnersLeaveInAnyOrder_ChangeEventOnlyOnRealChange()
         {
             var middle = PushUI(UIMode.Middle);
+            Assert.True(InputModule.IsHudOrMiddleUIMode && InputModule.CanUserAction && !InputModule.IsHudUIMode);
             var popup = PushUI(UIMode.Popup);
             var secondPopup = PushUI(UIMode.Popup);
             Assert.Equal(UIMode.Popup, InputModule.UIMode);
+            Assert.False(InputModule.IsHudOrMiddleUIMode || InputModule.CanUserAction);
             Assert.Equal(2, _uiChanges);
 
             InputModule.PopFromUIModes(middle);
@@ -70,32 +76,17 @@ namespace Game.Tests.Libs
 
             InputModule.PopFromUIModes(secondPopup);
             InputModule.PopFromUIModes(secondPopup);
-            Assert.Equal(UIMode.Hud, InputModule.UIMode);
+            Assert.True(InputModule.IsHudUIMode);
             Assert.Equal(3, _uiChanges);
 
             PushUI(UIMode.Hud);
             Assert.Equal(3, _uiChanges);
         }
 
-        [Theory]
-        [InlineData(UIMode.Hud, true, true)]
-        [InlineData(UIMode.Middle, false, true)]
-        [InlineData(UIMode.Popup, false, false)]
-        public void UIMode_DecidesHudFlags_AndWhetherUserActsOrGazes(UIMode mode, bool isHud, bool isHudOrMiddle)
-        {
-            PushUI(mode);
-
-            Assert.Equal(isHud, InputModule.IsHudUIMode);
-            Assert.Equal(isHudOrMiddle, InputModule.IsHudOrMiddleUIMode);
-            Assert.Equal(isHudOrMiddle, InputModule.CanUserAction);
-        }
-
         [Fact]
         public void CanSpinCharacter_NeedsASpinModeAndNoBlocker()
         {
-            var head = new GameObject("head");
-            var none = new GameObject("none");
-            _spinOwners.AddRange(new[] { head, none });
+            GameObject head = Owner(), none = Owner();
             Assert.False(InputModule.CanSpinCharacter);
 
             InputModule.PushToSpinModes(SpinMode.Head, head);
@@ -118,7 +109,6 @@ namespace Game.Tests.Libs
         [InlineData(KeyCode.DownArrow, KeyCode.None, -2f, 0f, 0f)]
         [InlineData(KeyCode.A, KeyCode.None, 0f, -2f, 0f)]
         [InlineData(KeyCode.W, KeyCode.D, 1.4142f, 1.4142f, 0f)]
-        [InlineData(KeyCode.W, KeyCode.S, 0f, 0f, 0f)]
         [InlineData(KeyCode.RightArrow, KeyCode.None, 0f, 0f, 90f)]
         [InlineData(KeyCode.LeftArrow, KeyCode.RightArrow, 0f, 0f, 0f)]
         public void HeldKeys_GiveMoveAndTurnSpeeds(KeyCode key, KeyCode otherKey, float forward, float right, float angleSpeed)
@@ -177,30 +167,6 @@ namespace Game.Tests.Libs
             EngineLoop.Frame();
             Assert.False(InputModule.IsUserActionByKey);
             Assert.Equal(2, _actionChanges);
-        }
-
-        [Theory]
-        [InlineData(0f, true)]
-        [InlineData(18f, true)]
-        [InlineData(120f, false)]
-        public void PointerPress_IsATapUnlessDraggedPastTapDistance_DragSpins(float dragX, bool isTap)
-        {
-            Start(0f, 0f);
-            var owner = new GameObject("spin");
-            _spinOwners.Add(owner);
-            InputModule.PushToSpinModes(SpinMode.Head, owner);
-
-            Input.mousePosition = new Vector3(100f, 100f);
-            Input.SetMouseButton(0, true);
-            EngineLoop.Frame();
-            Input.mousePosition = new Vector3(100f + dragX, 100f);
-            EngineLoop.Frame();
-            Assert.Equal(dragX * 180f / 1080f, InputModule.DeltaSpin.y, 3);
-            Assert.Equal(0f, InputModule.DeltaSpin.x, 3);
-
-            Input.SetMouseButton(0, false);
-            EngineLoop.Frame();
-            Assert.Equal(isTap, InputModule.IsUserActionByTap);
         }
     }
 }

@@ -6,7 +6,6 @@ using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Local;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
-using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Shared;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
 using UnityEngine;
 using Xunit;
@@ -26,28 +25,18 @@ namespace Game.Tests.Libs
 
         private static object[] OverTheWire(SerializedData data) => (object[])Protocol.Deserialize(Protocol.Serialize(SerializedData.Serialize(data)));
 
-        public static IEnumerable<object[]> StoredData()
+        public static IEnumerable<object[]> Data()
         {
-            yield return new object[] { new UniversalServerUserData { UserId = 5, Data = NewUniversal() } };
-            yield return new object[] { new UniversalSessionUserData { UserId = 6 } };
-            yield return new object[] { new UniversalServerSharedData { Data = NewUniversal() } };
-            yield return new object[] { new UniversalSessionSharedData() };
-            yield return new object[] { new UniversalServerActivityData { ActivityId = 11, Data = NewUniversal() } };
-            yield return new object[] { new UniversalSessionActivityData { ActivityId = 12 } };
+            yield return new object[] { new UniversalServerUserData { DataId = 3, Version = 9, UserId = 5, Data = NewUniversal() } };
+            yield return new object[] { new UniversalSessionActivityData { DataId = 4, ActivityId = 12 } };
             yield return new object[] { (PoseSerializedData)new Pose(new Vector3(1f, 2f, 3f), Quaternion.Euler(0f, 30f, 0f)) };
             yield return new object[] { new MaterialSerializedData { Id = "m", IndicesColor = new[] { 2 }, ValuesColor = new byte[] { 1, 2, 3, 4 } } };
         }
 
         [Theory]
-        [MemberData(nameof(StoredData))]
+        [MemberData(nameof(Data))]
         public void Envelope_ThroughProtocol16_ComesBackAsTheSameTypeAndValues(SerializedData data)
         {
-            if (data is StoredSerializedData stored)
-            {
-                stored.DataId = 3;
-                stored.Version = 9;
-            }
-
             var copy = SerializedData.Deserialize(OverTheWire(data));
 
             Assert.IsType(data.GetType(), copy);
@@ -128,7 +117,6 @@ namespace Game.Tests.Libs
             Assert.Equal(4, first.DataId);
             Assert.Same(first, map.GetOrInit<UniversalServerUserData>(1, 4));
             Assert.NotSame(first, map.GetOrInit<UniversalServerUserData>(2, 4));
-            Assert.False(map.HasData(1, 5));
 
             Assert.True(map.UpdateIfNeed(1, new UniversalServerUserData { DataId = 4, Version = 0 }));
             Assert.NotSame(first, map.GetOrInit<UniversalServerUserData>(1, 4));

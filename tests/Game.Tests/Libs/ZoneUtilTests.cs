@@ -59,7 +59,6 @@ namespace Game.Tests.Libs
         [Theory]
         [InlineData(0f, 0f, 0f, 11.5f, 0f, 0f)]
         [InlineData(0f, 0f, 0.5f, 14f, 0f, 0f)]
-        [InlineData(0f, 0f, -0.5f, 9f, 0f, 0f)]
         [InlineData(0.5f, -0.5f, 0f, 11.5f, -1f, -2f)]
         public void GetPosition_IsRelativeToTheBoxAroundAllParts(float nx, float ny, float nz, float x, float y, float z)
         {

@@ -26,7 +26,7 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
         
         private static readonly PoolsDictionary Dictionary = new PoolsDictionary();
 
-        public static GameObject Get(GameObject prefab, Transform parent = null, bool lastSibling = false)
+        public static GameObject Get(this GameObject prefab, Transform parent = null, bool lastSibling = false)
         {
             // Outside play mode no pooling is done: every Get instantiates and Release destroys.
             GameObject result = Application.isPlaying
@@ -40,7 +40,7 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
             return result;
         }
 
-        public static T Get<T>(T prefab, Transform parent = null, bool lastSibling = false) where T : Component
+        public static T Get<T>(this T prefab, Transform parent = null, bool lastSibling = false) where T : Component
         {
             T result = Application.isPlaying
                 ? GetOrInstantiate(prefab)
@@ -71,12 +71,12 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
             return Activate(result, parent, lastSibling);
         }
 
-        public static void Release(GameObject instance, GameObject prefab, Transform parent = null)
+        public static void Release(this GameObject instance, GameObject prefab, Transform parent = null)
         {
             Release(instance, prefab, instance, parent);
         }
 
-        public static void Release<T>(T instance, T prefab, Transform parent = null) where T : Component
+        public static void Release<T>(this T instance, T prefab, Transform parent = null) where T : Component
         {
             // Null-checks with Unity's operator so a destroyed component gives a null GameObject.
             Release(instance, prefab, instance != null ? instance.gameObject : null, parent);
@@ -101,7 +101,7 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
             instances.Clear();
         }
         
-        public static void ReleaseAndClear<T>(ICollection<T> instances, T prefab, Transform parent = null) where T : Component
+        public static void ReleaseAndClear<T>(this ICollection<T> instances, T prefab, Transform parent = null) where T : Component
         {
             foreach (T element in instances)
                 Release(element, prefab, parent);

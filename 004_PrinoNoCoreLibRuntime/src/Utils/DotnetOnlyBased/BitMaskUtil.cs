@@ -26,7 +26,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return (mask & bit) == bit;
         }
 
-        public static bool Contains(long mask, int index) 
+        public static bool Contains(this long mask, int index) 
         {
             long bit = 1L << index;
             return (mask & bit) == bit;

@@ -89,7 +89,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         public static TValue GetOrAddNew<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key) where TValue : new()
             => GetOrAddNew(key, dictionary);
         
-        public static TValue GetOrDefault<TKey, TValue>(TKey key, IReadOnlyDictionary<TKey, TValue> dictionary)
+        public static TValue GetOrDefault<TKey, TValue>(this TKey key, IReadOnlyDictionary<TKey, TValue> dictionary)
         {
             return dictionary.TryGetValue(key, out var val) ? val : default;
         }
@@ -107,7 +107,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return collection[collection.Count - 1];
         }
         
-        public static T GetLastOrNull<T>(IReadOnlyList<T> collection) where T : class
+        public static T GetLastOrNull<T>(this IReadOnlyList<T> collection) where T : class
         {
             return collection.Count > 0 ? GetLast(collection) : null;
         }
@@ -142,7 +142,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return !toAdd ? source.Remove(item) : EnsureAdded(source, item);
         }
         
-        public static T RemoveAndGetLast<T>(IList<T> collection)
+        public static T RemoveAndGetLast<T>(this IList<T> collection)
         {
             return RemoveAndGet(collection, collection.Count - 1);
         }

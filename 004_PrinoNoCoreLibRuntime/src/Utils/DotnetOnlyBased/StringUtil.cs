@@ -15,7 +15,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         private static readonly Dictionary<string, string> SimplifiedByName = new Dictionary<string, string>();
         private static readonly Dictionary<int, string> TextByInt = new Dictionary<int, string>();
 
-        public static void Append(StringBuilder stringBuilder, string value, string separator = ", ")
+        public static void Append(this StringBuilder stringBuilder, string value, string separator = ", ")
         {
             if (stringBuilder.Length > 0)
                 stringBuilder.Append(separator);
@@ -34,7 +34,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
             return text;
         }
         
-        public static string GetTimeMmSs(float seconds) => TimeSpan.FromSeconds(seconds).ToString("mm\\:ss");
+        public static string GetTimeMmSs(this float seconds) => TimeSpan.FromSeconds(seconds).ToString("mm\\:ss");
         
         /// <summary>
         /// The result is cached by name alone, so a second call with a different removeLodSuffix

@@ -24,7 +24,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SetGameObjectsState<T>(IEnumerable<T> components, bool state) where T : Component
+		public static void SetGameObjectsState<T>(this IEnumerable<T> components, bool state) where T : Component
 		{
 			foreach (T component in components)
 			{

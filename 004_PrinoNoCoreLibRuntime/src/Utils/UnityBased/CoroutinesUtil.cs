@@ -41,7 +41,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void CallNextFrame(MonoBehaviour coroutineHolder, Action action)
+		public static void CallNextFrame(this MonoBehaviour coroutineHolder, Action action)
 		{
 			CallAfterFrames(coroutineHolder, action, 1);
 		}

@@ -14,7 +14,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			transform.SetPositionAndRotation(pose.position, pose.rotation);
 		}
 
-		public static void CopyPose(Transform copyTo, Transform copyFrom, bool copyOnlyPosition = false, Vector3 offset = default)
+		public static void CopyPose(this Transform copyTo, Transform copyFrom, bool copyOnlyPosition = false, Vector3 offset = default)
 		{
 			Vector3 pos = copyFrom.position + offset;
 
@@ -28,7 +28,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			}
 		}
 
-		public static void SetDirection(Transform target, Vector3 direction, bool useReverse = false, float multiplierY = 1)
+		public static void SetDirection(this Transform target, Vector3 direction, bool useReverse = false, float multiplierY = 1)
 		{
 			// Scaling y before assignment lets 0 keep the facing level.
 			direction.y *= multiplierY;

@@ -59,7 +59,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			return Quaternion.Euler(360f * Random.value * Vector3.up);
 		}
 
-		public static void Randomize<T>(IList<T> collection)
+		public static void Randomize<T>(this IList<T> collection)
 		{
 			for (int i = collection.Count - 1; i > 0; i--)
 			{

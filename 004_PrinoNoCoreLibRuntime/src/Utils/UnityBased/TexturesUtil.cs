@@ -16,12 +16,12 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             texture.Apply();
         }
         
-        public static Texture2D Copy(Texture source, Vector2Int resultSize, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false)
+        public static Texture2D Copy(this Texture source, Vector2Int resultSize, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false)
         {
             return Copy(source, resultSize, Vector2.one, Vector2.zero, format, mipChain);
         }
 
-        public static Texture2D Copy(Texture source, Vector2Int resultSize, Vector2 scale, Vector2 offset, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false)
+        public static Texture2D Copy(this Texture source, Vector2Int resultSize, Vector2 scale, Vector2 offset, TextureFormat format = TextureFormat.RGBA32, bool mipChain = false)
         {
             var result = RenderTexture.GetTemporary(resultSize.x, resultSize.y);
             Graphics.Blit(source, result, scale, offset);
@@ -78,7 +78,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             return !isCompressedLq ? TextureFormat.ASTC_8x8 : TextureFormat.ASTC_12x12;
         }
 
-        public static Vector2Int GetTextureSize(Texture texture)
+        public static Vector2Int GetTextureSize(this Texture texture)
         {
             return new Vector2Int(texture.width, texture.height);
         }

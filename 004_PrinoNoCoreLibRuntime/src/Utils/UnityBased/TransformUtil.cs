@@ -11,7 +11,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             return ToLocalUnscaled(t.position, Quaternion.Inverse(t.rotation), world);
         }
         
-        public static Vector3 ToLocalUnscaled(Vector3 position,  Quaternion rotationInverse, Vector3 world)
+        public static Vector3 ToLocalUnscaled(this Vector3 position,  Quaternion rotationInverse, Vector3 world)
         {
             return rotationInverse * (world - position);
         }
@@ -88,7 +88,7 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
             return index;
         }
         
-        public static void SetNormalizedPosition(Transform transform, RectTransform parent, Vector2 normalized)
+        public static void SetNormalizedPosition(this Transform transform, RectTransform parent, Vector2 normalized)
         {
             transform.localPosition = Rect.NormalizedToPoint(parent.rect, normalized);
         }

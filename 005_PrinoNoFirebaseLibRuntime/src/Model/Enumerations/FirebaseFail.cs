@@ -14,6 +14,7 @@ namespace PrinoNo.FirebaseLib.Runtime.Model.Enumerations
         EmailAlreadyInUse,
         RequiresRecentLogin,
         WrongPassword,
-        WeakPassword
+        WeakPassword,
+        UserEmailNotVerified
     }
 }

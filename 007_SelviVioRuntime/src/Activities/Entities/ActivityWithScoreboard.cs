@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SelviVio.Runtime.Activities.Localization.Models;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
 using SelviVio.Runtime.Activities.Models.Scoreboard.Data;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Interfaces;
 using SelviVio.Runtime.Core.Models.Users;
-using SelviVio.Runtime.Core.Models.Users.Types;
 using SelviVio.Runtime.Core.Systems.Communication;
 using UnityEngine;
 
@@ -131,7 +129,7 @@ namespace SelviVio.Runtime.Activities.Entities
         private string GetWinners()
         {
             // Only admins see the owner email next to each name.
-            var isAdmin = UsersModel.HasCurrentRole(SelviVioRole.Admin);
+            var isAdmin = UsersModel.HasCurrentAdminRole;
             var scoreboard = ScoreboardModel.GetScoreboard(_activityId, false);
             // Assumes the rows are already sorted, which ModifyScoreboardIfNeed ensures.
             var numTopRows = Mathf.Min(Settings.NumWinners, scoreboard.Rows.Count);

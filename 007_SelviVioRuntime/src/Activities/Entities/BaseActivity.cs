@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Activities.EnumAttributes;

@@ -32,8 +32,8 @@ namespace SelviVio.Runtime.Activities.Modules
     protected void Start()
     {
       // The first request retries until it succeeds; the second keeps refreshing afterwards.
-      CommunicationSystem.RequestSharedUntilSuccess<ActivitiesData>(priority: 5, maxRetryInterval: 5f);
-      CommunicationSystem.RequestSharedPermanently<ActivitiesData>(priority: 5, interval: RequestInterval.Every);
+      CommunicationSystem.RequestSharedUntilSuccess<ActivitiesData>(dataId: 5, tryingInterval: 5f);
+      CommunicationSystem.RequestSharedPermanently<ActivitiesData>(dataId: 5, interval: RequestInterval.Every);
     }
 
     private static void AddHandlers()
@@ -55,7 +55,7 @@ namespace SelviVio.Runtime.Activities.Modules
     {
       // A null argument means the call came from enabling, so the local or server-initialised copy
       // is used instead.
-      data ??= SharedModel.GetOrInitServer<ActivitiesData>(priority: 5);
+      data ??= SharedModel.GetOrInitServer<ActivitiesData>(dataId: 5);
       ActivitiesModel.HandleActivitiesStates(data);
     }
   }

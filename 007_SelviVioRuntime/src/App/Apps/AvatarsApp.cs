@@ -1,4 +1,4 @@
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars;
 
 namespace SelviVio.Runtime.App.Apps

@@ -9,7 +9,7 @@ using SelviVio.Runtime.App.Services.DuplicateUsers;
 using SelviVio.Runtime.App.Services.Locations;
 using SelviVio.Runtime.App.Services.PlayerRoles;
 using SelviVio.Runtime.App.Services.Search;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;

@@ -7,7 +7,7 @@ using SelviVio.Runtime.App.Screens.Launching.LogIn;
 using SelviVio.Runtime.App.Screens.Launching.Profile;
 using SelviVio.Runtime.App.Screens.Launching.SignUp;
 using SelviVio.Runtime.App.Screens.Launching.Start;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Firebase.Model.Data;
@@ -42,7 +42,7 @@ namespace SelviVio.Runtime.App.Apps
 
 			// Wrong password and inactive user get a confirm popup leading to log-in or sign-up;
 			// every other fail gets a plain message.
-			if (fail == FirebaseFail.WrongPassword || fail == FirebaseFail.UserNotActivated)
+			if (fail == FirebaseFail.WrongPassword || fail == FirebaseFail.UserNotFound)
 			{
 				ShowConfirmPopupFor(fail);
 			}
@@ -98,7 +98,7 @@ namespace SelviVio.Runtime.App.Apps
 		{
 			Loading.Hide();
 
-			if (fail == FirebaseFail.UserNameNotExist)
+			if (fail == FirebaseFail.ResultIsNull)
 			{
 				Go<EditInfoScreen>();
 			}

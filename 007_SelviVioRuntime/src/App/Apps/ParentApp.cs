@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.Collections;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
@@ -56,7 +56,7 @@ namespace SelviVio.Runtime.App.Apps
 		private static bool WasEventSettingsReceived { get; set; }
 		private static bool WasMaxPlayersChecked { get; set; }
 		private static QuitingState CurrentQuitingState { get; set; }
-		private static EventSettingsData EventSettings => SharedModel.GetOrInitServer<EventSettingsData>(SharedDataFlag.EventSettings);
+		private static EventSettingsData EventSettings => SharedModel.GetOrInitServer<EventSettingsData>(DataIds.EventSettings);
 		private static StartEventData StartEventData => SharedModel.StartEventData;
 		
 		[SerializeField] private LaunchingApp _launchingApp;
@@ -127,7 +127,7 @@ namespace SelviVio.Runtime.App.Apps
 
 		private static void ApplyCameraMode()
 		{
-			CamerasModule.ChangeDefaultMode(LocalModel.UseThirdPersonCamera ? CameraMode.ThirdPerson : CameraMode.FirstPerson);
+			CamerasModule.ChangeDefaultMode(LocalModel.UseThirdPersonCamera ? CameraMode.PersonB : CameraMode.PersonA);
 		}
 
 		private static void ApplyRotateSensitivity()

@@ -1,5 +1,5 @@
 using SelviVio.Runtime.App.Screens.Preparing.Badge;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using PrinoNo.AssFramework.Runtime.App;
 
 namespace SelviVio.Runtime.App.Apps

@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.EventSystems;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 
 namespace SelviVio.Runtime.App.Components
 {

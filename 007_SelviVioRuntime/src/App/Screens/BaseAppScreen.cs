@@ -1,6 +1,7 @@
 using SelviVio.Runtime.App.Apps;
 using PrinoNo.AssFramework.Runtime.App;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using ScreensManager = PrinoNo.AssFramework.Runtime.App.Screens.ScreensManager;
 using PrinoNo.UILib.Runtime.Components.Items;
 
 namespace SelviVio.Runtime.App.Screens

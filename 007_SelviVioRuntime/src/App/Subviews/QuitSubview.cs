@@ -1,5 +1,5 @@
 using SelviVio.Runtime.App.Apps;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Subviews;

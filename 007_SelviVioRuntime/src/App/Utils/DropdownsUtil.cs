@@ -16,7 +16,7 @@ namespace SelviVio.Runtime.App.Utils
     /// </summary>
     public static class DropdownsUtil
     {
-        public static void InitPowerOfTwo(TMP_Dropdown dropdown, int powerBegin, int powerEnd, int powerValue)
+        public static void InitPowerOfTwo(this TMP_Dropdown dropdown, int powerBegin, int powerEnd, int powerValue)
         {
             var options = dropdown.options;
             var steps = MathUtil.GetStepsNum(powerBegin, powerEnd);
@@ -39,14 +39,14 @@ namespace SelviVio.Runtime.App.Utils
             UIUtil.UpdateDropdownValue(dropdown, value);
         }
 
-        public static void InitWith<T>(TMP_Dropdown dropdown, int value) where T : BaseEnumAttribute, new()
+        public static void InitWith<T>(this TMP_Dropdown dropdown, int value = 0) where T : BaseEnumAttribute, new()
         {
             var options = EnumAttributeData<T>.Options;
 
             UIUtil.SetDropdownOptions(dropdown, options, value);
         }
 
-        public static void InitWith<T>(TMP_Dropdown dropdown, T value) where T : Enum
+        public static void InitWith<T>(this TMP_Dropdown dropdown, T value) where T : Enum
         {
             var values = EnumData<T>.Values;
             var index = values.IndexOf(value);

@@ -1,4 +1,4 @@
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using TMPro;
 using UnityEngine.UI;
 using System;

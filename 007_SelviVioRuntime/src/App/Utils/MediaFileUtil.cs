@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Constants;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 using PrinoNo.NativeLib.Runtime;

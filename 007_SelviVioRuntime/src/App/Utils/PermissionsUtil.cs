@@ -1,5 +1,5 @@
 using System;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using PrinoNo.NativeLib.Runtime;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using PrinoNo.FirebaseLib.Runtime.Model.Enumerations;
 
 namespace SelviVio.Runtime.App.Utils

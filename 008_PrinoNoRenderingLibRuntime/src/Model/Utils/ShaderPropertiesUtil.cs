@@ -12,7 +12,7 @@ namespace PrinoNo.RenderingLib.Runtime.Model.Utils
         /// The index is a position in the shader's property list. An out-of-range index returns -1
         /// instead of throwing.
         /// </summary>
-        public static int GetId(Shader shader, int propertyIndex)
+        public static int GetId(this Shader shader, int propertyIndex)
         {
             var ids = GetIds(shader);
 

@@ -49,7 +49,7 @@ namespace SelviVio.Runtime.Activities.Components.Helpers
         private void OnEnable()
         {
             // The person camera is looked up on each enable rather than once at start.
-            TransformCamera = CamerasModule.GetCameraData(CameraKind.Person)._transform;
+            TransformCamera = CamerasModule.GetCameraData(CameraKind.Main)._transform;
             PlayerLoopModule.Add(this);
         }
 

@@ -23,6 +23,6 @@ namespace SelviVio.Runtime.Activities.Components.Providers
         /// The lookup runs once and is cached, even if it gave a missing id, so later state changes
         /// are not reflected.
         /// </summary>
-        public override int ActivityId => _activityId ??= ActivitiesModel.FindActivityId<T>(_activityState);
+        public override int ActivityId => _activityId ??= ActivitiesModel.FindActivityId<T>(_activityState) ?? 0;
     }
 }

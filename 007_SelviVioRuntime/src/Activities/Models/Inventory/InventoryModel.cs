@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelviVio.Runtime.Activities.Models.Inventory.Data;
 using SelviVio.Runtime.Activities.Models.Inventory.Interfaces;
-using PrinoNo.CoreLib.Runtime.Extensions;
 using PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased;
 
 namespace SelviVio.Runtime.Activities.Models.Inventory

@@ -13,8 +13,6 @@ using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
 using SelviVio.Runtime.Core.Models.Users.Interfaces;
-using SelviVio.Runtime.Core.Models.Users.Types;
-using PrinoNo.CoreLib.Runtime.Extensions;
 using PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased;
 using PrinoNo.EnumLib.Runtime.Model;
 

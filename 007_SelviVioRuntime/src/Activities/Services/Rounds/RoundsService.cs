@@ -181,7 +181,7 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
             // Only the client whose vote carried the decision writes the shared activity session.
             if (isMajority)
             {
-                UniversalSessionActivityData activitySession = ActivitiesModel.GetOrInitSession<UniversalSessionActivityData>(activityId);
+                UniversalSessionActivityData activitySession = ActivitiesModel.GetOrInitSession<UniversalSessionActivityData>(activityId, 0);
 
                 activitySession.Data.Byte = (byte)states;
                 // In activity data the Int field holds whose turn it is, not an activity id as in
@@ -214,7 +214,7 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
 
         private static ActivityRound CreateActivityRound(int activityId)
         {
-            UniversalSessionActivityData session = ActivitiesModel.GetOrInitSession<UniversalSessionActivityData>(activityId);
+            UniversalSessionActivityData session = ActivitiesModel.GetOrInitSession<UniversalSessionActivityData>(activityId, 0);
             
             return new ActivityRound(session.Data);
         }
@@ -297,10 +297,10 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
         
         private static void RecalculateVotes(int activityId)
         {
-            RecalculateVotes(activityId, RoundStates.VotePlay);
+            RecalculateVotes(activityId, RoundStates.VoteCustom);
             RecalculateVotes(activityId, RoundStates.VoteNextTurn);
             RecalculateVotes(activityId, RoundStates.VoteWinnerAccept);
-            RecalculateVotes(activityId, RoundStates.VoteFinish);
+            RecalculateVotes(activityId, RoundStates.VoteWinnerReject);
 
             OnVotesRecalculated.SafeInvoke(activityId);
         }

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using SelviVio.Runtime.Activities.Subviews.Settings;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
@@ -80,7 +81,7 @@ namespace SelviVio.Runtime.Activities.Subviews.Admin
         /// </summary>
         private static void UpdateStateAndSend(int id, bool isNonSleeping)
         {
-            var activitiesData = SharedModel.GetOrInitServer<ActivitiesData>(SharedType.Activities);
+            var activitiesData = SharedModel.GetOrInitServer<ActivitiesData>(DataIds.Activities);
             var activityData = activitiesData.FindNonSleepingActivity(id);
 
             if (isNonSleeping)

@@ -1,10 +1,10 @@
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.EnumAttributes;
 using SelviVio.Runtime.Core.Models.Local.Data;
-using SelviVio.Runtime.Core.Models.Local.Enumerations;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Subviews;
 using SelviVio.Runtime.Core.Systems.Communication;
 using PrinoNo.EnumLib.Runtime.Model;
@@ -30,7 +30,7 @@ namespace SelviVio.Runtime.Activities.Subviews.Settings
         /// </summary>
         protected T Data => ActivitiesModel.GetSettings<T>(ActivityId);
 
-        private static AdminSettingsData AdminSettings => Core.Models.Local.LocalModel.GetOrInit<AdminSettingsData>(StorableType.AdminSettings);
+        private static AdminSettingsData AdminSettings => Core.Models.Local.LocalModel.GetOrInit<AdminSettingsData>(DataIds.AdminSettings);
 
         #region MonoBehaviour
 
@@ -114,7 +114,7 @@ namespace SelviVio.Runtime.Activities.Subviews.Settings
             {
                 Loading.ShowMinimal();
 
-                CommunicationSystem.RequestActivity<T>(ActivityId, ActivityType.NeedSettings, RequestFailHandler);
+                CommunicationSystem.RequestActivity<T>(ActivityId, DataIds.ActivitySettings, RequestFailHandler);
             }
         }
         private void HandleData(T data)

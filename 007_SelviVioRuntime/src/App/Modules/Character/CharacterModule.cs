@@ -93,7 +93,7 @@ namespace SelviVio.Runtime.App.Modules.Character
         {
             // Destroys the objects before clearing both collections so no entry points to a
             // destroyed object.
-            OtherLocalCharacters.ForEach(o => Destroy(o.gameObject));
+            OtherLocalCharacters.ForEach(o => UnityEngine.Object.Destroy(o.gameObject));
             OtherLocalCharacters.Clear();
             OtherLocalCharacterByUserId.Clear();
         }
@@ -102,7 +102,7 @@ namespace SelviVio.Runtime.App.Modules.Character
         {
             if (_myLocalCharacter != null)
             {
-                Destroy(_myLocalCharacter.gameObject);
+                UnityEngine.Object.Destroy(_myLocalCharacter.gameObject);
                 _myLocalCharacter = null;
                 _transformMyCharacter = null;
             }
@@ -213,7 +213,7 @@ namespace SelviVio.Runtime.App.Modules.Character
             // The prefab is turned off first so the copy is created inactive and InitWith runs
             // before its own activation callbacks.
             prefab.SetActive(false);
-            var instance = Instantiate(prefab);
+            var instance = UnityEngine.Object.Instantiate(prefab);
             var entity = instance.GetComponentInChildren<T>();
             entity.InitWith(userId);
             instance.SetActive(true);
@@ -227,7 +227,7 @@ namespace SelviVio.Runtime.App.Modules.Character
             // gameObject.
             OtherLocalCharacterByUserId.Remove(userId);
             OtherLocalCharacters.Remove(otherLocalCharacter);
-            Destroy(otherLocalCharacter.gameObject);
+            UnityEngine.Object.Destroy(otherLocalCharacter.gameObject);
         }
 
         private static bool IsOtherCharacterExist(int userId)

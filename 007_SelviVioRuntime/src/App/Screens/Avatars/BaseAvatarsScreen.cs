@@ -1,5 +1,4 @@
 using SelviVio.Runtime.App.Apps;
-using SelviVio.Runtime.Core.Screens;
 
 namespace SelviVio.Runtime.App.Screens.Avatars
 {

@@ -1,5 +1,5 @@
 using SelviVio.Runtime.App.Apps;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Services.Firebase;

@@ -1,6 +1,5 @@
 using SelviVio.Runtime.App.Services.Badges.Model.Data;
 using SelviVio.Runtime.Core.Models.Users;
-using SelviVio.Runtime.Core.Modules.Logging;
 using SelviVio.Runtime.Core.Systems.Communication;
 using PrinoNo.AssFramework.Runtime.Core.Services;
 

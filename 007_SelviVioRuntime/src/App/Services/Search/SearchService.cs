@@ -7,7 +7,6 @@ using SelviVio.Runtime.Core.Models.Shared.Data;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Systems.Communication;
-using SelviVio.Runtime.Core.Systems.Communication.Interfaces;
 using PrinoNo.AssFramework.Runtime.Core.Services;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 

@@ -48,7 +48,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
             FirebaseWrapper.CreateUser(email, password, onSuccess, onFail);
         }
 
-        public static void SendEmailVerification(Action onSuccess, Action<FirebaseFail> onFail = null)
+        public static void SendEmailVerification(Action onSuccess = null, Action<FirebaseFail> onFail = null)
         {
             FirebaseWrapper.SendEmailVerification(onSuccess, onFail);
         }
@@ -113,7 +113,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
             );
         }
         
-        public static void SetAccount(Action onSuccess, Action<FirebaseFail> onFail = null)
+        public static void SetAccount(Action onSuccess = null, Action<FirebaseFail> onFail = null)
         {
             FirebaseWrapper.Set(AccountRef, Account, onSuccess, onFail);
         }
@@ -520,7 +520,7 @@ namespace SelviVio.Runtime.Core.Services.Firebase
             FirebaseWrapper.Get(GetUserDataRef(userId, dataId), onSuccess, onFail);
         }
 
-        public static void SetUser(UserStoredData data, Action onSuccess, Action<FirebaseFail> onFail = null)
+        public static void SetUser(UserStoredData data, Action onSuccess = null, Action<FirebaseFail> onFail = null)
         {
             FirebaseWrapper.Set(GetUserDataRef(data.UserId, data.DataId), data, onSuccess, onFail);
         }

@@ -123,7 +123,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Components
         {
             // Range's int upper bound is exclusive, so the +1 includes Dance5; this relies on
             // Dance1 to Dance5 being contiguous in the enum.
-            return (CharacterState)Random.Range((int)CharacterState.Dance1, (int)CharacterState.Dance5 + 1);
+            return (CharacterState)Random.Range((int)CharacterState.DancingA, (int)CharacterState.DancingE + 1);
         }
 
         private void OnEnable()
@@ -244,8 +244,8 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Components
             // Speeds at or above SpeedRunning play the run animation and slower speeds play the
             // walk animation.
             var state = _currentSpeed >= BotsSettings.SpeedRunning
-                ? CharacterState.RunForward
-                : CharacterState.WalkForward;
+                ? CharacterState.Running
+                : CharacterState.Walking;
             UpdateAnimator(state);
         }
 

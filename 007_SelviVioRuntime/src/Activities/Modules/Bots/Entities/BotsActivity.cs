@@ -10,7 +10,7 @@ using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data;
-using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data.AvatarsAssetsData;
+using static SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data.AvatarsAssetsData;
 using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using SelviVio.Runtime.Libs.GeometryLib.Model.Utils;
 using UnityEngine;
@@ -47,7 +47,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities {
         /// Only the Default and DraftRolesMask modes use draft avatars. Every other mode uses
         /// predefined avatars.
         /// </summary>
-        private Boolean UseDraft => BotsAvatar == BotsAvatar.Default || BotsAvatar == BotsAvatar.DraftRolesMask;
+        private Boolean UseDraft => BotsAvatar == BotsAvatar.DraftIds || BotsAvatar == BotsAvatar.DraftRolesMask;
         
         private Boolean UseSeats => BotsKind == BotsKind.Seat || BotsKind == BotsKind.SeatClapping;
         
@@ -117,7 +117,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities {
 
         private void UpdateDraftAvatars() {
             IEnumerable<DraftAvatarData> avatars = BotsAvatar switch {
-                BotsAvatar.Default => AvatarsModule.GetDraftAvatars(AvatarsIds),
+                BotsAvatar.DraftIds => AvatarsModule.GetDraftAvatars(AvatarsIds),
                 BotsAvatar.DraftRolesMask => AvatarsModule.GetDraftAvatars(RolesMask),
                 _ => Array.Empty<DraftAvatarData>()
             };

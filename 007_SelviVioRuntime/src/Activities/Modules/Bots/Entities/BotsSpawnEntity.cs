@@ -83,15 +83,15 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities
             // InitBotCustomization must branch on the same mode.
             _draftAvatars = _botsAvatar switch
             {
-                BotsAvatar.DraftIds => _ids.GetDraftAvatars().ToList(),
-                BotsAvatar.DraftRolesMask => _playerRolesMask.GetDraftAvatars().ToList(),
+                BotsAvatar.DraftIds => AvatarsModule.GetDraftAvatars(_ids).ToList(),
+                BotsAvatar.DraftRolesMask => AvatarsModule.GetDraftAvatars(_playerRolesMask).ToList(),
                 _ => null
             };
 
             _predefinedAvatars = _botsAvatar switch
             {
-                BotsAvatar.PredefinedIds => _ids.GetPredefinedAvatars().ToList(),
-                BotsAvatar.PredefinedRolesMask => _playerRolesMask.GetPredefinedAvatars().ToList(),
+                BotsAvatar.PredefinedIds => AvatarsModule.GetPredefinedAvatars(_ids).ToList(),
+                BotsAvatar.PredefinedRolesMask => AvatarsModule.GetPredefinedAvatars(_playerRolesMask).ToList(),
                 _ => null
             };
         }

@@ -196,7 +196,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Subviews {
             BotsAvatar botsAvatar    = GetBotsAvatar();
             // Ids are shown for both id-based modes and the roles mask for both mask-based modes,
             // mirroring which input each avatar source reads in BotsActivity.
-            Boolean    useIds        = botsAvatar == BotsAvatar.Default || botsAvatar == BotsAvatar.PredefinedIds;
+            Boolean    useIds        = botsAvatar == BotsAvatar.DraftIds || botsAvatar == BotsAvatar.PredefinedIds;
             Boolean    useRolesMask  = botsAvatar == BotsAvatar.DraftRolesMask || botsAvatar == BotsAvatar.PredefinedRolesMask;
 
             _inputAvatarsIds.gameObject.SetActive(useIds);
@@ -207,7 +207,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Subviews {
             BotsKind botsKind         = GetBotsKind();
             Boolean  useClapping      = botsKind == BotsKind.SeatClapping;
             Boolean  useMoving        = botsKind == BotsKind.Moving;
-            Boolean  usePositions     = botsKind == BotsKind.Default || botsKind == BotsKind.Stand;
+            Boolean  usePositions     = botsKind == BotsKind.Moving || botsKind == BotsKind.Stand;
 
             // The actions container is hidden only for the clapping kind, so every other kind
             // shows it.

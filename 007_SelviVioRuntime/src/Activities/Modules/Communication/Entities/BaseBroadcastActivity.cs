@@ -1,5 +1,5 @@
 using SelviVio.Runtime.Activities.Modules.Communication.Model.Data;
-using SelviVio.Runtime.Activities.Modules.Communication.Services.Data;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.App.Services.PlayerRoles;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Models.Communication.Data;
@@ -51,8 +51,8 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
             // every exit.
             var oldMask = UsersModel.CurrentRolesMask;
             var newMask = oldMask;
-            newMask = PlayerRolesUtil.RemoveRole(PlayerRole.RequestingToSpeak, newMask);
-            newMask = PlayerRolesUtil.RemoveRole(PlayerRole.Speaker, newMask);
+            newMask = PlayerRolesUtil.RemoveRole(PlayerRoleIds.WantsAsk, newMask);
+            newMask = PlayerRolesUtil.RemoveRole(PlayerRoleIds.SpeakerAdditional, newMask);
             if (newMask == oldMask)
             {
                 return;
@@ -65,11 +65,11 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
         {
             // Speaker takes priority. A host who is not a speaker is left as is, and everyone else
             // loses the broadcast.
-            if ( UsersModel.HasCurrentRole(PlayerRole.Speaker))
+            if ( UsersModel.HasCurrentRole(PlayerRoleIds.SpeakerAdditional))
             {
                 HandleSpeakerAdditional(settings);
             }
-            else if (!UsersModel.HasCurrentRole(PlayerRole.Host))
+            else if (!UsersModel.HasCurrentRole(PlayerRoleIds.SpeakerMain))
             {
                 HandleNotSpeaker();
             }
@@ -87,7 +87,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
         private static void HandleNotSpeaker()
         {
             // A free speaker keeps broadcast control and only has the broadcast itself stopped.
-            if (!UsersModel.HasCurrentRole(PlayerRole.FreeSpeaker))
+            if (!UsersModel.HasCurrentRole(PlayerRoleIds.SpeakersModerator))
             {
                 CommunicationModel.DispatchStopBroadcastControl();
             }

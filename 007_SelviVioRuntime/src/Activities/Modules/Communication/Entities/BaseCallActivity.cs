@@ -120,7 +120,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
             // acted on; any action other than Call means leave.
             if (data.ActivityId == _activityId)
             {
-                if (data.CallAdminAction == CallAdminAction.Call)
+                if (data.CallAdminAction == CallAdminAction.JoinAll)
                 {
                     Join(data.CallData);
                 }

@@ -1,6 +1,6 @@
 using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Modules.Communication.Model.Data;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Models.Communication.Data;
@@ -133,7 +133,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
 
         private void ProcessCommunicationData()
         {
-            if (Kind != CommunicationKind.Unknown)
+            if (Kind != CommunicationKind.Broadcast)
             {
                 CommunicationData communicationData = UsersModel.CurrentCommunication;
 
@@ -163,7 +163,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
         {
             // Unknown kind is treated as a broadcast, which is stopped through the model rather
             // than left.
-            if (Kind == CommunicationKind.Unknown)
+            if (Kind == CommunicationKind.Broadcast)
             {
                 CommunicationModel.StopBroadcast();
             }
@@ -172,7 +172,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
                 EnsureLeave();
             }
 
-            Message.ShowIfNotEmpty(Settings.Common.UsersLimitMessageId);
+            Message.ShowIfNotEmpty(Settings.Common.UsersLimitMessageId, "cmn.Ok");
         }
 
         private void EnterPauseModeHandler()

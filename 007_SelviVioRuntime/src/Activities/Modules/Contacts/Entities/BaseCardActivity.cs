@@ -33,7 +33,7 @@ namespace SelviVio.Runtime.Activities.Modules.Contacts.Entities
         /// next run.
         /// </summary>
         private static readonly Queue<T> Cards = new Queue<T>(); 
-        private static Camera Camera => PrinoNo.AssFramework.Runtime.App.Modules.Cameras.CamerasModule.GetCameraData(CameraKind.App)._camera;
+        private static Camera Camera => PrinoNo.AssFramework.Runtime.App.Modules.Cameras.CamerasModule.GetCameraData(CameraKind.Second)._camera;
 
         [SerializeField] private Canvas _canvasCard = default;
         [SerializeField] private List<CardItem> _cardItemPrefabs = new List<CardItem>();

@@ -29,7 +29,7 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Model
                 data.ActivityStartId = FlipchartActivity.GetActivityStartId(activityId);
                 data.DataId = GetDataId(roleId);
                 
-                FirebaseService.SetShared(data);
+                FirebaseService.SetShared(data, null);
             }
             catch (Exception e)
             {

@@ -2,7 +2,7 @@ using System.Collections;
 using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
 using SelviVio.Runtime.Activities.Modules.Lottery.Model.Data;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
 using SelviVio.Runtime.Core.Models.Users.Data;

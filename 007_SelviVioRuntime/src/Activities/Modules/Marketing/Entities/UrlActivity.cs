@@ -1,7 +1,7 @@
 using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Modules.Marketing.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Marketing.Model.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using UnityEngine;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
@@ -73,7 +73,7 @@ namespace SelviVio.Runtime.Activities.Modules.Marketing.Entities
         private void OpenUrlIn(BrowserKind kind)
         {
             // On the web the in-app option falls back to Application.OpenURL.
-            if (kind == BrowserKind.InApp && !ApplicationUtil.IsWeb)
+            if (kind == BrowserKind.Internal && !ApplicationUtil.IsWeb)
             {
                 NativeBrowsing.Show(Settings.Url);
             }

@@ -31,7 +31,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Entities
             QuestionData question = new QuestionData
             {
                 _answers = Settings.Answers.Select(a => new AnswerData { _textId = a }).ToList(),
-                _answersKind = Settings.CanSelectMany ? AnswerKind.Multiple : AnswerKind.Single,
+                _answersKind = Settings.CanSelectMany ? AnswerKind.TogglesMany : AnswerKind.ToggleOne,
                 _questionId = Settings.Question,
             };
 

@@ -4,7 +4,7 @@ using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.DataHolders;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Systems.Communication;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
@@ -73,7 +73,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Entities
                 ActivityStartId = ActivityStartId,
                 ResultTextId = _resultId,
                 SendResultKind = SendResultKind.UniversalServer,
-                ShowResultKind = string.IsNullOrEmpty(_resultId) ? ShowResultKind.None : ShowResultKind.Panel,
+                ShowResultKind = string.IsNullOrEmpty(_resultId) ? ShowResultKind.DoNotShow : ShowResultKind.Default,
                 Questions = _questions
             });
         }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Volatile;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Runtime.Core.Services.PhotonChat;

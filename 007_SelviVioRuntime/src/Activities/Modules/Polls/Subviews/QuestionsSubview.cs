@@ -7,7 +7,7 @@ using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Volatile;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.DataHolders;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Runtime.Core.Services.PhotonChat;
@@ -372,7 +372,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Subviews
         {
             // The user's record is overwritten with this attempt's answers. The answer arrays are
             // handed over by reference.
-            UniversalServerUserData serializationData = UsersModel.GetOrInitServer<UniversalServerUserData>(UsersModel.CurrentUserId);
+            UniversalServerUserData serializationData = UsersModel.GetOrInitServer<UniversalServerUserData>(UsersModel.CurrentUserId, 0);
             SetUniversalSerialized(serializationData.Data);
             
             CommunicationSystem.SendServerUser(serializationData, VolatileLevel.NearbyRooms);
@@ -380,7 +380,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Subviews
         
         private   void SendUniversalSession()
         {
-            UniversalSessionUserData sessionData = UsersModel.GetOrInitSession<UniversalSessionUserData>(UsersModel.CurrentUserId);
+            UniversalSessionUserData sessionData = UsersModel.GetOrInitSession<UniversalSessionUserData>(UsersModel.CurrentUserId, 0);
             SetUniversalSerialized(sessionData.Data);
             
             CommunicationSystem.SendSessionUser(sessionData, VolatileLevel.NearbyRooms);

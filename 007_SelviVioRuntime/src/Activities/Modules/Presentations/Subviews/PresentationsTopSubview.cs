@@ -68,7 +68,7 @@ namespace SelviVio.Runtime.Activities.Modules.Presentations.Subviews {
 
             _presentationActivityId = activityId;
             _slides = PresentationsModule.GetSlidesOrNull(activityId);
-            _dataServer = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(activityId);
+            _dataServer = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(activityId, 0);
             _dataVolatile = new PresentationVolatileData {
                 ActivityId = _presentationActivityId
             };

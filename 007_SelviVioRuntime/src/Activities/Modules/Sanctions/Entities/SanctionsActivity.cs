@@ -5,12 +5,13 @@ using System.Linq;
 using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Model;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Model.Data;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Enumerations;
 using SelviVio.Runtime.Core.Models.Users.VO;
 using SelviVio.Runtime.Core.Systems.Communication;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased;
 using PrinoNo.FirebaseLib.Runtime.Model.Enumerations;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
@@ -79,7 +80,7 @@ namespace SelviVio.Runtime.Activities.Modules.Sanctions.Entities
         private static void ComplaintVolatileHandler(ComplaintVolatileData data)
         {
             // Only admins collect complaints; other clients ignore them.
-            if (UsersModel.HasCurrentRole(RoleKinds.Admin))
+            if (UsersModel.HasCurrentRole(PlayerRoleIds.SanctionsAdmin))
             {
                 SanctionsModel.HandleComplaint(data);
             }
@@ -87,7 +88,7 @@ namespace SelviVio.Runtime.Activities.Modules.Sanctions.Entities
 
         private UniversalServerActivityData GetUniversalActivityData()
         {
-            return ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId);
+            return ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId, 0);
         }
 
         private void UniversalServerActivityHandler(UniversalServerActivityData data)

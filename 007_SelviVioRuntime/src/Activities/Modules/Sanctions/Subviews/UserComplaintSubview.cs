@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Model;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Model.Data;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Services.Loading.Components;

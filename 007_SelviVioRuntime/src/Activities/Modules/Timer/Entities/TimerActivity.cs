@@ -1,6 +1,5 @@
 using SelviVio.Runtime.Activities.Entities;
 using SelviVio.Runtime.Activities.Modules.Timer.Model.Data;
-using SelviVio.Runtime.Libs.SerializationLib.Model.Schemas.Stored.Activity;
 
 namespace SelviVio.Runtime.Activities.Modules.Timer.Entities
 {

@@ -124,10 +124,10 @@ namespace SelviVio.Runtime.App.Modules.Character.Entities
                                    UsersModel.IsUnderSanctions(UsersModel.CurrentUserId, SanctionKinds.InvisibleAll);
             // The own avatar always stays High; another user's minimum drops to Invisible only
             // when a sanction applies.
-            var minLodState = isMine || !activateSanction ? AvatarLodState.High : AvatarLodState.Invisible;
+            var minLodState = isMine || !activateSanction ? AvatarLodState.Lod0 : AvatarLodState.Invisible;
             // Others get max Invisible, so their range is Invisible to High, or fully Invisible
             // under sanction.
-            var maxLodState = isMine ? AvatarLodState.High : AvatarLodState.Invisible;
+            var maxLodState = isMine ? AvatarLodState.Lod0 : AvatarLodState.Invisible;
             _avatarVisualizer.UpdateLodMinMax(minLodState, maxLodState);
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
-using SelviVio.Runtime.App.Modules.Launcher.Model;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.Core.Models.Shared.Data;
 using SelviVio.Runtime.Core.Models.Users;

@@ -33,7 +33,7 @@ namespace SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization
         {
             // Resets the camera field of view before any subview shows, so the preview starts from
             // the default framing.
-            CamerasModule.ResetCameraFov(CameraKind.Default);
+            CamerasModule.ResetCameraFov(CameraKind.Main);
             AddHandlers();
             // Handlers are attached first so that the subview shown here can raise its events
             // straight away.

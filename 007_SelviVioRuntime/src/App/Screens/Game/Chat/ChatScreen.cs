@@ -1,7 +1,7 @@
 using SelviVio.Runtime.App.Modules.Character;
 using SelviVio.Runtime.App.Screens.Game.Chat.Subviews;
 using SelviVio.Runtime.App.Services.Locations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.Core.Services.PhotonChat;
 using SelviVio.Runtime.Core.Services.PhotonChat.Model.Data.Messages;

@@ -2,7 +2,7 @@ using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Screens.Launching.EditInfo;
 using SelviVio.Runtime.App.Screens.Launching.Profile.Subviews;
 using SelviVio.Runtime.App.Screens.Launching.Welcome;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Users.Utils;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Loading.Components;

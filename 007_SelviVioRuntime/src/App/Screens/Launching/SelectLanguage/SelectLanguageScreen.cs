@@ -1,6 +1,6 @@
 using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Screens.Launching.Welcome;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Services.Firebase;
 using TMPro;

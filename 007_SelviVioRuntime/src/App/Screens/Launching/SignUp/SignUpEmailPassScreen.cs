@@ -1,6 +1,6 @@
 using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Screens.Launching.Welcome;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Firebase.Model.Utils;
@@ -35,7 +35,7 @@ namespace SelviVio.Runtime.App.Screens.Launching.SignUp
         /// </summary>
         private void HandleGeneratePass()
         {
-            _inputFieldPass.text = PasswordUtil.GeneratePassword(minArrayLength: 4, maxArrayLength: 4);
+            _inputFieldPass.text = PasswordUtil.GeneratePassword(lettersCount: 4, digitsCount: 4);
             _toggleShowPass.isOn = true;
         }
 

@@ -1,5 +1,5 @@
 using SelviVio.Runtime.App.Modules.Launcher;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.App.Screens.Launching.SelectLanguage;
 using SelviVio.Runtime.App.Apps;

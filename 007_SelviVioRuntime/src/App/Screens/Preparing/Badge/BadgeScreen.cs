@@ -4,14 +4,16 @@ using System.Linq;
 using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Components;
 using SelviVio.Runtime.App.Screens.Preparing.Badge.Components;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Subviews.Popups.Loading;
 using SelviVio.Runtime.App.Utils;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Configs;
+using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Models.Users.Utils;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Loading.Components;
@@ -20,14 +22,12 @@ using PrinoNo.CoreLib.Runtime.Patterns.Pool;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using PrinoNo.CoreLib.Runtime.Patterns.Repositories.SavableModels;
-using Debug = SelviVio.Runtime.Core.Modules.Logging.Debug;
 
 namespace SelviVio.Runtime.App.Screens.Preparing.Badge
 {
 	public class BadgeScreen : BasePreparingScreen
 	{
-		private static BadgeComplexData BadgeComplex => LocalModel.GetOrInit<BadgeComplexData>(SavableModel.BadgeComplexType, SharedModel.EventId, 0);
+		private static BadgeComplexData BadgeComplex => LocalModel.GetOrInit<BadgeComplexData>(DataIds.BadgeLocal, SharedModel.EventId, 0);
 		private static BadgesConfig Config => ConfigModule.GetConfig<BadgesConfig>();
 
 		private static int NumPages => NumPagesBadge + Config._pagesBadgeFull.Length;

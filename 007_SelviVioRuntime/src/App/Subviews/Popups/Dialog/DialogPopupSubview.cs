@@ -22,7 +22,7 @@ namespace SelviVio.Runtime.App.Subviews.Popups.Dialog
         private Action<int> _onSelected;
         private Action _onHide;
 
-        public void Show(string messageId, IEnumerable<string> buttonsIds, Action<int> onSelected, Action onHide,
+        public void Show(string messageId, IEnumerable<string> buttonsIds, Action<int> onSelected, Action onHide = null,
             params object[] forFormat)
         {
             _onSelected = onSelected;

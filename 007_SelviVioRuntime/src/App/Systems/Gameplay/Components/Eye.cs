@@ -22,7 +22,7 @@ namespace SelviVio.Runtime.App.Systems.Gameplay.Components
         protected override void HandleConditionsRespected()
         {
             CamerasModule.ChangeExtraAnchor(_transformCameraReference, _maxEyeOffset);
-            CamerasModule.ChangeCurrentMode(CameraMode.ScriptedOrbit);
+            CamerasModule.ChangeCurrentMode(CameraMode.Eye);
             InputModule.RegisterSpinCharacterBlocker(SpinCharacterBlocker.Eye);
         }
 

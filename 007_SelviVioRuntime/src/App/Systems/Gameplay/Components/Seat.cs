@@ -1,4 +1,5 @@
 using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Modules.Character.Entities;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using System;
 using SelviVio.Runtime.Activities.Modules.Communication.Models.Call;
 using SelviVio.Runtime.Activities.Modules.Communication.Models.Call.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Communication.Enumerations;
 using UnityEngine;
 using PrinoNo.UILib.Runtime.Components.Items;

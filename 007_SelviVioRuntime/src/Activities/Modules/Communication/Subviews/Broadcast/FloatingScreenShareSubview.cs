@@ -61,7 +61,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
             RemoveHandlers();
             // Turning the panel off always returns the window to normal mode, whatever mode it was
             // in.
-            WindowModule.SwitchFloating(FloatingMode.Disabled);
+            WindowModule.SwitchFloating(FloatingMode.None);
         }
 
         private static void IncrementCalculationHeight(UserVideo video, float width, ref float height)
@@ -78,12 +78,12 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
         {
             // The window is raised only in full mode. If the user switched to minimal during the
             // delay, nothing changes.
-            if (WindowModule.FloatingMode != FloatingMode.Enabled)
+            if (WindowModule.FloatingMode != FloatingMode.Default)
             {
                 return;
             }
 
-            NativeWrapper.SetWindowLevel(WindowLevel.AlwaysOnTop);
+            NativeWrapper.SetWindowLevel(WindowLevel.Floating);
         }
 
         private void AddHandlers()
@@ -105,7 +105,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
         private void SwitchToDefault()
         {
             var resolution = CalculateResolution();
-            SwitchTo(FloatingMode.Enabled, Config._defaultWidth, resolution);
+            SwitchTo(FloatingMode.Default, Config._defaultWidth, resolution);
             // Raising the window waits DelayBringToFront seconds after the resize, not the same
             // frame.
             CoroutinesUtil.CallAfter(DelayBringToFront, this, BringToFront);
@@ -122,7 +122,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
             // minimal width of 0.025 with a 1:1 ratio gives a small square.
             var resolution = WindowModule.GetDisplayResolution(width, aspectRatio);
             WindowModule.SwitchFloating(mode, resolution);
-            _containerDefault.SetActive(mode == FloatingMode.Enabled);
+            _containerDefault.SetActive(mode == FloatingMode.Default);
             _containerMinimal.SetActive(mode == FloatingMode.Minimal);
         }
 
@@ -130,7 +130,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
         {
             // In minimal mode the size does not depend on the videos, so a change is ignored
             // there.
-            if (WindowModule.FloatingMode != FloatingMode.Enabled)
+            if (WindowModule.FloatingMode != FloatingMode.Default)
             {
                 return;
             }
@@ -150,8 +150,8 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Broadcast
             // 40 / 300 = 38.4, plus a title bar of 10.
             var height = width * Config._defaultPanelAspectRatio.y / Config._defaultPanelAspectRatio.x
                        + Config._titlebarHeight;
-            IncrementCalculationHeight(UserVideoKind.User, width, ref height);
-            IncrementCalculationHeight(UserVideoKind.Content, width, ref height);
+            IncrementCalculationHeight(UserVideoKind.Basic, width, ref height);
+            IncrementCalculationHeight(UserVideoKind.Screen, width, ref height);
             // Truncation drops the fractions, so the size may come out up to one pixel short.
             return new Vector2Int(( int )width, ( int )height);
         }

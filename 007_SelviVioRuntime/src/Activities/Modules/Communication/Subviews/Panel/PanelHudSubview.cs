@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Models.Communication.VO;
 using SelviVio.Runtime.Core.Models.Users;

@@ -103,7 +103,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Subviews.Panel
 		private void UpdateBadgeView()
 		{
 			BadgeUtil.Set(_userId, _textNameInitials, null, true, _loadingHelpers);
-			BadgeUtil.Set(_userId, _textName, _textInfo);
+			BadgeUtil.Set(_userId, _textName, _textInfo, false);
 		}
 
 		#endregion

@@ -37,7 +37,7 @@ namespace SelviVio.Runtime.Activities.Modules.Presentations.Components.Visualize
         /// Resets index and text that belong to an earlier run; FloatArray is left unchanged.
         /// </summary>
         private void StartVisualization() {
-            var dataServer = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId);
+            var dataServer = ActivitiesModel.GetOrInitServer<UniversalServerActivityData>(_activityId, 0);
 
             if (dataServer.Data.Long != ActivityTimeUtil.GetActivityStartId(_activityId)) {
                 dataServer.Data.IntArray = new[] {

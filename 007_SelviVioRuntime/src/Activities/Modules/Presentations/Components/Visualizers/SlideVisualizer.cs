@@ -12,7 +12,6 @@ using UnityEngine;
 using PrinoNo.AssFramework.Runtime.App.Modules.PlayerLoop;
 using PrinoNo.AssFramework.Runtime.App.Modules.PlayerLoop.Model.Interfaces;
 using PrinoNo.CoreLib.Runtime.Enumerations;
-using PrinoNo.CoreLib.Runtime.Utils.NetBased;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 using PrinoNo.UILib.Runtime.Components.Helpers;
 

@@ -1,5 +1,4 @@
 using Firebase.Firestore;
-using SelviVio.Runtime.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 
 namespace SelviVio.Runtime.Activities.Modules.Snowballs.Model.Data

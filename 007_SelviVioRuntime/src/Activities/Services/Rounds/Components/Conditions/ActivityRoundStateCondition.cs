@@ -2,7 +2,6 @@ using SelviVio.Runtime.Activities.Components.Conditions;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.Enumerations;
 using UnityEngine;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.VO;
-using SelviVio.Runtime.Core.Extensions;
 
 namespace SelviVio.Runtime.Activities.Services.Rounds.Components.Conditions
 {

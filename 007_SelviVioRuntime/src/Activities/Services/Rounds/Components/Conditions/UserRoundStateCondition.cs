@@ -1,7 +1,6 @@
 using SelviVio.Runtime.Activities.Services.Rounds.Model.Enumerations;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.VO;
 using SelviVio.Runtime.Core.Components.Conditions;
-using SelviVio.Runtime.Core.Extensions;
 using UnityEngine;
 
 namespace SelviVio.Runtime.Activities.Services.Rounds.Components.Conditions

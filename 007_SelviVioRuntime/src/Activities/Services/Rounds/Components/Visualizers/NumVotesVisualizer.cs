@@ -1,7 +1,6 @@
 using SelviVio.Runtime.Activities.Components;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.VO;
 using SelviVio.Runtime.App.Utils;
-using SelviVio.Runtime.Core.Extensions;
 using SelviVio.Runtime.Core.Services.Loading.Components;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using SelviVio.Runtime.Activities.Components;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.VO;
 using SelviVio.Runtime.App.Utils;
-using SelviVio.Runtime.Core.Extensions;
 using SelviVio.Runtime.Core.Services.Loading.Components;
 using TMPro;
 using UnityEngine;
@@ -45,7 +44,7 @@ namespace SelviVio.Runtime.Activities.Services.Rounds.Components.Visualizers
         {
             // The user id comes from the event or the cached round; nothing here checks it before
             // drawing the badge.
-            BadgeUtil.Set(userId, _textNameInitials, null, loaders:_loadingHelper);
+            BadgeUtil.Set(userId, _textNameInitials, null, true, _loadingHelper);
         }
     }
 }

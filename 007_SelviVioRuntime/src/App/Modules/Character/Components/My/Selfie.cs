@@ -58,7 +58,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
 
         private void OnEnable()
         {
-            Camera = CamerasModule.GetCameraData(CameraKind.Default)._camera;
+            Camera = CamerasModule.GetCameraData(CameraKind.Main)._camera;
             // Switches spinning to hand mode for as long as selfie is enabled; OnDisable pops it
             // using the same gameObject key.
             InputModule.PushToSpinModes(SpinMode.Hand, gameObject);

@@ -52,7 +52,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
 
         private static void CameraCurrentModeHandler()
         {
-            CamerasModule.ResetCameraFov(CameraKind.Default);
+            CamerasModule.ResetCameraFov(CameraKind.Main);
         }
 
         private static void CameraDefaultModeHandler()
@@ -65,7 +65,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
 
         private void OnEnable()
         {
-            CamerasModule.AddCameraAnchor(CameraKind.Default, _transformCameraAnchor);
+            CamerasModule.AddCameraAnchor(CameraKind.Main, _transformCameraAnchor);
             CamerasModule.OnDefaultModeChanged += CameraDefaultModeHandler;
             CamerasModule.OnCurrentModeChanged += CameraCurrentModeHandler;
             CamerasModule.ChangeCurrentModeToDefault();
@@ -87,7 +87,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
 
         private void OnDisable()
         {
-            CamerasModule.RemoveCameraAnchor(CameraKind.Default, _transformCameraAnchor);
+            CamerasModule.RemoveCameraAnchor(CameraKind.Main, _transformCameraAnchor);
             CamerasModule.OnDefaultModeChanged -= CameraDefaultModeHandler;
             CamerasModule.OnCurrentModeChanged -= CameraCurrentModeHandler;
         }
@@ -100,7 +100,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
                 // the default factor.
                 var diffFov = -InputModule.DeltaZoom * _fovByZoomFactor;
                 var maxFov = CamerasModule.IsSelfieMode == true ? _maxFovSelfie : _maxFov;
-                CamerasModule.ChangeCameraFov(CameraKind.Default, diffFov, _minFov, maxFov);
+                CamerasModule.ChangeCameraFov(CameraKind.Main, diffFov, _minFov, maxFov);
             }
         }
 
@@ -111,7 +111,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
             var localPose = new Pose(localPosition, localRotation);
 
             // External mode follows an extra anchor and skips the wall correction.
-            if (CamerasModule.CurrentMode != CameraMode.External)
+            if (CamerasModule.CurrentMode != CameraMode.Eye)
             {
                 CorrectPoseByWalls(ref localPose);
             }
@@ -123,11 +123,11 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
         {
             return CamerasModule.CurrentMode switch
             {
-                CameraMode.FirstPerson => _firstPersonPosition,
-                CameraMode.ThirdPerson => _thirdPersonPosition,
-                CameraMode.Selfie => _selfiePosition,
-                CameraMode.SelfiePet => _selfiePosition,
-                CameraMode.External => GetEyeInLocalPosition(),
+                CameraMode.PersonA => _firstPersonPosition,
+                CameraMode.PersonB => _thirdPersonPosition,
+                CameraMode.SelfieA => _selfiePosition,
+                CameraMode.SelfieB => _selfiePosition,
+                CameraMode.Eye => GetEyeInLocalPosition(),
                 _ => Vector3.zero
             };
         }
@@ -136,9 +136,9 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.My
         {
             return CamerasModule.CurrentMode switch
             {
-                CameraMode.Selfie => GetSelfieLocalRotation(),
-                CameraMode.SelfiePet => GetSelfieLocalRotation(),
-                CameraMode.External => GetEyeInLocalRotation(),
+                CameraMode.SelfieA => GetSelfieLocalRotation(),
+                CameraMode.SelfieB => GetSelfieLocalRotation(),
+                CameraMode.Eye => GetEyeInLocalRotation(),
                 _ => Quaternion.Euler(InputModule.SpinAngles + _rotationOffset)
             };
         }

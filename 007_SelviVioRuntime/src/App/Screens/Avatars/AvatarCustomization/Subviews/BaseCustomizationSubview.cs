@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Components;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Models.Shared;
@@ -62,7 +63,7 @@ namespace SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews
         protected virtual PreviewItem.Settings PreviewSettings => PreviewItem.Settings.Default;
 
         private static AvatarLocalData AvatarLocal => LocalModel.GetOrInit<AvatarLocalData>(
-            LocalModel.AVATAR_PATH, SharedModel.EventId, LocalModel.EncryptKeyType.LocalStatic);
+            DataIds.AvatarLocal, SharedModel.EventId);
 
         protected abstract BaseAvatarItemData GetAvatarItem(int index);
 
@@ -138,7 +139,7 @@ namespace SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews
                 HeadData => true,
                 NailsData => true,
                 PredefinedAvatarData => false,
-                _ => data is { _customColorizeKinds.Length: > 0 }
+                _ => data is { _customColorizeKinds: { Length: > 0 } }
             };
 
         private void AddHandlers()

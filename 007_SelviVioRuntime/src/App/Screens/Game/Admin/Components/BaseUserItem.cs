@@ -57,7 +57,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Components
 
             // Badges are shown only for users with a session player name; otherwise the row falls
             // back to the raw id.
-            var hasSessionData = UsersModel.HasSessionData(userId, UsersModel.Session.PlayerName);
+            var hasSessionData = UsersModel.ContainsBadge(userId);
             if (hasSessionData)
             {
                 BadgeUtil.Set(userId, _textName, _textInfo, false, _loadingHelper);

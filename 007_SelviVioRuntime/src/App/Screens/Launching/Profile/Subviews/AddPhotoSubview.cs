@@ -1,5 +1,5 @@
 using System;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Subviews;

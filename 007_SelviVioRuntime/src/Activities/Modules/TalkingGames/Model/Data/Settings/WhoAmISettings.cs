@@ -1,7 +1,6 @@
 using Firebase.Firestore;
 using SelviVio.Runtime.Activities.Modules.TalkingGames.Model.DataHolders;
 using SelviVio.Runtime.Core.Models.Activities.Data;
-using PrinoNo.UILib.Runtime.Comparers;
 
 
 namespace SelviVio.Runtime.Activities.Modules.TalkingGames.Model.Data.Settings

@@ -1,5 +1,5 @@
 using System.Globalization;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Communication.Enumerations;
 using SelviVio.Runtime.Core.Models.Shared;

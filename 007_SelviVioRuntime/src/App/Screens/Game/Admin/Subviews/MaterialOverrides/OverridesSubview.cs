@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Firebase;
@@ -37,7 +37,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         /// Read fresh on every access rather than cached, because a reset replaces the shared
         /// instance.
         /// </summary>
-        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>();
+        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(6);
 
         private static void ToggleHandler(bool value) => Data.IsActive = value;
 

@@ -44,7 +44,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         private Shader _shader;
         public int PropertyIndex { get; private set; }
         public ShaderPropertyType PropertyType { get; private set; }
-        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>();
+        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(6);
         private bool IsColor => PropertyType == ShaderPropertyType.Color;
         private bool IsTexture => PropertyType == ShaderPropertyType.Texture;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core;
 using SelviVio.Runtime.Core.Constants;

@@ -1,6 +1,6 @@
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Firebase;
@@ -48,7 +48,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         private const int PowerBegin = 12;
         private const int PowerEnd = 2;
         private const int PowerValue = 10;
-        private const TextureEncoding TextureEncodingValue = TextureEncoding.Exact;
+        private const TextureEncoding TextureEncodingValue = TextureEncoding.Png;
         private const TextureKind TextureKindValue = TextureKind.Default;
         private const WrapMode WrapModeValue = WrapMode.Repeat;
 
@@ -286,7 +286,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
 
             // Repeat is the base value; clamp and mirror flags are added per axis, so Repeat on
             // both axes leaves it unchanged.
-            var wrapModes = WrapModes.Repeat;
+            var wrapModes = WrapModes.Default;
             if (u == WrapMode.Clamped) wrapModes |= WrapModes.ClampU;
             if (u == WrapMode.Mirror) wrapModes |= WrapModes.MirrorU;
             if (v == WrapMode.Clamped) wrapModes |= WrapModes.ClampV;

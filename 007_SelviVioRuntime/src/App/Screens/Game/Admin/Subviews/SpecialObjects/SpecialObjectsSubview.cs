@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PrinoNo.EnumLib.Runtime.Model;
 using PrinoNo.FirebaseLib.Runtime.Model.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.App.Modules.World.Model.Data;
 using SelviVio.Runtime.App.Modules.World.Model.EnumAttributes;

@@ -1,6 +1,6 @@
 using System.Globalization;
 using PrinoNo.FirebaseLib.Runtime.Model.Enumerations;
-using SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
+using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.App.Modules.World.Model.Data;

@@ -146,7 +146,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.Actions
     {
       HideActionsSubview();
 
-      CamerasModule.ChangeCurrentMode(CameraMode.Photo);
+      CamerasModule.ChangeCurrentMode(CameraMode.SelfieA);
     }
 
     //----------------------------------------------------------------------------------------------
@@ -154,7 +154,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.Actions
     {
       HideActionsSubview();
 
-      CamerasModule.ChangeCurrentMode(CameraMode.Video);
+      CamerasModule.ChangeCurrentMode(CameraMode.SelfieB);
     }
 
     //----------------------------------------------------------------------------------------------

@@ -1,5 +1,5 @@
 using SelviVio.Runtime.App.Modules.Character;
-using SelviVio.Runtime.App.Modules.Character.Components.My.Selfie;
+using static SelviVio.Runtime.App.Modules.Character.Components.My.Selfie;
 using SelviVio.Runtime.Core.Modules.TextureRecording;
 using SelviVio.Runtime.Core.Modules.VideoRecording;
 using SelviVio.Runtime.Core.Subviews;
@@ -80,7 +80,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.Selfie
             
             // Re-applies the current camera mode so the mode graphics and hidden toggle match it
             // without notifying listeners.
-            ChangeRecordingMode(CamerasModule.CurrentMode == CameraMode.ThirdPersonFree);
+            ChangeRecordingMode(CamerasModule.CurrentMode == CameraMode.SelfieB);
         }
 
         protected override void OnDisable()
@@ -191,7 +191,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.Selfie
             {
                 StopVideoRecording();
             }
-            else if (CamerasModule.CurrentMode == CameraMode.ThirdPersonFree)
+            else if (CamerasModule.CurrentMode == CameraMode.SelfieB)
             {
                 StartVideoRecording();
             }
@@ -257,7 +257,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.Selfie
         /// </summary>
         private void ChangeRecordingMode(bool isVideoMode)
         {
-            CamerasModule.ChangeCurrentMode(isVideoMode ? CameraMode.ThirdPersonFree : CameraMode.ThirdPersonFixed);
+            CamerasModule.ChangeCurrentMode(isVideoMode ? CameraMode.SelfieB : CameraMode.SelfieA);
             _circleProgress.AngleFill = 0;
 
             _graphicPhotoMode.enabled = !isVideoMode;

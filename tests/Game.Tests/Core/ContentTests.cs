@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Game.Tests.CoreLib;
+using PrinoNo.AddressablesLib.Runtime.Model.Data;
+using SelviVio.Runtime.Core.Constants;
+using SelviVio.Runtime.Core.Models.Local;
+using SelviVio.Runtime.Core.Models.Local.Data;
+using SelviVio.Runtime.Core.Models.Shared;
+using SelviVio.Runtime.Core.Models.Shared.Data;
+using SelviVio.Runtime.Core.Modules.Localization;
+using SelviVio.Runtime.Core.Modules.Localization.Model.Data;
+using SelviVio.Runtime.Core.Services.Content;
+using SelviVio.Runtime.Core.Services.Content.Model.Data;
+using SelviVio.Runtime.Core.Services.Content.Model.Enumerations;
+using UnityEngine;
+using UnityEngine.AddressableAssets;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests.Core
+{
+    public class ProgressProbe : BaseContentObject
+    {
+        public static readonly List<float> Seen = new List<float>();
+
+        public override void HandleLoaded() => Seen.Add(ContentService.GetProgress());
+    }
+
+    public class ContentTests : EngineTest
+    {
+        private const BindingFlags Statics = BindingFlags.NonPublic | BindingFlags.Static;
+        private readonly List<string> _built = new List<string>();
+
+        public ContentTests()
+        {
+            // The service keeps its step indices in statics; each test starts as a fresh program does.
+            var type = typeof(ContentService);
+            ((List<ContentStepData>)type.GetField("Steps", Statics).GetValue(null)).Clear();
+            type.GetProperty("CurrentNonSceneStep", Statics).SetValue(null, -1);
+            type.GetProperty("NeedSceneCoroutine", Statics).SetValue(null, false);
+            NewObject("Services").AddComponent<ContentService>();
+            SharedModel.PrepareEventWith(new StartEventData { _contentStepsAddress = "event-steps" });
+        }
+
+        private static void RegisterSteps(params ContentStepData[] steps)
+        {
+            var asset = ScriptableObject.CreateInstance<ContentStepsObject>();
+            asset._steps.AddRange(steps);
+            Addressables.Register("event-steps", asset);
+        }
+
+        private static ContentStepData ContentStep(string key, BaseContentObject asset, float weight = 1f)
+        {
+            Addressables.Register(key, asset);
+            return new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>(key), _progressFactor = weight };
+        }
+
+        private ContentStepData SceneStep(string name, bool registered = true)
+        {
+            if (registered) RegisterScene(name);
+            return new ContentStepData { _stepKind = StepKind.Scene, _sceneReference = new AssetReference(name) };
+        }
+
+        private void RegisterScene(string name) =>
+            SceneManager.Register(name, () => _built.Add($"{name}: {LocalizationModule.GetLocalizationFor("c1.title")}"));
+
+        private static T Content<T>(string field, object value) where T : BaseContentObject =>
+            ScriptableObject.CreateInstance<T>().Set(field, value);
+
+        [Fact]
+        public void Steps_LoadInOrder_TheSceneWaitsForThem_AndTheNextCallSwapsScenes()
+        {
+            var statue = NewObject("Statue", null, false);
+            Addressables.Register("label-a", new TextAsset("bytes"));
+            RegisterSteps(
+                ContentStep("localization", Content<LocalizationObject>("_textAsset", new TextAsset("c1.title\tHall of fame"))),
+                new ContentStepData { _stepKind = StepKind.DownloadLabels, _labels = { "label-a" } },
+                SceneStep("Hall"),
+                ContentStep("props", Content<PrefabsObject>("_prefabs", new Object[] { statue })),
+                SceneStep("Garden"));
+
+            ContentService.LoadToNextScene();
+            EngineLoop.RunFor(0.5f);
+            var hall = SceneManager.GetActiveScene();
+            Assert.Equal("Hall", hall.name);
+            Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Statue")));
+
+            ContentService.LoadToNextScene();
+            EngineLoop.RunFor(0.5f);
+
+            Assert.Equal(new[] { "Hall: Hall of fame", "Garden: Hall of fame" }, _built);
+            Assert.Equal("Garden", SceneManager.GetActiveScene().name);
+            Assert.False(hall.IsValid());
+        }
+
+        [Fact]
+        public void Progress_IsTheWeightedShareOfDoneSteps_AveragedWithTime()
+        {
+            ProgressProbe.Seen.Clear();
+            RegisterSteps(
+                ContentStep("probe-1", ScriptableObject.CreateInstance<ProgressProbe>()),
+                ContentStep("probe-2", ScriptableObject.CreateInstance<ProgressProbe>(), 3f),
+                SceneStep("Hall"));
+
+            ContentService.LoadToNextScene();
+            EngineLoop.RunFor(0.5f);
+
+            Assert.Equal(2, ProgressProbe.Seen.Count);
+            Assert.Equal(0.125f, ProgressProbe.Seen[0], 3);
+            Assert.Equal(0.5f, ProgressProbe.Seen[1], 3);
+        }
+
+        [Fact]
+        public void FailingScene_IsRetriedOnce_ThenReported_AndLoadsWhenResumed()
+        {
+            RegisterSteps(ContentStep("localization", Content<LocalizationObject>("_textAsset", new TextAsset("c1.title\tLobby"))), SceneStep("Lobby", false));
+            var reported = 0;
+            Action onFail = () => reported++;
+            ContentService.OnLoadingFail += onFail;
+            try
+            {
+                ContentService.LoadToNextScene();
+                EngineLoop.RunFor(1.5f);
+                Assert.Equal(0, reported);
+                EngineLoop.RunFor(3f);
+                Assert.Equal(1, reported);
+
+                RegisterScene("Lobby");
+                ContentService.ResumeLoading();
+                EngineLoop.RunFor(0.5f);
+            }
+            finally
+            {
+                ContentService.OnLoadingFail -= onFail;
+            }
+
+            Assert.Equal(1, reported);
+            Assert.Equal(new[] { "Lobby: Lobby" }, _built);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void MissingStepsAsset_IsRetriedOnce_ThenReported()
+        {
+            SharedModel.PrepareEventWith(new StartEventData { _contentStepsAddress = "no-such-steps" });
+            var reported = 0;
+            Action onFail = () => reported++;
+            ContentService.OnLoadingFail += onFail;
+            try
+            {
+                ContentService.LoadToNextScene();
+                EngineLoop.RunFor(3f);
+            }
+            finally
+            {
+                ContentService.OnLoadingFail -= onFail;
+            }
+
+            Assert.Equal(1, reported);
+        }
+
+        [Fact]
+        public void Init_RecordsANewAppVersion_SoTheCacheIsClearedOncePerVersion()
+        {
+            var special = LocalModel.GetOrInit<SpecialValuesData>(DataIds.SpecialValues);
+            special.LastContentVersion = "0.0.old";
+
+            ContentService.Init();
+
+            var saved = new SpecialValuesData();
+            saved.DeserializeBytes(Convert.FromBase64String(PlayerPrefs.GetString(special.Key)));
+            Assert.Equal(Values.AppVersion, saved.LastContentVersion);
+        }
+    }
+}
