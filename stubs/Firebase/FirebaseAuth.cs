@@ -34,7 +34,18 @@ namespace Firebase.Auth
 
         private FirebaseUser _currentUser;
 
-        public event EventHandler StateChanged;
+        private EventHandler _stateChanged;
+
+        // As the real SDK does, a listener is told the current state once when it is added.
+        public event EventHandler StateChanged
+        {
+            add
+            {
+                _stateChanged += value;
+                value?.Invoke(this, EventArgs.Empty);
+            }
+            remove => _stateChanged -= value;
+        }
 
         public FirebaseUser CurrentUser
         {
@@ -138,7 +149,7 @@ namespace Firebase.Auth
                     }
                 }
             }
-            foreach (FirebaseAuth auth in signedOut) auth.StateChanged?.Invoke(auth, EventArgs.Empty);
+            foreach (FirebaseAuth auth in signedOut) auth._stateChanged?.Invoke(auth, EventArgs.Empty);
         }
 
         internal static FirebaseException Error(AuthError error, string message)
@@ -170,7 +181,7 @@ namespace Firebase.Auth
                 changed = _currentUser?.Account != user?.Account;
                 _currentUser = user;
             }
-            if (changed) StateChanged?.Invoke(this, EventArgs.Empty);
+            if (changed) _stateChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 

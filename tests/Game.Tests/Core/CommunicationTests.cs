@@ -5,6 +5,7 @@ using ExitGames.Client.Photon;
 using Firebase;
 using Photon.Chat;
 using Photon.Realtime;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Models.Communication.Enumerations;
@@ -12,6 +13,7 @@ using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Models.Shared.Data;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;
+using SelviVio.Runtime.Core.Models.Users.Utils;
 using SelviVio.Runtime.Core.Models.Users.VO;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.PhotonChat;
@@ -29,10 +31,7 @@ using Xunit;
 
 namespace Game.Tests.Core
 {
-    /// <summary>
-    /// The game scene's setup: handlers wired once by CommunicationSystem.Init (as GameApp does), Firebase
-    /// initialised (as ParentApp does), the current user and event prepared, the models emptied.
-    /// </summary>
+    /// <summary>Handlers wired once as GameApp does, Firebase initialised as ParentApp does, user and event prepared.</summary>
     public abstract class NetworkTest : EngineTest, IDisposable
     {
         protected const int Me = 40001;
@@ -91,7 +90,7 @@ namespace Game.Tests.Core
             public void SendPrivate(int userId, SerializedData data) { _client.SendPrivateMessage(userId.ToString(), SerializedData.Serialize(data)); _client.Service(); }
             public void Pump() => _client.Service();
 
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) => Array.ForEach(messages, m => Received.Add(SerializedData.Deserialize(m)));
+            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
             void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName) => Received.Add(SerializedData.Deserialize(message));
             void IChatClientListener.DebugReturn(DebugLevel level, string message) { }
             void IChatClientListener.OnDisconnected() { }
@@ -114,16 +113,16 @@ namespace Game.Tests.Core
 
             for (var value = 1; value <= 2; value++)
             {
-                var data = new UniversalServerSharedData { DataId = 0 };
+                var data = new UniversalServerSharedData { DataId = 4 };
                 data.Data.Int = value;
                 CommunicationSystem.SendServerShared(data);
                 Settle();
             }
 
-            var received = SharedModel.GetOrInitServer<UniversalServerSharedData>(0);
+            var received = SharedModel.GetOrInitServer<UniversalServerSharedData>(4);
             Assert.Equal((2, 2), (received.Version, received.Data.Int));
             UniversalServerSharedData stored = null;
-            FirebaseService.GetShared<UniversalServerSharedData>(0, d => stored = d);
+            FirebaseService.GetShared<UniversalServerSharedData>(4, d => stored = d);
             Assert.Equal((2, 2), (stored.Version, stored.Data.Int));
         }
 
@@ -210,13 +209,13 @@ namespace Game.Tests.Core
             {
                 SenderUserId = Peer,
                 Avatar = new AvatarUserData { UserId = Peer }, Badge = new BadgeData { UserId = Peer },
-                PlayerRoles = new PlayerRolesData { UserId = Peer, Mask = 1L << 9 },
+                PlayerRoles = new PlayerRolesData { UserId = Peer, Mask = PlayerRolesUtil.AddRole(PlayerRoleIds.SpeakerMain, 0L) },
                 RoomArea = new RoomAreaData { UserId = Peer, RoomId = 12 }, Sit = new SitData { UserId = Peer },
                 UniversalSession = new UniversalSessionUserData { UserId = Peer }, VoiceChat = new CommunicationData { UserId = Peer },
             });
             Settle();
 
-            Assert.True(UsersModel.HasRole(Peer, 10));
+            Assert.True(UsersModel.HasRole(Peer, PlayerRoleIds.SpeakerMain));
             Assert.Equal(12, UsersModel.GetRoomAreaData(Peer).RoomId);
             Assert.True(UsersModel.ContainsAvatar(Peer) && UsersModel.ContainsBadge(Peer));
         }

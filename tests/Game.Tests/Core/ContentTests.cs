@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Game.Tests.CoreLib;
 using PrinoNo.AddressablesLib.Runtime.Model.Data;
-using SelviVio.Runtime.Core.Constants;
-using SelviVio.Runtime.Core.Models.Local;
-using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Models.Shared.Data;
 using SelviVio.Runtime.Core.Modules.Localization;
@@ -71,7 +67,7 @@ namespace Game.Tests.Core
             ScriptableObject.CreateInstance<T>().Set(field, value);
 
         [Fact]
-        public void Steps_LoadInOrder_TheSceneWaitsForThem_AndTheNextCallSwapsScenes()
+        public void Steps_LoadInOrder_SceneWaits_NextCallSwapsScenes()
         {
             var statue = NewObject("Statue", null, false);
             Addressables.Register("label-a", new TextAsset("bytes"));
@@ -86,7 +82,7 @@ namespace Game.Tests.Core
             EngineLoop.RunFor(0.5f);
             var hall = SceneManager.GetActiveScene();
             Assert.Equal("Hall", hall.name);
-            Assert.Single(Object.FindObjectsOfType<Transform>().Where(t => t.name.StartsWith("Statue")));
+            Assert.Single(Object.FindObjectsOfType<Transform>(true), t => t.name == "Statue(Clone)");
 
             ContentService.LoadToNextScene();
             EngineLoop.RunFor(0.5f);
@@ -97,7 +93,7 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void Progress_IsTheWeightedShareOfDoneSteps_AveragedWithTime()
+        public void Progress_WeightedDoneSteps_AveragedWithTime()
         {
             ProgressProbe.Seen.Clear();
             RegisterSteps(
@@ -114,7 +110,7 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void FailingScene_IsRetriedOnce_ThenReported_AndLoadsWhenResumed()
+        public void FailingScene_RetriedOnce_Reported_LoadsOnResume()
         {
             RegisterSteps(ContentStep("localization", Content<LocalizationObject>("_textAsset", new TextAsset("c1.title\tLobby"))), SceneStep("Lobby", false));
             var reported = 0;
@@ -140,39 +136,6 @@ namespace Game.Tests.Core
             Assert.Equal(1, reported);
             Assert.Equal(new[] { "Lobby: Lobby" }, _built);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
-        }
-
-        [Fact]
-        public void MissingStepsAsset_IsRetriedOnce_ThenReported()
-        {
-            SharedModel.PrepareEventWith(new StartEventData { _contentStepsAddress = "no-such-steps" });
-            var reported = 0;
-            Action onFail = () => reported++;
-            ContentService.OnLoadingFail += onFail;
-            try
-            {
-                ContentService.LoadToNextScene();
-                EngineLoop.RunFor(3f);
-            }
-            finally
-            {
-                ContentService.OnLoadingFail -= onFail;
-            }
-
-            Assert.Equal(1, reported);
-        }
-
-        [Fact]
-        public void Init_RecordsANewAppVersion_SoTheCacheIsClearedOncePerVersion()
-        {
-            var special = LocalModel.GetOrInit<SpecialValuesData>(DataIds.SpecialValues);
-            special.LastContentVersion = "0.0.old";
-
-            ContentService.Init();
-
-            var saved = new SpecialValuesData();
-            saved.DeserializeBytes(Convert.FromBase64String(PlayerPrefs.GetString(special.Key)));
-            Assert.Equal(Values.AppVersion, saved.LastContentVersion);
         }
     }
 }

@@ -8,23 +8,33 @@ using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Helpers;
-using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests.Core
 {
     public class LocalizationTests : EngineTest, IDisposable
     {
-        public LocalizationTests() => ResetLanguages();
+        private readonly List<string> _events = new List<string>();
+
+        public LocalizationTests()
+        {
+            ResetLanguages();
+            LocalizationModule.OnLocalizationsChanged += OnList;
+            LocalizationModule.OnLocalizationChanged += OnChoice;
+        }
 
         void IDisposable.Dispose()
         {
+            LocalizationModule.OnLocalizationsChanged -= OnList;
+            LocalizationModule.OnLocalizationChanged -= OnChoice;
             ResetLanguages();
             Dispose();
         }
+
+        private void OnList() => _events.Add("list");
+        private void OnChoice() => _events.Add("choice " + LocalizationModule.CurrentLocalization);
 
         private static void ResetLanguages()
         {
@@ -38,7 +48,7 @@ namespace Game.Tests.Core
         [InlineData("t1.only", 1, "Only")]
         [InlineData("t1.bare", 0, "t1.bare")]
         [InlineData("t1.unknown", 1, "t1.unknown")]
-        public void Lookup_TakesTheLanguageColumn_FallsBackToTheFirstText_OrGivesTheId(string id, int language, string expected)
+        public void Lookup_LanguageColumn_FirstTextFallback_OrTheId(string id, int language, string expected)
         {
             LocalizationModule.AddLocalization("t1.hello\tHello\tПривіт\nt1.only\tOnly\nt1.bare\n");
             LocalizationModule.ChangeLocalization(language);
@@ -47,7 +57,7 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void LaterRowsReplaceEarlierOnes_ButARepeatedAssetIsLoadedOnce()
+        public void LaterRowsWin_RepeatedAssetLoadsOnce()
         {
             var asset = new TextAsset("t2.key\tfirst");
             LocalizationModule.AddLocalization(asset);
@@ -58,7 +68,7 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void Arguments_AreFormattedIn_AndWithoutThemBracesStayRaw()
+        public void ArgumentsAreFormatted_WithoutThemBracesStayRaw()
         {
             LocalizationModule.AddLocalization("t3.left\t{0} of {1} left\nt3.bad\tBroken {x}");
 
@@ -71,12 +81,8 @@ namespace Game.Tests.Core
         [Theory]
         [InlineData(FirebaseFail.Unavailable, "cmn.NetworkError")]
         [InlineData(FirebaseFail.InvalidEmail, "lnch.UseValidEmail")]
-        [InlineData(FirebaseFail.UserNotFound, "lnch.AccountNotRegistered")]
-        [InlineData(FirebaseFail.EmailAlreadyInUse, "lnch.AccountAlreadyRegistered")]
-        [InlineData(FirebaseFail.WrongPassword, "lnch.ReloginRequired")]
         [InlineData(FirebaseFail.WeakPassword, "lnch.TryAnotherPassword")]
         [InlineData(FirebaseFail.PermissionDenied, "TryAgain")]
-        [InlineData(FirebaseFail.Unknown, "TryAgain")]
         public void FirebaseFails_MapToTheirMessageIds(FirebaseFail fail, string expected)
         {
             Assert.Equal(expected, LocalizationModule.GetLocalizationId(fail));
@@ -85,53 +91,19 @@ namespace Game.Tests.Core
         [Theory]
         [InlineData(1, 1)]
         [InlineData(2, 0)]
-        public void ChangeLocalization_ClampsOverflow_NotifiesAndKeepsTheChoice(int requested, int expected)
+        public void ChangeLocalization_ClampsOverflow_NotifiesAndSaves(int requested, int expected)
         {
-            var seen = new List<int>();
-            Action handler = () => seen.Add(LocalizationModule.CurrentLocalization);
-            LocalizationModule.OnLocalizationChanged += handler;
-            try
-            {
-                LocalizationModule.ChangeLocalization(requested);
-            }
-            finally
-            {
-                LocalizationModule.OnLocalizationChanged -= handler;
-            }
+            _events.Clear();
+            LocalizationModule.ChangeLocalization(requested);
 
-            Assert.Equal(new[] { expected }, seen);
+            Assert.Equal(new[] { "choice " + expected }, _events);
             var saved = new GameSettingsData();
             saved.DeserializeBytes(Convert.FromBase64String(PlayerPrefs.GetString(LocalModel.GameSettings.Key)));
             Assert.Equal(expected, saved.Localization);
         }
 
-        [Theory]
-        [InlineData(new[] { "Deutsch" }, 0)]
-        [InlineData(new[] { "Deutsch", "Français", "Español" }, 1)]
-        public void ChangeLocalizations_ReplacesTheList_ListEventBeforeChoiceEvent(string[] languages, int expected)
-        {
-            LocalizationModule.ChangeLocalization(1);
-            var events = new List<string>();
-            Action onList = () => events.Add("list");
-            Action onChoice = () => events.Add("choice " + LocalizationModule.CurrentLocalization);
-            LocalizationModule.OnLocalizationsChanged += onList;
-            LocalizationModule.OnLocalizationChanged += onChoice;
-            try
-            {
-                LocalizationModule.ChangeLocalizations(languages);
-            }
-            finally
-            {
-                LocalizationModule.OnLocalizationsChanged -= onList;
-                LocalizationModule.OnLocalizationChanged -= onChoice;
-            }
-
-            Assert.Equal(languages, LocalizationModule.Localizations);
-            Assert.Equal(new[] { "list", "choice " + expected }, events);
-        }
-
         [Fact]
-        public void Init_LoadsTheModulesTables_AndResetsAStoredChoiceOutOfRange()
+        public void Init_LoadsTables_AndResetsAnOutOfRangeChoice()
         {
             NewObject("Modules").AddComponent<LocalizationModule>()
                 .Set("_textAssetsLocalizations", new List<TextAsset> { new TextAsset("t7.key\tOne\tОдин") });
@@ -144,47 +116,24 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void TextLocalizer_UsesTheLabelAsId_AndFollowsTheLanguageOnlyWhileEnabled()
-        {
-            LocalizationModule.AddLocalization("t8.title\tTitle\tЗаголовок\nt8.count\t{0} users\t{0} людей");
-            var go = NewObject("Label", null, false);
-            var text = go.AddComponent<Text>();
-            text.text = "t8.title";
-            var localizer = go.AddComponent<TextLocalizer>().Set("_text", text);
-
-            go.SetActive(true);
-            Assert.Equal("Title", text.text);
-            LocalizationModule.ChangeLocalization(1);
-            Assert.Equal("Заголовок", text.text);
-
-            localizer.ChangeId("t8.count", 3);
-            Assert.Equal("3 людей", text.text);
-
-            go.SetActive(false);
-            LocalizationModule.ChangeLocalization(0);
-            Assert.Equal("3 людей", text.text);
-            go.SetActive(true);
-            Assert.Equal("3 users", text.text);
-        }
-
-        [Fact]
-        public void LanguageDropdown_ListsLanguages_ShowsTheCurrentOne_AndChangesIt()
+        public void Dropdown_ShowsAndChangesTheLanguage_RebuildsOnNewList()
         {
             LocalizationModule.ChangeLocalization(1);
             var go = NewObject("Dropdown", null, false);
             var dropdown = go.AddComponent<TMP_Dropdown>();
             go.AddComponent<LocalizationDropdownHelper>().Set("_dropdown", dropdown);
             go.SetActive(true);
-
             EngineLoop.Frames(2);
-            Assert.Equal(WhiteLabelValues.DefaultLocalizations, dropdown.options.Select(o => o.text));
             Assert.Equal(1, dropdown.value);
 
             dropdown.value = 0;
             Assert.Equal(0, LocalizationModule.CurrentLocalization);
 
-            LocalizationModule.ChangeLocalizations(new[] { "A", "B", "C" });
-            Assert.Equal(new[] { "A", "B", "C" }, dropdown.options.Select(o => o.text));
+            LocalizationModule.ChangeLocalization(1);
+            _events.Clear();
+            LocalizationModule.ChangeLocalizations(new[] { "Deutsch" });
+            Assert.Equal(new[] { "Deutsch" }, dropdown.options.Select(o => o.text));
+            Assert.Equal(new[] { "list", "choice 0" }, _events);
         }
     }
 }

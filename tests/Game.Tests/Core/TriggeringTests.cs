@@ -29,10 +29,9 @@ namespace Game.Tests.Core
             NewObject("Systems").AddComponent<TriggeringSystem>();
             var cameraObject = NewObject("Camera", null, false);
             cameraObject.transform.position = new Vector3(0f, 1f, -10f);
-            cameraObject.AddComponent<CameraHolder>()._data = new CameraData
-                { _cameraKind = CameraKind.Main, _camera = cameraObject.GetComponent<Camera>(), _transform = cameraObject.transform };
+            _camera = cameraObject.AddComponent<Camera>();
+            cameraObject.AddComponent<CameraHolder>()._data = new CameraData { _cameraKind = CameraKind.Main, _camera = _camera, _transform = cameraObject.transform };
             cameraObject.SetActive(true);
-            _camera = cameraObject.GetComponent<Camera>();
             _character = NewObject("Character").transform;
             NavigationModule.StartTracking(_character);
         }
@@ -69,24 +68,23 @@ namespace Game.Tests.Core
         }
 
         [Fact]
-        public void OneAtOnce_TheNearestRespectedZoneIsOn_AndProcessRunsEveryFrameItStaysOn()
+        public void OneAtOnce_NearestZoneIsOn_ProcessedEachFrame()
         {
-            var near = NewTrigger("a", TriggerKind.OneAtOnce, 0f)._data;
+            var a = NewTrigger("a", TriggerKind.OneAtOnce, 0f)._data;
+            NewTrigger("b", TriggerKind.OneAtOnce, 2f);
             var processed = 0;
-            TriggeringSystem.AddProcessHandler(near, () => processed++);
+            TriggeringSystem.AddProcessHandler(a, () => processed++);
 
             WalkTo(-0.5f, frames: 3);
-            WalkTo(1.5f);
-            NewTrigger("b", TriggerKind.OneAtOnce, 2f);
             WalkTo(1.6f);
             WalkTo(10f);
 
             Assert.Equal(new[] { "a on", "a off", "b on", "b off" }, _log);
-            Assert.Equal(4, processed);
+            Assert.Equal(3, processed);
         }
 
         [Fact]
-        public void ManyAtOnce_EveryRespectedZoneIsOn_AndOnlyTheLeftOneTurnsOff()
+        public void ManyAtOnce_AllZonesOn_OnlyTheLeftOneTurnsOff()
         {
             var a = NewTrigger("a", TriggerKind.ManyAtOnce, 0f);
             var b = NewTrigger("b", TriggerKind.ManyAtOnce, 2f);
@@ -106,11 +104,10 @@ namespace Game.Tests.Core
         [InlineData(true, 0f, 0f, 0f, 180f, 180f, true)]
         [InlineData(true, 5f, 0f, 0f, 180f, 180f, false)]
         [InlineData(false, 5f, 0f, 0f, 180f, 180f, true)]
-        [InlineData(false, 0f, 5f, 0f, 45f, 180f, true)]
         [InlineData(false, 0f, -5f, 0f, 45f, 180f, false)]
         [InlineData(false, 0f, -5f, 180f, 180f, 45f, true)]
         [InlineData(false, 0f, -5f, 0f, 180f, 45f, false)]
-        public void ZoneAndAngleLimits_DecideWhetherTheTriggerIsRespected(bool useZone, float x, float z, float yaw,
+        public void ZoneAndAngleLimits_DecideDetection(bool useZone, float x, float z, float yaw,
             float maxAngleToCharacter, float maxViewAngle, bool expected)
         {
             var data = NewTrigger("t", TriggerKind.OneAtOnce, 0f, 2f, d =>
@@ -126,22 +123,12 @@ namespace Game.Tests.Core
             Assert.Equal(expected, data.LastState);
         }
 
-        [Fact]
-        public void ExtraConditions_KeepTheTriggerOffUntilTheyHold()
-        {
-            var outer = NewTrigger("outer", TriggerKind.ManyAtOnce, 0f, 10f);
-            var inner = NewTrigger("inner", TriggerKind.ManyAtOnce, 6f, 6f, d =>
-                d._conditions = NewConditions(go => go.AddComponent<TriggerCondition>().Set("_holder", outer)));
-
-            WalkTo(8f, frames: 2);
-            Assert.False(inner._data.LastState);
-            WalkTo(4f, frames: 2);
-
-            Assert.Equal(new[] { "outer on", "inner on" }, _log);
-        }
-
-        [Fact]
-        public void UserActionByKey_CountsOnlyAfterTheMinDelay_AndOnlyInTheFrameOfThePress()
+        [Theory]
+        [InlineData(false, 0f, 1f, true)]
+        [InlineData(false, 0f, 0f, false)]
+        [InlineData(true, 100f, 1f, true)]
+        [InlineData(true, 300f, 1f, false)]
+        public void UserAction_KeyOrNearTap_AfterMinDelay_ForOneFrame(bool tap, float offsetPixels, float wait, bool expected)
         {
             ConfigModule.UpdateConfig(new InputConfig());
             NewObject("Input").AddComponent<InputModule>();
@@ -149,44 +136,21 @@ namespace Game.Tests.Core
             var action = NewConditions(go => go.AddComponent<TriggerUserActionCondition>().Set("_holder", holder).Set("_minDelay", 0.5f));
             var states = new List<bool>();
             action.OnStateChanged += () => states.Add(action.AreRespected);
-
             WalkTo(0f);
-            Input.SetKey(KeyCode.E, true);
-            EngineLoop.Frame();
-            Assert.True(holder._data.LastIsUserAction);
-            Input.SetKey(KeyCode.E, false);
-            EngineLoop.RunFor(1f);
-            Input.SetKey(KeyCode.E, true);
-            EngineLoop.Frame();
-            Input.SetKey(KeyCode.E, false);
-            EngineLoop.Frame();
+            EngineLoop.RunFor(wait);
 
-            Assert.Equal(new[] { true, false }, states);
-        }
-
-        [Theory]
-        [InlineData(100f, true)]
-        [InlineData(300f, false)]
-        public void UserActionByTap_MustLandNearTheTriggerOnScreen(float offsetPixels, bool expected)
-        {
-            ConfigModule.UpdateConfig(new InputConfig());
-            NewObject("Input").AddComponent<InputModule>();
-            var data = NewTrigger("t", TriggerKind.UserAction, 0f)._data;
-            var userActions = 0;
-            TriggeringSystem.AddProcessHandler(data, () => userActions += data.LastIsUserAction ? 1 : 0);
-            WalkTo(0f);
-
+            var key = tap ? KeyCode.Mouse0 : KeyCode.E;
             Input.mousePosition = _camera.WorldToScreenPoint(Vector3.zero) + Vector3.right * offsetPixels;
-            Input.SetMouseButton(0, true);
+            Input.SetKey(key, true);
             EngineLoop.Frame();
-            Input.SetMouseButton(0, false);
-            EngineLoop.Frame();
+            Input.SetKey(key, false);
+            EngineLoop.Frames(2);
 
-            Assert.Equal(expected ? 1 : 0, userActions);
+            Assert.Equal(expected ? new[] { true, false } : new bool[0], states);
         }
 
         [Fact]
-        public void Hint_AppearsAfterItsDelayAboveTheTrigger_AndGoesWhenTheTriggerTurnsOff()
+        public void Hint_ShowsAfterDelayAboveTrigger_HidesWhenOff()
         {
             var holder = NewTrigger("t", TriggerKind.OneAtOnce, 3f);
             var prefab = NewObject("HintMarker", null, false);

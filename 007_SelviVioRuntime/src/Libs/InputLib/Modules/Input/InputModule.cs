@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SelviVio.Runtime.Libs.InputLib.Modules.Input.Model.Configs;
 using SelviVio.Runtime.Libs.InputLib.Modules.Input.Model.Enumerations;
-using SelviVio.Runtime.Libs.InputLib.Modules.Input.Model.Interfaces;
 using UnityEngine;
 using PrinoNo.AssFramework.Runtime.App.Modules.Config;
 using PrinoNo.AssFramework.Runtime.Core.Modules;
@@ -16,7 +15,7 @@ namespace SelviVio.Runtime.Libs.InputLib.Modules.Input
     /// A/D strafe, the left/right arrows turn, Shift boosts, Space jumps and E is the user action;
     /// dragging the pointer spins, and the wheel or a pinch zooms.
     /// </summary>
-    public class InputModule : BaseMonoModule<InputModule>, IJoystickHandler
+    public class InputModule : BaseMonoModule<InputModule>
     {
         /// <summary>
         /// Defaults match the launching data's, for input read before it arrives.
@@ -67,9 +66,6 @@ namespace SelviVio.Runtime.Libs.InputLib.Modules.Input
         private static int _lastTouchCount;
         private static float _lastPinchDistance;
 
-        private static Vector2 _joystickMoveFactors;
-        private static float _joystickTurnFactor;
-        private static bool _joystickSpeedBoost;
 
         public static event Action OnUIModeChanged = () => { };
         public static event Action OnUserActionChanged = () => { };
@@ -113,7 +109,7 @@ namespace SelviVio.Runtime.Libs.InputLib.Modules.Input
         /// Degrees per second; positive turns right.
         /// </summary>
         public static float AngleSpeed => _turnFactor * Config._angleSpeed * _platformValues.RotateFactor;
-        public static bool IsSpeedBoost => _joystickSpeedBoost || InputUtil.IsAnyKey(KeyCodesSpeedBoost);
+        public static bool IsSpeedBoost => InputUtil.IsAnyKey(KeyCodesSpeedBoost);
         public static float MoveSpeedForward => _moveFactors.y * MoveSpeed;
         public static float MoveSpeedRight => _moveFactors.x * MoveSpeed;
         public static bool IsRunningMoveSpeed => (_moveFactors * MoveSpeed).magnitude >= Config._minRunningSpeed;
@@ -164,16 +160,6 @@ namespace SelviVio.Runtime.Libs.InputLib.Modules.Input
         public static void ResetAngles() => SpinAngles = Vector2.zero;
         public static void ResetAngleY() => SpinAngles = new Vector2(SpinAngles.x, 0f);
         public static void ResetMoveSpeed() => _moveFactors = Vector2.zero;
-
-        void IJoystickHandler.HandleJumpPressed() => ActionsUtil.SafeInvoke(OnWantJump);
-
-        /// <summary>
-        /// Taken like the turn keys, from -1 to 1.
-        /// </summary>
-        void IJoystickHandler.SetAngleSpeedRaw(float moveAngleY) => _joystickTurnFactor = moveAngleY;
-        void IJoystickHandler.SetMovingForwardFactor(float value) => _joystickMoveFactors.y = value;
-        void IJoystickHandler.SetMovingRightFactor(float value) => _joystickMoveFactors.x = value;
-        void IJoystickHandler.SetSpeedBoost(bool value) => _joystickSpeedBoost = value;
 
         private void Update()
         {
@@ -288,12 +274,12 @@ namespace SelviVio.Runtime.Libs.InputLib.Modules.Input
 
         private static void UpdateMoving(float deltaTime)
         {
-            var target = new Vector2(GetKeysAxis(KeyCodesRight, KeyCodesLeft), GetKeysAxis(KeyCodesForward, KeyCodesBack)) + _joystickMoveFactors;
+            var target = new Vector2(GetKeysAxis(KeyCodesRight, KeyCodesLeft), GetKeysAxis(KeyCodesForward, KeyCodesBack));
             // Diagonal moves are no faster than straight ones.
             target = target.sqrMagnitude > 1f ? target.normalized : target;
 
             _moveFactors = new Vector2(Smooth(_moveFactors.x, target.x, deltaTime), Smooth(_moveFactors.y, target.y, deltaTime));
-            _turnFactor = Mathf.Clamp(GetKeysAxis(KeyCodesTurnRight, KeyCodesTurnLeft) + _joystickTurnFactor, -1f, 1f);
+            _turnFactor = Mathf.Clamp(GetKeysAxis(KeyCodesTurnRight, KeyCodesTurnLeft), -1f, 1f);
         }
 
         private static float GetKeysAxis(KeyCode[] positive, KeyCode[] negative)
