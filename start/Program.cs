@@ -1,0 +1,289 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using PrinoNo.AssFramework.Runtime.App.Screens;
+using SelviVio.Runtime.Core.Subviews;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Start
+{
+    /// <summary>
+    /// Runs the player loop until Application.Quit, reading commands from standard input in place of the screen,
+    /// the pointer and the keyboard.
+    /// </summary>
+    public static class Program
+    {
+        private const int FramesAfterCommand = 10;
+        private const int FramesAtStart = 30;
+        private const float QuitWaitSeconds = 35f;
+
+        private const string Help =
+            "show                  the active screens and popups: texts, input fields, buttons, toggles, dropdowns\n" +
+            "click <path>          click a button or toggle (a path as shown, or its end)\n" +
+            "type <path> <text>    type into an input field (select, set the text, leave it)\n" +
+            "submit <path>         press Enter in an input field\n" +
+            "select <path> <n>     pick option n of a dropdown\n" +
+            "key <KeyCode>         press and release a key (Escape, Return, Y, N, ...)\n" +
+            "frames <n>            let n frames pass\n" +
+            "wait <seconds>        let the time pass\n" +
+            "quit                  ask the program to quit\n" +
+            "help                  this list";
+
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = Encoding.UTF8;
+            Startup.Boot();
+            EngineLoop.Frames(FramesAtStart);
+            Console.WriteLine("Started. Type 'help' for the commands.");
+
+            while (!EngineLoop.QuitRequested)
+            {
+                Console.Write("> ");
+                string line = Console.ReadLine();
+                if (line == null) break;
+                line = line.Trim();
+                if (line.Length == 0) continue;
+                try
+                {
+                    if (!Run(line, Console.Out)) break;
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.Message);
+                }
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Runs one command and lets frames pass; false when the input asks to stop reading.
+        /// </summary>
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] parts = line.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string command = parts[0].ToLowerInvariant();
+            string rest = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+
+            switch (command)
+            {
+                case "show":
+                    output.Write(Show());
+                    return true;
+                case "help":
+                    output.WriteLine(Help);
+                    return true;
+                case "click":
+                    Click(Find(rest));
+                    break;
+                case "type":
+                {
+                    string[] pathText = rest.Split(new[] { ' ' }, 2);
+                    Type(Find(pathText[0]), pathText.Length > 1 ? pathText[1] : string.Empty);
+                    break;
+                }
+                case "submit":
+                    Submit(Find(rest));
+                    break;
+                case "select":
+                {
+                    string[] pathIndex = rest.Split(new[] { ' ' }, 2);
+                    Select(Find(pathIndex[0]), int.Parse(pathIndex[1], CultureInfo.InvariantCulture));
+                    break;
+                }
+                case "key":
+                    PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                    break;
+                case "frames":
+                    EngineLoop.Frames(int.Parse(rest, CultureInfo.InvariantCulture));
+                    return true;
+                case "wait":
+                    EngineLoop.RunFor(float.Parse(rest, CultureInfo.InvariantCulture));
+                    return true;
+                case "quit":
+                    // The program may hold the quit back while it says goodbye.
+                    Application.Quit();
+                    EngineLoop.RunFor(QuitWaitSeconds);
+                    return true;
+                default:
+                    output.WriteLine("unknown command; type 'help'");
+                    return true;
+            }
+
+            EngineLoop.Frames(FramesAfterCommand);
+            return true;
+        }
+
+        #region Showing
+
+        /// <summary>
+        /// Each active screen and subview (popups among them) with its active texts and controls, by hierarchy path.
+        /// </summary>
+        public static string Show()
+        {
+            var text = new StringBuilder();
+            foreach (Component view in ActiveViews())
+            {
+                string kind = view is BaseScreen ? "screen" : view is BasePopupSubview ? "popup" : "subview";
+                text.AppendLine($"[{kind}] {view.GetType().Name}  ({PathOf(view.transform)})");
+                AppendElements(text, view.transform, view.transform);
+            }
+            return text.ToString();
+        }
+
+        private static IEnumerable<Component> ActiveViews()
+        {
+            return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+                .Where(IsView)
+                .OrderBy(v => v is BaseScreen ? 0 : 1);
+        }
+
+        private static bool IsView(Component component)
+        {
+            return component is BaseScreen || component is BaseSubview;
+        }
+
+        private static void AppendElements(StringBuilder text, Transform view, Transform node)
+        {
+            foreach (Component component in node.GetComponents<Component>())
+            {
+                string element = Describe(component);
+                if (element != null) text.AppendLine("  " + element.Replace("{path}", RelativePath(view, node)));
+            }
+            foreach (Transform child in node)
+            {
+                // A nested view is shown on its own.
+                if (!child.gameObject.activeInHierarchy || child.GetComponents<Component>().Any(IsView)) continue;
+                AppendElements(text, view, child);
+            }
+        }
+
+        private static string Describe(Component component)
+        {
+            switch (component)
+            {
+                case TMP_InputField input:
+                    return $"input    {{path}}: \"{Masked(input.text, input.contentType == TMP_InputField.ContentType.Password)}\"{Disabled(input)}";
+                case TMP_Dropdown dropdown:
+                    return $"dropdown {{path}}: {dropdown.value} of [{string.Join(", ", dropdown.options.Select((o, i) => i + " " + o.text))}]{Disabled(dropdown)}";
+                case Toggle toggle:
+                    return $"toggle   {{path}}: {(toggle.isOn ? "[x]" : "[ ]")}{Disabled(toggle)}";
+                case Button button:
+                    return $"button   {{path}}{Disabled(button)}";
+                case Slider slider:
+                    return $"slider   {{path}}: {slider.value.ToString(CultureInfo.InvariantCulture)}{Disabled(slider)}";
+                case TMP_Text label:
+                    return $"text     {{path}}: \"{label.text}\"";
+                case Text label:
+                    return $"text     {{path}}: \"{label.text}\"";
+                default:
+                    return null;
+            }
+        }
+
+        private static string Masked(string value, bool password)
+        {
+            return password ? new string('*', value.Length) : value;
+        }
+
+        private static string Disabled(Selectable selectable)
+        {
+            return selectable.IsInteractable() ? string.Empty : " (disabled)";
+        }
+
+        private static string PathOf(Transform node)
+        {
+            var names = new List<string>();
+            for (Transform t = node; t != null; t = t.parent) names.Insert(0, NameOf(t));
+            return string.Join("/", names);
+        }
+
+        private static string RelativePath(Transform view, Transform node)
+        {
+            var names = new List<string>();
+            for (Transform t = node; t != null && t != view; t = t.parent) names.Insert(0, NameOf(t));
+            names.Insert(0, NameOf(view));
+            return string.Join("/", names);
+        }
+
+        /// <summary>
+        /// The object's name, with #n (from 1) among the siblings of the same name when there are several.
+        /// </summary>
+        private static string NameOf(Transform node)
+        {
+            if (node.parent == null) return node.name;
+            List<Transform> same = node.parent.Cast<Transform>().Where(t => t.name == node.name).ToList();
+            return same.Count > 1 ? node.name + "#" + (same.IndexOf(node) + 1) : node.name;
+        }
+
+        #endregion
+
+        #region Acting
+
+        /// <summary>
+        /// The active object whose hierarchy path is the given path or ends with it; a control is preferred.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            string[] wanted = path.Trim('/').Split('/');
+            List<GameObject> found = UnityEngine.Object.FindObjectsOfType<Transform>()
+                .Where(t => EndsWith(t, wanted))
+                .Select(t => t.gameObject)
+                .ToList();
+            if (found.Count == 0) throw new ArgumentException("no active object at '" + path + "'");
+            return found.FirstOrDefault(g => g.GetComponent<Selectable>() != null || g.GetComponent<IPointerClickHandler>() != null) ?? found[0];
+        }
+
+        private static bool EndsWith(Transform node, string[] names)
+        {
+            Transform t = node;
+            for (int i = names.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || (NameOf(t) != names[i] && t.name != names[i])) return false;
+            return true;
+        }
+
+        public static void Click(GameObject target)
+        {
+            var handler = target.GetComponent<IPointerClickHandler>();
+            if (handler == null) throw new ArgumentException(target.name + " can't be clicked");
+            handler.OnPointerClick(new PointerEventData(EventSystem.current));
+        }
+
+        public static void Type(GameObject target, string value)
+        {
+            var input = target.GetComponent<TMP_InputField>();
+            if (input == null) throw new ArgumentException(target.name + " is not an input field");
+            input.OnSelect(new BaseEventData(EventSystem.current));
+            input.text = value;
+            input.OnDeselect(new BaseEventData(EventSystem.current));
+        }
+
+        public static void Submit(GameObject target)
+        {
+            var handler = target.GetComponent<ISubmitHandler>();
+            if (handler == null) throw new ArgumentException(target.name + " can't be submitted");
+            handler.OnSubmit(new BaseEventData(EventSystem.current));
+        }
+
+        public static void Select(GameObject target, int index)
+        {
+            var dropdown = target.GetComponent<TMP_Dropdown>();
+            if (dropdown == null) throw new ArgumentException(target.name + " is not a dropdown");
+            dropdown.value = index;
+        }
+
+        public static void PressKey(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            EngineLoop.Frame();
+            Input.SetKey(key, false);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data;
+using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.DataHolders;
+using UnityEngine;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The avatar catalogue that the content steps load: 007_SelviVioRuntime/data/avatars.json holds the items
+    /// (ids, roles, which materials and meshes each uses, by index); the art behind the material and mesh keys and
+    /// the avatar body prefab that every item fits are blank objects.
+    /// </summary>
+    internal static class AvatarsCatalogue
+    {
+        const int NumLods = 3;
+
+        public static AvatarsAssetsObject Load()
+        {
+            var data = JsonUtility.FromJson<AvatarsAssetsData>(ShippedData.ReadText("avatars.json"));
+            var body = (AvatarHolder)Placing.Prefab(typeof(AvatarHolder), "Avatar", holder =>
+            {
+                var avatar = ((AvatarHolder)holder)._data;
+                avatar._transformHead = Placing.Node("Head", holder.transform);
+                avatar._transformHand = Placing.Node("Hand", holder.transform);
+            });
+            data._avatarPrefabs = new[] { body };
+            foreach (var item in Items(data)) item._avatarPrefab = body;
+
+            data._materialObjects = data._materialObjectsKeys.Select(key =>
+            {
+                var material = ScriptableObject.CreateInstance<MaterialObject>();
+                material.name = key;
+                material._data._material = new Material(Shader.Find("Standard")) { name = key };
+                return material;
+            }).ToArray();
+            data._meshesObjects = data._meshesObjectsKeys.Select(key =>
+            {
+                var meshes = ScriptableObject.CreateInstance<MeshesObject>();
+                meshes.name = key;
+                meshes._data._numMaterials = 1;
+                meshes._data._lodes = Enumerable.Range(0, NumLods)
+                    .Select(lod => new MeshesData.LodData { _mesh = new Mesh { name = key + "-lod" + lod } }).ToArray();
+                return meshes;
+            }).ToArray();
+
+            var asset = ScriptableObject.CreateInstance<AvatarsAssetsObject>();
+            asset.name = LaterScenes.AvatarsAssetsAddress;
+            asset._data = data;
+            return asset;
+        }
+
+        static IEnumerable<AvatarsAssetsData.BaseItemData> Items(AvatarsAssetsData data)
+        {
+            return data._bodyGroups.Cast<AvatarsAssetsData.BaseItemData>()
+                .Concat(data._bodyGroups.SelectMany(g => g._bodyPieces)).Concat(data._bodyGroups.SelectMany(g => g._heads))
+                .Concat(data._clothes).Concat(data._draftAvatars).Concat(data._eyes).Concat(data._haircuts)
+                .Concat(data._nails).Concat(data._predefinedAvatars);
+        }
+    }
+}
