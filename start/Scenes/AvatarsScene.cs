@@ -25,12 +25,7 @@ namespace Start.Scenes
         {
             var placing = new Placing();
             placing.Place<AvatarsModule>(placing.Root("Modules"));
-            placing.Place<CameraHolder>(placing.Root("Cameras"), true, "MainCamera", holder =>
-            {
-                holder._data._cameraKind = CameraKind.Main;
-                holder._data._camera = holder.GetComponent<Camera>();
-                holder._data._transform = holder.transform;
-            });
+            Camera(placing, placing.Root("Cameras"), CameraKind.Main);
 
             var stageRoot = placing.Root("Customizer");
             var stage = Placing.Node("Stage", stageRoot);
@@ -55,6 +50,11 @@ namespace Start.Scenes
                 Placing.Get<Toggle>(preview, "_toggle").group = preview.gameObject.AddComponent<ToggleGroup>();
             }
             placing.Activate();
+        }
+
+        public static void Camera(Placing placing, Transform parent, CameraKind kind)
+        {
+            placing.Place<CameraHolder>(parent, true, kind + "Camera", holder => holder._data._cameraKind = kind);
         }
     }
 }

@@ -26,8 +26,8 @@ namespace Start.Scenes
         [Serializable]
         public class Entry
         {
-            public string name;
-            public string type;
+            public string name = string.Empty;
+            public string type = string.Empty;
         }
 
         public static void Build(Placing placing, Transform root, List<Entry> entries)

@@ -22,13 +22,14 @@ using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
 using SelviVio.Runtime.Core.Services.PhotonChat.Model.Configs;
 using SelviVio.Runtime.Core.Systems.Triggering;
 using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
+using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
 using UnityEngine;
 
 namespace Start.Scenes
 {
     /// <summary>
     /// The event's world: the game app with its screens (connecting, gameplay with its HUD, chat, admin with its
-    /// tools) and popups, the modules and systems of the game, the enum names, the rooms and locations
+    /// tools) and popups, the modules and systems of the game, the enum names, the map camera, the rooms and locations
     /// (007_SelviVioRuntime/data/event-world.json) and the activities with their modules.
     /// </summary>
     internal static class GameScene
@@ -46,21 +47,21 @@ namespace Start.Scenes
         [Serializable]
         public class RoomBlock
         {
-            public string startRoom;
+            public string startRoom = string.Empty;
             public int[] rooms = { 1, 1, 1 };
             public int[] areas = { 10, 1, 4 };
-            public Vector3 center;
+            public Vector3 center = Vector3.zero;
             public Vector3 size = new Vector3(150f, 5f, 60f);
         }
 
         [Serializable]
         public class LocationZone
         {
-            public string location;
-            public Vector3 center;
+            public string location = string.Empty;
+            public Vector3 center = Vector3.zero;
             public Vector3 size = Vector3.one;
-            public bool tracked;
-            public string mapName;
+            public bool tracked = false;
+            public string mapName = string.Empty;
         }
 
         public static WorldFile World => _world ??= JsonUtility.FromJson<WorldFile>(ShippedData.ReadText("event-world.json"));
@@ -87,6 +88,8 @@ namespace Start.Scenes
                 placing.Place(type, modules);
 
             var places = placing.Root("World");
+            // The camera that bakes the map.
+            AvatarsScene.Camera(placing, places, CameraKind.Second);
             foreach (var block in world.roomBlocks)
                 placing.Place<RoomsHolder>(places, true, block.startRoom, holder =>
                 {
@@ -104,7 +107,7 @@ namespace Start.Scenes
                     holder._data._locationId = new LocationEnumAttribute().Persistent.Concat(world.locations).ToList().IndexOf(zone.location);
                     holder._data._isTracked = zone.tracked;
                     holder._data._isVisibleOnMap = !string.IsNullOrEmpty(zone.mapName);
-                    holder._data._nameOnMapLocalizationId = zone.mapName ?? string.Empty;
+                    holder._data._nameOnMapLocalizationId = zone.mapName;
                     holder._data._zone = new ZoneData { _transform = holder.transform, _parts = new List<PartData> { new PartData { _size = zone.size } } };
                 });
 
@@ -123,7 +126,7 @@ namespace Start.Scenes
         public static GameObject CharacterPrefab(string kind)
         {
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
-            return SceneBuilder.AddAsset(type, kind).gameObject;
+            return Placing.Prefab(type, kind).gameObject;
         }
 
         // The admin tools sit in the admin panel; the parts of a tool sit in the tool of their namespace.

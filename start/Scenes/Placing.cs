@@ -10,6 +10,7 @@ using PrinoNo.UILib.Runtime.Components.Graphics;
 using SelviVio.Runtime.Activities.Modules.Communication.Components.Visualizers;
 using SelviVio.Runtime.Activities.Modules.Contacts.Components.Items;
 using SelviVio.Runtime.App.Components;
+using SelviVio.Runtime.App.Screens.Game.Admin.Subviews;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Runtime.Core.Services.Loading.Components;
 using SelviVio.Runtime.Core.Subviews;
@@ -21,9 +22,10 @@ namespace Start.Scenes
     /// <summary>
     /// Places the parts of a later scene (apps, screens, subviews, modules, holders) as the scene file holds them.
     /// The [AutoSet] fields, those of the data that a component holds among them, hold the object's own components,
-    /// as the editor sets them. A field that points at a part placed by the scene's table points at that one object; a field that points at
-    /// a subview of its own gets one as a child, hidden unless it is a HUD subview. SceneBuilder fills the rest.
-    /// Roots stay inactive until Activate, so every object wakes with the whole scene in place, as on a load.
+    /// as the editor sets them. A field that points at a part placed by the scene's table points at that one object;
+    /// a field that points at a subview of its own gets one as a child, hidden unless it is a HUD subview.
+    /// SceneBuilder fills the rest. Roots stay inactive until Activate, so every object wakes with the whole scene in
+    /// place, as on a load.
     /// </summary>
     internal sealed class Placing
     {
@@ -179,9 +181,11 @@ namespace Start.Scenes
         }
 
         // What the scene sets on the engine's own components: a scroll view scrolls a content of its own. A card
-        // container waits inactive until a card is put in it.
+        // container waits inactive until a card is put in it. An admin tool's button is named after the tool.
         static void Complete(GameObject root)
         {
+            foreach (var tool in root.GetComponentsInChildren<BaseAdminSubview>(true))
+                Get<Button>(tool, "_buttonActivate").name = "button" + tool.name;
             foreach (var container in root.GetComponentsInChildren<CardsContainerItem>(true))
                 container.gameObject.SetActive(false);
             foreach (var scroll in root.GetComponentsInChildren<ScrollRect>(true))

@@ -127,7 +127,8 @@ namespace UnityEngine
         }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+        // As in the engine, the object's own component is found even when the object is inactive.
+        public T GetComponentInChildren<T>(bool includeInactive) { return LiveComponents(typeof(T)).Cast<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
