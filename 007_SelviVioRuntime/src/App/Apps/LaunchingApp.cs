@@ -198,13 +198,13 @@ namespace SelviVio.Runtime.App.Apps
 		{
 			string headerId = LocalizationModule.GetLocalizationId(fail);
 
-			Action<bool> verificationCloseActionIfNeed = null;
+			Action verificationCloseActionIfNeed = null;
 
 			if (fail == FirebaseFail.UserEmailNotVerified)
 			{
 				// After the unverified email message closes, the account is set and the user is
 				// signed out either way, so a retry starts from log-in.
-				verificationCloseActionIfNeed = _ =>
+				verificationCloseActionIfNeed = () =>
 				{
 					Loading.ShowMinimal(3);
 					FirebaseService.SetAccount(SignOutAndGoLogIn, SetAccountFailHandler);
