@@ -1,5 +1,8 @@
 using System;
 using Firebase;
+using SelviVio.Runtime.Activities.Modules;
+using SelviVio.Runtime.Core.Models.Activities;
+using SelviVio.Runtime.Core.Models.Activities.Data;
 using UnityEngine;
 using Xunit;
 
@@ -19,7 +22,15 @@ namespace Game.Tests
             FirebaseApp.Reset();
         }
 
-        public void Dispose() => EngineLoop.Reset();
+        /// <summary>
+        /// The activities' states outlive the scene in the program's static models: every activity is put to
+        /// sleep, as an empty list from the server does, while the scene is still there to finish its run.
+        /// </summary>
+        public void Dispose()
+        {
+            if (UnityEngine.Object.FindObjectOfType<CoreActivitiesModule>() != null) ActivitiesModel.HandleActivitiesStates(new ActivitiesData());
+            EngineLoop.Reset();
+        }
 
         protected static GameObject NewObject(string name, Transform parent = null, bool active = true)
         {

@@ -161,7 +161,7 @@ namespace Game.Tests.Core
         [InlineData(VolatileLevel.NearbyRooms, 4, false)]
         [InlineData(VolatileLevel.Shared, 4, true)]
         [InlineData(VolatileLevel.Activity, 4, true)]
-        [InlineData(VolatileLevel.Activity, 5, false)]
+        [InlineData(VolatileLevel.Activity, 99, false)]
         [InlineData(VolatileLevel.NoVolatileDistribution, 4, false)]
         public void SessionUser_GoesToTheChannelOfItsLevel_SignedAsTheCurrentUser(VolatileLevel level, int activityId, bool expected)
         {
