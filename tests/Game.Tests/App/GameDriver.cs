@@ -68,7 +68,7 @@ namespace Game.Tests.App
         }
 
         /// <summary>
-        /// Goes as far as the badge screen of the event.
+        /// Goes as far as the badge screen of the event, as a guest or as the user that SeedUser made.
         /// </summary>
         public static void EnterBadge(bool signedIn = false, Action server = null)
         {
