@@ -93,12 +93,31 @@ namespace Start
             var go = NewObject(name, parent);
             AddRequired(go, type);
             var component = go.AddComponent(type);
+            if (component is UnityEngine.UI.Toggle) Label(go.transform, chain);
             set?.Invoke(component);
             chain.Add(type);
             FillObject(component, go.transform, chain);
             chain.RemoveAt(chain.Count - 1);
             go.SetActive(active);
             return component;
+        }
+
+        // A toggle made as a new object carries its label, as the engine's UI menu makes it: a text named "Label", with
+        // the parts that the scene puts on its texts (a substitute component that requires a text: its localizer).
+        static void Label(Transform toggle, List<Type> chain)
+        {
+            var label = Add(typeof(TextMeshProUGUI), toggle, "Label", true, chain);
+            foreach (var part in Substitutes.Values.Distinct().Where(t => t != null && RequiresText(t)))
+                FillObject(label.gameObject.AddComponent(part), label.transform, chain);
+        }
+
+        static bool RequiresText(Type type)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+                foreach (var data in t.GetCustomAttributesData())
+                    if (data.AttributeType == typeof(RequireComponent) && data.ConstructorArguments.Any(a => a.Value as Type == typeof(TMP_Text)))
+                        return true;
+            return false;
         }
 
         static GameObject NewObject(string name, Transform parent)

@@ -45,9 +45,9 @@ namespace Start.Scenes
             foreach (var subview in placing.All<BaseCustomizationSubview>())
             {
                 SceneBuilder.Set(subview, "_transformAvatarVisualizer", avatar.transform);
-                // A preview's toggle belongs to the toggle group of its item.
+                // The previews of a list share the toggle group of the list: one preview is selected at a time.
                 var preview = Placing.Get<PreviewItem>(subview, "_previewItemPrefab");
-                Placing.Get<Toggle>(preview, "_toggle").group = preview.gameObject.AddComponent<ToggleGroup>();
+                Placing.Get<Toggle>(preview, "_toggle").group = Placing.Get<ScrollRect>(subview, "_scrollRect").gameObject.AddComponent<ToggleGroup>();
             }
             placing.Activate();
         }

@@ -7,9 +7,13 @@ using SelviVio.Runtime.Activities.Modules.Communication.Model.Configs;
 using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.World;
+using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
 using SelviVio.Runtime.App.Modules.World.Model.EnumAttributes;
 using SelviVio.Runtime.App.Screens.Game;
 using SelviVio.Runtime.App.Screens.Game.Admin.Subviews;
+using SelviVio.Runtime.App.Screens.Game.Admin.Subviews.PlayerRoles;
+using SelviVio.Runtime.App.Screens.Game.Chat.Components;
+using SelviVio.Runtime.App.Screens.Game.Chat.Subviews;
 using SelviVio.Runtime.App.Screens.Game.Gameplay;
 using SelviVio.Runtime.App.Screens.Game.Popups;
 using SelviVio.Runtime.App.Services.DuplicateUsers;
@@ -24,13 +28,14 @@ using SelviVio.Runtime.Core.Systems.Triggering;
 using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start.Scenes
 {
     /// <summary>
     /// The event's world: the game app with its screens (connecting, gameplay with its HUD, chat, admin with its
     /// tools) and popups, the modules and systems of the game, the enum names, the map camera, the rooms and locations
-    /// (007_SelviVioRuntime/data/event-world.json) and the activities with their modules.
+    /// and the special objects (007_SelviVioRuntime/data/event-world.json) and the activities with their modules.
     /// </summary>
     internal static class GameScene
     {
@@ -41,6 +46,8 @@ namespace Start.Scenes
             public List<RoomBlock> roomBlocks = new List<RoomBlock>();
             public List<string> locations = new List<string>();
             public List<LocationZone> locationZones = new List<LocationZone>();
+            public List<string> specialObjects = new List<string>();
+            public List<SpecialObject> specialObjectPlaces = new List<SpecialObject>();
             public List<GameActivities.Entry> activities = new List<GameActivities.Entry>();
         }
 
@@ -64,6 +71,20 @@ namespace Start.Scenes
             public string mapName = string.Empty;
         }
 
+        /// <summary>
+        /// A special object of the world, shown as its mode (SpecialObjectData.ActivationMode) combines its server id
+        /// (one of specialObjects, turned on by the admins) and its local id (a vegetation level of the player's settings).
+        /// </summary>
+        [Serializable]
+        public class SpecialObject
+        {
+            public string name = string.Empty;
+            public string server = string.Empty;
+            public string local = string.Empty;
+            public string mode = nameof(SpecialObjectData.ActivationMode.Server);
+            public Vector3 center = Vector3.zero;
+        }
+
         public static WorldFile World => _world ??= JsonUtility.FromJson<WorldFile>(ShippedData.ReadText("event-world.json"));
         static WorldFile _world;
 
@@ -78,7 +99,8 @@ namespace Start.Scenes
             Names<LocationEnumContainer>(placing, enums, world.locations);
             Names<ActivitiesSlotsEnumContainer>(placing, enums, new string[0]);
             Names<WorldPartEnumContainer>(placing, enums, new string[0]);
-            Names<SpecialObjectServerEnumContainer>(placing, enums, new string[0]);
+            Names<SpecialObjectServerEnumContainer>(placing, enums, world.specialObjects);
+            // The local ids are the program's own (its vegetation levels).
             Names<SpecialObjectLocalEnumContainer>(placing, enums, new string[0]);
 
             var modules = placing.Root("Modules");
@@ -111,8 +133,20 @@ namespace Start.Scenes
                     holder._data._zone = new ZoneData { _transform = holder.transform, _parts = new List<PartData> { new PartData { _size = zone.size } } };
                 });
 
+            foreach (var special in world.specialObjectPlaces)
+                placing.Place<SpecialObjectHolder>(places, true, special.name, holder =>
+                {
+                    holder.transform.position = special.center;
+                    holder._data._specialObjectServerId = Math.Max(0, world.specialObjects.IndexOf(special.server));
+                    holder._data._specialObjectLocalId = Math.Max(0, new SpecialObjectLocalEnumAttribute().Persistent.IndexOf(special.local));
+                    holder._data._activationMode = (SpecialObjectData.ActivationMode)Enum.Parse(typeof(SpecialObjectData.ActivationMode), special.mode);
+                });
+
             var canvas = placing.App<GameApp>(Placing.Concrete(typeof(BaseGameScreen)), AdminPart(placing));
             placing.Place<GamePopups>(canvas, true, "Popups");
+            RoleToggles(placing.Find<PlayerRolesSubview>());
+            // A found player's row starts a private chat with them.
+            SceneBuilder.Set(Placing.Get<UserItem>(placing.Find<FindPlayerSubview>(), "_itemPrefab"), "_toStartPrivateOnClick", true);
             Slots(placing, placing.Find<GameplayScreen>().transform, "GameScreenSubviews");
             Slots(placing, placing.Find<AdminParentSubview>().transform, "AdminSubviews");
 
@@ -140,6 +174,14 @@ namespace Start.Scenes
                 var tool = Placing.Concrete(typeof(BaseAdminSubview)).FirstOrDefault(t => t.Namespace == type.Namespace);
                 return tool == null ? null : placing.PlaceOnce(tool, panel, false).transform;
             };
+        }
+
+        // The role toggles' template sits in the selected player's panel, where the subview puts its copies.
+        static void RoleToggles(PlayerRolesSubview subview)
+        {
+            var selected = Placing.Get<object>(subview, "_selectedPlayerUI");
+            var toggles = Placing.Node("toggles", Placing.Get<GameObject>(selected, "_container").transform);
+            SceneBuilder.Set(selected, "_togglePrefab", SceneBuilder.Add<Toggle>(toggles, "togglePrefab"));
         }
 
         static void Names<T>(Placing placing, Transform parent, IEnumerable<string> names) where T : Component

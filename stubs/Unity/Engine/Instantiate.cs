@@ -187,8 +187,8 @@ namespace UnityEngine
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsValueType || typeof(Object).IsAssignableFrom(type)) return true;
             if (type.IsArray) return IsSerializable(type.GetElementType(), standIn);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializable(type.GetGenericArguments()[0], standIn);
-            if (type.IsGenericType || typeof(IEnumerable).IsAssignableFrom(type)) return false;
-            return type.IsSerializable || standIn && type.Assembly == StandIns;
+            if (typeof(IEnumerable).IsAssignableFrom(type) || type.IsGenericType && type.Assembly == typeof(object).Assembly) return false;
+            return type.IsSerializable || standIn && !type.IsGenericType && type.Assembly == StandIns;
         }
 
         sealed class ReferenceComparer : IEqualityComparer<object>

@@ -4,18 +4,24 @@ using System.Linq;
 using SelviVio.Runtime.Activities.Model.Utils;
 using SelviVio.Runtime.Activities.Models.Scoreboard.Data;
 using SelviVio.Runtime.Activities.Modules.Polls;
+using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Settings;
 using SelviVio.Runtime.Activities.Modules.Questions.Model;
 using SelviVio.Runtime.Activities.Modules.Snowballs;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Timer.Model.Data;
+using SelviVio.Runtime.Activities.Subviews.Admin;
 using SelviVio.Runtime.Activities.Subviews.Settings;
+using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Subviews.Popups.NativeBrowsing;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Users;
+using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.App.AppDriver;
@@ -25,22 +31,25 @@ using Object = UnityEngine.Object;
 namespace Game.Tests.Activities
 {
     /// <summary>
-    /// The activities of the polls, questions, lottery, timer and snowballs modules as an admin runs them from the
-    /// admin panel's list of activities (ids as in event-world.json), and the rules of that list and its settings.
+    /// The activities of the polls, questions, lottery, timer, snowballs and marketing modules as an admin runs them
+    /// from the admin panel's list of activities (ids as in event-world.json) and a player answers them, and the rules
+    /// of that list and its settings. The questions, groups and trigger zone are those of activity-parts.json.
     /// </summary>
     public class ActivitiesTestsA : EngineTest
     {
         private const int Diagram = 0, Table = 1, FigureColour = 2, Pictures = 3, Matrix = 4, Final = 5, Theme = 6,
             Contest = 7, Lottery = 8, Timer = 9, Snowballs = 10;
 
+        private const int Expo = 3, Business = 14, Vip = 15;
+
         private const string Message = "messagePopup/textContent";
 
         // The list shows the activities of the default kind by id; ids 0..12 are the first rows.
         private static string Row(int id) => "itemPrefab#" + (id + 1) + "/";
 
-        private static void Admin(Action server = null)
+        private static void Admin(int group = 0)
         {
-            EnterGame(Roles(PlayerRoleIds.ActivitiesAdmin), server);
+            EnterGame(group == 0 ? Roles(PlayerRoleIds.ActivitiesAdmin) : Roles(PlayerRoleIds.ActivitiesAdmin, group));
             Press(KeyCode.O);
             Click("buttonActivitiesDefault");
         }
@@ -91,6 +100,18 @@ namespace Game.Tests.Activities
                 Rows = rows.Select(r => new ScoreboardRowData { OwnerId = r.owner, OwnerName = "P" + r.owner, Scores = new[] { r.score } }).ToList()
             });
 
+        private static UniversalSerializedData Session => UsersModel.CurrentUniversalSession.Data;
+
+        // The shown answer with the text in the questions popup.
+        private static Transform Answer(string popup, string text) => Object.FindObjectsOfType<AnswerItem>()
+            .Single(i => i.transform.parent.parent.name == popup && i.transform.Find("text").GetComponent<TMP_Text>().text == text).transform;
+
+        private static void Choose(string popup, string text, string control = "toggleOne")
+        {
+            Start.Program.Click(Answer(popup, text).Find(control).gameObject);
+            EngineLoop.Frames(FramesPerAction);
+        }
+
         private static void ServerRuns(int id) =>
             Store("shared/5", new ActivitiesData { Version = 1, NonSleepingActivities = { new ActivityData { ActivityId = id } } });
 
@@ -126,6 +147,43 @@ namespace Game.Tests.Activities
             Assert.Equal(20, settings.QuestionTimeLimit);
         }
 
+        [Theory]
+        [InlineData(false, new[] { "Blue" }, 2)]
+        [InlineData(true, new[] { "Red", "Blue" }, 3)]
+        public void DiagramPoll_TheAnswersChosen_AreSentWithTheRun_OnceOneIsChosen(bool many, string[] answers, int mask)
+        {
+            Admin();
+            var fields = new List<(string, string)> { ("inputFieldQuestion", "Best colour?"), ("inputFieldAnswers", "Red\nBlue") };
+            if (many) fields.Add(("toggleCanSelectMany", null));
+            Configure(Diagram, fields.ToArray());
+            WakeUp(Diagram);
+            Assert.False(IsShown("diagramSubview/buttonNext"));
+
+            foreach (string answer in answers) Choose("diagramSubview", answer, many ? "toggleMany" : "toggleOne");
+            Click("diagramSubview/buttonNext");
+
+            Assert.Equal(ActivityTimeUtil.GetActivityStartId(Diagram), Session.Long);
+            Assert.Equal(new[] { mask }, Session.IntArray);
+            Assert.True(IsShown("diagramSubview/buttonFinish"));
+        }
+
+        [Fact]
+        public void TablePoll_AQuestionLeftUnansweredPastItsTimeLimit_IsSkipped()
+        {
+            Admin();
+            Configure(Table, ("inputFieldQuestionTimeLimit", "2"));
+            WakeUp(Table);
+            Assert.Equal("1 / 2", Text("tableSubview/textStep"));
+            Wait(3f);
+            Assert.Equal("2 / 2", Text("tableSubview/textStep"));
+
+            Choose("tableSubview", "Business", "toggleMany");
+            Wait(3f);
+
+            Assert.Equal(new[] { 0, 4 }, Session.IntArray);
+            Assert.True(IsShown("tableSubview/buttonFinish"));
+        }
+
         [Fact]
         public void FigureColourPoll_Woken_OpensOnlyWhenTheTeamStartsIt()
         {
@@ -158,47 +216,95 @@ namespace Game.Tests.Activities
         }
 
         [Fact]
-        public void FinalPoll_Woken_RunsAfterItsDelay_AndStoresTheRunInTheUsersRecord()
+        public void PicturesPoll_APickedPicture_ShowsItsResult_AndTheOthersStopReacting()
         {
             Admin();
-            WakeUp(Final);
-            string record = "users/" + UsersModel.CurrentUserId + "/data/0";
+            WakeUp(Pictures);
+            Assert.Equal("Pick the view you like best.", Text("picturesSubview/textQuestion"));
+            Assert.False(IsShown("picturesSubview/buttonOk"));
 
-            Wait(7f);
-            Assert.Null(Stored<UniversalServerUserData>(record));
-            Wait(3f);
+            foreach (int index in new[] { 1, 0 })
+            {
+                Start.Program.Click(Object.FindObjectsOfType<PictureAnswerItem>().Single(p => p.Index == index).transform.Find("button").gameObject);
+                EngineLoop.Frames(FramesPerAction);
+            }
 
-            Assert.Equal(ActivityTimeUtil.GetActivityStartId(Final), Stored<UniversalServerUserData>(record).Data.Long);
+            Assert.Equal("You are looking for heights.", Text("picturesSubview/textResult"));
+            Click("picturesSubview/buttonOk");
+            Assert.False(IsShown("picturesSubview"));
         }
 
         [Fact]
-        public void Theme_SentAndWoken_RunsButGivesNoThemeToAPlayerOutsideTheGroups()
+        public void FinalPoll_Woken_OpensAfterItsDelay_AndStoresTheAnswersAndScoreInTheUsersRecord()
         {
             Admin();
+            WakeUp(Final);
+            Wait(7f);
+            Assert.False(IsShown("finalSubview"));
+            Wait(3f);
+
+            Choose("finalSubview", "Great");
+            Click("finalSubview/buttonNext");
+            Start.Program.Type(Answer("finalSubview", "Your comment").Find("input").gameObject, "More coffee");
+            Click("finalSubview/buttonNext");
+
+            var record = Stored<UniversalServerUserData>("users/" + UsersModel.CurrentUserId + "/data/0").Data;
+            Assert.Equal(ActivityTimeUtil.GetActivityStartId(Final), record.Long);
+            Assert.Equal(3, record.Int);
+            Assert.Equal(new[] { 1, 1 }, record.IntArray);
+            Assert.Equal(new[] { "", "More coffee" }, record.StringArray);
+            Assert.False(IsShown("finalSubview"));
+        }
+
+        [Theory]
+        [InlineData(0, null)]
+        [InlineData(Business, "Dogs")]
+        [InlineData(Vip, "Cats")]
+        public void Theme_SentAndWoken_GivesEachGroupItsTheme_AndNoneToAPlayerOutsideTheGroups(int group, string theme)
+        {
+            Admin(group);
             Configure(Theme, ("inputFieldTitle", "Topic"), ("inputFieldIndexOffset", "1"), ("inputFieldThemes", "Cats\nDogs"));
             WakeUp(Theme);
 
             Assert.Equal(ActivityState.Running, ActivitiesModel.GetActivityState(Theme));
-            Assert.False(IsShown("themeSubview"));
-            var settings = StoredSettings<ThemeSettings>(Theme);
-            Assert.Equal(new[] { "Cats", "Dogs" }, settings.Themes);
-            Assert.Equal(1, settings.IndexOffset);
+            Assert.Equal(new[] { "Cats", "Dogs" }, StoredSettings<ThemeSettings>(Theme).Themes);
+            Assert.Equal(theme != null, IsShown("themeSubview"));
+            if (theme != null) Assert.Equal(("Topic", theme), (Text("themeSubview/textTitle"), Text("themeSubview/textTheme")));
         }
 
-        [Fact]
-        public void Contest_Woken_OpensForThePlayerWhenActivated_AndNotBefore()
+        [Theory]
+        [InlineData(new[] { 2, 1, 1 }, 5f)]
+        [InlineData(new[] { 1, 1, 2 }, 0f)]
+        public void Contest_Woken_OpensForThePlayer_WhoseRightAnswersScore_AndTheScoreAndTimeGoToTheBoard(int[] answers, float score)
         {
+            const string page = "contestSubview/pageContainer/";
             Admin();
-            Configure(Contest, ("inputFieldNumWinners", "3"));
+            string panel = OpenSettings(Contest);
+            Click(panel + "/buttonAddScore");
+            Type("containerScores/visual2ScorePrefab#1", "10");
+            Type("containerScores/visual2ScorePrefab#2", "1");
+            Click(panel + "/buttonSend");
+            Click(panel + "/buttonBackground");
             QuestionsModel.DispatchWantActivateContest();
             EngineLoop.Frames(FramesPerAction);
             Assert.False(IsShown("contestSubview"));
 
             WakeUp(Contest);
-            QuestionsModel.DispatchWantActivateContest();
-            EngineLoop.Frames(FramesPerAction);
+            Assert.Equal("Which planet is the largest?", Text(page + "questionPrefab(Clone)/text"));
+            foreach (int answer in answers)
+            {
+                Wait(1f);
+                Click(page + "answersContainerPrefab(Clone)/answerPrefab(Clone)#" + answer + "/button");
+            }
+            Wait(1f);
 
-            Assert.True(IsShown("contestSubview"));
+            Assert.Equal(score.ToString(), Text("contestSubview/textResult"));
+            Assert.Equal(ActivityTimeUtil.GetActivityStartId(Contest), Session.Long);
+            float[] scores = Board(Contest).Rows.Single().Scores;
+            Assert.Equal(score, scores[1]);
+            Assert.InRange(scores[0], 30f, 50f);
+            Click("contestSubview/buttonFinish");
+            Assert.False(IsShown("contestSubview"));
         }
 
         [Fact]
@@ -399,6 +505,55 @@ namespace Game.Tests.Activities
 
             Assert.False(IsShown(Message));
             Assert.Contains(Board(Lottery).Rows, r => r.OwnerId == UsersModel.CurrentUserId);
+        }
+
+        #endregion
+
+        #region Marketing
+
+        private sealed class Logs : ILogHandler
+        {
+            public readonly List<string> Lines = new List<string>();
+            public void LogFormat(LogType logType, Object context, string format, params object[] args) => Lines.Add(string.Format(format, args));
+            public void LogException(Exception exception, Object context) { }
+        }
+
+        private static void ClickMarketing(string button)
+        {
+            ActivityItem item = Object.FindObjectsOfType<ActivityItem>().Single(i => i.transform.Find("textName").GetComponent<TMP_Text>().text == "Marketing link");
+            Start.Program.Click(item.transform.Find(button).gameObject);
+            Wait(1f);
+        }
+
+        [Theory]
+        [InlineData(true, 1, true, false)]
+        [InlineData(true, 0, false, true)]
+        [InlineData(false, 1, false, false)]
+        public void Marketing_ThePlayerEnteringTheTrigger_OpensTheLinkInTheBrowserSet_OnlyWhileItRuns(bool running, int browser, bool url, bool inApp)
+        {
+            Admin();
+            ClickMarketing("buttonSettings");
+            Type("UrlSettingsSubview/inputUrl", "https://example.org/shop");
+            Start.Program.Select(Start.Program.Find("UrlSettingsSubview/dropdownBrowser"), browser);
+            Click("UrlSettingsSubview/toggleToShowPopup");
+            Click("UrlSettingsSubview/buttonSend");
+            Click("UrlSettingsSubview/buttonBackground");
+            ClickMarketing("buttonWakeUp");
+            if (!running) ClickMarketing("buttonSleep");
+            var logs = new Logs();
+            ILogHandler console = Debug.unityLogger.logHandler;
+            Debug.unityLogger.logHandler = logs;
+            try
+            {
+                Wait(1f);
+                Assert.DoesNotContain(logs.Lines, l => l.Contains("OpenURL"));
+                CharacterModule.TeleportMe(Expo);
+                Wait(1f);
+            }
+            finally { Debug.unityLogger.logHandler = console; }
+
+            Assert.Equal(url, logs.Lines.Contains("Application.OpenURL: https://example.org/shop"));
+            Assert.Equal(inApp, ActiveSubview<NativeBrowsingPopupSubview>() != null);
         }
 
         #endregion

@@ -4,6 +4,8 @@ using System.Linq;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
 using SelviVio.Runtime.Activities.Models.Scoreboard.Data;
 using SelviVio.Runtime.Activities.Modules;
+using SelviVio.Runtime.Activities.Modules.Contacts.Components.Items;
+using SelviVio.Runtime.Activities.Modules.Contacts.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Components;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Entities;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Model;
@@ -11,6 +13,7 @@ using SelviVio.Runtime.Activities.Modules.Flipchart.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Gathering.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Presentations;
 using SelviVio.Runtime.Activities.Modules.Presentations.Model.Data;
+using SelviVio.Runtime.Activities.Modules.Sanctions.Model;
 using SelviVio.Runtime.Activities.Modules.Skirmish.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Skirmish.Models;
 using SelviVio.Runtime.Activities.Modules.TalkingGames.Model;
@@ -18,16 +21,20 @@ using SelviVio.Runtime.Activities.Modules.TalkingGames.Model.Data.Settings;
 using SelviVio.Runtime.Activities.Modules.UrlVideos.Model;
 using SelviVio.Runtime.Activities.Modules.UrlVideos.Model.Data;
 using SelviVio.Runtime.Activities.Subviews.Admin;
+using SelviVio.Runtime.App.Services.Badges.Model.Data;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Users;
+using SelviVio.Runtime.Core.Models.Users.Data;
+using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.PhotonChat;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
@@ -42,6 +49,7 @@ namespace Game.Tests.Activities
     public class ActivitiesTestsB : EngineTest
     {
         private const int Paintball = 11, Flipchart = 12, Presentation = 13, UrlVideo = 14, BusinessCards = 15, GreetingCards = 16, WhoAmI = 17, Gathering = 18;
+        private const int Bob = 777;
         private const string Url = "https://example.org/talk.mp4", UrlAlternative = "https://example.org/talk-low.mp4";
 
         private static void EnterAsAdmin(string list = "Default")
@@ -228,14 +236,12 @@ namespace Game.Tests.Activities
             Assert.Equal(ActivityState.Running, State(Presentation));
             Assert.Equal("https://example.org/slides.txt", Stored<PresentationSettings>(Presentation, 1).SlidesUrl);
 
-            PresentationsModule.StartPresentationControl();
-            EngineLoop.Frames(FramesPerAction);
+            Click("PresentationButtonItem/button");
             Assert.False(PresentationsModule.IsLoaded(Presentation));
             Assert.False(IsShown("presentationsTopSubview"));
 
             PresentationsModule.HandlePresentationLoaded(Presentation, new List<string> { "a.png", "b.png" });
-            PresentationsModule.StartPresentationControl();
-            EngineLoop.Frames(FramesPerAction);
+            Click("PresentationButtonItem/button");
             Assert.True(IsShown("presentationsTopSubview"));
 
             PutToSleep("Presentation");
@@ -349,18 +355,147 @@ namespace Game.Tests.Activities
         }
 
         [Theory]
-        [InlineData("Business cards", BusinessCards)]
-        [InlineData("Greeting cards", GreetingCards)]
-        public void ContactsCards_NeedNoSettings_AndRunWhileAwake(string activity, int activityId)
+        [InlineData("Business cards", BusinessCards, "BusinessCard")]
+        [InlineData("Greeting cards", GreetingCards, "GreetingCard")]
+        public void ContactsCard_SentFromTheOtherUsersPanel_WhileAwake_ReachesThatUserWithTheSendersTexts(string activity, int activityId, string card)
         {
             EnterAsAdmin();
+            using var bob = new PeerClient(Bob);
             Assert.False(ItemShows(activity, "buttonSettings"));
+            OpenPanelOf(bob);
+            Assert.False(IsShown(card + "ButtonItem/button"));
+
             WakeUp(activity);
             Assert.Equal(ActivityState.Running, State(activityId));
+            OpenPanelOf(bob);
+            Assert.True(IsShown("otherUserTopSubview"));
+            Click(card + "ButtonItem/button");
+            Assert.False(IsShown("otherUserTopSubview"));
+            Assert.Equal(new[] { Name, Email }, new[] { "inputName", "inputEmail" }.Select(i => InputText(card + "SendSubview/" + i)));
+            Assert.True(IsShown(card + "SendSubview/buttonNextCard"));
+            Type(card + "SendSubview/inputName", "Ann Lee");
+            Assert.Equal("Ann Lee", Object.FindObjectOfType<CardItem>().transform.Find("textName").GetComponent<TMP_Text>().text);
+            Click(card + "SendSubview/buttonSend");
+
+            var sent = Assert.IsAssignableFrom<BaseCardData>(Assert.Single(bob.Received));
+            Assert.Equal(card + "Data", sent.GetType().Name);
+            Assert.Equal(new[] { "Ann Lee", Email }, sent.StringArray);
+            Assert.Equal(UsersModel.CurrentUserId, sent.SenderUserId);
+            Assert.False(IsShown(card + "SendSubview"));
+            Assert.Equal(LocalizationModule.GetLocalizationFor("act.cont." + card.Replace("Card", "") + "Sent"), Text("messagePopup/textContent"));
 
             PutToSleep(activity);
-            Assert.Equal(ActivityState.Sleeping, State(activityId));
-            Assert.True(ItemShows(activity, "buttonWakeUp"));
+            OpenPanelOf(bob);
+            Assert.False(IsShown(card + "ButtonItem/button"));
+        }
+
+        [Theory]
+        [InlineData("Business cards", "BusinessCard")]
+        [InlineData("Greeting cards", "GreetingCard")]
+        public void ContactsCard_FromAnotherUser_ShowsAsAPictureOfTheCard_NamingTheSender(string activity, string card)
+        {
+            EnterAsAdmin();
+            WakeUp(activity);
+            Click("adminParentSubview/buttonBackground");
+            using var bob = new PeerClient(Bob);
+
+            bob.SendPrivate(UsersModel.CurrentUserId, Card(card, "Bob"));
+            Wait(4);
+
+            Assert.Equal(Received(card, "Bob"), Text(card + "ReceivedSubview/textMessage"));
+            var picture = Start.Program.Find(card + "ReceivedSubview/rawImageFitter/rawImage").GetComponent<RawImage>().texture;
+            Assert.Equal((640, 360), (picture.width, picture.height));
+            Click(card + "ReceivedSubview/buttonCancel");
+            Assert.False(IsShown(card + "ReceivedSubview"));
+        }
+
+        [Fact]
+        public void ContactsCards_OwnCardsAreNotShown_AndAnotherUsersWaitsUntilNoPanelIsOpen()
+        {
+            EnterAsAdmin();
+            WakeUp("Business cards");
+            using var bob = new PeerClient(Bob);
+
+            PhotonChatService.SendHiddenPrivate(UsersModel.CurrentUserId, Card("BusinessCard", Name));
+            bob.SendPrivate(UsersModel.CurrentUserId, Card("BusinessCard", "Bob"));
+            Wait(4);
+            Assert.False(IsShown("BusinessCardReceivedSubview"));
+
+            Click("adminParentSubview/buttonBackground");
+            Wait(4);
+            Assert.Equal(Received("BusinessCard", "Bob"), Text("BusinessCardReceivedSubview/textMessage"));
+            Click("BusinessCardReceivedSubview/buttonCancel");
+            Wait(4);
+            Assert.False(IsShown("BusinessCardReceivedSubview"));
+        }
+
+        [Fact]
+        public void Timer_WhileRunning_TheHudCountsDownTheTimeLeft_UnderItsRunningMessage()
+        {
+            EnterAsAdmin();
+            SendSettings("Timer", "TimerSettingsSubview", () =>
+            {
+                Type("inputFieldDuration", "90");
+                Type("inputFieldRunningMessage", "Hurry");
+            });
+            Assert.False(IsShown("TimerVisualizerItem"));
+            WakeUp("Timer");
+            Wait(10);
+
+            Assert.Equal("Hurry", Text("TimerVisualizerItem/textRunningCaption"));
+            Assert.InRange(TimeSpan.ParseExact(Text("TimerVisualizerItem/textTime"), "mm\\:ss", null).TotalSeconds, 76, 80);
+            Wait(100);
+            Assert.Equal("00:00", Text("TimerVisualizerItem/textTime"));
+            PutToSleep("Timer");
+            Assert.False(IsShown("TimerVisualizerItem"));
+        }
+
+        [Fact]
+        public void Complaint_FromTheOtherUsersPanel_WhileSanctionsRun_ReachesTheSanctionsAdmin()
+        {
+            EnterGame(Roles(PlayerRoleIds.ActivitiesAdmin, PlayerRoleIds.SanctionsAdmin));
+            Press(KeyCode.O);
+            Click("buttonActivitiesDefault");
+            SendSettings("Sanctions", "SanctionsSettingsSubview");
+            WakeUp("Sanctions");
+            Click("adminParentSubview/buttonBackground");
+
+            using var bob = new PeerClient(Bob);
+            OpenPanelOf(bob);
+            Click("ComplaintButtonItem/button");
+            Assert.False(IsShown("otherUserTopSubview"));
+            Assert.Equal(LocalizationModule.GetLocalizationFor("act.SanctionsReason1"), Text("userComplaintSubview/container/reasonPrefab"));
+            Type("userComplaintSubview/inputFieldNote", " spam ");
+            Click("userComplaintSubview/buttonSend");
+            Wait(1);
+
+            Assert.Equal(LocalizationModule.GetLocalizationFor("act.ComplaintSent"), Text("messagePopup/textContent"));
+            Assert.Equal(new[] { "spam" }, SanctionsModel.GetComplaints(Bob).NoteByUserId.Values.ToArray());
+        }
+
+        private static string Received(string card, string sender) =>
+            LocalizationModule.GetLocalizationFor("act.cont." + card.Replace("Card", "") + "Received").Replace("{0}", sender);
+
+        private static BadgeData Badge(int userId, string name) => new BadgeData { UserId = userId, StringArray = new[] { name, "", "" }, ByteArray = new byte[3] };
+
+        /// <summary>
+        /// Bob's badge reaches the user (Bob's answer to a badge request), who then opens Bob's panel.
+        /// </summary>
+        private static void OpenPanelOf(PeerClient bob)
+        {
+            bob.SendPrivate(UsersModel.CurrentUserId, new BadgeResponseData { SenderUserId = Bob, BadgeData = Badge(Bob, "Bob") });
+            EngineLoop.Frames(FramesPerAction);
+            UsersModel.HandleWantInteractWith(Bob);
+            EngineLoop.Frames(FramesPerAction);
+        }
+
+        private static BaseCardData Card(string card, string sender)
+        {
+            var data = card == "BusinessCard" ? (BaseCardData)new BusinessCardData() : new GreetingCardData();
+            data.SenderUserId = sender == Name ? UsersModel.CurrentUserId : Bob;
+            data.BadgeData = Badge(data.SenderUserId, sender);
+            data.StringArray = new[] { sender, sender.ToLower() + "@example.org" };
+            return data;
         }
 
         [Fact]

@@ -1,6 +1,10 @@
-using System.Collections.Generic;
 using System.Linq;
-using Photon.Chat;
+using PrinoNo.AgoraLib.Runtime.Model.Data;
+using PrinoNo.AgoraLib.Runtime.Model.Enumerations;
+using PrinoNo.AgoraLib.Runtime.Model.Interfaces;
+using PrinoNo.AgoraLib.Runtime.Model.VO;
+using PrinoNo.AssFramework.Runtime.App.Modules.Window;
+using PrinoNo.AssFramework.Runtime.App.Modules.Window.Model.Enumerations;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using SelviVio.Runtime.Activities.Modules.Communication.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Communication.Models.Call;
@@ -20,9 +24,9 @@ using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Models.Users.Enumerations;
 using SelviVio.Runtime.Core.Models.Users.VO;
+using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Services.Agora.Model.Data;
 using SelviVio.Runtime.Core.Services.PhotonChat;
-using SelviVio.Runtime.Libs.SerializationLib.Model.Data;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -33,18 +37,29 @@ using Object = UnityEngine.Object;
 namespace Game.Tests.Activities
 {
     /// <summary>
-    /// Sanctions, marketing and communication (voice zones, calls and broadcasts) in the game scene.
+    /// Sanctions, marketing and communication (voice and video zones, calls and broadcasts, screen sharing) in the game
+    /// scene.
     /// </summary>
     public class ActivitiesTestsC : EngineTest
     {
-        private const int SanctionsId = 19, MarketingId = 21, VoiceZoneId = 22, VoiceCallId = 24, VoiceBroadcastId = 26;
+        private const int SanctionsId = 19, MarketingId = 21, VoiceZoneId = 22, VideoZoneId = 23, VoiceCallId = 24, VideoCallId = 25;
+        private const int VoiceBroadcastId = 26, VideoBroadcastId = 27;
         private const int Other = 777;
         private const string Panel = "PanelHudSubview(Clone)/";
         private const string Complaints = "SanctionsHudSubview(Clone)/";
         private const string Notification = "userNotificationSubview/";
+        private const string Transmit = "TransmitAndBroadcastSubview/";
 
         private static int Me => UsersModel.CurrentUserId;
         private static CallZoneMode Mode => CommunicationModel.CallZoneState.CallZoneMode;
+
+        /// <summary>
+        /// The text that the program shows for a localization id (the id where it has none).
+        /// </summary>
+        private static string Shown(string id) => id == null ? null : LocalizationModule.GetLocalizationFor(id);
+
+        private static IAgoraChannel Channel(CommunicationKind kind, CommunicationMode mode) =>
+            CommunicationModel.GetActiveChannels<AgoraChannelData>(kind, mode).Single().AgoraChannel;
 
         private static string SettingsPath(int id) => "eventsRelated/" + EventId + "/activities/" + id + "/data/" + DataIds.ActivitySettings;
 
@@ -70,7 +85,10 @@ namespace Game.Tests.Activities
             switch (id)
             {
                 case VoiceZoneId: return new VoiceZoneSettings { ActivityId = id };
+                case VideoZoneId: return new VideoZoneSettings { ActivityId = id };
                 case VoiceCallId: return new VoiceCallSettings { ActivityId = id };
+                case VideoCallId: return new VideoCallSettings { ActivityId = id };
+                case VideoBroadcastId: return new VideoBroadcastSettings { ActivityId = id };
                 default: return new VoiceBroadcastSettings { ActivityId = id };
             }
         }
@@ -126,8 +144,8 @@ namespace Game.Tests.Activities
             Assert.Equal(Name, Text("SanctionsAdminSubview(Clone)/itemsContainer/itemPrefab/textName"));
 
             Sanction(SanctionKinds.Chat, true, "be nice");
-            Assert.Equal("act.SanctionKind2", Text("SanctionsAdminSubview(Clone)/itemsContainer/itemPrefab/textSanctionKinds"));
-            Assert.Equal(new[] { "act.SanctionsOn", "act.SanctionsReason1", "act.SanctionKind2", "be nice" },
+            Assert.Equal(Shown("act.SanctionKind2"), Text("SanctionsAdminSubview(Clone)/itemsContainer/itemPrefab/textSanctionKinds"));
+            Assert.Equal(new[] { "act.SanctionsOn", "act.SanctionsReason1", "act.SanctionKind2", "be nice" }.Select(Shown),
                 new[] { "message", "textReasons", "textSanctionKinds", "textNote" }.Select(t => Text(Notification + t)));
             Assert.True(UsersModel.IsUnderSanctions(Me, SanctionKinds.Chat));
 
@@ -168,7 +186,7 @@ namespace Game.Tests.Activities
                 Wait(1);
             }
 
-            Assert.Equal(message, IsShown(Notification + "message") ? Text(Notification + "message") : null);
+            Assert.Equal(Shown(message), IsShown(Notification + "message") ? Text(Notification + "message") : null);
             Assert.Equal(cancel ? SanctionKinds.WasUnderSanctions : kinds, UsersModel.GetSanctionsInfo(Me).SanctionKinds);
         }
 
@@ -241,7 +259,7 @@ namespace Game.Tests.Activities
             EnterGame(server: () => Running(zone));
 
             Assert.Equal(mode, Mode);
-            Assert.Equal(message, IsShown("messagePopup") ? Text("messagePopup/textContent") : null);
+            Assert.Equal(Shown(message), IsShown("messagePopup") ? Text("messagePopup/textContent") : null);
         }
 
         [Fact]
@@ -255,21 +273,45 @@ namespace Game.Tests.Activities
             Assert.Equal(CallZoneMode.VoiceZone, Mode);
         }
 
-        [Theory]
-        [InlineData(false)]
-        [InlineData(true)]
-        public void Call_TheAdminsJoinAll_PutsTheUserInTheCall_LeftByExitOrLeaveAll(bool leaveAll)
+        [Fact]
+        public void VideoZone_JoinsAVideoChannelWithTheStoredVideoOptions_WhichPublishesNoCameraWhereThereIsNone()
         {
-            EnterGame(server: () => Running(Settings(VoiceCallId)));
-            CallModel.DispatchWantAdminAction(CommunicationMode.Voice, CallAdminAction.JoinAll);
-            Wait(1);
-            Assert.Equal(CallZoneMode.VoiceCall, Mode);
+            var zone = new VideoZoneSettings { ActivityId = VideoZoneId };
+            zone.Video.WidthHigh = 640;
+            zone.Video.HeightHigh = 360;
+            zone.Video.FrameRateHigh = 15;
+            zone.Video.UseDualStream = false;
+            EnterGame(server: () => Running(zone));
+            Assert.Equal(CallZoneMode.VideoZone, Mode);
 
-            if (leaveAll) CallModel.DispatchWantAdminAction(CommunicationMode.Voice, CallAdminAction.LeaveAll);
+            IAgoraChannel channel = Channel(CommunicationKind.Zone, CommunicationMode.Video);
+            Assert.True(channel.Options.UseVideo);
+            Assert.Equal(new VideoOptions(640, 360, 15), channel.Options.VideoHigh);
+            Assert.Equal((false, VideoMode.Low), (channel.LocalOptions.UseDualStream, channel.LocalOptions.VideoMode));
+
+            CommunicationModel.ChangeTransmitVideo(true);
+            Wait(1.5f);
+            Assert.False(channel.LocalOptions.PublishVideo);
+        }
+
+        [Theory]
+        [InlineData(CommunicationMode.Voice, false)]
+        [InlineData(CommunicationMode.Voice, true)]
+        [InlineData(CommunicationMode.Video, false)]
+        public void Call_TheAdminsJoinAll_PutsTheUserInTheCallOfItsMode_LeftByExitOrLeaveAll(CommunicationMode mode, bool leaveAll)
+        {
+            bool video = mode == CommunicationMode.Video;
+            EnterGame(server: () => Running(Settings(video ? VideoCallId : VoiceCallId)));
+            CallModel.DispatchWantAdminAction(mode, CallAdminAction.JoinAll);
+            Wait(1);
+            Assert.Equal(video ? CallZoneMode.VideoCall : CallZoneMode.VoiceCall, Mode);
+            Assert.Equal(video, Channel(CommunicationKind.Call, mode).Options.UseVideo);
+
+            if (leaveAll) CallModel.DispatchWantAdminAction(mode, CallAdminAction.LeaveAll);
             else
             {
                 Click(Panel + "buttonExit");
-                Assert.Equal("act.cmu.ExitVoiceConfirm", Text("confirmPopup/textContent"));
+                Assert.Equal(Shown(video ? "act.cmu.ExitVideoConfirm" : "act.cmu.ExitVoiceConfirm"), Text("confirmPopup/textContent"));
                 Click("confirmPopup/buttonYes");
             }
             Wait(1);
@@ -309,18 +351,18 @@ namespace Game.Tests.Activities
         public void Call_AnotherUsersRequest_IsAnsweredByKey_AndAnAcceptJoinsTheirCall(KeyCode key, CallAction answer, CallZoneMode mode)
         {
             EnterGame(server: () => Running(Settings(VoiceCallId)));
-            var peer = new PeerUser(Other);
+            using var peer = new PeerClient(Other);
             var request = new CallPrivateData { SenderUserId = Other, BadgeData = new BadgeData { UserId = Other }, CallAction = CallAction.Request };
             request.CallData.IdCreator = Other;
             request.CallData.Mode = CommunicationMode.Voice;
-            peer.Send(Me, request);
+            peer.SendPrivate(Me, request);
             Wait(1);
-            Assert.Equal("act.cmu.WantsVoiceCall", Text("callRequestSubview/textContent"));
+            Assert.Equal(Shown("act.cmu.WantsVoiceCall"), Text("callRequestSubview/textContent"));
 
             Press(key);
             Wait(1);
 
-            Assert.Contains(peer.Received(), d => d is CallPrivateData c && c.CallAction == answer && c.CallData.IdCreator == Other);
+            Assert.Contains(peer.Received, d => d is CallPrivateData c && c.CallAction == answer && c.CallData.IdCreator == Other);
             Assert.Equal(mode, Mode);
             Assert.False(IsShown("callRequestSubview"));
         }
@@ -329,17 +371,17 @@ namespace Game.Tests.Activities
         public void Call_AnOutgoingRequest_WaitsForTheAnswer_ThenJoinsTheCallersOwnCall()
         {
             EnterGame(server: () => Running(Settings(VoiceCallId)));
-            var peer = new PeerUser(Other);
+            using var peer = new PeerClient(Other);
             CallModel.DispatchWantCall(CommunicationMode.Voice, Other);
             Wait(1);
             Assert.True(IsShown("callWaitingSubview"));
 
-            var request = peer.Received().OfType<CallPrivateData>().Single(c => c.CallAction == CallAction.Request);
+            var request = peer.Received.OfType<CallPrivateData>().Single(c => c.CallAction == CallAction.Request);
             Assert.Equal(Me, request.CallData.IdCreator);
             request.SenderUserId = Other;
             request.BadgeData = new BadgeData { UserId = Other };
             request.CallAction = CallAction.ResponseAccept;
-            peer.Send(Me, request);
+            peer.SendPrivate(Me, request);
             Wait(1);
 
             Assert.False(IsShown("callWaitingSubview"));
@@ -376,53 +418,72 @@ namespace Game.Tests.Activities
             Wait(1);
 
             Assert.False(CommunicationModel.BroadcastBasic);
-            Assert.Equal("act.cmu.UsersLimit", Text("messagePopup/textContent"));
+            Assert.Equal(Shown("act.cmu.UsersLimit"), Text("messagePopup/textContent"));
         }
 
-        /// <summary>
-        /// Another user's chat client on the chat server: what it sends to a user, what it receives.
-        /// </summary>
-        private sealed class PeerUser : IChatClientListener
+        [Fact]
+        public void VideoBroadcast_TheSpeakersStart_MakesThemItsPublisher_TheAudienceOtherwise()
         {
-            private readonly ChatClient _client;
-            private readonly string _userId;
-            private readonly List<SerializedData> _received = new List<SerializedData>();
+            EnterGame(Roles(PlayerRoleIds.SpeakerMain), () => Running(Settings(VideoBroadcastId)));
+            ChannelLocalOptionsData local = Channel(CommunicationKind.Broadcast, CommunicationMode.Video).LocalOptions;
+            Assert.True(local.IsAudience);
 
-            public PeerUser(int userId)
-            {
-                _userId = userId.ToString();
-                _client = new ChatClient(this);
-                _client.Connect("app", "v", new Photon.Realtime.AuthenticationValues(_userId));
-                _client.Service();
-            }
+            Click("BroadcastButtonItem/button");
+            Click(Transmit + "buttonBasicStart");
+            Assert.True(CommunicationModel.BroadcastBasic);
+            Assert.False(local.IsAudience);
 
-            public void Send(int userId, SerializedData data)
-            {
-                _client.SendPrivateMessage(userId.ToString(), SerializedData.Serialize(data));
-                _client.Service();
-            }
+            Click(Transmit + "buttonBasicStop");
+            Assert.False(CommunicationModel.BroadcastBasic);
+            Assert.True(local.IsAudience);
+        }
 
-            public List<SerializedData> Received()
-            {
-                _client.Service();
-                return _received;
-            }
+        [Fact]
+        public void ScreenShare_WithNoScreenToPick_StartsAtOnceInAFloatingWindow_UntilTheSpeakerStopsIt()
+        {
+            EnterGame(Roles(PlayerRoleIds.SpeakerMain), () => Running(Settings(VideoBroadcastId)));
+            ChannelLocalOptionsData local = Channel(CommunicationKind.Broadcast, CommunicationMode.Video).LocalOptions;
+            Click("BroadcastButtonItem/button");
+            Click(Transmit + "buttonBasicStart");
 
-            void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName)
-            {
-                if (sender != _userId) _received.Add(SerializedData.Deserialize(message));
-            }
+            Click(Transmit + "buttonScreenStart");
+            Assert.True(CommunicationModel.BroadcastScreen);
+            Assert.False(IsShown("selectScreenShareSubview"));
+            Assert.Equal((false, VideoMode.High), (local.UseDualStream, local.VideoMode));
+            Assert.Equal(FloatingMode.Default, WindowModule.FloatingMode);
+            Assert.False(IsShown(Transmit + "buttonScreenStop"));
 
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
-            void IChatClientListener.DebugReturn(ExitGames.Client.Photon.DebugLevel level, string message) { }
-            void IChatClientListener.OnDisconnected() { }
-            void IChatClientListener.OnConnected() { }
-            void IChatClientListener.OnChatStateChange(ChatState state) { }
-            void IChatClientListener.OnSubscribed(string[] channels, bool[] results) { }
-            void IChatClientListener.OnUnsubscribed(string[] channels) { }
-            void IChatClientListener.OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-            void IChatClientListener.OnUserSubscribed(string channel, string user) { }
-            void IChatClientListener.OnUserUnsubscribed(string channel, string user) { }
+            Click("floatingScreenShareSubview/buttonMinimal");
+            Assert.Equal(FloatingMode.Minimal, WindowModule.FloatingMode);
+            Click("floatingScreenShareSubview/buttonHide");
+            Assert.Equal(FloatingMode.None, WindowModule.FloatingMode);
+
+            Click(Transmit + "buttonScreenStop");
+            Assert.False(CommunicationModel.BroadcastScreen);
+            Assert.Equal((true, VideoMode.Low), (local.UseDualStream, local.VideoMode));
+            Assert.False(IsShown("broadcastTopSubview/buttonFloatingWindow"));
+        }
+
+        [Theory]
+        [InlineData("1.5", "12", "0", "wide", 1f, 8, 1, 1280)]
+        [InlineData("-0.2", "0", "5", "640", 0f, 1, 5, 640)]
+        public void CommunicationSettings_KeepTheSpatialValuesAndFramesInRange_AndWhatDoesNotParse(string factor, string fading, string frames, string width,
+            float storedFactor, int storedFading, int storedFrames, int storedWidth)
+        {
+            const string form = "VideoZoneSettingsSubview/";
+            EnterGame(Roles(PlayerRoleIds.ActivitiesAdmin));
+            OpenAdminList("Communication");
+            ClickItem("Video zone", "buttonSettings");
+            Type(form + "inputSpatialFactor", factor);
+            Type(form + "inputSpatialFading", fading);
+            Type(form + "inputUsersPositionsFrames", frames);
+            Type(form + "inputWidthHigh", width);
+            Type(form + "inputUsersLimitMessageId", "  act.full ");
+            Click(form + "buttonSend");
+
+            var stored = Stored<VideoZoneSettings>(VideoZoneId);
+            Assert.Equal((storedFactor, storedFading, storedFrames, storedWidth, "act.full"),
+                (stored.Voice.SpatialFactor, (int)stored.Voice.SpatialFading, (int)stored.Common.UsersPositionsFrames, (int)stored.Video.WidthHigh, stored.Common.UsersLimitMessageId));
         }
     }
 }

@@ -19,11 +19,12 @@ namespace Game.Tests.App
         public const int FramesPerAction = 5;
 
         /// <summary>
-        /// Starts the program as a new process would (with no account held from an earlier run); `server` changes
-        /// the server's data after the shipped data is in and before the program reads it.
+        /// Starts the program as a new process would (the program's statics fresh, no account held from an earlier
+        /// run); `server` changes the server's data after the shipped data is in and before the program reads it.
         /// </summary>
         public static void Boot(Action server = null)
         {
+            ProgramStatics.Reset();
             typeof(FirebaseService).GetProperty(nameof(FirebaseService.Account)).SetValue(null, new AccountData());
             Startup.Boot();
             server?.Invoke();

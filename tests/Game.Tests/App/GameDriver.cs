@@ -72,7 +72,6 @@ namespace Game.Tests.App
         /// </summary>
         public static void EnterBadge(bool signedIn = false, Action server = null)
         {
-            ProgramStatics.Reset();
             Boot(server);
             Click("SelectLanguageScreen/buttonNext");
             if (signedIn)
@@ -151,7 +150,7 @@ namespace Game.Tests.App
 
             foreach (FieldInfo field in Fields.Value.Where(f => !f.IsInitOnly))
                 field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-            foreach (Type type in Types.Value.Where(t => t.TypeInitializer != null))
+            foreach (Type type in InitOrder.Value)
                 RunTypeInitializer(type.TypeInitializer);
 
             foreach (var (field, value) in held)
@@ -234,7 +233,13 @@ namespace Game.Tests.App
         /// <summary>
         /// The members that a method body names (each 4-byte token of a member, type or method instance).
         /// </summary>
-        private static IEnumerable<MemberInfo> Named(MethodBase method, Type[] typeArguments, Type[] methodArguments)
+        private static IEnumerable<MemberInfo> Named(MethodBase method, Type[] typeArguments, Type[] methodArguments) =>
+            NamedBy(method, typeArguments, methodArguments).Select(p => p.member);
+
+        /// <summary>
+        /// As Named, each member with the byte before its token (the opcode when the token is an operand).
+        /// </summary>
+        private static IEnumerable<(MemberInfo member, byte op)> NamedBy(MethodBase method, Type[] typeArguments, Type[] methodArguments)
         {
             byte[] il;
             try { il = method.GetMethodBody()?.GetILAsByteArray(); }
@@ -244,13 +249,69 @@ namespace Game.Tests.App
             {
                 int token = BitConverter.ToInt32(il, i);
                 int table = token >> 24;
-                if (table != 0x0A && table != 0x1B && table != 0x2B && table != 0x04) continue;
+                if (table != 0x0A && table != 0x1B && table != 0x2B && table != 0x04 && table != 0x06) continue;
                 MemberInfo member = null;
                 try { member = method.Module.ResolveMember(token, typeArguments, methodArguments); }
                 catch (Exception) { }
-                if (member != null) yield return member;
+                if (member != null) yield return (member, il[i - 1]);
             }
         }
+
+        /// <summary>
+        /// The type initializers in the order that a new process runs them: the runtime runs one at the first use of
+        /// its type, so each runs after those of the types that it uses (through the methods that it calls, and
+        /// through the types that these name as generic arguments: `new T()` in Singleton&lt;AgoraService&gt;). A
+        /// type met again while its own initializer waits is used as it stands, as the runtime does.
+        /// </summary>
+        private static readonly Lazy<Type[]> InitOrder = new Lazy<Type[]>(() =>
+        {
+            var initialized = new HashSet<Type>(Types.Value.Where(t => t.TypeInitializer != null));
+            var order = new List<Type>();
+            var visited = new HashSet<Type>();
+            var uses = new Dictionary<MethodBase, (List<Type> types, List<MethodBase> calls)>();
+
+            (List<Type> types, List<MethodBase> calls) Uses(MethodBase method)
+            {
+                if (uses.TryGetValue(method, out var found)) return found;
+                var types = new List<Type>();
+                var calls = new List<MethodBase>();
+                Type[] typeArguments = method.DeclaringType.IsGenericType ? method.DeclaringType.GetGenericArguments() : null;
+                Type[] methodArguments = method is MethodInfo m && m.IsGenericMethod ? m.GetGenericArguments() : null;
+                MethodBase body = method is MethodInfo g && g.IsGenericMethod ? g.GetGenericMethodDefinition() : method;
+                foreach (var (member, op) in NamedBy(body, typeArguments, methodArguments))
+                {
+                    Type type = member as Type ?? member.DeclaringType;
+                    if (type == null) continue;
+                    types.Add(type);
+                    if (type.IsGenericType) types.AddRange(type.GetGenericArguments());
+                    if (member is MethodInfo generic && generic.IsGenericMethod) types.AddRange(generic.GetGenericArguments());
+                    // call, callvirt, newobj: a body that runs as well.
+                    if (member is MethodBase callee && callee.Module == GameModule && (op == 0x28 || op == 0x6F || op == 0x73)) calls.Add(callee);
+                }
+                return uses[method] = (types, calls);
+            }
+
+            void Visit(Type type)
+            {
+                if (!visited.Add(type)) return;
+                var methods = new HashSet<MethodBase>();
+                var pending = new Stack<MethodBase>();
+                pending.Push(type.TypeInitializer);
+                while (pending.Count > 0)
+                {
+                    MethodBase method = pending.Pop();
+                    if (!methods.Add(method)) continue;
+                    var (types, calls) = Uses(method);
+                    foreach (Type used in types)
+                        if (initialized.Contains(used)) Visit(used);
+                    calls.ForEach(pending.Push);
+                }
+                order.Add(type);
+            }
+
+            foreach (Type type in Types.Value.Where(initialized.Contains)) Visit(type);
+            return order.ToArray();
+        });
 
         private static readonly Lazy<FieldInfo[]> Fields = new Lazy<FieldInfo[]>(() => Types.Value
             .SelectMany(t => t.GetFields(Statics)).Where(f => !f.IsLiteral).ToArray());

@@ -238,7 +238,7 @@ namespace Game.Tests.App
         public void Connecting_AfterItsDelay_JoinsTheRoom_AndPlacesTheUserWithTheirRolesAtTheStart()
         {
             EnterGame(Roles(PlayerRoleIds.SpeakerMain), toGameplay: false);
-            Assert.Equal("cmn.Connecting...", Text("loadingPopup/textContent"));
+            Assert.Equal("Connecting...", Text("loadingPopup/textContent"));
             Assert.True(UsersModel.HasRole(UsersModel.CurrentUserId, PlayerRoleIds.SpeakerMain));
             Wait(11f);
             Assert.True(Shown<ConnectingScreen>());

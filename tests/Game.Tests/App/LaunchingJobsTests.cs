@@ -297,7 +297,7 @@ namespace Game.Tests.App
         {
             OpenAddPhoto();
             Click("addPhotoSubview/buttonCamera");
-            Assert.Equal("prm.Camera", Text(Message));
+            Assert.Equal("No access to the camera. Please allow it in the settings.", Text(Message));
             Click("messagePopup/buttonOk");
 
             Click("addPhotoSubview/fileChooser");
@@ -305,7 +305,7 @@ namespace Game.Tests.App
             Assert.True(IsShown("addPhotoSubview"));
 
             Choose(new byte[] { 1, 2, 3 });
-            Assert.Equal("lnch.BetterImageFile", Text(Message));
+            Assert.Equal("Please choose a PNG or JPG image.", Text(Message));
             Assert.False(IsShown("cropTexturePopup"));
 
             Click("addPhotoSubview/buttonCancel");

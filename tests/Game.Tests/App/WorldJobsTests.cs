@@ -6,14 +6,18 @@ using Photon.Pun;
 using Photon.Realtime;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
 using SelviVio.Runtime.App.Screens.Game.Admin.Subviews;
+using SelviVio.Runtime.App.Screens.Game.Admin.Subviews.SpecialObjects;
 using SelviVio.Runtime.App.Screens.Game.Chat.Subviews;
 using SelviVio.Runtime.App.Screens.Game.Popups.Map;
 using SelviVio.Runtime.App.Services.DuplicateUsers.Model.Data;
 using SelviVio.Runtime.App.Services.Locations.Model.Data;
 using SelviVio.Runtime.App.Services.PlayerRoles.Model.Data;
+using SelviVio.Runtime.App.Services.Search.Model.Data;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Users;
+using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Modules.Navigation;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.PhotonChat.Model.Data.Messages;
@@ -118,7 +122,7 @@ namespace Game.Tests.App
         {
             EnterGame();
             CreateChannel("Team");
-            Assert.Equal(new[] { "cht.CreateChat", "cht.FindPlayer", "Team" }, Options("channelsSubview/dropdown"));
+            Assert.Equal(new[] { "Create a chat", "Find a player", "Team" }, Options("channelsSubview/dropdown"));
 
             Select("channelsSubview/dropdown", 2);
             Click("messagesSubview/buttonSendMessage");
@@ -140,9 +144,9 @@ namespace Game.Tests.App
             CreateChannel(name);
 
             Assert.True(IsShown("createChannelSubview"));
-            Assert.Equal("cht.EmptyChatName", Text("messagePopup/textContent"));
+            Assert.Equal("Please enter a name for the chat.", Text("messagePopup/textContent"));
             Click("messagePopup/buttonOk");
-            Assert.Equal(new[] { "cht.CreateChat", "cht.FindPlayer" }, Options("channelsSubview/dropdown"));
+            Assert.Equal(new[] { "Create a chat", "Find a player" }, Options("channelsSubview/dropdown"));
         }
 
         [Theory]
@@ -200,6 +204,30 @@ namespace Game.Tests.App
             Assert.Equal(found, items.Length);
             if (found == 0) return;
             Assert.Equal(Name, Text("findPlayerSubview/scrollRect/Viewport/Content/itemPrefab/textPlayerName"));
+        }
+
+        [Fact]
+        public void Chat_AFoundPlayer_ClickedOpensAPrivateChatWithThem()
+        {
+            EnterGame();
+            using var bob = new OtherSession(BobId);
+            Click("channelsSubview/buttonFindPlayer");
+            Type("findPlayerSubview/searchSubview/inputFieldSearch", "bob");
+            Wait(2);
+            bob.Send(UsersModel.CurrentUserId, new SearchResponseData
+            {
+                SearchPattern = @"\b(bob\S*)\b", BadgeData = new BadgeData(), PlayerRolesData = new PlayerRolesData(), SenderUserId = BobId
+            });
+            Wait(1);
+
+            Click("findPlayerSubview/scrollRect/Viewport/Content/itemPrefab/buttonItem");
+            Assert.False(IsShown("findPlayerSubview"));
+            Assert.Equal(3, Options("channelsSubview/dropdown").Length);
+            Type("sendMessageSubview/inputMessage", "Hi Bob");
+            Click("sendMessageSubview/buttonSend");
+            Wait(1);
+
+            Assert.Equal("Hi Bob", bob.Received.OfType<TextVisibleData>().Single().Text);
         }
 
         [Theory]
@@ -312,7 +340,7 @@ namespace Game.Tests.App
         }
 
         [Fact]
-        public void Admin_PlayerRoles_FindsTheHoldersOfARole_AndOpensOne()
+        public void Admin_PlayerRoles_FindsTheHoldersOfARole_AndSendsTheRolesToggledForOne()
         {
             OpenAdminTool("PlayerRolesSubview");
             Select("PlayerRolesSubview/dropdownRoles", PlayerRoleIds.VideosAdmin);
@@ -325,6 +353,32 @@ namespace Game.Tests.App
             Click("itemsContainer/itemPrefab/button");
 
             Assert.Equal(Name, Text("PlayerRolesSubview/textName"));
+
+            string speaker = "container/toggles/togglePrefab(Clone)#" + (PlayerRoleIds.SpeakerMain + 1);
+            Assert.Equal("SpeakerMain", Text(speaker + "/Label"));
+            Click(speaker);
+            Click("PlayerRolesSubview/buttonApply");
+            Wait(1);
+
+            long mask = Roles(PlayerRoleIds.SuperAdmin, PlayerRoleIds.SpeakerMain);
+            Assert.Equal(mask.ToString(), Text("PlayerRolesSubview/textMask"));
+            Assert.Equal(mask, UsersModel.CurrentRolesMask);
+        }
+
+        [Fact]
+        public void Admin_SpecialObjects_AreListed_AndOneTurnedOnGoesToTheServerAndShowsInTheWorld()
+        {
+            OpenAdminTool("SpecialObjectsSubview");
+            var objects = UnityEngine.Object.FindObjectsOfType<SpecialObjectHolder>(true).ToDictionary(h => h.name, h => h.gameObject);
+            Assert.Equal(new[] { "Winter decorations", "Fireworks" },
+                Shown<SpecialObjectsSubview>().GetComponentsInChildren<SpecialObjectItem>().Select(i => i.transform.Find("text").GetComponent<TMP_Text>().text));
+            Assert.DoesNotContain(objects.Values, o => o.activeSelf);
+
+            Click("transformContainer/itemPrefab(Clone)#2/toggle");
+            Wait(1);
+
+            Assert.Equal(new[] { 2L }, ((IEnumerable<object>)Stored("eventsRelated/" + EventId + "/shared/4")["ActiveIds"]).Select(i => Convert.ToInt64(i)));
+            Assert.Equal(new[] { "Fireworks" }, objects.Where(o => o.Value.activeSelf).Select(o => o.Key));
         }
 
         [Theory]
@@ -419,7 +473,7 @@ namespace Game.Tests.App
             Assert.Equal(quits, elsewhere.Received.OfType<DuplicateUsersData>().Any(d => d.RandomValue != token));
             if (quits)
             {
-                Assert.Equal("cmn.DuplicateUsers", Text("messagePopup/textContent"));
+                Assert.Equal("You have signed in on another device. This session will close.", Text("messagePopup/textContent"));
                 Click("messagePopup/buttonOk");
             }
             Wait(2);

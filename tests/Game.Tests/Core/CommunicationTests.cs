@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using ExitGames.Client.Photon;
 using Firebase;
-using Photon.Chat;
-using Photon.Realtime;
+using Game.Tests.App;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Communication;
@@ -21,7 +19,6 @@ using SelviVio.Runtime.Core.Services.PhotonChat.Model.Utils;
 using SelviVio.Runtime.Core.Services.PhotonVoice;
 using SelviVio.Runtime.Core.Systems.Communication;
 using SelviVio.Runtime.Core.Systems.Communication.Model.Data;
-using SelviVio.Runtime.Libs.SerializationLib.Model.Data;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Shared;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
@@ -31,22 +28,19 @@ using Xunit;
 
 namespace Game.Tests.Core
 {
-    /// <summary>Handlers wired once as GameApp does, Firebase initialised as ParentApp does, user and event prepared.</summary>
+    /// <summary>The program's statics fresh, handlers wired as GameApp does, Firebase initialised as ParentApp does, user and event prepared.</summary>
     public abstract class NetworkTest : EngineTest, IDisposable
     {
         protected const int Me = 40001;
         protected const int Peer = 40002;
         private readonly List<Action> _cleanup = new List<Action>();
 
-        static NetworkTest() => CommunicationSystem.Init();
-
         protected NetworkTest()
         {
+            ProgramStatics.Reset();
+            CommunicationSystem.Init();
             // The chat service paces subscribing by Time.time, which each test starts again from 0.
             typeof(PhotonChatService).GetField("_lastSubscribingTime", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -float.MaxValue);
-            UsersModel.ResetData();
-            SharedModel.ResetData();
-            ActivitiesModel.ResetData();
             UsersModel.ChangeSanctions(Me, SanctionsInfo.None);
             UsersModel.ChangeSanctions(Peer, SanctionsInfo.None);
             UsersModel.PrepareCurrent(Me, 0, string.Empty);
@@ -70,38 +64,6 @@ namespace Game.Tests.Core
         }
 
         protected static void Settle() => EngineLoop.RunFor(1.5f);
-
-        /// <summary>Another user's chat client on the same chat server.</summary>
-        protected sealed class PeerClient : IChatClientListener
-        {
-            private readonly ChatClient _client;
-            public readonly List<SerializedData> Received = new List<SerializedData>();
-
-            public PeerClient(int userId, params string[] channels)
-            {
-                _client = new ChatClient(this);
-                _client.Connect("app", "v", new AuthenticationValues(userId.ToString()));
-                _client.Service();
-                foreach (var channel in channels) _client.Subscribe(channel);
-                _client.Service();
-            }
-
-            public void Publish(string channel, SerializedData data) { _client.PublishMessage(channel, SerializedData.Serialize(data)); _client.Service(); }
-            public void SendPrivate(int userId, SerializedData data) { _client.SendPrivateMessage(userId.ToString(), SerializedData.Serialize(data)); _client.Service(); }
-            public void Pump() => _client.Service();
-
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
-            void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName) => Received.Add(SerializedData.Deserialize(message));
-            void IChatClientListener.DebugReturn(DebugLevel level, string message) { }
-            void IChatClientListener.OnDisconnected() { }
-            void IChatClientListener.OnConnected() { }
-            void IChatClientListener.OnChatStateChange(ChatState state) { }
-            void IChatClientListener.OnSubscribed(string[] channels, bool[] results) { }
-            void IChatClientListener.OnUnsubscribed(string[] channels) { }
-            void IChatClientListener.OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-            void IChatClientListener.OnUserSubscribed(string channel, string user) { }
-            void IChatClientListener.OnUserUnsubscribed(string channel, string user) { }
-        }
     }
 
     public class CommunicationTests : NetworkTest

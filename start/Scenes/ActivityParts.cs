@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using PrinoNo.CoreLib.Runtime.Components.Activators;
+using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
+using SelviVio.Runtime.Activities.Components.Providers;
+using SelviVio.Runtime.Activities.Models.Slots.Data;
+using SelviVio.Runtime.Activities.Modules.Marketing.Entities;
+using SelviVio.Runtime.Activities.Modules.Marketing.Model.Enumerations;
+using SelviVio.Runtime.Activities.Modules.Marketing.Subviews;
+using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Common;
+using SelviVio.Runtime.Activities.Modules.Polls.Entities;
+using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common;
+using SelviVio.Runtime.Activities.Modules.Polls.Model.DataHolders;
+using SelviVio.Runtime.Activities.Modules.Polls.Model.Enumerations;
+using SelviVio.Runtime.Activities.Modules.Polls.Subviews;
+using SelviVio.Runtime.Activities.Modules.Questions.Components;
+using SelviVio.Runtime.Activities.Modules.Questions.Entities;
+using SelviVio.Runtime.Activities.Modules.Questions.Model.Data;
+using SelviVio.Runtime.Activities.Modules.Questions.Subviews;
+using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
+using SelviVio.Runtime.Core.Systems.Triggering.Components;
+using SelviVio.Runtime.Core.Systems.Triggering.Model.DataHolders;
+using SelviVio.Runtime.Core.Systems.Triggering.Model.Enumerations;
+using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
+using TMPro;
+using UnityEngine;
+using ContestQuestionData = SelviVio.Runtime.Activities.Modules.Questions.Model.DataHolders.QuestionData;
+using ContestQuestionHolder = SelviVio.Runtime.Activities.Modules.Questions.Model.DataHolders.QuestionHolder;
+
+namespace Start.Scenes
+{
+    /// <summary>
+    /// The parts of the activities that the game scene holds beside their modules (007_SelviVioRuntime/data/activity-parts.json):
+    /// the contest's questions and the object that opens it while it runs, the polls' questions and pictures and the
+    /// answer containers of their popups, the groups of the theme of the day, and the marketing link's trigger zone, inactive until the
+    /// activity arms it.
+    /// </summary>
+    internal static class ActivityParts
+    {
+        [Serializable]
+        public class PartsFile
+        {
+            public List<ContestQuestion> contest = new List<ContestQuestion>();
+            public List<PollQuestion> table = new List<PollQuestion>();
+            public List<PollQuestion> final = new List<PollQuestion>();
+            public List<PollQuestion> matrix = new List<PollQuestion>();
+            public List<MatrixResult> matrixResults = new List<MatrixResult>();
+            public List<string> matrixResultTexts = new List<string>();
+            public PicturesPoll pictures = new PicturesPoll();
+            public List<string> themeGroups = new List<string>();
+            public string marketingLocation = string.Empty;
+        }
+
+        [Serializable]
+        public class ContestQuestion
+        {
+            public string question = string.Empty;
+            public List<string> answers = new List<string>();
+            public int right = 0;
+            public float score = 1;
+        }
+
+        [Serializable]
+        public class PollQuestion
+        {
+            public string question = string.Empty;
+            public string kind = nameof(AnswerKind.ToggleOne);
+            public string style = nameof(QuestionStyle.VerticalLayout);
+            public bool required = true;
+            public List<PollAnswer> answers = new List<PollAnswer>();
+        }
+
+        [Serializable]
+        public class PollAnswer
+        {
+            public string text = string.Empty;
+            public int score = 0;
+        }
+
+        [Serializable]
+        public class PicturesPoll
+        {
+            public string question = string.Empty;
+            public List<PictureAnswer> answers = new List<PictureAnswer>();
+        }
+
+        [Serializable]
+        public class PictureAnswer
+        {
+            public string picture = string.Empty;
+            public string result = string.Empty;
+        }
+
+        [Serializable]
+        public class MatrixResult
+        {
+            public int[] answers = new int[0];
+            public int result = 0;
+        }
+
+        public static void Build(Placing placing, Transform root)
+        {
+            var parts = JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json"));
+            Contest(placing, parts.contest);
+            Polls(placing, parts);
+            SceneBuilder.Set(placing.Find<ThemeActivity>(), "_groups", parts.themeGroups.Select(g => new PlayerRoleEnumAttribute().Persistent.IndexOf(g)).ToList());
+            Marketing(placing.Find<UrlActivity>(), GameScene.World.locationZones.Single(z => z.location == parts.marketingLocation));
+        }
+
+        // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and
+        // the contest popup reads the id of the running contest.
+        static void Contest(Placing placing, List<ContestQuestion> questions)
+        {
+            var activity = placing.Find<ContestActivity>();
+            var container = Placing.Get<GameObject>(activity, "_questionsContainer").transform;
+            var questionPrefab = SceneBuilder.AddAsset<ContentItem>("questionPrefab").gameObject;
+            var answersPrefab = SceneBuilder.AddAsset(typeof(Transform), "answersContainerPrefab").gameObject;
+            var answerPrefab = SceneBuilder.AddAsset<AnswerContentItem>("answerPrefab").gameObject;
+            for (int i = 0; i < questions.Count; i++)
+            {
+                var question = questions[i];
+                SceneBuilder.Add<ContestQuestionHolder>(container, "question" + (i + 1), true, holder => holder._data = new ContestQuestionData
+                {
+                    _questionPrefab = questionPrefab,
+                    _answersContainerPrefab = answersPrefab,
+                    _answerPrefab = answerPrefab,
+                    _rightIndex = question.right,
+                    _score = question.score,
+                    _question = new ContentData { _textId = question.question },
+                    _answers = question.answers.Select(a => new ContentData { _textId = a }).ToList()
+                });
+            }
+
+            SceneBuilder.Add<ActivatorConditionsHandler>(activity.transform, "contestStarter", true, starter =>
+            {
+                starter.gameObject.AddComponent<ContestActivityStateCondition>();
+                var activator = SceneBuilder.Add<ContestActivator>(starter.transform, "contestActivator", false, c =>
+                    SceneBuilder.Set(c, "_activityIdProvider", c.gameObject.AddComponent<ContestActivityIdProvider>()));
+                var objects = starter.gameObject.AddComponent<GameObjectsActivator>();
+                SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { activator.gameObject });
+                SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
+            });
+            foreach (var contest in Prefabbed<ContestTopSubview>(placing))
+            {
+                var provider = Placing.Get<ActivityIdProvider>(contest, "_activityIdProvider");
+                SceneBuilder.Set(contest, "_activityIdProvider", provider.gameObject.AddComponent<ContestActivityIdProvider>());
+            }
+        }
+
+        // Each questions popup lists the answers of a question in the container of the question's style; the polls
+        // whose questions the scene holds find them in their containers.
+        static void Polls(Placing placing, PartsFile parts)
+        {
+            var styleType = typeof(QuestionsSubview).GetNestedType("StyleContainer", BindingFlags.NonPublic);
+            var itemPrefab = SceneBuilder.AddAsset<AnswerItem>("itemPrefab");
+            var styles = (QuestionStyle[])Enum.GetValues(typeof(QuestionStyle));
+            foreach (var subview in Prefabbed<QuestionsSubview>(placing))
+            {
+                var containers = Array.CreateInstance(styleType, styles.Length);
+                for (int i = 0; i < styles.Length; i++)
+                {
+                    var container = Activator.CreateInstance(styleType, true);
+                    SceneBuilder.Set(container, "_container", Placing.Node("container" + styles[i], subview.transform));
+                    SceneBuilder.Set(container, "_itemPrefab", itemPrefab);
+                    SceneBuilder.Set(container, "_questionStyle", styles[i]);
+                    containers.SetValue(container, i);
+                }
+                SceneBuilder.Set(subview, "_styleContainers", containers);
+            }
+
+            Questions(placing.Find<TablePollActivity>(), "_gameObjectQuestionsContainer", parts.table);
+            Questions(placing.Find<FinalPollActivity>(), "_questionsContainer", parts.final);
+            var matrix = placing.Find<MatrixPollActivity>();
+            Questions(matrix, "_gameObjectQuestionsContainer", parts.matrix);
+            var results = Placing.Get<GameObject>(matrix, "_gameObjectMatrixResultsContainer").transform;
+            for (int i = 0; i < parts.matrixResults.Count; i++)
+            {
+                var result = parts.matrixResults[i];
+                SceneBuilder.Add<MatrixResultHolder>(results, "result" + (i + 1), true,
+                    holder => holder._data = new MatrixResultData { _answers = result.answers, _resultIndex = result.result });
+            }
+            SceneBuilder.Set(matrix, "_results", parts.matrixResultTexts.ToList());
+            SceneBuilder.Set(placing.Find<PicturesPollActivity>(), "_data", new PicturesPollData
+            {
+                _question = parts.pictures.question,
+                _pictureAnswers = parts.pictures.answers.Select(a => new PicturesPollData.PictureAnswer { _sprite = Picture(a.picture), _result = a.result }).ToList()
+            });
+        }
+
+        // A picture as the data names it; its art is blank.
+        static Sprite Picture(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(16, 16), new Rect(0, 0, 16, 16), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
+        static void Questions(Component activity, string containerField, List<PollQuestion> questions)
+        {
+            var container = Placing.Get<GameObject>(activity, containerField).transform;
+            for (int i = 0; i < questions.Count; i++)
+            {
+                var question = questions[i];
+                SceneBuilder.Add<QuestionHolder>(container, "question" + (i + 1), true, holder => holder._data = new QuestionData
+                {
+                    _questionId = question.question,
+                    _answersKind = (AnswerKind)Enum.Parse(typeof(AnswerKind), question.kind),
+                    _questionStyle = (QuestionStyle)Enum.Parse(typeof(QuestionStyle), question.style),
+                    _isRequired = question.required,
+                    _answers = question.answers.Select(a => new AnswerData { _textId = a.text, _score = a.score }).ToList()
+                });
+            }
+        }
+
+        // The settings panel offers the browsers in the order of their kinds. The link opens when the player's character
+        // enters the zone of the location: the trigger waits inactive until the running activity arms it, so that its
+        // first check comes after the activity listens, and it holds only while the character is in the zone.
+        static void Marketing(UrlActivity activity, GameScene.LocationZone zone)
+        {
+            var settings = Placing.Get<GameObject>(activity, "_prefabSettings").GetComponent<UrlSettingsSubview>();
+            Placing.Get<TMP_Dropdown>(settings, "_dropdownBrowser").options.AddRange(
+                Enum.GetNames(typeof(BrowserKind)).Select(kind => new TMP_Dropdown.OptionData(kind)));
+            var trigger = Placing.Get<DispatchConditionsHandler>(activity, "_dispatchConditionsHandler").gameObject;
+            trigger.SetActive(false);
+            trigger.transform.position = zone.center;
+            var holder = trigger.AddComponent<TriggerHolder>();
+            holder._data._detectMode = TriggerDetectMode.CharacterPosition;
+            holder._data._kind = TriggerKind.ManyAtOnce;
+            holder._data._useZoneConstraint = true;
+            holder._data._zone = new ZoneData
+            {
+                _transform = trigger.transform,
+                _parts = new List<PartData> { new PartData { _size = new Vector3(zone.size.x, Mathf.Max(zone.size.y, 5f), zone.size.z) } }
+            };
+            SceneBuilder.Set(trigger.AddComponent<TriggerCondition>(), "_holder", holder);
+        }
+
+        // The parts of the prefabs that the modules put into the screens' slots.
+        static IEnumerable<T> Prefabbed<T>(Placing placing) where T : Component
+        {
+            return placing.All<Component>()
+                .Select(c => Placing.SerializedFields(c.GetType()).FirstOrDefault(f => f.Name == "_slotsItems")?.GetValue(c) as List<SlotsData>)
+                .Where(slots => slots != null)
+                .SelectMany(slots => slots.SelectMany(s => s._prefabs))
+                .SelectMany(prefab => prefab.GetComponentsInChildren<T>(true))
+                .ToList();
+        }
+    }
+}
