@@ -175,8 +175,8 @@ namespace Game.Tests.App
         public void Chat_APrivateMessage_FromAnotherPlayer_IsANotificationUntilItIsRead()
         {
             EnterGame();
-            using var bob = new OtherSession(BobId);
-            bob.Send(UsersModel.CurrentUserId, new TextVisibleData { Text = "Hi Ann", SenderUserId = BobId });
+            using var bob = new PeerClient(BobId);
+            bob.SendPrivate(UsersModel.CurrentUserId, new TextVisibleData { Text = "Hi Ann", SenderUserId = BobId });
             Wait(1);
 
             Assert.Equal("1", Text("NotificationsSubview/textNumNotifications"));
@@ -210,11 +210,11 @@ namespace Game.Tests.App
         public void Chat_AFoundPlayer_ClickedOpensAPrivateChatWithThem()
         {
             EnterGame();
-            using var bob = new OtherSession(BobId);
+            using var bob = new PeerClient(BobId);
             Click("channelsSubview/buttonFindPlayer");
             Type("findPlayerSubview/searchSubview/inputFieldSearch", "bob");
             Wait(2);
-            bob.Send(UsersModel.CurrentUserId, new SearchResponseData
+            bob.SendPrivate(UsersModel.CurrentUserId, new SearchResponseData
             {
                 SearchPattern = @"\b(bob\S*)\b", BadgeData = new BadgeData(), PlayerRolesData = new PlayerRolesData(), SenderUserId = BobId
             });
@@ -236,14 +236,14 @@ namespace Game.Tests.App
         public void Chat_ALocationMessage_TeleportsToWhereTheSenderIsNow_OrElseWhereItWas(bool senderAnswers, int room, int area)
         {
             EnterGame();
-            using var bob = new OtherSession(BobId);
-            bob.Send(UsersModel.CurrentUserId, new LocationVisibleData { DefaultRoomId = Expo, DefaultAreaIndex = 5, SenderUserId = BobId });
+            using var bob = new PeerClient(BobId);
+            bob.SendPrivate(UsersModel.CurrentUserId, new LocationVisibleData { DefaultRoomId = Expo, DefaultAreaIndex = 5, SenderUserId = BobId });
             Wait(1);
             Select("channelsSubview/dropdown", 2);
 
             Click(Messages + "/buttonLocation");
             if (senderAnswers)
-                bob.Send(UsersModel.CurrentUserId, new LocationResponseData { CurrentRoomId = Garden, CurrentAreaIndex = 2, SenderUserId = BobId });
+                bob.SendPrivate(UsersModel.CurrentUserId, new LocationResponseData { CurrentRoomId = Garden, CurrentAreaIndex = 2, SenderUserId = BobId });
             Wait(5);
 
             Assert.IsType<LocationRequestData>(bob.Received.Last());
@@ -387,9 +387,9 @@ namespace Game.Tests.App
         public void Roles_ACommandFromAnAdmin_SetsTheRolesOfThePlayerItNames_WhoAnswers(bool forMe)
         {
             EnterGame();
-            using var admin = new OtherSession(BobId);
+            using var admin = new PeerClient(BobId);
             long mask = Roles(PlayerRoleIds.SpeakerMain);
-            admin.Send(UsersModel.CurrentUserId, new PlayerRoleCommandData
+            admin.SendPrivate(UsersModel.CurrentUserId, new PlayerRoleCommandData
             {
                 UserId = forMe ? UsersModel.CurrentUserId : BobId + 1, PlayerRolesMask = mask, SenderUserId = BobId
             });
@@ -461,9 +461,9 @@ namespace Game.Tests.App
         public void DuplicateLogin_AFreshTokenFromAnotherSessionOfTheUser_EndsThisOne(bool ownToken, float age, bool quits)
         {
             EnterGame();
-            using var elsewhere = new OtherSession(UsersModel.CurrentUserId);
+            using var elsewhere = new PeerClient(UsersModel.CurrentUserId);
             int token = ownToken ? DuplicateUsersData.Instance.RandomValue : DuplicateUsersData.Instance.RandomValue + 1;
-            elsewhere.Send(UsersModel.CurrentUserId, new DuplicateUsersData
+            elsewhere.SendPrivate(UsersModel.CurrentUserId, new DuplicateUsersData
             {
                 RandomValue = token, ServerTime = FirebaseService.GetServerTime() - age, SenderUserId = UsersModel.CurrentUserId
             });
@@ -509,60 +509,6 @@ namespace Game.Tests.App
         {
             Program.Select(Program.Find(path), index);
             EngineLoop.Frames(FramesPerAction);
-        }
-
-        /// <summary>
-        /// Another session on the chat server (another player, or the same user signed in elsewhere): it sends
-        /// private messages and keeps those it gets.
-        /// </summary>
-        private sealed class OtherSession : IChatClientListener, IDisposable
-        {
-            private readonly ChatClient _client;
-            private readonly List<SerializedData> _received = new List<SerializedData>();
-            private bool _echo;
-
-            public OtherSession(int userId)
-            {
-                _client = new ChatClient(this);
-                _client.Connect("", "", new AuthenticationValues(userId.ToString()));
-                _client.Service();
-            }
-
-            public List<SerializedData> Received
-            {
-                get
-                {
-                    _client.Service();
-                    return _received;
-                }
-            }
-
-            public void Send(int toUserId, VolatileSerializedData data)
-            {
-                _client.Service();
-                _echo = true;
-                _client.SendPrivateMessage(toUserId.ToString(), SerializedData.Serialize(data));
-                _client.Service();
-                _echo = false;
-            }
-
-            public void Dispose() => _client.Disconnect();
-
-            void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName)
-            {
-                if (!_echo) _received.Add(SerializedData.Deserialize(message));
-            }
-
-            void IChatClientListener.DebugReturn(ExitGames.Client.Photon.DebugLevel level, string message) { }
-            void IChatClientListener.OnDisconnected() { }
-            void IChatClientListener.OnConnected() { }
-            void IChatClientListener.OnChatStateChange(ChatState state) { }
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
-            void IChatClientListener.OnSubscribed(string[] channels, bool[] results) { }
-            void IChatClientListener.OnUnsubscribed(string[] channels) { }
-            void IChatClientListener.OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-            void IChatClientListener.OnUserSubscribed(string channel, string user) { }
-            void IChatClientListener.OnUserUnsubscribed(string channel, string user) { }
         }
     }
 }
