@@ -4,11 +4,17 @@ using System.Linq;
 using System.Reflection;
 using PrinoNo.CoreLib.Runtime.Components.Activators;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
+using SelviVio.Runtime.Activities.Components.Conditions;
 using SelviVio.Runtime.Activities.Components.Providers;
 using SelviVio.Runtime.Activities.Models.Slots.Data;
+using SelviVio.Runtime.Activities.Modules.Flipchart.Components;
+using SelviVio.Runtime.Activities.Modules.Flipchart.Entities;
+using SelviVio.Runtime.Activities.Modules.Gathering.Components;
+using SelviVio.Runtime.Activities.Modules.Gathering.Entities;
 using SelviVio.Runtime.Activities.Modules.Marketing.Entities;
 using SelviVio.Runtime.Activities.Modules.Marketing.Model.Enumerations;
 using SelviVio.Runtime.Activities.Modules.Marketing.Subviews;
+using SelviVio.Runtime.Activities.Modules.Polls.Components.Activators;
 using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Entities;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Common;
@@ -19,7 +25,12 @@ using SelviVio.Runtime.Activities.Modules.Questions.Components;
 using SelviVio.Runtime.Activities.Modules.Questions.Entities;
 using SelviVio.Runtime.Activities.Modules.Questions.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Questions.Subviews;
+using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
+using SelviVio.Runtime.Core.Components.Conditions;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
+using SelviVio.Runtime.Core.Modules.Navigation.Components;
+using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
+using SelviVio.Runtime.Core.Services.PhotonPun;
 using SelviVio.Runtime.Core.Systems.Triggering.Components;
 using SelviVio.Runtime.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Runtime.Core.Systems.Triggering.Model.Enumerations;
@@ -34,8 +45,10 @@ namespace Start.Scenes
     /// <summary>
     /// The parts of the activities that the game scene holds beside their modules (007_SelviVioRuntime/data/activity-parts.json):
     /// the contest's questions and the object that opens it while it runs, the polls' questions and pictures and the
-    /// answer containers of their popups, the groups of the theme of the day, and the marketing link's trigger zone, inactive until the
-    /// activity arms it.
+    /// answer containers of their popups, the groups of the theme of the day, the marketing link's trigger zone, inactive until the
+    /// activity arms it, the figure-colour poll's pictures and colours and the spots where a team starts its team poll, the
+    /// gathering's items and where they spawn, the flipchart's cards, stands and result boards, and the snowballs on the
+    /// player's own character.
     /// </summary>
     internal static class ActivityParts
     {
@@ -51,6 +64,62 @@ namespace Start.Scenes
             public PicturesPoll pictures = new PicturesPoll();
             public List<string> themeGroups = new List<string>();
             public string marketingLocation = string.Empty;
+            public FigureColour figureColour = new FigureColour();
+            public string teamPollsLocation = string.Empty;
+            public List<SpawnGroup> gathering = new List<SpawnGroup>();
+            public FlipchartBoard flipchart = new FlipchartBoard();
+            public int snowballs = 0;
+        }
+
+        [Serializable]
+        public class FigureColour
+        {
+            public List<string> pictures = new List<string>();
+            public List<Color> colours = new List<Color>();
+            public string captain = string.Empty;
+        }
+
+        [Serializable]
+        public class SpawnGroup
+        {
+            public string location = string.Empty;
+            public List<GatheringThing> items = new List<GatheringThing>();
+            public int numToSpawn = 50;
+            public int maxNumWhenCanReSpawn = 5;
+            public int numToReSpawn = 5;
+        }
+
+        [Serializable]
+        public class GatheringThing
+        {
+            public string name = string.Empty;
+            public int score = 1;
+        }
+
+        [Serializable]
+        public class FlipchartBoard
+        {
+            public string question = string.Empty;
+            public List<FlipchartCardData> left = new List<FlipchartCardData>();
+            public List<FlipchartCardData> right = new List<FlipchartCardData>();
+            public List<string> backgrounds = new List<string>();
+            public List<FlipchartStand> stands = new List<FlipchartStand>();
+        }
+
+        [Serializable]
+        public class FlipchartCardData
+        {
+            public string text = string.Empty;
+            public bool correct = false;
+        }
+
+        [Serializable]
+        public class FlipchartStand
+        {
+            public string team = string.Empty;
+            public string room = string.Empty;
+            public string location = string.Empty;
+            public Vector3 offset = Vector3.zero;
         }
 
         [Serializable]
@@ -107,6 +176,10 @@ namespace Start.Scenes
             Polls(placing, parts);
             SceneBuilder.Set(placing.Find<ThemeActivity>(), "_groups", parts.themeGroups.Select(g => new PlayerRoleEnumAttribute().Persistent.IndexOf(g)).ToList());
             Marketing(placing.Find<UrlActivity>(), GameScene.World.locationZones.Single(z => z.location == parts.marketingLocation));
+            TeamPolls(placing, parts);
+            Gathering(placing.Find<GatheringActivity>(), parts.gathering);
+            Flipchart(placing.Find<FlipchartActivity>(), parts.flipchart);
+            Snowballs(PhotonPunService.GetPrefab(PhotonPunService.PrefabIdKind.MyLocalCharacter).transform, parts.snowballs);
         }
 
         // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and
@@ -235,6 +308,151 @@ namespace Start.Scenes
                 _parts = new List<PartData> { new PartData { _size = new Vector3(zone.size.x, Mathf.Max(zone.size.y, 5f), zone.size.z) } }
             };
             SceneBuilder.Set(trigger.AddComponent<TriggerCondition>(), "_holder", holder);
+        }
+
+        // The figure-colour poll offers the scene's pictures, then its colours, and its captain picks for the team. A team
+        // starts a team poll by meeting at the poll's spot while the poll runs: the spot switches the poll's activator on.
+        static void TeamPolls(Placing placing, PartsFile parts)
+        {
+            var figureColour = placing.Find<FigureColorPollActivity>();
+            SceneBuilder.Set(figureColour, "_sprites", parts.figureColour.pictures.Select(Picture).ToList());
+            SceneBuilder.Set(figureColour, "_colors", parts.figureColour.colours.ToList());
+            SceneBuilder.Set(figureColour, "_playerRoleCaptain", new PlayerRoleEnumAttribute().Persistent.IndexOf(parts.figureColour.captain));
+
+            var zone = GameScene.World.locationZones.Single(z => z.location == parts.teamPollsLocation);
+            var spots = new (Component activity, Type activator)[]
+            {
+                (placing.Find<DiagramPollActivity>(), typeof(TeamDiagramPollActivator)),
+                (placing.Find<TablePollActivity>(), typeof(TeamTablePollActivator)),
+                (figureColour, typeof(TeamFigureColorPollActivator)),
+            };
+            for (int i = 0; i < spots.Length; i++)
+            {
+                var (activity, activator) = spots[i];
+                var spot = WhileRunningAt(activity, "teamStart", zone.center + new Vector3(10f * (i - 1), 0f, 0f), new Vector3(4f, 5f, 4f));
+                Activates(spot, SceneBuilder.Add(activator, spot.transform, "teamPollActivator", false).gameObject);
+            }
+        }
+
+        // Each spawn group places items of its kinds at random in its location; an item is gathered by the player's
+        // character standing at it.
+        static void Gathering(GatheringActivity activity, List<SpawnGroup> groups)
+        {
+            var groupType = typeof(GatheringActivity).GetNestedType("SpawnGroup", BindingFlags.NonPublic);
+            var locations = new LocationEnumAttribute().Persistent.Concat(GameScene.World.locations).ToList();
+            var spawnGroups = Array.CreateInstance(groupType, groups.Count);
+            for (int i = 0; i < groups.Count; i++)
+            {
+                var group = groups[i];
+                var spawnGroup = Activator.CreateInstance(groupType, true);
+                SceneBuilder.Set(spawnGroup, "_locationId", locations.IndexOf(group.location));
+                SceneBuilder.Set(spawnGroup, "_prefabs", group.items.Select(item => (GatheringItem)Placing.Prefab(typeof(GatheringItem), item.name, c =>
+                {
+                    SceneBuilder.Set(c, "_scoreToAdd", item.score);
+                    CharacterIn(c.gameObject, new Vector3(1.5f, 2f, 1.5f));
+                })).ToArray());
+                SceneBuilder.Set(spawnGroup, "_numToSpawn", group.numToSpawn);
+                SceneBuilder.Set(spawnGroup, "_maxNumWhenCanReSpawn", group.maxNumWhenCanReSpawn);
+                SceneBuilder.Set(spawnGroup, "_numToReSpawn", group.numToReSpawn);
+                spawnGroups.SetValue(spawnGroup, i);
+            }
+            SceneBuilder.Set(activity, "_spawnGroups", spawnGroups);
+        }
+
+        // The board's cards lie on its left and right; each team has its stand in its room, where the board opens for a
+        // member of the team while the flipchart runs, and beside it the team's result, shown to whoever comes to it.
+        static void Flipchart(FlipchartActivity activity, FlipchartBoard board)
+        {
+            SceneBuilder.Set(activity, "_question", board.question);
+            SceneBuilder.Set(activity, "_leftCards", Cards(activity.transform, "leftCards", board.left));
+            SceneBuilder.Set(activity, "_rightCards", Cards(activity.transform, "rightCards", board.right));
+            SceneBuilder.Set(activity, "_spritesBackgrounds", board.backgrounds.Select(Picture).ToArray());
+            foreach (var stand in board.stands)
+            {
+                int team = new PlayerRoleEnumAttribute().Persistent.IndexOf(stand.team);
+                var position = GameScene.World.locationZones.Single(z => z.location == stand.location).center + stand.offset;
+                var editing = WhileRunningAt(activity, "stand" + stand.team, position, new Vector3(3f, 3f, 3f));
+                var role = editing.gameObject.AddComponent<PlayerRoleCondition>();
+                SceneBuilder.Set(role, "_playerRoleId", team);
+                var room = editing.gameObject.AddComponent<RoomCondition>();
+                SceneBuilder.Set(room, "_roomId", GameScene.World.rooms.IndexOf(stand.room));
+                Activates(editing, SceneBuilder.Add<FlipchartEditingActivator>(editing.transform, "editingActivator", false, a =>
+                {
+                    SceneBuilder.Set(a, "_playerRoleCondition", role);
+                    SceneBuilder.Set(a, "_roomCondition", room);
+                }).gameObject);
+
+                var result = WhileRunningAt(activity, "result" + stand.team, position + new Vector3(4f, 0f, 0f), new Vector3(3f, 3f, 3f));
+                Activates(result, SceneBuilder.Add<FlipchartResultActivator>(result.transform, "resultActivator", false, a =>
+                {
+                    SceneBuilder.Set(a, "_playerRoleId", team);
+                    SceneBuilder.Set(a, "_resultsVisualizer", SceneBuilder.Add<FlipchartResultsVisualizer>(Placing.Canvas(a.transform), "resultsVisualizer", false));
+                }).gameObject);
+            }
+        }
+
+        static RectTransform Cards(Transform activity, string name, List<FlipchartCardData> cards)
+        {
+            var parent = new GameObject(name).AddComponent<RectTransform>();
+            parent.SetParent(activity, false);
+            foreach (var card in cards)
+                SceneBuilder.Add<FlipchartCard>(parent, card.text, true, c => SceneBuilder.Set(c, "_isAnswerCorrect", card.correct));
+            return parent;
+        }
+
+        // A handler at the position that holds while the activity runs and the player's character is in the zone around it.
+        static ActivatorConditionsHandler WhileRunningAt(Component activity, string name, Vector3 position, Vector3 size)
+        {
+            return SceneBuilder.Add<ActivatorConditionsHandler>(activity.transform, name, true, handler =>
+            {
+                handler.transform.position = position;
+                SceneBuilder.Set(handler.gameObject.AddComponent<ActivityStateCondition>(), "_activityId", Placing.Get<int>(activity, "_activityId"));
+                CharacterIn(handler.gameObject, size);
+                handler.gameObject.AddComponent<GameObjectsActivator>();
+            });
+        }
+
+        static void Activates(ActivatorConditionsHandler handler, GameObject part)
+        {
+            var objects = handler.GetComponent<GameObjectsActivator>();
+            SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { part });
+            SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
+        }
+
+        // A condition that holds while the player's character stands in the zone of the given size around the object.
+        static void CharacterIn(GameObject go, Vector3 size)
+        {
+            var holder = go.AddComponent<TriggerHolder>();
+            holder._data._detectMode = TriggerDetectMode.CharacterPosition;
+            holder._data._kind = TriggerKind.ManyAtOnce;
+            holder._data._useZoneConstraint = true;
+            holder._data._zone = new ZoneData { _transform = go.transform, _parts = new List<PartData> { new PartData { _size = size } } };
+            SceneBuilder.Set(go.AddComponent<TriggerCondition>(), "_holder", holder);
+        }
+
+        // The player's own character carries the snowballs that the launcher charges and throws, each hidden with its hit
+        // effect until taken into the hand; the character is the game's, so it gets them once.
+        static void Snowballs(Transform character, int count)
+        {
+            if (character.GetComponentInChildren<SnowballsEntity>(true) != null) return;
+            var ballType = typeof(SnowballsEntity).GetNestedType("Snowball", BindingFlags.NonPublic);
+            SceneBuilder.Add<SnowballsEntity>(character, "snowballs", true, entity =>
+            {
+                var balls = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(ballType));
+                for (int i = 0; i < count; i++)
+                {
+                    var ball = Activator.CreateInstance(ballType, true);
+                    var go = Placing.Node("snowball" + (i + 1), entity.transform).gameObject;
+                    go.SetActive(false);
+                    var effect = Placing.Node("hitEffect" + (i + 1), entity.transform).gameObject;
+                    effect.SetActive(false);
+                    SceneBuilder.Set(ball, "_transform", go.transform);
+                    SceneBuilder.Set(ball, "_gameObject", go);
+                    SceneBuilder.Set(ball, "_gameObjectHitEffect", effect);
+                    balls.Add(ball);
+                }
+                SceneBuilder.Set(entity, "_snowballs", balls);
+            });
         }
 
         // The parts of the prefabs that the modules put into the screens' slots.

@@ -302,12 +302,12 @@ namespace Game.Tests.Activities
         {
             bool video = mode == CommunicationMode.Video;
             EnterGame(server: () => Running(Settings(video ? VideoCallId : VoiceCallId)));
-            CallModel.DispatchWantAdminAction(mode, CallAdminAction.JoinAll);
+            AdminAction(mode, CallAdminAction.JoinAll);
             Wait(1);
             Assert.Equal(video ? CallZoneMode.VideoCall : CallZoneMode.VoiceCall, Mode);
             Assert.Equal(video, Channel(CommunicationKind.Call, mode).Options.UseVideo);
 
-            if (leaveAll) CallModel.DispatchWantAdminAction(mode, CallAdminAction.LeaveAll);
+            if (leaveAll) AdminAction(mode, CallAdminAction.LeaveAll);
             else
             {
                 Click(Panel + "buttonExit");
@@ -318,13 +318,20 @@ namespace Game.Tests.Activities
             Assert.Equal(CallZoneMode.None, Mode);
         }
 
+        // The admin's button for the action and mode, confirmed.
+        private static void AdminAction(CommunicationMode mode, CallAdminAction action)
+        {
+            Click("CallAdminButtonItem" + action + mode + "/button");
+            Click("confirmPopup/buttonYes");
+        }
+
         [Fact]
         public void Call_AUserLeftAlone_LeavesAfterTheAloneDuration()
         {
             var call = new VoiceCallSettings { ActivityId = VoiceCallId };
             call.Call.AloneDuration = 3;
             EnterGame(server: () => Running(call));
-            CallModel.DispatchWantAdminAction(CommunicationMode.Voice, CallAdminAction.JoinAll);
+            AdminAction(CommunicationMode.Voice, CallAdminAction.JoinAll);
 
             Wait(2);
             Assert.Equal(CallZoneMode.VoiceCall, Mode);
@@ -336,7 +343,7 @@ namespace Game.Tests.Activities
         public void Call_EnteringAZone_PausesTheCall_WhichResumesWhenTheZoneSleeps()
         {
             EnterGame(Roles(PlayerRoleIds.ActivitiesAdmin), () => Running(Settings(VoiceCallId), Settings(VoiceZoneId)));
-            CallModel.DispatchWantAdminAction(CommunicationMode.Voice, CallAdminAction.JoinAll);
+            AdminAction(CommunicationMode.Voice, CallAdminAction.JoinAll);
             Wait(1);
             Assert.Equal(CallZoneMode.VoiceZone, Mode);
 
