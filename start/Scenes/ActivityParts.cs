@@ -30,7 +30,6 @@ using SelviVio.Runtime.Core.Components.Conditions;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
 using SelviVio.Runtime.Core.Modules.Navigation.Components;
 using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
-using SelviVio.Runtime.Core.Services.PhotonPun;
 using SelviVio.Runtime.Core.Systems.Triggering.Components;
 using SelviVio.Runtime.Core.Systems.Triggering.Model.DataHolders;
 using SelviVio.Runtime.Core.Systems.Triggering.Model.Enumerations;
@@ -46,7 +45,7 @@ namespace Start.Scenes
     /// The parts of the activities that the game scene holds beside their modules (007_SelviVioRuntime/data/activity-parts.json):
     /// the contest's questions and the object that opens it while it runs, the polls' questions and pictures and the
     /// answer containers of their popups, the groups of the theme of the day, the marketing link's trigger zone, inactive until the
-    /// activity arms it, the figure-colour poll's pictures and colours and the spots where a team starts its team poll, the
+    /// activity arms it, the figure-colour poll's pictures and colours and the spot where a team starts that team poll, the
     /// gathering's items and where they spawn, the flipchart's cards, stands and result boards, and the snowballs on the
     /// player's own character.
     /// </summary>
@@ -179,7 +178,6 @@ namespace Start.Scenes
             TeamPolls(placing, parts);
             Gathering(placing.Find<GatheringActivity>(), parts.gathering);
             Flipchart(placing.Find<FlipchartActivity>(), parts.flipchart);
-            Snowballs(PhotonPunService.GetPrefab(PhotonPunService.PrefabIdKind.MyLocalCharacter).transform, parts.snowballs);
         }
 
         // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and
@@ -311,7 +309,7 @@ namespace Start.Scenes
         }
 
         // The figure-colour poll offers the scene's pictures, then its colours, and its captain picks for the team. A team
-        // starts a team poll by meeting at the poll's spot while the poll runs: the spot switches the poll's activator on.
+        // starts the poll by meeting at its spot while the poll runs: the spot switches the poll's activator on.
         static void TeamPolls(Placing placing, PartsFile parts)
         {
             var figureColour = placing.Find<FigureColorPollActivity>();
@@ -320,18 +318,8 @@ namespace Start.Scenes
             SceneBuilder.Set(figureColour, "_playerRoleCaptain", new PlayerRoleEnumAttribute().Persistent.IndexOf(parts.figureColour.captain));
 
             var zone = GameScene.World.locationZones.Single(z => z.location == parts.teamPollsLocation);
-            var spots = new (Component activity, Type activator)[]
-            {
-                (placing.Find<DiagramPollActivity>(), typeof(TeamDiagramPollActivator)),
-                (placing.Find<TablePollActivity>(), typeof(TeamTablePollActivator)),
-                (figureColour, typeof(TeamFigureColorPollActivator)),
-            };
-            for (int i = 0; i < spots.Length; i++)
-            {
-                var (activity, activator) = spots[i];
-                var spot = WhileRunningAt(activity, "teamStart", zone.center + new Vector3(10f * (i - 1), 0f, 0f), new Vector3(4f, 5f, 4f));
-                Activates(spot, SceneBuilder.Add(activator, spot.transform, "teamPollActivator", false).gameObject);
-            }
+            var spot = WhileRunningAt(figureColour, "teamStart", zone.center, new Vector3(4f, 5f, 4f));
+            Activates(spot, SceneBuilder.Add<TeamFigureColorPollActivator>(spot.transform, "teamPollActivator", false).gameObject);
         }
 
         // Each spawn group places items of its kinds at random in its location; an item is gathered by the player's
@@ -431,10 +419,10 @@ namespace Start.Scenes
         }
 
         // The player's own character carries the snowballs that the launcher charges and throws, each hidden with its hit
-        // effect until taken into the hand; the character is the game's, so it gets them once.
-        static void Snowballs(Transform character, int count)
+        // effect until taken into the hand.
+        public static void Snowballs(Transform character)
         {
-            if (character.GetComponentInChildren<SnowballsEntity>(true) != null) return;
+            var count = JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json")).snowballs;
             var ballType = typeof(SnowballsEntity).GetNestedType("Snowball", BindingFlags.NonPublic);
             SceneBuilder.Add<SnowballsEntity>(character, "snowballs", true, entity =>
             {

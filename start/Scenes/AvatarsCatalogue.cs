@@ -23,6 +23,7 @@ namespace Start.Scenes
                 var avatar = ((AvatarHolder)holder)._data;
                 avatar._transformHead = Placing.Node("Head", holder.transform);
                 avatar._transformHand = Placing.Node("Hand", holder.transform);
+                avatar._animator.SetBoneTransform(HumanBodyBones.RightHand, avatar._transformHand);
             });
             data._avatarPrefabs = new[] { body };
             foreach (var item in Items(data)) item._avatarPrefab = body;

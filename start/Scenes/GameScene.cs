@@ -24,6 +24,7 @@ using SelviVio.Runtime.Core.Modules.Navigation.Model.Configs;
 using SelviVio.Runtime.Core.Modules.Navigation.Model.DataHolders;
 using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
 using SelviVio.Runtime.Core.Services.PhotonChat.Model.Configs;
+using SelviVio.Runtime.Core.Services.PhotonPun;
 using SelviVio.Runtime.Core.Systems.Triggering;
 using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
@@ -160,7 +161,9 @@ namespace Start.Scenes
         public static GameObject CharacterPrefab(string kind)
         {
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
-            return Placing.Prefab(type, kind).gameObject;
+            var prefab = Placing.Prefab(type, kind).gameObject;
+            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
+            return prefab;
         }
 
         // The admin tools sit in the admin panel; the parts of a tool sit in the tool of their namespace.

@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's object cloning behind Object.Instantiate (UnityEngine): copies the whole tree and the
-// serialized fields of its components, pointing references inside the cloned tree at the clone's parts.
+// Stand-in for the Unity engine's object cloning behind Object.Instantiate (UnityEngine): copies the whole tree, the
+// serialized fields of its components and an animator's bone mapping, pointing references inside the cloned tree at the
+// clone's parts.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,6 +37,9 @@ namespace UnityEngine
                     var to = (Component)pair.Value;
                     if (from is Behaviour b) ((Behaviour)to).enabledField = b.enabledField;
                     CopyFields(from, to, BaseOf(from), map);
+                    if (from is Animator animator)
+                        foreach (var bone in animator.bones)
+                            ((Animator)to).bones[bone.Key] = map.TryGetValue(bone.Value, out var own) ? (Transform)own : bone.Value;
                 }
             root.name = source.name + "(Clone)";
 

@@ -227,7 +227,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<HumanBodyBones, Transform> bones = new Dictionary<HumanBodyBones, Transform>();
+        internal readonly Dictionary<HumanBodyBones, Transform> bones = new Dictionary<HumanBodyBones, Transform>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, int> integers = new Dictionary<int, int>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
@@ -254,7 +254,7 @@ namespace UnityEngine
         }
 
         // No humanoid avatar is imported here: a bone is found only once the start program or a test maps it with
-        // SetBoneTransform (stand-in only); otherwise null, as for a rig without that bone.
+        // SetBoneTransform (stand-in only); otherwise null, as for a rig without that bone. A copy keeps the mapping.
         public Transform GetBoneTransform(HumanBodyBones humanBoneId) => bones.TryGetValue(humanBoneId, out var t) ? t : null;
         public void SetBoneTransform(HumanBodyBones humanBoneId, Transform bone) => bones[humanBoneId] = bone;
 

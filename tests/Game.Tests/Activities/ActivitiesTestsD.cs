@@ -1,8 +1,5 @@
 using System;
 using System.Linq;
-using ExitGames.Client.Photon;
-using Photon.Chat;
-using Photon.Realtime;
 using SelviVio.Runtime.Activities.Modules.Bots.Components;
 using SelviVio.Runtime.Activities.Modules.Bots.Model.Data;
 using SelviVio.Runtime.Activities.Modules.Bots.Model.Enumerations;
@@ -316,19 +313,16 @@ namespace Game.Tests.Activities
         /// Another player nearby on the chat server: seen through its ping, then sending its round state and, when its vote
         /// carries, the game's round.
         /// </summary>
-        private sealed class PeerUser : IChatClientListener
+        private sealed class PeerUser
         {
-            private readonly ChatClient _client;
+            private readonly PeerClient _client;
             private readonly string _channel;
             private int _version;
 
             public PeerUser(int room)
             {
                 _channel = ChannelsUtil.GetVolatileNearbyRoomsChannelName(room);
-                _client = new ChatClient(this);
-                _client.Connect("app", "v", new AuthenticationValues(OtherUser.ToString()));
-                _client.Service();
-                _client.Subscribe(_channel);
+                _client = new PeerClient(OtherUser, _channel, ChannelsUtil.GetSessionActivityChannelName(WhoAmI, 0));
                 Publish(_channel, new UserPingData
                 {
                     SenderUserId = OtherUser, Avatar = new AvatarUserData { UserId = OtherUser }, PlayerRoles = new PlayerRolesData { UserId = OtherUser },
@@ -350,29 +344,14 @@ namespace Game.Tests.Activities
                 Round(RoundStates.InProgress, round, 0);
                 var session = new UniversalSessionActivityData { ActivityId = WhoAmI, DataId = 0, Version = 1 };
                 (session.Data.Int, session.Data.Byte, session.Data.Short0) = (whoseTurn, (byte)RoundStates.InProgress, round);
-                string channel = ChannelsUtil.GetSessionActivityChannelName(WhoAmI, 0);
-                _client.Subscribe(channel);
-                Publish(channel, session);
+                Publish(ChannelsUtil.GetSessionActivityChannelName(WhoAmI, 0), session);
             }
 
             private void Publish(string channel, SerializedData data)
             {
-                _client.PublishMessage(channel, SerializedData.Serialize(data));
-                _client.Service();
+                _client.Publish(channel, data);
                 Wait(1);
             }
-
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
-            void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName) { }
-            void IChatClientListener.DebugReturn(DebugLevel level, string message) { }
-            void IChatClientListener.OnDisconnected() { }
-            void IChatClientListener.OnConnected() { }
-            void IChatClientListener.OnChatStateChange(ChatState state) { }
-            void IChatClientListener.OnSubscribed(string[] channels, bool[] results) { }
-            void IChatClientListener.OnUnsubscribed(string[] channels) { }
-            void IChatClientListener.OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-            void IChatClientListener.OnUserSubscribed(string channel, string user) { }
-            void IChatClientListener.OnUserUnsubscribed(string channel, string user) { }
         }
 
         #endregion

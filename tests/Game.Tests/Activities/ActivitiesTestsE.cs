@@ -242,17 +242,6 @@ namespace Game.Tests.Activities
 
         #region Snowballs
 
-        // The avatar's rig with its right hand bone (the catalogue's body holds a hand but maps no bone); the snowballs
-        // read the bone again when they are enabled anew.
-        private static void RigRightHand(Transform character)
-        {
-            var animator = character.GetComponentInChildren<Animator>();
-            animator.SetBoneTransform(HumanBodyBones.RightHand, animator.transform.Find("Hand"));
-            var snowballs = character.GetComponentInChildren<SnowballsEntity>().gameObject;
-            snowballs.SetActive(false);
-            snowballs.SetActive(true);
-        }
-
         [Fact]
         public void Snowballs_HoldingTheLauncher_TakesABallIntoTheHand_AndThrowsItForward_UntilItFallsBackToTheThrowHeight()
         {
@@ -260,7 +249,6 @@ namespace Game.Tests.Activities
             SendSettings("Snowballs", "SnowballsSettingsSubview");
             ClickItem("Snowballs", "buttonWakeUp");
             var character = CharacterModule.GetMyLocalCharacter().transform;
-            RigRightHand(character);
             var ball = character.GetComponentInChildren<SnowballsEntity>().transform.Find("snowball1");
             var launcher = Object.FindObjectOfType<SnowballLauncher>();
 

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExitGames.Client.Photon;
-using Photon.Chat;
 using Photon.Pun;
-using Photon.Realtime;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using PrinoNo.AssFramework.Runtime.App.Modules.Config;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
@@ -370,38 +367,6 @@ namespace Game.Tests.App
             Assert.False(Shown<TutorialPopupSubview>());
         }
 
-        private sealed class Peer : IChatClientListener
-        {
-            private readonly ChatClient _client;
-
-            public Peer(string channel)
-            {
-                _client = new ChatClient(this);
-                _client.Connect("app", "v", new AuthenticationValues(OtherUser.ToString()));
-                _client.Service();
-                _client.Subscribe(channel);
-                _client.Service();
-            }
-
-            public void Publish(string channel, SerializedData data)
-            {
-                _client.PublishMessage(channel, SerializedData.Serialize(data));
-                _client.Service();
-            }
-
-            void IChatClientListener.OnGetMessages(string channelName, string[] senders, object[] messages) { }
-            void IChatClientListener.OnPrivateMessage(string sender, object message, string channelName) { }
-            void IChatClientListener.DebugReturn(DebugLevel level, string message) { }
-            void IChatClientListener.OnDisconnected() { }
-            void IChatClientListener.OnConnected() { }
-            void IChatClientListener.OnChatStateChange(ChatState state) { }
-            void IChatClientListener.OnSubscribed(string[] channels, bool[] results) { }
-            void IChatClientListener.OnUnsubscribed(string[] channels) { }
-            void IChatClientListener.OnStatusUpdate(string user, int status, bool gotMessage, object message) { }
-            void IChatClientListener.OnUserSubscribed(string channel, string user) { }
-            void IChatClientListener.OnUserUnsubscribed(string channel, string user) { }
-        }
-
         private const int OtherUser = 40002;
 
         [Fact]
@@ -411,7 +376,7 @@ namespace Game.Tests.App
             Wait(5f);
             int room = UsersModel.CurrentRoomArea.RoomId;
             string channel = ChannelsUtil.GetVolatileNearbyRoomsChannelName(room);
-            new Peer(channel).Publish(channel, new UserPingData
+            new PeerClient(OtherUser, channel).Publish(channel, new UserPingData
             {
                 SenderUserId = OtherUser, Avatar = new AvatarUserData { UserId = OtherUser }, PlayerRoles = new PlayerRolesData { UserId = OtherUser },
                 Badge = new BadgeData { UserId = OtherUser, StringArray = new[] { "Bob", "Acme", "Dev" }, ByteArray = new byte[3] },

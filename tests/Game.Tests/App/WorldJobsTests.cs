@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Photon.Chat;
 using Photon.Pun;
-using Photon.Realtime;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using SelviVio.Runtime.App.Modules.Character;
 using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
