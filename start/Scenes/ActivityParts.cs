@@ -5,7 +5,6 @@ using System.Reflection;
 using PrinoNo.CoreLib.Runtime.Components.Activators;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using SelviVio.Runtime.Activities.Components.Conditions;
-using SelviVio.Runtime.Activities.Components.Providers;
 using SelviVio.Runtime.Activities.Models.Slots.Data;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Components;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Entities;
@@ -24,7 +23,6 @@ using SelviVio.Runtime.Activities.Modules.Polls.Subviews;
 using SelviVio.Runtime.Activities.Modules.Questions.Components;
 using SelviVio.Runtime.Activities.Modules.Questions.Entities;
 using SelviVio.Runtime.Activities.Modules.Questions.Model.Data;
-using SelviVio.Runtime.Activities.Modules.Questions.Subviews;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
 using SelviVio.Runtime.Core.Components.Conditions;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
@@ -168,9 +166,12 @@ namespace Start.Scenes
             public int result = 0;
         }
 
+        static PartsFile Parts => _parts ??= JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json"));
+        static PartsFile _parts;
+
         public static void Build(Placing placing, Transform root)
         {
-            var parts = JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json"));
+            var parts = Parts;
             Contest(placing, parts.contest);
             Polls(placing, parts);
             SceneBuilder.Set(placing.Find<ThemeActivity>(), "_groups", parts.themeGroups.Select(g => new PlayerRoleEnumAttribute().Persistent.IndexOf(g)).ToList());
@@ -213,11 +214,6 @@ namespace Start.Scenes
                 SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { activator.gameObject });
                 SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
             });
-            foreach (var contest in Prefabbed<ContestTopSubview>(placing))
-            {
-                var provider = Placing.Get<ActivityIdProvider>(contest, "_activityIdProvider");
-                SceneBuilder.Set(contest, "_activityIdProvider", provider.gameObject.AddComponent<ContestActivityIdProvider>());
-            }
         }
 
         // Each questions popup lists the answers of a question in the container of the question's style; the polls
@@ -422,7 +418,7 @@ namespace Start.Scenes
         // effect until taken into the hand.
         public static void Snowballs(Transform character)
         {
-            var count = JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json")).snowballs;
+            var count = Parts.snowballs;
             var ballType = typeof(SnowballsEntity).GetNestedType("Snowball", BindingFlags.NonPublic);
             SceneBuilder.Add<SnowballsEntity>(character, "snowballs", true, entity =>
             {
