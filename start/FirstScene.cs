@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
+using PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components;
 using PrinoNo.AssFramework.Runtime.App.Screens;
 using PrinoNo.AssFramework.Runtime.App.Screens.ScreensManager;
 using SelviVio.Runtime.App.Apps;
@@ -12,6 +14,7 @@ using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Runtime.Core.Services.PhotonPun;
 using SelviVio.Runtime.Core.Services.PhotonVoice;
 using SelviVio.Runtime.Core.Subviews;
+using TMPro;
 using UnityEngine;
 using Photon.Voice.Unity;
 using UnityEngine.EventSystems;
@@ -40,6 +43,7 @@ namespace Start
                 Transform canvas = AddCanvas(app.transform);
                 SceneBuilder.Add<DefaultScreensManager>(canvas, "Screens");
                 BuildPopups(canvas);
+                BuildDebugViews(canvas);
                 BuildServices(app.transform);
             });
         }
@@ -77,6 +81,8 @@ namespace Start
             SceneBuilder.Add<PhotonVoiceService>(services, "PhotonVoiceService", true, voice =>
                 SceneBuilder.Set(voice, "_gameObjectVoicePure", SceneBuilder.Add<Recorder>(voice.transform, "VoicePure").gameObject));
             SceneBuilder.Add<PhotonPunService>(services, "PhotonPunService", true, LaterScenes.SetCharacterPrefabs);
+            // The cameras follow their anchors in every scene.
+            SceneBuilder.Add<CamerasModule>(services, "CamerasModule");
         }
 
         private static void BuildPopups(Transform canvas)
@@ -86,6 +92,25 @@ namespace Start
             // Popups are hidden until shown.
             foreach (BasePopupSubview popup in popups.GetComponentsInChildren<BasePopupSubview>(true)) popup.gameObject.SetActive(false);
             popups.gameObject.SetActive(true);
+        }
+
+        /// <summary>
+        /// The debug views, hidden until the debug shortcut or the admin's debug page shows them: the frame rate and the
+        /// last log lines (the line template in their container).
+        /// </summary>
+        private static void BuildDebugViews(Transform canvas)
+        {
+            SceneBuilder.Add<DebugView>(canvas, "DebugViews", true, view =>
+            {
+                FpsHelper fps = SceneBuilder.Add<FpsHelper>(view.transform, "Fps", false);
+                LogHelper log = SceneBuilder.Add<LogHelper>(view.transform, "Log", false, helper =>
+                {
+                    Transform container = SceneBuilder.Add<RectTransform>(helper.transform, "container");
+                    SceneBuilder.Set(helper, "_container", container);
+                    SceneBuilder.Set(helper, "_itemPrefab", SceneBuilder.Add<TextMeshProUGUI>(container, "line"));
+                });
+                SceneBuilder.Set(view, "_gameObjectsViews", new List<GameObject> { fps.gameObject, log.gameObject });
+            });
         }
 
         private static Transform AddCanvas(Transform parent)

@@ -48,6 +48,10 @@ namespace Start.Scenes
                 // The previews of a list share the toggle group of the list: one preview is selected at a time.
                 var preview = Placing.Get<PreviewItem>(subview, "_previewItemPrefab");
                 Placing.Get<Toggle>(preview, "_toggle").group = Placing.Get<ScrollRect>(subview, "_scrollRect").gameObject.AddComponent<ToggleGroup>();
+                // The rotation slider holds degrees.
+                var rotation = Placing.Get<Slider>(subview, "_rotationSlider");
+                rotation.minValue = -180f;
+                rotation.maxValue = 180f;
             }
             placing.Activate();
         }

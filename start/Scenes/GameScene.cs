@@ -5,6 +5,7 @@ using SelviVio.Runtime.Activities.Components;
 using SelviVio.Runtime.Activities.Models.Slots.EnumAttributes;
 using SelviVio.Runtime.Activities.Modules.Communication.Model.Configs;
 using SelviVio.Runtime.App.Apps;
+using SelviVio.Runtime.App.Modules.Character.Components.My;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.World;
 using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
@@ -99,7 +100,7 @@ namespace Start.Scenes
             Names<RoomEnumContainer>(placing, enums, world.rooms);
             Names<LocationEnumContainer>(placing, enums, world.locations);
             Names<ActivitiesSlotsEnumContainer>(placing, enums, new string[0]);
-            Names<WorldPartEnumContainer>(placing, enums, new string[0]);
+            Names<WorldPartEnumContainer>(placing, enums, GameSceneParts.WorldParts);
             Names<SpecialObjectServerEnumContainer>(placing, enums, world.specialObjects);
             // The local ids are the program's own (its vegetation levels).
             Names<SpecialObjectLocalEnumContainer>(placing, enums, new string[0]);
@@ -152,6 +153,7 @@ namespace Start.Scenes
             Slots(placing, placing.Find<AdminParentSubview>().transform, "AdminSubviews");
 
             GameActivities.Build(placing, placing.Root("Activities"), world.activities);
+            GameSceneParts.Build(placing, modules, places);
             placing.Activate();
         }
 
@@ -163,6 +165,8 @@ namespace Start.Scenes
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
             var prefab = Placing.Prefab(type, kind).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
+            // The selfie camera waits until a selfie starts.
+            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) prefab.GetComponentInChildren<Selfie>(true).gameObject.SetActive(false);
             return prefab;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's Material and Shader (UnityEngine): nothing is drawn; a material holds the
-// properties, keywords, tags and queue set on it (ComputeCRC hashes them), and shaders are named handles with stable property ids.
+// properties, keywords, tags and queue set on it (ComputeCRC hashes them), and shaders are named handles with stable property ids
+// and the properties declared for them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +51,19 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) => GlobalKeywords.Remove(keyword);
 
         public static void SetGlobalVector(int nameID, Vector4 value) => GlobalVectors[nameID] = value;
+
+        /// <summary>
+        /// Declares a property as the shader's source would (for the start, which holds the scenes' shaders); a
+        /// property already declared is kept.
+        /// </summary>
+        public Shader WithProperty(string propertyName, ShaderPropertyType type)
+        {
+            int id = PropertyToID(propertyName);
+            if (propertyIds.Contains(id)) return this;
+            propertyIds.Add(id);
+            propertyTypes.Add(type);
+            return this;
+        }
 
         public int GetPropertyCount() => propertyIds.Count;
         public int GetPropertyNameId(int propertyIndex) => propertyIds[propertyIndex];

@@ -137,7 +137,7 @@ namespace Game.Tests.Activities
             Click("adminParentSubview/buttonBackground");
 
             Complain(Me, "rude", 0b10);
-            Assert.Equal("1", Text(Complaints + "textNumComplaints"));
+            Assert.Equal("1", Text(Complaints + "buttonComplaints/textNumComplaints"));
             Click(Complaints + "buttonComplaints");
             Click("buttonSanctionsAdminSubview");
             Click("buttonComplaintsUsers");
@@ -150,7 +150,7 @@ namespace Game.Tests.Activities
             Assert.True(UsersModel.IsUnderSanctions(Me, SanctionKinds.Chat));
 
             Complain(Me, "again", 0);
-            Assert.Equal("1", Text(Complaints + "textNumComplaints"));
+            Assert.Equal("1", Text(Complaints + "buttonComplaints/textNumComplaints"));
         }
 
         [Theory]

@@ -7,6 +7,7 @@ using Firebase;
 using Firebase.Auth;
 using Firebase.Firestore;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using PrinoNo.EnumLib.Runtime.Model;
 using SelviVio.Runtime.Core.Models.Users.Utils;
 using SelviVio.Runtime.Core.Services.Content;
 using SelviVio.Runtime.Core.Subviews;
@@ -265,7 +266,7 @@ namespace Game.Tests.App
         /// </summary>
         private static readonly Lazy<Type[]> InitOrder = new Lazy<Type[]>(() =>
         {
-            var initialized = new HashSet<Type>(Types.Value.Where(t => t.TypeInitializer != null));
+            var initialized = new HashSet<Type>(Types.Value.Where(t => t.TypeInitializer != null && !ReadsSceneNames(t)));
             var order = new List<Type>();
             var visited = new HashSet<Type>();
             var uses = new Dictionary<MethodBase, (List<Type> types, List<MethodBase> calls)>();
@@ -313,8 +314,15 @@ namespace Game.Tests.App
             return order.ToArray();
         });
 
-        private static readonly Lazy<FieldInfo[]> Fields = new Lazy<FieldInfo[]>(() => Types.Value
+        private static readonly Lazy<FieldInfo[]> Fields = new Lazy<FieldInfo[]>(() => Types.Value.Where(t => !ReadsSceneNames(t))
             .SelectMany(t => t.GetFields(Statics)).Where(f => !f.IsLiteral).ToArray());
+
+        /// <summary>
+        /// A type whose initializer reads the names that the scene holds (EnumModel) runs it at its first use, inside a
+        /// scene, in a new process; run here it would read no scene, so it keeps what its first use read.
+        /// </summary>
+        private static bool ReadsSceneNames(Type type) => type.TypeInitializer != null
+            && Named(type.TypeInitializer, type.IsGenericType ? type.GetGenericArguments() : null, null).Any(m => m.DeclaringType == typeof(EnumModel));
 
         /// <summary>
         /// The methods whose address a type initializer takes (ldftn), i.e. the handlers that it subscribes.

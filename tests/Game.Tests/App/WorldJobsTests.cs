@@ -120,9 +120,9 @@ namespace Game.Tests.App
         {
             EnterGame();
             CreateChannel("Team");
-            Assert.Equal(new[] { "Create a chat", "Find a player", "Team" }, Options("channelsSubview/dropdown"));
+            Assert.Equal(new[] { "Create a chat", "Find a player", "General", "Event", "Team" }, Options("channelsSubview/dropdown"));
 
-            Select("channelsSubview/dropdown", 2);
+            Select("channelsSubview/dropdown", 4);
             Click("messagesSubview/buttonSendMessage");
             Type("sendMessageSubview/inputMessage", "  Hello all  ");
             Click("sendMessageSubview/buttonSend");
@@ -144,7 +144,7 @@ namespace Game.Tests.App
             Assert.True(IsShown("createChannelSubview"));
             Assert.Equal("Please enter a name for the chat.", Text("messagePopup/textContent"));
             Click("messagePopup/buttonOk");
-            Assert.Equal(new[] { "Create a chat", "Find a player" }, Options("channelsSubview/dropdown"));
+            Assert.Equal(new[] { "Create a chat", "Find a player", "General", "Event" }, Options("channelsSubview/dropdown"));
         }
 
         [Theory]
@@ -155,7 +155,7 @@ namespace Game.Tests.App
         {
             EnterGame();
             CreateChannel("Team");
-            Select("channelsSubview/dropdown", 2);
+            Select("channelsSubview/dropdown", 4);
             Click("messagesSubview/buttonSendMessage");
 
             Type("sendMessageSubview/inputMessage", string.Concat(Enumerable.Repeat(text, times)));
@@ -177,9 +177,9 @@ namespace Game.Tests.App
             bob.SendPrivate(UsersModel.CurrentUserId, new TextVisibleData { Text = "Hi Ann", SenderUserId = BobId });
             Wait(1);
 
-            Assert.Equal("1", Text("NotificationsSubview/textNumNotifications"));
+            Assert.Equal("1", Text("NotificationsSubview/gameObjectNotifications/textNumNotifications"));
             Assert.Equal("Hi Ann", Text("NotificationsSubview/transformContainer/itemPrefab/textMessage"));
-            Assert.Equal(3, Options("channelsSubview/dropdown").Length);
+            Assert.Equal(5, Options("channelsSubview/dropdown").Length);
 
             Click("NotificationsSubview/transformContainer/itemPrefab/button");
 
@@ -220,7 +220,7 @@ namespace Game.Tests.App
 
             Click("findPlayerSubview/scrollRect/Viewport/Content/itemPrefab/buttonItem");
             Assert.False(IsShown("findPlayerSubview"));
-            Assert.Equal(3, Options("channelsSubview/dropdown").Length);
+            Assert.Equal(5, Options("channelsSubview/dropdown").Length);
             Type("sendMessageSubview/inputMessage", "Hi Bob");
             Click("sendMessageSubview/buttonSend");
             Wait(1);
@@ -237,7 +237,7 @@ namespace Game.Tests.App
             using var bob = new PeerClient(BobId);
             bob.SendPrivate(UsersModel.CurrentUserId, new LocationVisibleData { DefaultRoomId = Expo, DefaultAreaIndex = 5, SenderUserId = BobId });
             Wait(1);
-            Select("channelsSubview/dropdown", 2);
+            Select("channelsSubview/dropdown", 4);
 
             Click(Messages + "/buttonLocation");
             if (senderAnswers)
@@ -302,6 +302,7 @@ namespace Game.Tests.App
         public void Admin_MaterialOverrides_TheActiveStateGoesToTheServer()
         {
             OpenAdminTool("MaterialOverridesSubview");
+            Click("MaterialOverridesSubview/toggleFindMaterials");
             Click("overridesSubview/toggleIsActive");
             Click("overridesSubview/buttonSend");
             Wait(1);
