@@ -4,7 +4,10 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
+using PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
 using SelviVio.Runtime.Core.Subviews;
 using TMPro;
 using UnityEngine;
@@ -122,18 +125,35 @@ namespace Start
         #region Showing
 
         /// <summary>
-        /// Each active screen and subview (popups among them) with its active texts and controls, by hierarchy path.
+        /// Each active screen and subview (popups among them) and debug view with its active texts and controls, by
+        /// hierarchy path, then what shows of the world.
         /// </summary>
         public static string Show()
         {
             var text = new StringBuilder();
             foreach (Component view in ActiveViews())
             {
-                string kind = view is BaseScreen ? "screen" : view is BasePopupSubview ? "popup" : "subview";
+                string kind = view is BaseScreen ? "screen" : view is BasePopupSubview ? "popup" : view is BaseSubview ? "subview" : "debug";
                 text.AppendLine($"[{kind}] {view.GetType().Name}  ({PathOf(view.transform)})");
                 AppendElements(text, view.transform, view.transform);
             }
+            AppendWorld(text);
             return text.ToString();
+        }
+
+        /// <summary>
+        /// What the screen shows of the world: where the main camera is and its mode, the sun, and the colour of each
+        /// material of the world's parts.
+        /// </summary>
+        private static void AppendWorld(StringBuilder text)
+        {
+            if (!CamerasModule.TryGetMainCamera(out Camera camera)) return;
+            text.AppendLine("[world]");
+            text.AppendLine($"  camera   {camera.transform.position} {CamerasModule.CurrentMode}");
+            if (RenderSettings.sun != null) text.AppendLine($"  sun      {RenderSettings.sun.name}");
+            foreach (Material material in UnityEngine.Object.FindObjectsOfType<WorldPartHolder>()
+                         .SelectMany(p => p.GetComponentsInChildren<Renderer>()).SelectMany(r => r.sharedMaterials).Distinct())
+                text.AppendLine($"  material {material.name}: {material.color}");
         }
 
         private static IEnumerable<Component> ActiveViews()
@@ -145,7 +165,7 @@ namespace Start
 
         private static bool IsView(Component component)
         {
-            return component is BaseScreen || component is BaseSubview;
+            return component is BaseScreen || component is BaseSubview || component is FpsHelper || component is LogHelper;
         }
 
         private static void AppendElements(StringBuilder text, Transform view, Transform node)
