@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Firebase;
+using Firebase.Auth;
 using Firebase.Firestore;
 using Newtonsoft.Json.Linq;
 
@@ -15,6 +16,7 @@ namespace Start
         public static void Boot()
         {
             SeedServer();
+            SeedAccounts();
             LaterScenes.Register();
             FirstScene.Build();
         }
@@ -27,6 +29,16 @@ namespace Start
             var firestore = FirebaseFirestore.GetInstance(FirebaseApp.Create(new AppOptions(), "server" + ++_seeds));
             foreach (var document in JObject.Parse(ShippedData.ReadText("firestore.json")).Properties())
                 firestore.Document(document.Name).SetAsync(Plain(document.Value)).Wait();
+        }
+
+        /// <summary>
+        /// Puts the shipped sign-in accounts (auth.json) into the Auth stand-in, as the server holds them; their
+        /// documents (accounts/{uid}, accountsEvents/{email}) are in the shipped documents.
+        /// </summary>
+        public static void SeedAccounts()
+        {
+            foreach (JToken account in JArray.Parse(ShippedData.ReadText("auth.json")))
+                FirebaseAuth.ImportAccount((string)account["Email"], (string)account["Password"], (string)account["UserId"], (bool)account["EmailVerified"]);
         }
 
         private static object Plain(JToken token)

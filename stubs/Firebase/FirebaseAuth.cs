@@ -122,6 +122,16 @@ namespace Firebase.Auth
             }
         }
 
+        // Stand-in only: puts an account that the server already holds (as an accounts import does), under its own id.
+        public static void ImportAccount(string email, string password, string userId, bool emailVerified)
+        {
+            lock (FirebaseApp.Sync)
+            {
+                string key = CheckEmail(email);
+                Accounts[key] = new Account { Email = key, Password = password, UserId = userId, EmailVerified = emailVerified };
+            }
+        }
+
         internal static void ResetStore()
         {
             foreach (FirebaseAuth auth in Instances.Values) auth._currentUser = null;

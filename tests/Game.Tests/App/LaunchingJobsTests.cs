@@ -82,7 +82,7 @@ namespace Game.Tests.App
 
             Assert.Equal("ProfilePhotoScreen", CurrentScreen);
             Assert.Equal("Dev, Acme", Text("ProfilePhotoScreen/textInfo"));
-            Assert.Equal("Ann", Server.Collection("accounts").GetSnapshotAsync().Result.Single().GetValue<string>("Name"));
+            Assert.Equal("Ann", Stored("accounts/" + PrinoNo.FirebaseLib.Runtime.FirebaseWrapper.AuthUserId)["Name"]);
         }
 
         [Theory]
