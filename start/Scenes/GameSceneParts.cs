@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PrinoNo.CoreLib.Runtime.Attributes;
 using PrinoNo.RenderingLib.Runtime.Modules.Billboards;
 using PrinoNo.RenderingLib.Runtime.Modules.Culling;
 using PrinoNo.UILib.Runtime.Components.Helpers;
@@ -45,7 +44,7 @@ namespace Start.Scenes
         /// <summary>
         /// The shader of the scene's materials, with the properties that its source declares.
         /// </summary>
-        public static Shader Standard => Shader.Find("Standard")
+        static Shader Standard => Shader.Find("Standard")
             .WithProperty("_Color", ShaderPropertyType.Color)
             .WithProperty("_MainTex", ShaderPropertyType.Texture)
             .WithProperty("_Glossiness", ShaderPropertyType.Range)
@@ -130,7 +129,7 @@ namespace Start.Scenes
                 placing.Place<WorldPartHolder>(parts, true, name, holder =>
                 {
                     holder._data._worldPartId = partId;
-                    foreach (var (material, _, among) in Materials.Where(m => m.parts.Length == 0 || m.parts.Contains(name)))
+                    foreach (var (material, _, _) in Materials.Where(m => m.parts.Length == 0 || m.parts.Contains(name)))
                     {
                         var renderer = SceneBuilder.Add<MeshRenderer>(holder.transform, material.ToLowerInvariant());
                         renderer.gameObject.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = material.ToLowerInvariant() };
