@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using PrinoNo.AssFramework.Runtime.App;
 using PrinoNo.AssFramework.Runtime.App.Screens;
 using SelviVio.Runtime.Core.Subviews;
 using TMPro;
@@ -24,12 +25,17 @@ namespace Start
         private const float QuitWaitSeconds = 35f;
 
         private const string Help =
-            "show                  the active screens and popups: texts, input fields, buttons, toggles, dropdowns\n" +
-            "click <path>          click a button or toggle (a path as shown, or its end)\n" +
-            "type <path> <text>    type into an input field (select, set the text, leave it)\n" +
+            "show                  the active screens and popups: texts, images, inputs, buttons, toggles, dropdowns, sliders,\n" +
+            "                      pointer controls\n" +
+            "click <path>          click a button, toggle or pointer control as a pointer does: press, release, click\n" +
+            "                      (a path as shown, or its end)\n" +
+            "type <path> <text>    type into an input field (select, set the text, leave it; \\n is a line break),\n" +
+            "                      or set a slider to the number\n" +
             "submit <path>         press Enter in an input field\n" +
             "select <path> <n>     pick option n of a dropdown\n" +
-            "key <KeyCode>         press and release a key (Escape, Return, Y, N, ...)\n" +
+            "key <KeyCode>[+<KeyCode>...] [seconds]\n" +
+            "                      press keys together (Escape, Return, W, D+Alpha7, ...), hold them for the seconds\n" +
+            "                      (one frame when none is given), then release them\n" +
             "frames <n>            let n frames pass\n" +
             "wait <seconds>        let the time pass\n" +
             "quit                  ask the program to quit\n" +
@@ -97,8 +103,12 @@ namespace Start
                     break;
                 }
                 case "key":
-                    PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                {
+                    string[] keysSeconds = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    HoldKeys(keysSeconds.Length > 1 ? float.Parse(keysSeconds[1], CultureInfo.InvariantCulture) : 0f,
+                        keysSeconds[0].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
                     break;
+                }
                 case "frames":
                     EngineLoop.Frames(int.Parse(rest, CultureInfo.InvariantCulture));
                     return true;
@@ -132,6 +142,13 @@ namespace Start
                 string kind = view is BaseScreen ? "screen" : view is BasePopupSubview ? "popup" : "subview";
                 text.AppendLine($"[{kind}] {view.GetType().Name}  ({PathOf(view.transform)})");
                 AppendElements(text, view.transform, view.transform);
+            }
+            // The canvases that stand in the world, outside the apps' screens, that show something.
+            foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.GetComponentInParent<BaseApp>() == null))
+            {
+                var elements = new StringBuilder();
+                AppendElements(elements, canvas.transform, canvas.transform);
+                if (elements.Length > 0) text.AppendLine($"[world] {NameOf(canvas.transform.parent ?? canvas.transform)}  ({PathOf(canvas.transform)})").Append(elements);
             }
             return text.ToString();
         }
@@ -175,8 +192,12 @@ namespace Start
                     return $"toggle   {{path}}: {(toggle.isOn ? "[x]" : "[ ]")}{Disabled(toggle)}";
                 case Button button:
                     return $"button   {{path}}{Disabled(button)}";
+                case Component pointer when IsPointerControl(pointer) && pointer.GetComponent<Selectable>() == null:
+                    return $"pointer  {{path}} ({pointer.GetType().Name})";
                 case Slider slider:
                     return $"slider   {{path}}: {slider.value.ToString(CultureInfo.InvariantCulture)}{Disabled(slider)}";
+                case RawImage image when image.texture != null:
+                    return $"image    {{path}}: {image.texture.width}x{image.texture.height}";
                 case TMP_Text label:
                     return $"text     {{path}}: \"{label.text}\"";
                 case Text label:
@@ -184,6 +205,11 @@ namespace Start
                 default:
                     return null;
             }
+        }
+
+        private static bool IsPointerControl(Component component)
+        {
+            return component is IPointerDownHandler || component is IPointerUpHandler || component is IPointerClickHandler;
         }
 
         private static string Masked(string value, bool password)
@@ -236,7 +262,7 @@ namespace Start
                 .Select(t => t.gameObject)
                 .ToList();
             if (found.Count == 0) throw new ArgumentException("no active object at '" + path + "'");
-            return found.FirstOrDefault(g => g.GetComponent<Selectable>() != null || g.GetComponent<IPointerClickHandler>() != null) ?? found[0];
+            return found.FirstOrDefault(g => g.GetComponent<Selectable>() != null || g.GetComponents<Component>().Any(IsPointerControl)) ?? found[0];
         }
 
         private static bool EndsWith(Transform node, string[] names)
@@ -247,15 +273,31 @@ namespace Start
             return true;
         }
 
+        /// <summary>
+        /// A pointer's press, then (a frame later when something takes the press) its release and its click.
+        /// </summary>
         public static void Click(GameObject target)
         {
-            var handler = target.GetComponent<IPointerClickHandler>();
-            if (handler == null) throw new ArgumentException(target.name + " can't be clicked");
-            handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            var pointer = new PointerEventData(EventSystem.current);
+            IPointerDownHandler[] presses = target.GetComponents<IPointerDownHandler>();
+            IPointerUpHandler[] releases = target.GetComponents<IPointerUpHandler>();
+            IPointerClickHandler[] clicks = target.GetComponents<IPointerClickHandler>();
+            if (presses.Length + releases.Length + clicks.Length == 0) throw new ArgumentException(target.name + " can't be clicked");
+            foreach (IPointerDownHandler press in presses) press.OnPointerDown(pointer);
+            if (presses.Length > 0) EngineLoop.Frame();
+            foreach (IPointerUpHandler release in releases) release.OnPointerUp(pointer);
+            foreach (IPointerClickHandler click in clicks) click.OnPointerClick(pointer);
         }
 
         public static void Type(GameObject target, string value)
         {
+            var slider = target.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
+            value = value.Replace("\\n", "\n");
             var input = target.GetComponent<TMP_InputField>();
             if (input == null) throw new ArgumentException(target.name + " is not an input field");
             input.OnSelect(new BaseEventData(EventSystem.current));
@@ -279,9 +321,18 @@ namespace Start
 
         public static void PressKey(KeyCode key)
         {
-            Input.SetKey(key, true);
-            EngineLoop.Frame();
-            Input.SetKey(key, false);
+            HoldKeys(0f, key);
+        }
+
+        /// <summary>
+        /// Presses the keys together, holds them for the given seconds (one frame at least), then releases them.
+        /// </summary>
+        public static void HoldKeys(float seconds, params KeyCode[] keys)
+        {
+            foreach (KeyCode key in keys) Input.SetKey(key, true);
+            if (seconds > 0f) EngineLoop.RunFor(seconds);
+            else EngineLoop.Frame();
+            foreach (KeyCode key in keys) Input.SetKey(key, false);
         }
 
         #endregion

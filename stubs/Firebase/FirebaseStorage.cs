@@ -72,6 +72,19 @@ namespace Firebase.Storage
             return new StorageReference(_bucket, string.Join("/", segments));
         }
 
+        // The bytes behind a download address that GetDownloadUrlAsync handed out; null when there is none or offline.
+        internal static byte[] Download(Uri url)
+        {
+            string[] segments = url.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
+            lock (FirebaseApp.Sync)
+            {
+                if (url.Host != DownloadHost || FirebaseApp.Offline || segments.Length < 2) return null;
+                return Objects.TryGetValue(string.Join("/", segments), out StoredObject stored) ? (byte[])stored.Bytes.Clone() : null;
+            }
+        }
+
+        internal const string DownloadHost = "storage.invalid";
+
         internal static void ResetStore()
         {
             Instances.Clear();
@@ -115,7 +128,7 @@ namespace Firebase.Storage
         {
             lock (FirebaseApp.Sync) Find();
             string path = string.Join("/", _path.Split('/').Select(Uri.EscapeDataString));
-            return new Uri("https://storage.invalid/" + Uri.EscapeDataString(_bucket) + "/" + path);
+            return new Uri("https://" + FirebaseStorage.DownloadHost + "/" + Uri.EscapeDataString(_bucket) + "/" + path);
         }
 
         public async Task<byte[]> GetBytesAsync(long maxDownloadSizeBytes)

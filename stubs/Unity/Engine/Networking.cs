@@ -1,18 +1,23 @@
-// Stand-in for the Unity engine's web requests (UnityEngine.Networking): there is no network here, so every request
-// completes at once with a connection error.
+// Stand-in for the Unity engine's web requests (UnityEngine.Networking): a request is answered at once from what
+// this machine holds, as the engine answers it: a local file (a path or a file:// URL) and a download address that
+// the Storage stand-in handed out; anything else fails with a connection error, as offline.
 using System;
+using System.IO;
+using System.Text;
 
 namespace UnityEngine.Networking
 {
-    // Nothing is ever received, so the text is empty.
     public class DownloadHandler
     {
-        public string text => string.Empty;
+        public byte[] data { get; internal set; }
+        public string text => data == null ? string.Empty : Encoding.UTF8.GetString(data);
     }
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        public static Texture2D GetContent(UnityWebRequest www) { return null; }
+        internal Texture2D texture;
+
+        public static Texture2D GetContent(UnityWebRequest www) { return (www.downloadHandler as DownloadHandlerTexture)?.texture; }
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation { }
@@ -32,11 +37,46 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            result = Result.ConnectionError;
-            error = "Cannot connect to destination host";
+            Answer();
             var op = new UnityWebRequestAsyncOperation();
             op.Complete();
             return op;
+        }
+
+        private void Answer()
+        {
+            if (!Uri.TryCreate(url ?? string.Empty, UriKind.Absolute, out Uri uri) && File.Exists(url)) uri = new Uri(Path.GetFullPath(url));
+            if (uri == null || !(uri.IsFile || uri.Host == Firebase.Storage.FirebaseStorage.DownloadHost))
+            {
+                Fail(Result.ConnectionError, "Cannot connect to destination host");
+                return;
+            }
+            byte[] bytes = uri.IsFile ? (File.Exists(uri.LocalPath) ? File.ReadAllBytes(uri.LocalPath) : null) : Firebase.Storage.FirebaseStorage.Download(uri);
+            if (bytes == null)
+            {
+                if (uri.IsFile) Fail(Result.ConnectionError, "Cannot connect to destination host");
+                else Fail(Result.ProtocolError, "HTTP/1.1 404 Not Found");
+                return;
+            }
+            if (downloadHandler == null) { result = Result.Success; return; }
+            downloadHandler.data = bytes;
+            if (downloadHandler is DownloadHandlerTexture handler)
+            {
+                handler.texture = new Texture2D(2, 2);
+                if (!handler.texture.LoadImage(bytes))
+                {
+                    handler.texture = null;
+                    Fail(Result.DataProcessingError, "Failed to decode texture");
+                    return;
+                }
+            }
+            result = Result.Success;
+        }
+
+        private void Fail(Result failure, string message)
+        {
+            result = failure;
+            error = message;
         }
 
         public void Dispose() { }
