@@ -74,6 +74,7 @@ namespace Start.Scenes
             SceneBuilder.Set(core, "_slotsItems", Slots(("AdminSubviews", kinds.Select(kind =>
                 Placing.Prefab(typeof(ActivitiesAdminSubview), "Activities" + kind, c => SceneBuilder.Set(c, "_activityKind", kind))))));
             ActivityParts.Build(placing, root);
+            PresentationScreen.Build(placing);
         }
 
         static Component Module(Placing placing, Transform root, string ns)

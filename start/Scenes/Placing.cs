@@ -10,6 +10,7 @@ using PrinoNo.CoreLib.Runtime.Attributes;
 using PrinoNo.CoreLib.Runtime.Components.Activators;
 using PrinoNo.CoreLib.Runtime.Components.Conditions;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
+using PrinoNo.EnumLib.Runtime.Model.Interfaces;
 using PrinoNo.UILib.Runtime.Components.Graphics;
 using SelviVio.Runtime.Activities.Components;
 using SelviVio.Runtime.Activities.Components.Conditions;
@@ -376,6 +377,9 @@ namespace Start.Scenes
         {
             string module = Module(item);
             var conditions = module == null ? new List<Type>() : Concrete(typeof(BaseActivityStateCondition), module).ToList();
+            // A module without them shows its items under its own conditions that point at no activity of their own.
+            if (conditions.Count == 0 && module != null)
+                conditions = Concrete(typeof(BaseCondition), module).Where(c => !typeof(IWithEnumAttributes).IsAssignableFrom(c)).ToList();
             if (conditions.Count == 0) return null;
             foreach (var word in values.Prepend(Regex.Match(item.Name, "^[A-Z][a-z]*").Value))
             {

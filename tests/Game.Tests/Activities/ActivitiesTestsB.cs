@@ -236,9 +236,8 @@ namespace Game.Tests.Activities
             Assert.Equal(ActivityState.Running, State(Presentation));
             Assert.Equal("https://example.org/slides.txt", Stored<PresentationSettings>(Presentation, 1).SlidesUrl);
 
-            Click("PresentationButtonItem/button");
             Assert.False(PresentationsModule.IsLoaded(Presentation));
-            Assert.False(IsShown("presentationsTopSubview"));
+            Assert.False(IsShown("PresentationButtonItem/button"));
 
             PresentationsModule.HandlePresentationLoaded(Presentation, new List<string> { "a.png", "b.png" });
             Click("PresentationButtonItem/button");
