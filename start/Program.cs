@@ -6,6 +6,10 @@ using System.Linq;
 using System.Text;
 using PrinoNo.AssFramework.Runtime.App;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Modules.Character.Entities;
+using SelviVio.Runtime.Core.Modules.Navigation;
+using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
 using SelviVio.Runtime.Core.Subviews;
 using TMPro;
 using UnityEngine;
@@ -26,7 +30,7 @@ namespace Start
 
         private const string Help =
             "show                  the active screens and popups: texts, images, inputs, buttons, toggles, dropdowns, sliders,\n" +
-            "                      pointer controls\n" +
+            "                      pointer controls; where the character stands; the world's canvases\n" +
             "click <path>          click a button, toggle or pointer control as a pointer does: press, release, click\n" +
             "                      (a path as shown, or its end)\n" +
             "type <path> <text>    type into an input field (select, set the text, leave it; \\n is a line break),\n" +
@@ -39,7 +43,8 @@ namespace Start
             "frames <n>            let n frames pass\n" +
             "wait <seconds>        let the time pass\n" +
             "quit                  ask the program to quit\n" +
-            "help                  this list";
+            "help                  this list\n" +
+            "A file dialog takes a file's path from the next line (an empty line chooses nothing).";
 
         public static int Main(string[] args)
         {
@@ -142,6 +147,14 @@ namespace Start
                 string kind = view is BaseScreen ? "screen" : view is BasePopupSubview ? "popup" : "subview";
                 text.AppendLine($"[{kind}] {view.GetType().Name}  ({PathOf(view.transform)})");
                 AppendElements(text, view.transform, view.transform);
+            }
+            // Where the player's own character stands in the world, as the camera shows it.
+            MyLocalCharacterEntity character = CharacterModule.GetMyLocalCharacter();
+            if (character != null)
+            {
+                List<string> rooms = UnityEngine.Object.FindObjectOfType<RoomEnumContainer>()?.Names;
+                int room = NavigationModule.RoomId;
+                text.AppendLine($"[character] at {character.transform.position} in room {(rooms != null && room < rooms.Count ? rooms[room] : room.ToString())}");
             }
             // The canvases that stand in the world, outside the apps' screens, that show something.
             foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.GetComponentInParent<BaseApp>() == null))
