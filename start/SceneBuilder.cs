@@ -113,9 +113,16 @@ namespace Start
 
         static bool RequiresText(Type type)
         {
+            return Requires(type, typeof(TMP_Text));
+        }
+
+        // A component that requires another finds it on its own object, where the engine puts it: a field of that type
+        // holds the object's own one.
+        static bool Requires(Type type, Type required)
+        {
             for (var t = type; t != null; t = t.BaseType)
                 foreach (var data in t.GetCustomAttributesData())
-                    if (data.AttributeType == typeof(RequireComponent) && data.ConstructorArguments.Any(a => a.Value as Type == typeof(TMP_Text)))
+                    if (data.AttributeType == typeof(RequireComponent) && data.ConstructorArguments.Any(a => a.Value as Type == required))
                         return true;
             return false;
         }
@@ -157,7 +164,7 @@ namespace Start
             {
                 var current = field.GetValue(target);
                 if (current != null && !(current is UnityEngine.Object o && o == null)) continue;
-                object value = IsAutoSet(field) && target is Component component
+                object value = (IsAutoSet(field) || Requires(target.GetType(), field.FieldType)) && target is Component component
                     ? OwnComponent(component.gameObject, field.FieldType, chain)
                     : IsPrefab(field) && typeof(Component).IsAssignableFrom(field.FieldType) && ConcreteComponent(field.FieldType) != null
                         ? AddAsset(ConcreteComponent(field.FieldType), FieldObjectName(field), chain)

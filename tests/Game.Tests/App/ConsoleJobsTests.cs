@@ -82,7 +82,7 @@ namespace Game.Tests.App
             try
             {
                 Console.SetIn(new StringReader(file + "\n"));
-                Run("click addPhotoSubview/fileChooser/button");
+                Run("click addPhotoSubview/fileChooser");
             }
             finally
             {

@@ -300,6 +300,8 @@ namespace Game.Tests.App
             Assert.Equal("No access to the camera. Please allow it in the settings.", Text(Message));
             Click("messagePopup/buttonOk");
 
+            // The file dialog is closed with an empty line: nothing is chosen.
+            Console.SetIn(new StringReader(Environment.NewLine));
             Click("addPhotoSubview/fileChooser");
             Assert.False(IsShown("cropTexturePopup"));
             Assert.True(IsShown("addPhotoSubview"));
