@@ -60,6 +60,7 @@ namespace Start
             {
                 Transform screensRoot = SceneBuilder.Add<DefaultScreensManager>(AddCanvas(app.transform), "Screens").transform;
                 foreach (Type screen in LaunchingScreenTypes()) SceneBuilder.Add(screen, screensRoot, screen.Name, false);
+                Scenes.UserParts.Launching(screensRoot);
                 // A screen's subviews are shown on demand.
                 foreach (BaseSubview subview in screensRoot.GetComponentsInChildren<BaseSubview>(true)) subview.gameObject.SetActive(false);
             });

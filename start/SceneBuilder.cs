@@ -103,13 +103,20 @@ namespace Start
         }
 
         // A toggle made as a new object carries its label, as the engine's UI menu makes it: a text named "Label", with
-        // the parts that the scene puts on its texts (a substitute component that requires a text: its localizer).
+        // the parts that the scene puts on its texts (a substitute component that requires a text: its localizer). The
+        // text is the label's localization id (a localizer with no id takes its text as one): "tgl." and the toggle's
+        // name after "toggle", where the shipped localization has that id; a toggle that the program labels has none.
         static void Label(Transform toggle, List<Type> chain)
         {
             var label = Add(typeof(TextMeshProUGUI), toggle, "Label", true, chain);
+            string id = "tgl." + (toggle.name.StartsWith("toggle", StringComparison.Ordinal) ? toggle.name.Substring("toggle".Length) : toggle.name);
+            if (LabelIds.Contains(id)) ((TMP_Text)label).text = id;
             foreach (var part in Substitutes.Values.Distinct().Where(t => t != null && RequiresText(t)))
                 FillObject(label.gameObject.AddComponent(part), label.transform, chain);
         }
+
+        static HashSet<string> LabelIds => _labelIds ??= new HashSet<string>(ShippedData.ReadText("localization.tsv").Split('\n').Select(row => row.Split('\t')[0]));
+        static HashSet<string> _labelIds;
 
         static bool RequiresText(Type type)
         {

@@ -152,6 +152,7 @@ namespace Start.Scenes
             Slots(placing, placing.Find<AdminParentSubview>().transform, "AdminSubviews");
 
             GameActivities.Build(placing, placing.Root("Activities"), world.activities);
+            UserParts.Game(placing, places);
             placing.Activate();
         }
 
@@ -163,6 +164,7 @@ namespace Start.Scenes
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
             var prefab = Placing.Prefab(type, kind).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
+            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) UserParts.Features(prefab);
             return prefab;
         }
 

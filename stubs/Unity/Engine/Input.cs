@@ -51,7 +51,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45, Alpha7 = 55, Equals = 61,
+        None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32, Plus = 43, Minus = 45,
+        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52, Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57, Equals = 61,
         A = 97, B = 98, C = 99, D = 100, E = 101, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
         N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, Y = 121,
         UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,

@@ -7,7 +7,6 @@ using PrinoNo.AssFramework.Runtime.App.Modules.Config;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
 using SelviVio.Runtime.App.Apps;
 using SelviVio.Runtime.App.Modules.Character;
-using SelviVio.Runtime.App.Systems.Gameplay.Components;
 using SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Components;
 using SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews;
 using SelviVio.Runtime.App.Screens.Game.Admin;
@@ -273,8 +272,11 @@ namespace Game.Tests.App
         {
             EnterGame();
             CameraMode person = CamerasModule.CurrentMode;
-            SceneBuilder.Add<Eye>(null, "PresentationScreen");
-            EngineLoop.Frames(FramesPerAction);
+            Click("ActionsHudSubview/buttonLocation");
+            Click("mapPopup/scrollRect/Viewport/Content/buttonOnScroll#3");
+            Wait(2);
+            Assert.Equal(person, CamerasModule.CurrentMode);
+            Press(KeyCode.E);
             Assert.Equal(CameraMode.Eye, CamerasModule.CurrentMode);
             Assert.True(Shown<EyeMiddleSubview>());
 
@@ -356,13 +358,21 @@ namespace Game.Tests.App
         {
             EnterGame();
             Click("TutorialHudSubview/buttonTutorial");
-            Assert.True(Shown<TutorialPopupSubview>());
+            Assert.Equal("Step 1 of 4", Text("tutorialPopupSubview/textStep"));
+            Assert.False(IsShown("tutorialPopupSubview/buttonPrev"));
+            for (int i = 0; i < 3; i++) Click("tutorialPopupSubview/buttonNext");
+            Assert.Equal("Step 4 of 4", Text("tutorialPopupSubview/textStep"));
+            Assert.StartsWith("L opens the map", Text("tutorialPopupSubview/pages/page4/text"));
+            Assert.False(IsShown("tutorialPopupSubview/pages/page3/text"));
             Assert.False(IsShown("tutorialPopupSubview/buttonNext"));
+            Click("tutorialPopupSubview/buttonPrev");
+            Assert.Equal("Step 3 of 4", Text("tutorialPopupSubview/textStep"));
+            Click("tutorialPopupSubview/buttonNextBig");
             Click("tutorialPopupSubview/buttonNextBig");
             Assert.False(Shown<TutorialPopupSubview>());
 
             Press(KeyCode.T);
-            Assert.True(Shown<TutorialPopupSubview>());
+            Assert.Equal("Step 1 of 4", Text("tutorialPopupSubview/textStep"));
             Click("tutorialPopupSubview/buttonClose");
             Assert.False(Shown<TutorialPopupSubview>());
         }

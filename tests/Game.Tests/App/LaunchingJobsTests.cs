@@ -226,8 +226,12 @@ namespace Game.Tests.App
             LogIn(Email, Password);
 
             Assert.True(IsShown("EventsScreen/toggles"));
+            Assert.Equal(new[] { "Board" }, ShownEvents());
+            Click("EventsScreen/toggles/toggleDemo");
             Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
-            Click("EventsScreen/toggleEvents");
+            Click("EventsScreen/toggles/toggleDemo");
+            Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
+            Click("EventsScreen/toggles/toggleEvents");
             Assert.Equal(new[] { "Board" }, ShownEvents());
         }
 

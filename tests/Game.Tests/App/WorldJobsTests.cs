@@ -46,6 +46,7 @@ namespace Game.Tests.App
             EnterGame();
             Click("ActionsHudSubview/buttonLocation");
             Assert.Equal(3, Shown<MapPopupSubview>().GetComponentsInChildren<Button>().Count(b => b.name == "buttonOnMap"));
+            Assert.Equal(new[] { "Expo stands", "Garden", "Stage" }, new[] { 1, 2, 3 }.Select(i => Text($"mapPopup/scrollRect/Viewport/Content/buttonOnScroll#{i}/text")));
 
             Click("mapPopup/scrollRect/Viewport/Content/buttonOnScroll#2");
             Assert.Null(Shown<MapPopupSubview>());
