@@ -47,7 +47,7 @@ namespace Start.Scenes
             SceneBuilder.Add<LocalizationDropdownHelper>(language.transform, "dropdownLanguage", true, helper =>
                 SceneBuilder.Set(helper, "_dropdown", helper.gameObject.AddComponent<TMP_Dropdown>()));
 
-            // The invited events show first; the demo toggle switches the list to the demos.
+            // The demos show first, as to a guest; the events toggle switches the list to the invited events.
             var events = screens.GetComponentInChildren<EventsScreen>(true);
             var holder = Placing.Get<GameObject>(events, "_toggles");
             var group = holder.AddComponent<ToggleGroup>();
@@ -57,7 +57,7 @@ namespace Start.Scenes
                 toggle.transform.SetParent(holder.transform, false);
                 toggle.group = group;
             }
-            Placing.Get<Toggle>(events, "_toggleEvents").isOn = true;
+            Placing.Get<Toggle>(events, "_toggleDemo").isOn = true;
         }
 
         public static void Game(Placing placing, Transform world)

@@ -226,13 +226,11 @@ namespace Game.Tests.App
             LogIn(Email, Password);
 
             Assert.True(IsShown("EventsScreen/toggles"));
-            Assert.Equal(new[] { "Board" }, ShownEvents());
-            Click("EventsScreen/toggles/toggleDemo");
-            Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
-            Click("EventsScreen/toggles/toggleDemo");
             Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
             Click("EventsScreen/toggles/toggleEvents");
             Assert.Equal(new[] { "Board" }, ShownEvents());
+            Click("EventsScreen/toggles/toggleDemo");
+            Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
         }
 
         [Theory]
