@@ -227,8 +227,10 @@ namespace Game.Tests.App
 
             Assert.True(IsShown("EventsScreen/toggles"));
             Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
-            Click("EventsScreen/toggleEvents");
+            Click("EventsScreen/toggles/toggleEvents");
             Assert.Equal(new[] { "Board" }, ShownEvents());
+            Click("EventsScreen/toggles/toggleDemo");
+            Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
         }
 
         [Theory]
