@@ -66,6 +66,9 @@ namespace Start.Scenes
             public List<SpawnGroup> gathering = new List<SpawnGroup>();
             public FlipchartBoard flipchart = new FlipchartBoard();
             public int snowballs = 0;
+            public List<string> pollTeams = new List<string>();
+            public List<ActivityResults.Scores> scores = new List<ActivityResults.Scores>();
+            public ActivityResults.LotteryWinner lottery = new ActivityResults.LotteryWinner();
         }
 
         [Serializable]
@@ -166,7 +169,7 @@ namespace Start.Scenes
             public int result = 0;
         }
 
-        static PartsFile Parts => _parts ??= JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json"));
+        internal static PartsFile Parts => _parts ??= JsonUtility.FromJson<PartsFile>(ShippedData.ReadText("activity-parts.json"));
         static PartsFile _parts;
 
         public static void Build(Placing placing, Transform root)
@@ -179,6 +182,7 @@ namespace Start.Scenes
             TeamPolls(placing, parts);
             Gathering(placing.Find<GatheringActivity>(), parts.gathering);
             Flipchart(placing.Find<FlipchartActivity>(), parts.flipchart);
+            ActivityResults.Build(placing, parts);
         }
 
         // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and

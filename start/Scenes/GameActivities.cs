@@ -196,7 +196,7 @@ namespace Start.Scenes
             return settings == null ? null : Placing.Concrete(typeof(BaseSettingsSubview)).FirstOrDefault(t => GenericArgument(t, typeof(BaseSettingsSubview<>)) == settings);
         }
 
-        static Type GenericArgument(Type type, Type definition)
+        internal static Type GenericArgument(Type type, Type definition)
         {
             for (var t = type; t != null; t = t.BaseType)
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == definition) return t.GetGenericArguments()[0];

@@ -163,6 +163,7 @@ namespace Start.Scenes
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
             var prefab = Placing.Prefab(type, kind).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
+            if (kind != nameof(PhotonPunService.PrefabIdKind.NetworkCharacter)) ActivityResults.SnowballsMirror(prefab.transform);
             return prefab;
         }
 

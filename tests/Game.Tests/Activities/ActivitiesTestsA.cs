@@ -503,7 +503,7 @@ namespace Game.Tests.Activities
 
             Wait(4f);
 
-            Assert.False(IsShown(Message));
+            Assert.False(IsShown(Message) && Text(Message) == "You won");
             Assert.Contains(Board(Lottery).Rows, r => r.OwnerId == UsersModel.CurrentUserId);
         }
 

@@ -51,6 +51,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Entities
                 Questions = DataHolderUtil.GetAllFrom<QuestionData>(_gameObjectQuestionsContainer, false),
                 MatrixResults = DataHolderUtil.GetAllFrom<MatrixResultData>(_gameObjectMatrixResultsContainer, false),
                 Results = _results,
+                ShowResultKind = ShowResultKind.Custom,
             };
         }
 

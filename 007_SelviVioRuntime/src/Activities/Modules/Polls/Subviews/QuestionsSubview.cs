@@ -390,6 +390,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Subviews
         {
             data.Long = Data.ActivityStartId;
             data.Int = ResultScore;
+            data.FloatArray = new float[] { ResultScore, ResultTime };
             data.IntArray = AnswersIntValues;
             data.StringArray = AnswersStringValues;
         }

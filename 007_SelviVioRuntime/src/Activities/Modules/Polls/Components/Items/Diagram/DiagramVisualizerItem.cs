@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SelviVio.Runtime.Activities.Modules.Polls.Entities;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Settings;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
@@ -7,6 +8,7 @@ using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
 using UnityEngine;
 using PrinoNo.CoreLib.Runtime.Patterns.Pool;
+using PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased;
 using PrinoNo.EnumLib.Runtime.Model.Interfaces;
 
 namespace SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Diagram
@@ -63,7 +65,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Diagram
                     continue;
                 }
 
-                foreach (int answerIndex in userData.Data.IntArray)
+                foreach (int answerIndex in userData.Data.IntArray.SelectMany(mask => Enumerable.Range(0, percents.Count).Where(i => BitMaskUtil.Contains(mask, i))))
                 {
                     // Picks outside the current answer list are ignored and left out of the total.
                     if (answerIndex < 0 || answerIndex >= percents.Count)
