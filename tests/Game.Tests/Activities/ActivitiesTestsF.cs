@@ -141,12 +141,12 @@ namespace Game.Tests.Activities
         {
             EnterAsAdmin();
             SendSettings("Lottery", "LotterySettingsSubview", ("inputFieldMinDuration", "1"), ("inputFieldAddChance", "1"), ("inputFieldDelayWinners", "1"));
-            Assert.False(UsersModel.HasCurrentRole(Vip));
+            Assert.False(UsersModel.HasCurrentRole(PlayerRoleIds.Reserved));
             ClickItem("Lottery", "buttonWakeUp");
             Wait(2f);
 
             Assert.Equal("You have won the lottery!", Text(Message));
-            Assert.True(UsersModel.HasCurrentRole(Vip));
+            Assert.True(UsersModel.HasCurrentRole(PlayerRoleIds.Reserved));
         }
 
         #endregion
