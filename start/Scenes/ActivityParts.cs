@@ -318,7 +318,7 @@ namespace Start.Scenes
             SceneBuilder.Set(figureColour, "_playerRoleCaptain", new PlayerRoleEnumAttribute().Persistent.IndexOf(parts.figureColour.captain));
 
             var zone = GameScene.World.locationZones.Single(z => z.location == parts.teamPollsLocation);
-            var spot = WhileRunningAt(figureColour, "teamStart", zone.center, new Vector3(4f, 5f, 4f));
+            var spot = WhileRunningAt(figureColour, "teamStart", zone.center, zone.size);
             Activates(spot, SceneBuilder.Add<TeamFigureColorPollActivator>(spot.transform, "teamPollActivator", false).gameObject);
         }
 
