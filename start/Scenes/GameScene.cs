@@ -165,6 +165,7 @@ namespace Start.Scenes
             var prefab = Placing.Prefab(type, kind).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) UserParts.Features(prefab);
+            if (kind != nameof(PhotonPunService.PrefabIdKind.NetworkCharacter)) ActivityResults.SnowballsMirror(prefab.transform);
             return prefab;
         }
 
