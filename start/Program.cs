@@ -29,6 +29,7 @@ namespace Start
             "type <path> <text>    type into an input field (select, set the text, leave it)\n" +
             "submit <path>         press Enter in an input field\n" +
             "select <path> <n>     pick option n of a dropdown\n" +
+            "drag <path> <target>  drag an object onto the middle of another (a card onto a board)\n" +
             "key <KeyCode>         press and release a key (Escape, Return, Y, N, ...)\n" +
             "frames <n>            let n frames pass\n" +
             "wait <seconds>        let the time pass\n" +
@@ -94,6 +95,12 @@ namespace Start
                 {
                     string[] pathIndex = rest.Split(new[] { ' ' }, 2);
                     Select(Find(pathIndex[0]), int.Parse(pathIndex[1], CultureInfo.InvariantCulture));
+                    break;
+                }
+                case "drag":
+                {
+                    string[] paths = rest.Split(new[] { ' ' }, 2);
+                    Drag(Find(paths[0]), Find(paths[1]));
                     break;
                 }
                 case "key":
@@ -275,6 +282,20 @@ namespace Start
             var dropdown = target.GetComponent<TMP_Dropdown>();
             if (dropdown == null) throw new ArgumentException(target.name + " is not a dropdown");
             dropdown.value = index;
+        }
+
+        /// <summary>
+        /// Presses the pointer on the object, moves it to the middle of the target and lets it go there.
+        /// </summary>
+        public static void Drag(GameObject target, GameObject onto)
+        {
+            var handler = target.GetComponent<IDragHandler>();
+            if (handler == null) throw new ArgumentException(target.name + " can't be dragged");
+            var pointer = new PointerEventData(EventSystem.current) { position = target.transform.position };
+            target.GetComponent<IBeginDragHandler>()?.OnBeginDrag(pointer);
+            pointer.position = onto.transform.position;
+            handler.OnDrag(pointer);
+            target.GetComponent<IEndDragHandler>()?.OnEndDrag(pointer);
         }
 
         public static void PressKey(KeyCode key)

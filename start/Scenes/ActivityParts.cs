@@ -66,6 +66,15 @@ namespace Start.Scenes
             public List<SpawnGroup> gathering = new List<SpawnGroup>();
             public FlipchartBoard flipchart = new FlipchartBoard();
             public int snowballs = 0;
+            public Place urlVideoScreen = new Place();
+            public List<string> whoAmICards = new List<string>();
+        }
+
+        [Serializable]
+        public class Place
+        {
+            public string location = string.Empty;
+            public Vector3 offset = Vector3.zero;
         }
 
         [Serializable]
@@ -179,6 +188,7 @@ namespace Start.Scenes
             TeamPolls(placing, parts);
             Gathering(placing.Find<GatheringActivity>(), parts.gathering);
             Flipchart(placing.Find<FlipchartActivity>(), parts.flipchart);
+            ActivityGear.Build(placing, parts);
         }
 
         // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and
@@ -380,7 +390,11 @@ namespace Start.Scenes
             var parent = new GameObject(name).AddComponent<RectTransform>();
             parent.SetParent(activity, false);
             foreach (var card in cards)
-                SceneBuilder.Add<FlipchartCard>(parent, card.text, true, c => SceneBuilder.Set(c, "_isAnswerCorrect", card.correct));
+                SceneBuilder.Add<FlipchartCard>(parent, card.text, true, c =>
+                {
+                    SceneBuilder.Set(c, "_isAnswerCorrect", card.correct);
+                    ActivityGear.CardText(c, card.text);
+                });
             return parent;
         }
 

@@ -84,7 +84,11 @@ namespace Start.Scenes
             // A subview that another one holds is part of that one's prefab.
             var held = subviews.Where(t => subviews.Any(other => other != t && Placing.SerializedFields(other).Any(f => Holds(f.FieldType, t)))).ToList();
             var slots = Slots(
-                ("GameScreenSubviews", subviews.Except(held).Select(t => Placing.Prefab(t, null, Voting))),
+                ("GameScreenSubviews", subviews.Except(held).Select(t => Placing.Prefab(t, null, c =>
+                {
+                    Voting(c);
+                    ActivityGear.Hud(c);
+                }))),
                 ("AdminSubviews", Placing.Concrete(typeof(BaseAdminSubview), ns + ".").Select(t => Placing.Prefab(t))));
             return placing.Place(type, root, true, ns.Substring(ModulesNamespace.Length) + "Module", c => SceneBuilder.Set(c, "_slotsItems", slots));
         }

@@ -161,7 +161,7 @@ namespace Start.Scenes
         public static GameObject CharacterPrefab(string kind)
         {
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
-            var prefab = Placing.Prefab(type, kind).gameObject;
+            var prefab = Placing.Prefab(type, kind, c => ActivityGear.Character(c.transform, kind)).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
             return prefab;
         }

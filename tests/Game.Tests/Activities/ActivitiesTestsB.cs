@@ -123,7 +123,7 @@ namespace Game.Tests.Activities
             EngineLoop.Frames(FramesPerAction);
 
             Assert.True(IsShown("PaintballHudSubview(Clone)/gameObjectContainer"));
-            Assert.Equal("Bob", Text("PaintballHudSubview(Clone)/textOtherName"));
+            Assert.Equal("Bob", Text("PaintballHudSubview(Clone)/gameObjectContainer/textOtherName"));
             Assert.Equal(1f, ScoreboardModel.GetOwnVisualScore(Paintball));
             Assert.Equal(UsersModel.CurrentUserId, Stored<ScoreboardData>(Paintball, 2).Rows.Single().OwnerId);
             Wait(3.2f);
@@ -331,7 +331,7 @@ namespace Game.Tests.Activities
             WakeUp("Who am I");
             Assert.Equal(ActivityState.Running, State(WhoAmI));
             Assert.True(IsShown("whoAmISubview"));
-            Assert.Empty(TalkingGamesModel.GetCards(WhoAmI));
+            Assert.Equal(5, TalkingGamesModel.GetCards(WhoAmI).Count);
 
             PutToSleep("Who am I");
             Assert.Equal(ActivityState.Sleeping, State(WhoAmI));
