@@ -48,6 +48,8 @@ namespace Start.Scenes
             {
                 Provider<PaintballActivityIdProvider>(spawner);
                 SceneBuilder.Set(spawner, "_bulletPrefab", Placing.Prefab(typeof(Bullet), "bullet", Bullet));
+                SceneBuilder.Set(spawner, "_splashPrefab", SceneBuilder.AddAsset(typeof(Transform), "splash").gameObject);
+                SceneBuilder.Set(spawner, "_tracePrefab", SceneBuilder.AddAsset(typeof(Transform), "trace").gameObject);
             });
             UrlVideoScreen(placing.Find<UrlVideoActivity>(), parts.urlVideoScreen);
             var cards = Placing.Get<GameObject>(placing.Find<WhoAmIActivity>(), "_cardsContainer").transform;
@@ -89,14 +91,19 @@ namespace Start.Scenes
             });
         }
 
-        // The note of a hit shows both names in its container; the fire button (the skirmish's item 0) shows while it runs.
+        // The note of a hit shows both names in its container; the fire button (the skirmish's item 0) shows while it runs
+        // and fires on the user action too (a press, in the gamer mode that the skirmish turns on).
         static void PaintballHud(Component hud)
         {
             var container = Placing.Node("gameObjectContainer", hud.transform);
             SceneBuilder.Set(hud, "_gameObjectContainer", container.gameObject);
             foreach (var field in new[] { "_textSenderName", "_textOtherName" })
                 SceneBuilder.Set(hud, field, SceneBuilder.Add<TextMeshProUGUI>(container, field.TrimStart('_')));
-            WhileRunning<PaintballActivityStateCondition, InventoryItem>(hud.transform, "fireButton", Provider<PaintballActivityIdProvider>);
+            WhileRunning<PaintballActivityStateCondition, InventoryItem>(hud.transform, "fireButton", item =>
+            {
+                Provider<PaintballActivityIdProvider>(item);
+                SceneBuilder.Set(item, "_useUserAction", true);
+            });
         }
 
         // The editing popup drops cards into its working zone, between the zones where the left and right cards start; its
@@ -115,7 +122,7 @@ namespace Start.Scenes
                 }
                 SceneBuilder.Set(subview, "_selectBackgroundPopup", SceneBuilder.Add<FlipchartEditingSelectBackgroundPopup>(subview.transform, "selectBackgroundPopup", false, picker =>
                 {
-                    var template = SceneBuilder.Add<Image>(Placing.Node("buttons", picker.transform), "buttonBackground", false);
+                    var template = SceneBuilder.Add<Image>(Placing.Node("buttons", picker.transform), "buttonPicture", false);
                     template.gameObject.AddComponent<Button>();
                     SceneBuilder.Add<Image>(template.transform, "Frame");
                     SceneBuilder.Set(picker, "_buttonPrefab", template.transform);

@@ -95,7 +95,8 @@ namespace Game.Tests.Activities
             Assert.False(IsShown("fireButton/buttonApply"));
             WakeUp("Paintball skirmish", "PaintballSettingsSubview");
             Transform me = CharacterModule.GetMyLocalCharacter().transform;
-            CharacterModule.GetOtherLocalCharacter(OtherUser).transform.position = me.position + me.forward * 6f;
+            Transform bobsCharacter = CharacterModule.GetOtherLocalCharacter(OtherUser).transform;
+            bobsCharacter.position = me.position + me.forward * 6f;
             float before = ScoreboardModel.GetOwnVisualScore(Paintball);
             Assert.False(IsShown("gameObjectContainer/textOtherName"));
 
@@ -106,6 +107,7 @@ namespace Game.Tests.Activities
             Assert.Equal("Bob", Text("PaintballHudSubview(Clone)/gameObjectContainer/textOtherName"));
             Assert.Equal(before + 1, ScoreboardModel.GetOwnVisualScore(Paintball));
             Assert.False(Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name == "ball").enabled);
+            Assert.True(Vector3.Distance(bobsCharacter.position, Start.Program.Find("splash").transform.position) < 2f);
         }
 
         [Fact]
@@ -125,7 +127,7 @@ namespace Game.Tests.Activities
             foreach (string card in new[] { "leftZone/Test with users(Clone)", "rightZone/Launch without news(Clone)" })
                 Start.Program.Drag(Start.Program.Find("popupSubview/" + card), Start.Program.Find("popupSubview/workingZone"));
             Click("popupSubview/buttonOpenSelectBackgroundPopup");
-            Click("selectBackgroundPopup/buttons/buttonBackground(Clone)#2");
+            Click("selectBackgroundPopup/buttons/buttonPicture(Clone)#2");
             Assert.Equal("Test with users", Text("popupSubview/workingZone/Test with users(Clone)/text"));
             Click("popupSubview/buttonFinish");
 
