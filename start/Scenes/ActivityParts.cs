@@ -69,6 +69,15 @@ namespace Start.Scenes
             public List<string> pollTeams = new List<string>();
             public List<ActivityResults.Scores> scores = new List<ActivityResults.Scores>();
             public ActivityResults.LotteryWinner lottery = new ActivityResults.LotteryWinner();
+            public Place urlVideoScreen = new Place();
+            public List<string> whoAmICards = new List<string>();
+        }
+
+        [Serializable]
+        public class Place
+        {
+            public string location = string.Empty;
+            public Vector3 offset = Vector3.zero;
         }
 
         [Serializable]
@@ -183,6 +192,7 @@ namespace Start.Scenes
             Gathering(placing.Find<GatheringActivity>(), parts.gathering);
             Flipchart(placing.Find<FlipchartActivity>(), parts.flipchart);
             ActivityResults.Build(placing, parts);
+            ActivityGear.Build(placing, parts);
         }
 
         // The contest's questions sit in its container; a child of the activity opens the contest while it runs, and
@@ -384,7 +394,11 @@ namespace Start.Scenes
             var parent = new GameObject(name).AddComponent<RectTransform>();
             parent.SetParent(activity, false);
             foreach (var card in cards)
-                SceneBuilder.Add<FlipchartCard>(parent, card.text, true, c => SceneBuilder.Set(c, "_isAnswerCorrect", card.correct));
+                SceneBuilder.Add<FlipchartCard>(parent, card.text, true, c =>
+                {
+                    SceneBuilder.Set(c, "_isAnswerCorrect", card.correct);
+                    ActivityGear.CardText(c, card.text);
+                });
             return parent;
         }
 
