@@ -4,10 +4,15 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using PrinoNo.AssFramework.Runtime.App;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Modules.Character.Entities;
 using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
+using SelviVio.Runtime.Core.Modules.Navigation;
+using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
 using SelviVio.Runtime.Core.Subviews;
 using TMPro;
 using UnityEngine;
@@ -27,16 +32,23 @@ namespace Start
         private const float QuitWaitSeconds = 35f;
 
         private const string Help =
-            "show                  the active screens and popups: texts, input fields, buttons, toggles, dropdowns\n" +
-            "click <path>          click a button or toggle (a path as shown, or its end)\n" +
-            "type <path> <text>    type into an input field (select, set the text, leave it)\n" +
+            "show                  the active screens and popups: texts, images, inputs, buttons, toggles, dropdowns, sliders,\n" +
+            "                      pointer controls; where the character stands; the world's canvases\n" +
+            "click <path>          click a button, toggle or pointer control as a pointer does: press, release, click\n" +
+            "                      (a path as shown, or its end)\n" +
+            "type <path> <text>    type into an input field (select, set the text, leave it; \\n is a line break),\n" +
+            "                      or set a slider to the number\n" +
             "submit <path>         press Enter in an input field\n" +
             "select <path> <n>     pick option n of a dropdown\n" +
-            "key <KeyCode>         press and release a key (Escape, Return, Y, N, ...)\n" +
+            "drag <path> <target>  drag an object onto the middle of another (a card onto a board)\n" +
+            "key <KeyCode>[+<KeyCode>...] [seconds]\n" +
+            "                      press keys together (Escape, Return, W, D+Alpha7, ...), hold them for the seconds\n" +
+            "                      (one frame when none is given), then release them\n" +
             "frames <n>            let n frames pass\n" +
             "wait <seconds>        let the time pass\n" +
             "quit                  ask the program to quit\n" +
-            "help                  this list";
+            "help                  this list\n" +
+            "A file dialog takes a file's path from the next line (an empty line chooses nothing).";
 
         public static int Main(string[] args)
         {
@@ -99,9 +111,19 @@ namespace Start
                     Select(Find(pathIndex[0]), int.Parse(pathIndex[1], CultureInfo.InvariantCulture));
                     break;
                 }
-                case "key":
-                    PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                case "drag":
+                {
+                    string[] paths = rest.Split(new[] { ' ' }, 2);
+                    Drag(Find(paths[0]), Find(paths[1]));
                     break;
+                }
+                case "key":
+                {
+                    string[] keysSeconds = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                    HoldKeys(keysSeconds.Length > 1 ? float.Parse(keysSeconds[1], CultureInfo.InvariantCulture) : 0f,
+                        keysSeconds[0].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToArray());
+                    break;
+                }
                 case "frames":
                     EngineLoop.Frames(int.Parse(rest, CultureInfo.InvariantCulture));
                     return true;
@@ -137,23 +159,37 @@ namespace Start
                 text.AppendLine($"[{kind}] {view.GetType().Name}  ({PathOf(view.transform)})");
                 AppendElements(text, view.transform, view.transform);
             }
-            AppendWorld(text);
+            // Where the player's own character stands in the world, as the camera shows it.
+            MyLocalCharacterEntity character = CharacterModule.GetMyLocalCharacter();
+            if (character != null)
+            {
+                List<string> rooms = UnityEngine.Object.FindObjectOfType<RoomEnumContainer>()?.Names;
+                int room = NavigationModule.RoomId;
+                text.AppendLine($"[character] at {character.transform.position} in room {(rooms != null && room < rooms.Count ? rooms[room] : room.ToString())}");
+            }
+            // The canvases that stand in the world, outside the apps' screens, that show something.
+            foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.GetComponentInParent<BaseApp>() == null))
+            {
+                var elements = new StringBuilder();
+                AppendElements(elements, canvas.transform, canvas.transform);
+                if (elements.Length > 0) text.AppendLine($"[world] {NameOf(canvas.transform.parent ?? canvas.transform)}  ({PathOf(canvas.transform)})").Append(elements);
+            }
+            AppendView(text);
             return text.ToString();
         }
 
         /// <summary>
-        /// What the screen shows of the world: where the main camera is and its mode, the sun, and the colour of each
-        /// material of the world's parts.
+        /// What the screen shows of the world besides: where the main camera is and its mode, the sun, and the colour of
+        /// each material of the world's parts.
         /// </summary>
-        private static void AppendWorld(StringBuilder text)
+        private static void AppendView(StringBuilder text)
         {
             if (!CamerasModule.TryGetMainCamera(out Camera camera)) return;
-            text.AppendLine("[world]");
-            text.AppendLine($"  camera   {camera.transform.position} {CamerasModule.CurrentMode}");
-            if (RenderSettings.sun != null) text.AppendLine($"  sun      {RenderSettings.sun.name}");
+            text.AppendLine($"[camera] at {camera.transform.position} mode {CamerasModule.CurrentMode}");
+            if (RenderSettings.sun != null) text.AppendLine($"[sun] {RenderSettings.sun.name}");
             foreach (Material material in UnityEngine.Object.FindObjectsOfType<WorldPartHolder>()
                          .SelectMany(p => p.GetComponentsInChildren<Renderer>()).SelectMany(r => r.sharedMaterials).Distinct())
-                text.AppendLine($"  material {material.name}: {material.color}");
+                text.AppendLine($"[material] {material.name}: {material.color}");
         }
 
         private static IEnumerable<Component> ActiveViews()
@@ -195,8 +231,12 @@ namespace Start
                     return $"toggle   {{path}}: {(toggle.isOn ? "[x]" : "[ ]")}{Disabled(toggle)}";
                 case Button button:
                     return $"button   {{path}}{Disabled(button)}";
+                case Component pointer when IsPointerControl(pointer) && pointer.GetComponent<Selectable>() == null:
+                    return $"pointer  {{path}} ({pointer.GetType().Name})";
                 case Slider slider:
                     return $"slider   {{path}}: {slider.value.ToString(CultureInfo.InvariantCulture)}{Disabled(slider)}";
+                case RawImage image when image.texture != null:
+                    return $"image    {{path}}: {image.texture.width}x{image.texture.height}";
                 case TMP_Text label:
                     return $"text     {{path}}: \"{label.text}\"";
                 case Text label:
@@ -204,6 +244,11 @@ namespace Start
                 default:
                     return null;
             }
+        }
+
+        private static bool IsPointerControl(Component component)
+        {
+            return component is IPointerDownHandler || component is IPointerUpHandler || component is IPointerClickHandler;
         }
 
         private static string Masked(string value, bool password)
@@ -256,7 +301,7 @@ namespace Start
                 .Select(t => t.gameObject)
                 .ToList();
             if (found.Count == 0) throw new ArgumentException("no active object at '" + path + "'");
-            return found.FirstOrDefault(g => g.GetComponent<Selectable>() != null || g.GetComponent<IPointerClickHandler>() != null) ?? found[0];
+            return found.FirstOrDefault(g => g.GetComponent<Selectable>() != null || g.GetComponents<Component>().Any(IsPointerControl)) ?? found[0];
         }
 
         private static bool EndsWith(Transform node, string[] names)
@@ -267,15 +312,31 @@ namespace Start
             return true;
         }
 
+        /// <summary>
+        /// A pointer's press, then (a frame later when something takes the press) its release and its click.
+        /// </summary>
         public static void Click(GameObject target)
         {
-            var handler = target.GetComponent<IPointerClickHandler>();
-            if (handler == null) throw new ArgumentException(target.name + " can't be clicked");
-            handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            var pointer = new PointerEventData(EventSystem.current);
+            IPointerDownHandler[] presses = target.GetComponents<IPointerDownHandler>();
+            IPointerUpHandler[] releases = target.GetComponents<IPointerUpHandler>();
+            IPointerClickHandler[] clicks = target.GetComponents<IPointerClickHandler>();
+            if (presses.Length + releases.Length + clicks.Length == 0) throw new ArgumentException(target.name + " can't be clicked");
+            foreach (IPointerDownHandler press in presses) press.OnPointerDown(pointer);
+            if (presses.Length > 0) EngineLoop.Frame();
+            foreach (IPointerUpHandler release in releases) release.OnPointerUp(pointer);
+            foreach (IPointerClickHandler click in clicks) click.OnPointerClick(pointer);
         }
 
         public static void Type(GameObject target, string value)
         {
+            var slider = target.GetComponent<Slider>();
+            if (slider != null)
+            {
+                slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+                return;
+            }
+            value = value.Replace("\\n", "\n");
             var input = target.GetComponent<TMP_InputField>();
             if (input == null) throw new ArgumentException(target.name + " is not an input field");
             input.OnSelect(new BaseEventData(EventSystem.current));
@@ -297,11 +358,34 @@ namespace Start
             dropdown.value = index;
         }
 
+        /// <summary>
+        /// Presses the pointer on the object, moves it to the middle of the target and lets it go there.
+        /// </summary>
+        public static void Drag(GameObject target, GameObject onto)
+        {
+            var handler = target.GetComponent<IDragHandler>();
+            if (handler == null) throw new ArgumentException(target.name + " can't be dragged");
+            var pointer = new PointerEventData(EventSystem.current) { position = target.transform.position };
+            target.GetComponent<IBeginDragHandler>()?.OnBeginDrag(pointer);
+            pointer.position = onto.transform.position;
+            handler.OnDrag(pointer);
+            target.GetComponent<IEndDragHandler>()?.OnEndDrag(pointer);
+        }
+
         public static void PressKey(KeyCode key)
         {
-            Input.SetKey(key, true);
-            EngineLoop.Frame();
-            Input.SetKey(key, false);
+            HoldKeys(0f, key);
+        }
+
+        /// <summary>
+        /// Presses the keys together, holds them for the given seconds (one frame at least), then releases them.
+        /// </summary>
+        public static void HoldKeys(float seconds, params KeyCode[] keys)
+        {
+            foreach (KeyCode key in keys) Input.SetKey(key, true);
+            if (seconds > 0f) EngineLoop.RunFor(seconds);
+            else EngineLoop.Frame();
+            foreach (KeyCode key in keys) Input.SetKey(key, false);
         }
 
         #endregion

@@ -103,19 +103,33 @@ namespace Start
         }
 
         // A toggle made as a new object carries its label, as the engine's UI menu makes it: a text named "Label", with
-        // the parts that the scene puts on its texts (a substitute component that requires a text: its localizer).
+        // the parts that the scene puts on its texts (a substitute component that requires a text: its localizer). The
+        // text is the label's localization id (a localizer with no id takes its text as one): "tgl." and the toggle's
+        // name after "toggle", where the shipped localization has that id; a toggle that the program labels has none.
         static void Label(Transform toggle, List<Type> chain)
         {
             var label = Add(typeof(TextMeshProUGUI), toggle, "Label", true, chain);
+            string id = "tgl." + (toggle.name.StartsWith("toggle", StringComparison.Ordinal) ? toggle.name.Substring("toggle".Length) : toggle.name);
+            if (LabelIds.Contains(id)) ((TMP_Text)label).text = id;
             foreach (var part in Substitutes.Values.Distinct().Where(t => t != null && RequiresText(t)))
                 FillObject(label.gameObject.AddComponent(part), label.transform, chain);
         }
 
+        static HashSet<string> LabelIds => _labelIds ??= new HashSet<string>(ShippedData.ReadText("localization.tsv").Split('\n').Select(row => row.Split('\t')[0]));
+        static HashSet<string> _labelIds;
+
         static bool RequiresText(Type type)
+        {
+            return Requires(type, typeof(TMP_Text));
+        }
+
+        // A component that requires another finds it on its own object, where the engine puts it: a field of that type
+        // holds the object's own one.
+        static bool Requires(Type type, Type required)
         {
             for (var t = type; t != null; t = t.BaseType)
                 foreach (var data in t.GetCustomAttributesData())
-                    if (data.AttributeType == typeof(RequireComponent) && data.ConstructorArguments.Any(a => a.Value as Type == typeof(TMP_Text)))
+                    if (data.AttributeType == typeof(RequireComponent) && data.ConstructorArguments.Any(a => a.Value as Type == required))
                         return true;
             return false;
         }
@@ -157,7 +171,7 @@ namespace Start
             {
                 var current = field.GetValue(target);
                 if (current != null && !(current is UnityEngine.Object o && o == null)) continue;
-                object value = IsAutoSet(field) && target is Component component
+                object value = (IsAutoSet(field) || Requires(target.GetType(), field.FieldType)) && target is Component component
                     ? OwnComponent(component.gameObject, field.FieldType, chain)
                     : IsPrefab(field) && typeof(Component).IsAssignableFrom(field.FieldType) && ConcreteComponent(field.FieldType) != null
                         ? AddAsset(ConcreteComponent(field.FieldType), FieldObjectName(field), chain)

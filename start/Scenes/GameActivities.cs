@@ -74,6 +74,7 @@ namespace Start.Scenes
             SceneBuilder.Set(core, "_slotsItems", Slots(("AdminSubviews", kinds.Select(kind =>
                 Placing.Prefab(typeof(ActivitiesAdminSubview), "Activities" + kind, c => SceneBuilder.Set(c, "_activityKind", kind))))));
             ActivityParts.Build(placing, root);
+            PresentationScreen.Build(placing);
         }
 
         static Component Module(Placing placing, Transform root, string ns)
@@ -84,7 +85,11 @@ namespace Start.Scenes
             // A subview that another one holds is part of that one's prefab.
             var held = subviews.Where(t => subviews.Any(other => other != t && Placing.SerializedFields(other).Any(f => Holds(f.FieldType, t)))).ToList();
             var slots = Slots(
-                ("GameScreenSubviews", subviews.Except(held).Select(t => Placing.Prefab(t, null, Voting))),
+                ("GameScreenSubviews", subviews.Except(held).Select(t => Placing.Prefab(t, null, c =>
+                {
+                    Voting(c);
+                    ActivityGear.Hud(c);
+                }))),
                 ("AdminSubviews", Placing.Concrete(typeof(BaseAdminSubview), ns + ".").Select(t => Placing.Prefab(t))));
             return placing.Place(type, root, true, ns.Substring(ModulesNamespace.Length) + "Module", c => SceneBuilder.Set(c, "_slotsItems", slots));
         }
@@ -196,7 +201,7 @@ namespace Start.Scenes
             return settings == null ? null : Placing.Concrete(typeof(BaseSettingsSubview)).FirstOrDefault(t => GenericArgument(t, typeof(BaseSettingsSubview<>)) == settings);
         }
 
-        static Type GenericArgument(Type type, Type definition)
+        internal static Type GenericArgument(Type type, Type definition)
         {
             for (var t = type; t != null; t = t.BaseType)
                 if (t.IsGenericType && t.GetGenericTypeDefinition() == definition) return t.GetGenericArguments()[0];

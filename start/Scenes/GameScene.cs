@@ -153,6 +153,7 @@ namespace Start.Scenes
             Slots(placing, placing.Find<AdminParentSubview>().transform, "AdminSubviews");
 
             GameActivities.Build(placing, placing.Root("Activities"), world.activities);
+            UserParts.Game(placing, places);
             GameSceneParts.Build(placing, modules, places);
             placing.Activate();
         }
@@ -163,8 +164,10 @@ namespace Start.Scenes
         public static GameObject CharacterPrefab(string kind)
         {
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
-            var prefab = Placing.Prefab(type, kind).gameObject;
+            var prefab = Placing.Prefab(type, kind, c => ActivityGear.Character(c.transform, kind)).gameObject;
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
+            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) UserParts.Features(prefab);
+            if (kind != nameof(PhotonPunService.PrefabIdKind.NetworkCharacter)) ActivityResults.SnowballsMirror(prefab.transform);
             // The selfie camera waits until a selfie starts.
             if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) prefab.GetComponentInChildren<Selfie>(true).gameObject.SetActive(false);
             return prefab;

@@ -227,8 +227,10 @@ namespace Game.Tests.App
 
             Assert.True(IsShown("EventsScreen/toggles"));
             Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
-            Click("EventsScreen/toggleEvents");
+            Click("EventsScreen/toggles/toggleEvents");
             Assert.Equal(new[] { "Board" }, ShownEvents());
+            Click("EventsScreen/toggles/toggleDemo");
+            Assert.Equal(new[] { "Demo", "Open Day" }, ShownEvents());
         }
 
         [Theory]
@@ -300,6 +302,8 @@ namespace Game.Tests.App
             Assert.Equal("No access to the camera. Please allow it in the settings.", Text(Message));
             Click("messagePopup/buttonOk");
 
+            // The file dialog is closed with an empty line: nothing is chosen.
+            Console.SetIn(new StringReader(Environment.NewLine));
             Click("addPhotoSubview/fileChooser");
             Assert.False(IsShown("cropTexturePopup"));
             Assert.True(IsShown("addPhotoSubview"));
