@@ -16,7 +16,6 @@ using SelviVio.Runtime.Libs.InputLib.Modules.Input.Model.Enumerations;
 using Start;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
@@ -31,14 +30,6 @@ namespace Game.Tests.App
     public class SceneJobsTestsB : EngineTest
     {
         private static Transform MainCamera => CamerasModule.GetMainCamera().transform;
-
-        private static void Hold(KeyCode key, float seconds)
-        {
-            Input.SetKey(key, true);
-            Wait(seconds);
-            Input.SetKey(key, false);
-            EngineLoop.Frames(1);
-        }
 
         private static void OpenAdminTool(string tool)
         {
@@ -62,10 +53,10 @@ namespace Game.Tests.App
             Vector3 start = MainCamera.position;
             Assert.True(start.y > feet + 2f);
 
-            Hold(KeyCode.U, 1f);
+            Program.HoldKeys(1f, KeyCode.U);
             Vector3 forward = MainCamera.position - start;
             Assert.InRange(new Vector2(forward.x, forward.z).magnitude, 3.5f, 4.5f);
-            Hold(KeyCode.I, 0.5f);
+            Program.HoldKeys(0.5f, KeyCode.I);
             Assert.InRange(MainCamera.position.y - start.y, 1.5f, 2.5f);
 
             Press(KeyCode.Tab);
@@ -136,8 +127,7 @@ namespace Game.Tests.App
         {
             EnterAvatars();
             Click("selectModeSubview/buttonWardrobeMode");
-            Program.Find("wardrobeAvatarSubview/rotationSlider").GetComponent<Slider>().value = -90f;
-            EngineLoop.Frames(FramesPerAction);
+            Type("wardrobeAvatarSubview/rotationSlider", "-90");
 
             Assert.Equal(90f, Object.FindObjectOfType<AvatarVisualizer>().transform.localEulerAngles.y, 3);
         }
