@@ -21,6 +21,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static Game.Tests.Activities.ActivitiesDriver;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
 using Object = UnityEngine.Object;
@@ -36,34 +37,6 @@ namespace Game.Tests.Activities
     {
         private const int FigureColour = 2, Flipchart = 12, Gathering = 18;
         private const int Garden = 4, StartSpawn = 1, Business = 14, Vip = 15;
-
-        private static void EnterAsAdmin(params int[] roles)
-        {
-            EnterGame(Roles(roles.Prepend(PlayerRoleIds.ActivitiesAdmin).ToArray()));
-            Press(KeyCode.O);
-            Click("buttonActivitiesDefault");
-        }
-
-        private static void ClickItem(string activity, string button)
-        {
-            var item = Object.FindObjectsOfType<ActivityItem>().Single(i => i.transform.Find("textName").GetComponent<TMP_Text>().text == activity);
-            Start.Program.Click(item.transform.Find(button).gameObject);
-            Wait(1f);
-        }
-
-        private static void SendSettings(string activity, string panel, params (string field, string text)[] fields)
-        {
-            ClickItem(activity, "buttonSettings");
-            foreach (var (field, text) in fields) Type(panel + "/" + field, text);
-            Click(panel + "/buttonSend");
-            Click(panel + "/buttonBackground");
-        }
-
-        private static void WalkTo(Transform place)
-        {
-            CharacterModule.TeleportMe(new ZoneData { _transform = place, _parts = new List<PartData> { new PartData { _size = Vector3.zero } } });
-            Wait(0.5f);
-        }
 
         private static void WalkAway()
         {
@@ -84,7 +57,7 @@ namespace Game.Tests.Activities
 
         private static void WakeGathering(string multiplier)
         {
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Gathering", "GatheringSettingsSubview", ("inputFieldSpawnMultiplier", multiplier));
             ClickItem("Gathering", "buttonWakeUp");
         }
@@ -140,7 +113,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void Flipchart_ATeamMemberAtTheTeamsStand_OpensTheBoardWithItsCards_OnlyWhileItRuns()
         {
-            EnterAsAdmin(Business);
+            EnterAsAdmin("Default", Business);
             WalkTo(Stand("standBusiness"));
             Assert.False(IsShown("popupSubview"));
             WalkAway();
@@ -157,7 +130,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void Flipchart_TheStandOfAnotherTeam_StaysClosed()
         {
-            EnterAsAdmin(Business);
+            EnterAsAdmin("Default", Business);
             WakeFlipchart();
             WalkTo(Stand("standVip"));
             Assert.False(IsShown("popupSubview"));
@@ -168,7 +141,7 @@ namespace Game.Tests.Activities
         [InlineData(-1, false)]
         public void Flipchart_TheResultBoard_ShowsTheTeamsResult_AfterItsDelay_OnlyWhenItIsOfThisRun(long run, bool shown)
         {
-            EnterAsAdmin(Business);
+            EnterAsAdmin("Default", Business);
             WakeFlipchart();
             FirebaseService.SetShared(new FlipchartResultsData
             {
@@ -202,7 +175,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void FigureColourPoll_TheTeamAtItsStartSpot_OpensIt_AndTheCaptainsPickOfFigureAndColourIsSent()
         {
-            EnterAsAdmin(Vip);
+            EnterAsAdmin("Default", Vip);
             SendSettings("Poll: figure colour", "FigureColorPollSettingsSubview", ("inputFieldDelayBefore", "2"));
             var spot = Object.FindObjectOfType<FigureColorPollActivity>().transform.Find("teamStart");
             WalkTo(spot);
@@ -226,7 +199,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void FigureColourPoll_ATeammateWhoIsNotTheCaptain_IsToldThatTheCaptainAnswers_AndSendsNothing()
         {
-            EnterAsAdmin(Business);
+            EnterAsAdmin("Default", Business);
             SendSettings("Poll: figure colour", "FigureColorPollSettingsSubview", ("inputFieldDelayBefore", "2"));
             ClickItem("Poll: figure colour", "buttonWakeUp");
             WalkTo(Object.FindObjectOfType<FigureColorPollActivity>().transform.Find("teamStart"));
@@ -245,7 +218,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void Snowballs_HoldingTheLauncher_TakesABallIntoTheHand_AndThrowsItForward_UntilItFallsBackToTheThrowHeight()
         {
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Snowballs", "SnowballsSettingsSubview");
             ClickItem("Snowballs", "buttonWakeUp");
             var character = CharacterModule.GetMyLocalCharacter().transform;

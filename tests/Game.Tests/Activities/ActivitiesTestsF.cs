@@ -17,6 +17,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Activities.ActivitiesDriver;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
 using Object = UnityEngine.Object;
@@ -33,34 +34,6 @@ namespace Game.Tests.Activities
     {
         private const int Vip = 15;
         private const string Message = "messagePopup/textContent";
-
-        private static void EnterAsAdmin(params int[] roles)
-        {
-            EnterGame(Roles(roles.Prepend(PlayerRoleIds.ActivitiesAdmin).ToArray()));
-            Press(KeyCode.O);
-            Click("buttonActivitiesDefault");
-        }
-
-        private static void ClickItem(string activity, string button)
-        {
-            var item = Object.FindObjectsOfType<ActivityItem>().Single(i => i.transform.Find("textName").GetComponent<TMP_Text>().text == activity);
-            Start.Program.Click(item.transform.Find(button).gameObject);
-            Wait(1f);
-        }
-
-        private static void SendSettings(string activity, string panel, params (string field, string text)[] fields)
-        {
-            ClickItem(activity, "buttonSettings");
-            foreach (var (field, text) in fields) Type(panel + "/" + field, text);
-            Click(panel + "/buttonSend");
-            Click(panel + "/buttonBackground");
-        }
-
-        private static void WalkTo(Transform place)
-        {
-            CharacterModule.TeleportMe(new ZoneData { _transform = place, _parts = new List<PartData> { new PartData { _size = Vector3.zero } } });
-            Wait(0.5f);
-        }
 
         private static void Choose(string popup, string text, string control = "toggleOne")
         {
@@ -88,7 +61,7 @@ namespace Game.Tests.Activities
         public void Scores_WhileAnActivityRuns_TheHudShowsTheOwnScoreItsGainAndTheBoard_AndTheFinishTellsTheScore()
         {
             const string scores = "GameplayScreen/scoresGatheringShown/scoresGathering/";
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Gathering", "GatheringSettingsSubview", ("inputFieldSpawnMultiplier", "1"));
             Assert.False(IsShown(scores + "ownScore"));
             ClickItem("Gathering", "buttonWakeUp");
@@ -114,7 +87,7 @@ namespace Game.Tests.Activities
         public void Contest_OnTheShippedSettings_EndsWithScoreAndTime_OnTheBoard_AndItsFinishNamesTheWinner()
         {
             const string scores = "GameplayScreen/scoresContestShown/scoresContest/";
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             ClickItem("Questions contest", "buttonSettings");
             Assert.Equal("1000", InputText("containerScores/visual2ScorePrefab#2"));
             Click("ContestSettingsSubview/buttonBackground");
@@ -139,7 +112,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void Lottery_TheWinner_IsToldWithTheDefaultMessage_AndGetsTheWinnersRole()
         {
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Lottery", "LotterySettingsSubview", ("inputFieldMinDuration", "1"), ("inputFieldAddChance", "1"), ("inputFieldDelayWinners", "1"));
             Assert.False(UsersModel.HasCurrentRole(PlayerRoleIds.Reserved));
             ClickItem("Lottery", "buttonWakeUp");
@@ -157,7 +130,7 @@ namespace Game.Tests.Activities
         public void DiagramPoll_AfterItsDelay_ShowsTheShareOfEachAnswer()
         {
             const string result = "GameplayScreen/diagramResultShown/diagramResult/gameObjectContainer";
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Poll: diagram", "DiagramPollSettingsSubview", ("inputFieldQuestion", "Best colour?"), ("inputFieldAnswers", "Red\nBlue"),
                 ("inputFieldDelayBefore", "5"));
             ClickItem("Poll: diagram", "buttonWakeUp");
@@ -174,7 +147,7 @@ namespace Game.Tests.Activities
         public void TablePoll_AfterItsDelay_ShowsThePlayersScoreAndTime()
         {
             const string result = "GameplayScreen/tableResultShown/tableResult/gameObjectContainer";
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Poll: table", "TablePollSettingsSubview", ("inputFieldDelayBefore", "5"));
             ClickItem("Poll: table", "buttonWakeUp");
             Answer("tableSubview", "A lot");
@@ -193,7 +166,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void FigureColourPoll_AfterItsDelay_ShowsTheCaptainsFigureInItsColour_ByTeam()
         {
-            EnterAsAdmin(Vip);
+            EnterAsAdmin("Default", Vip);
             SendSettings("Poll: figure colour", "FigureColorPollSettingsSubview", ("inputFieldDelayBefore", "3"));
             ClickItem("Poll: figure colour", "buttonWakeUp");
             WalkTo(Object.FindObjectOfType<FigureColorPollActivity>().transform.Find("teamStart"));
@@ -216,7 +189,7 @@ namespace Game.Tests.Activities
         [InlineData("Evening", "Coffee", "You are a night owl with coffee.")]
         public void MatrixPoll_TheAnswers_ShowTheirResult(string first, string second, string result)
         {
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             ClickItem("Poll: matrix", "buttonWakeUp");
 
             Answer("matrixSubview", first, second);
@@ -229,7 +202,7 @@ namespace Game.Tests.Activities
         [Fact]
         public void Snowballs_AThrownBall_IsSentWithThePlayersCharacter_ToMirrorItForTheOthers()
         {
-            EnterAsAdmin();
+            EnterAsAdmin("Default");
             SendSettings("Snowballs", "SnowballsSettingsSubview");
             ClickItem("Snowballs", "buttonWakeUp");
             var character = CharacterModule.GetMyLocalCharacter();

@@ -19,6 +19,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.Activities.ActivitiesDriver;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
 using Object = UnityEngine.Object;
@@ -34,20 +35,6 @@ namespace Game.Tests.Activities
         private const int Paintball = 11, UrlVideo = 14, WhoAmI = 17, OtherUser = 40002;
         private const int Stage = 2, StartSpawn = 1, Business = 14;
 
-        private static void EnterAsAdmin(string list, params int[] roles)
-        {
-            EnterGame(Roles(roles.Prepend(PlayerRoleIds.ActivitiesAdmin).ToArray()));
-            Press(KeyCode.O);
-            Click("buttonActivities" + list);
-        }
-
-        private static void ClickItem(string activity, string button)
-        {
-            var item = Object.FindObjectsOfType<ActivityItem>().Single(i => i.transform.Find("textName").GetComponent<TMP_Text>().text == activity);
-            Start.Program.Click(item.transform.Find(button).gameObject);
-            Wait(1f);
-        }
-
         private static void WakeUp(string activity, string panel, params string[] toggles)
         {
             ClickItem(activity, "buttonSettings");
@@ -55,12 +42,6 @@ namespace Game.Tests.Activities
             Click(panel + "/buttonSend");
             Click(panel + "/buttonBackground");
             ClickItem(activity, "buttonWakeUp");
-        }
-
-        private static void WalkTo(Transform place)
-        {
-            CharacterModule.TeleportMe(new ZoneData { _transform = place, _parts = new List<PartData> { new PartData { _size = Vector3.zero } } });
-            Wait(0.5f);
         }
 
         /// <summary>
