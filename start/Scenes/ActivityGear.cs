@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PrinoNo.CoreLib.Runtime.Attributes;
-using PrinoNo.CoreLib.Runtime.Components.Activators;
-using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using SelviVio.Runtime.Activities.Components.Conditions;
 using SelviVio.Runtime.Activities.Components.Items;
 using SelviVio.Runtime.Activities.Components.Providers;
@@ -155,9 +153,7 @@ namespace Start.Scenes
                 SceneBuilder.Set(screen, "_materialChromakey", Material("videoChromakey"));
                 var playing = Placing.Node("playing", screen.transform).gameObject;
                 playing.SetActive(false);
-                var activator = screen.gameObject.AddComponent<GameObjectsActivator>();
-                SceneBuilder.Set(activator, "_gameObjectsToActivate", new List<GameObject> { playing });
-                SceneBuilder.Set(activator, "_gameObjectsToDeactivate", new List<GameObject>());
+                ActivityParts.Activates(screen, playing);
             });
         }
 
@@ -181,9 +177,7 @@ namespace Start.Scenes
             card.localPosition = new Vector3(0f, 2.3f, 0f);
             card.gameObject.SetActive(false);
             SceneBuilder.Set(visualizer, "_textName", Text(card, "textName", string.Empty));
-            var activator = visualizer.gameObject.AddComponent<GameObjectsActivator>();
-            SceneBuilder.Set(activator, "_gameObjectsToActivate", new List<GameObject> { card.gameObject });
-            SceneBuilder.Set(activator, "_gameObjectsToDeactivate", new List<GameObject>());
+            ActivityParts.Activates(visualizer, card.gameObject);
         }
 
         // A text whose localizer takes its id from the text.
@@ -204,14 +198,7 @@ namespace Start.Scenes
         // The part, inactive under a handler that shows it while an activity of the condition runs.
         static void WhileRunning<TCondition, T>(Transform parent, string name, System.Action<T> set) where TCondition : BaseActivityStateCondition where T : Component
         {
-            SceneBuilder.Add<ActivatorConditionsHandler>(parent, name + "Shown", true, handler =>
-            {
-                handler.gameObject.AddComponent<TCondition>();
-                var part = SceneBuilder.Add(handler.transform, name, false, set);
-                var objects = handler.gameObject.AddComponent<GameObjectsActivator>();
-                SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { part.gameObject });
-                SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
-            });
+            ActivityResults.WhileRunning(parent, name, typeof(TCondition), null, holder => SceneBuilder.Add(holder, name, false, set).gameObject);
         }
     }
 }

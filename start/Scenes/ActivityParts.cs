@@ -224,9 +224,7 @@ namespace Start.Scenes
                 starter.gameObject.AddComponent<ContestActivityStateCondition>();
                 var activator = SceneBuilder.Add<ContestActivator>(starter.transform, "contestActivator", false, c =>
                     SceneBuilder.Set(c, "_activityIdProvider", c.gameObject.AddComponent<ContestActivityIdProvider>()));
-                var objects = starter.gameObject.AddComponent<GameObjectsActivator>();
-                SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { activator.gameObject });
-                SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
+                Activates(starter, activator.gameObject);
             });
         }
 
@@ -414,9 +412,11 @@ namespace Start.Scenes
             });
         }
 
-        static void Activates(ActivatorConditionsHandler handler, GameObject part)
+        // The object's activator (its own, or a new one) shows the part, and only it.
+        internal static void Activates(Component holder, GameObject part)
         {
-            var objects = handler.GetComponent<GameObjectsActivator>();
+            var objects = holder.GetComponent<GameObjectsActivator>();
+            if (objects == null) objects = holder.gameObject.AddComponent<GameObjectsActivator>();
             SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { part });
             SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
         }
@@ -458,7 +458,7 @@ namespace Start.Scenes
         }
 
         // The parts of the prefabs that the modules put into the screens' slots.
-        static IEnumerable<T> Prefabbed<T>(Placing placing) where T : Component
+        internal static IEnumerable<T> Prefabbed<T>(Placing placing) where T : Component
         {
             return placing.All<Component>()
                 .Select(c => Placing.SerializedFields(c.GetType()).FirstOrDefault(f => f.Name == "_slotsItems")?.GetValue(c) as List<SlotsData>)

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using PrinoNo.CoreLib.Runtime.Components.Activators;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using SelviVio.Runtime.Activities.Components.Conditions;
 using SelviVio.Runtime.Activities.Components.Items;
@@ -140,15 +139,13 @@ namespace Start.Scenes
         }
 
         // The part that is made under a holder on the parent, shown while the condition (on the running state) holds.
-        static void WhileRunning(Transform parent, string name, Type condition, Action<Component> setCondition, Func<Transform, GameObject> part)
+        internal static void WhileRunning(Transform parent, string name, Type condition, Action<Component> setCondition, Func<Transform, GameObject> part)
         {
             SceneBuilder.Add<ActivatorConditionsHandler>(parent, name + "Shown", true, handler =>
             {
                 var added = handler.gameObject.AddComponent(condition);
                 setCondition?.Invoke(added);
-                var objects = handler.gameObject.AddComponent<GameObjectsActivator>();
-                SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { part(handler.transform) });
-                SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
+                ActivityParts.Activates(handler, part(handler.transform));
             });
         }
 

@@ -150,12 +150,20 @@ namespace Start.Scenes
         static void Seat(Seat seat, Vector3 position)
         {
             seat.transform.SetPositionAndRotation(position, Quaternion.Euler(0f, 180f, 0f));
-            AutoSetAttribute.ProcessAutoSet(seat.gameObject.AddComponent<TriggerUserActionCondition>());
-            var trigger = seat.GetComponent<TriggerHolder>()._data;
+            ActedAt(seat.gameObject, new Vector3(1.5f, 2f, 1.5f));
+        }
+
+        // The user's action sets off the object's trigger while the player's character stands in the zone of the given size
+        // around the object.
+        internal static void ActedAt(GameObject go, Vector3 size)
+        {
+            if (go.GetComponent<TriggerHolder>() == null) go.AddComponent<TriggerHolder>();
+            AutoSetAttribute.ProcessAutoSet(go.AddComponent<TriggerUserActionCondition>());
+            var trigger = go.GetComponent<TriggerHolder>()._data;
             trigger._kind = TriggerKind.UserAction;
             trigger._detectMode = TriggerDetectMode.CharacterPosition;
             trigger._useZoneConstraint = true;
-            trigger._zone = new ZoneData { _transform = seat.transform, _parts = new List<PartData> { new PartData { _size = new Vector3(1.5f, 2f, 1.5f) } } };
+            trigger._zone = new ZoneData { _transform = go.transform, _parts = new List<PartData> { new PartData { _size = size } } };
         }
 
         // The guessing game's panel waits hidden until the game starts; it holds the voting of the game's rounds: signing up,

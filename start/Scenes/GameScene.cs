@@ -165,11 +165,14 @@ namespace Start.Scenes
         {
             var type = Placing.GameTypes.Single(t => t.Name == kind + "Entity");
             var prefab = Placing.Prefab(type, kind, c => ActivityGear.Character(c.transform, kind)).gameObject;
-            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) ActivityParts.Snowballs(prefab.transform);
-            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) UserParts.Features(prefab);
+            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter))
+            {
+                ActivityParts.Snowballs(prefab.transform);
+                UserParts.Features(prefab);
+                // The selfie camera waits until a selfie starts.
+                prefab.GetComponentInChildren<Selfie>(true).gameObject.SetActive(false);
+            }
             if (kind != nameof(PhotonPunService.PrefabIdKind.NetworkCharacter)) ActivityResults.SnowballsMirror(prefab.transform);
-            // The selfie camera waits until a selfie starts.
-            if (kind == nameof(PhotonPunService.PrefabIdKind.MyLocalCharacter)) prefab.GetComponentInChildren<Selfie>(true).gameObject.SetActive(false);
             return prefab;
         }
 

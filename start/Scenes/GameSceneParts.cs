@@ -4,7 +4,6 @@ using PrinoNo.RenderingLib.Runtime.Modules.Billboards;
 using PrinoNo.RenderingLib.Runtime.Modules.Culling;
 using PrinoNo.UILib.Runtime.Components.Helpers;
 using SelviVio.Runtime.Activities.Components;
-using SelviVio.Runtime.Activities.Models.Slots.Data;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Subviews;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Components;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.DataHolders;
@@ -81,13 +80,11 @@ namespace Start.Scenes
             Emoji(placing.Find<SendMessageSubview>());
             var notifications = placing.Find<NotificationsSubview>();
             InBadge(notifications, "_textNumNotifications", "_gameObjectNotifications");
-            var slotPrefabs = placing.All<Component>().Where(c => Placing.SerializedFields(c.GetType()).Any(f => f.Name == "_slotsItems"))
-                .SelectMany(module => Placing.Get<List<SlotsData>>(module, "_slotsItems")).SelectMany(slots => slots._prefabs).ToList();
-            foreach (var complaints in slotPrefabs.SelectMany(p => p.GetComponentsInChildren<SanctionsHudSubview>(true)))
+            foreach (var complaints in ActivityParts.Prefabbed<SanctionsHudSubview>(placing))
                 InBadge(complaints, "_textNumComplaints", "_buttonComplaints");
             // A reason toggle is drawn over a bar of its share of the complaints, on its own object: the panel reads it
             // before it shows.
-            foreach (var sanctions in slotPrefabs.SelectMany(p => p.GetComponentsInChildren<UserSanctionsSubview>(true)))
+            foreach (var sanctions in ActivityParts.Prefabbed<UserSanctionsSubview>(placing))
                 Placing.Get<Toggle>(sanctions, "_reasonPrefab").gameObject.AddComponent<Scrollbar>();
         }
 

@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using PrinoNo.CoreLib.Runtime.Components.Activators;
 using PrinoNo.CoreLib.Runtime.Components.ConditionsHandlers;
 using PrinoNo.UILib.Runtime.Components.Helpers;
 using SelviVio.Runtime.Activities.Modules.Presentations.Components.Conditions;
@@ -39,9 +37,7 @@ namespace Start.Scenes
                         SceneBuilder.Set(slide, "_rawImageFitter", Placing.Get<RawImageFitter>(helper, "_rawImageFitter"));
                     }));
                 });
-                var objects = handler.gameObject.AddComponent<GameObjectsActivator>();
-                SceneBuilder.Set(objects, "_gameObjectsToActivate", new List<GameObject> { screen.gameObject });
-                SceneBuilder.Set(objects, "_gameObjectsToDeactivate", new List<GameObject>());
+                ActivityParts.Activates(handler, screen.gameObject);
             });
         }
     }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using PrinoNo.CoreLib.Runtime.Attributes;
 using PrinoNo.CoreLib.Runtime.Components.Conditions;
 using SelviVio.Runtime.App.Modules.Character.Components.Common.Features;
 using SelviVio.Runtime.App.Modules.Character.Entities;
@@ -16,10 +15,6 @@ using SelviVio.Runtime.App.Subviews;
 using SelviVio.Runtime.App.Systems.Gameplay.Components;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Helpers;
 using SelviVio.Runtime.Core.Modules.Localization.Components.Localizers;
-using SelviVio.Runtime.Core.Systems.Triggering.Components;
-using SelviVio.Runtime.Core.Systems.Triggering.Model.DataHolders;
-using SelviVio.Runtime.Core.Systems.Triggering.Model.Enumerations;
-using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -129,13 +124,7 @@ namespace Start.Scenes
                 var screen = Placing.Node("screen", eye.transform);
                 screen.localPosition = new Vector3(0f, 3f, -stage.size.z / 2f);
                 SceneBuilder.Set(eye, "_transformCameraReference", screen);
-                eye.gameObject.AddComponent<TriggerHolder>();
-                AutoSetAttribute.ProcessAutoSet(eye.gameObject.AddComponent<TriggerUserActionCondition>());
-                var trigger = eye.GetComponent<TriggerHolder>()._data;
-                trigger._kind = TriggerKind.UserAction;
-                trigger._detectMode = TriggerDetectMode.CharacterPosition;
-                trigger._useZoneConstraint = true;
-                trigger._zone = new ZoneData { _transform = eye.transform, _parts = new List<PartData> { new PartData { _size = stage.size } } };
+                GameActivities.ActedAt(eye.gameObject, stage.size);
             });
         }
     }

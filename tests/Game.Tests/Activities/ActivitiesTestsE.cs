@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using SelviVio.Runtime.Activities.Model.Utils;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
@@ -10,13 +9,11 @@ using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Common;
 using SelviVio.Runtime.Activities.Modules.Polls.Entities;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Components;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
-using SelviVio.Runtime.Activities.Subviews.Admin;
 using SelviVio.Runtime.App.Modules.Character;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Modules.Navigation;
-using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

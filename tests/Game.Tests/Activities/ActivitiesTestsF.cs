@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Photon.Pun;
 using SelviVio.Runtime.Activities.Modules.Gathering.Components;
@@ -7,11 +6,9 @@ using SelviVio.Runtime.Activities.Modules.Polls.Components.Items.FigureColor;
 using SelviVio.Runtime.Activities.Modules.Polls.Entities;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Components;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
-using SelviVio.Runtime.Activities.Subviews.Admin;
 using SelviVio.Runtime.App.Modules.Character;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Users;
-using SelviVio.Runtime.Libs.GeometryLib.Model.Data;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
