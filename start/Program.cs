@@ -3,17 +3,24 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using PrinoNo.AssFramework.Runtime.App;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using PrinoNo.AssFramework.Runtime.App.Modules.Debug.Components;
 using PrinoNo.AssFramework.Runtime.App.Screens;
+using SelviVio.Runtime.Activities.Modules.UrlVideos.Components.Visualizers;
+using SelviVio.Runtime.Activities.Modules.UrlVideos.Model;
 using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Modules.Character.Components.Common.Features;
 using SelviVio.Runtime.App.Modules.Character.Entities;
 using SelviVio.Runtime.App.Modules.World.Model.DataHolders;
+using SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews;
+using SelviVio.Runtime.Core.Services.VideoPlayer;
 using SelviVio.Runtime.Core.Modules.Navigation;
 using SelviVio.Runtime.Core.Modules.Navigation.Model.EnumAttributes;
 using SelviVio.Runtime.Core.Subviews;
+using Start.Scenes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -33,14 +40,16 @@ namespace Start
 
         private const string Help =
             "show                  the active screens and popups: texts, images, inputs, buttons, toggles, dropdowns, sliders,\n" +
-            "                      pointer controls; where the character stands; the world's canvases\n" +
+            "                      pointer controls, the avatar preview's turn; where the character stands, its state and\n" +
+            "                      gesture; the world's canvases and video screens\n" +
             "click <path>          click a button, toggle or pointer control as a pointer does: press, release, click\n" +
             "                      (a path as shown, or its end)\n" +
             "type <path> <text>    type into an input field (select, set the text, leave it; \\n is a line break),\n" +
             "                      or set a slider to the number\n" +
             "submit <path>         press Enter in an input field\n" +
             "select <path> <n>     pick option n of a dropdown\n" +
-            "drag <path> <target>  drag an object onto the middle of another (a card onto a board)\n" +
+            "drag <path> <target>  drag an object onto the middle of another (a card onto a board); the target is the\n" +
+            "                      last word, the path may hold spaces\n" +
             "key <KeyCode>[+<KeyCode>...] [seconds]\n" +
             "                      press keys together (Escape, Return, W, D+Alpha7, ...), hold them for the seconds\n" +
             "                      (one frame when none is given), then release them\n" +
@@ -113,8 +122,9 @@ namespace Start
                 }
                 case "drag":
                 {
-                    string[] paths = rest.Split(new[] { ' ' }, 2);
-                    Drag(Find(paths[0]), Find(paths[1]));
+                    // The target is the last word: the dragged object's path may hold spaces (a card named after its text).
+                    int cut = rest.LastIndexOf(' ');
+                    Drag(Find(rest.Substring(0, cut)), Find(rest.Substring(cut + 1)));
                     break;
                 }
                 case "key":
@@ -165,7 +175,18 @@ namespace Start
             {
                 List<string> rooms = UnityEngine.Object.FindObjectOfType<RoomEnumContainer>()?.Names;
                 int room = NavigationModule.RoomId;
-                text.AppendLine($"[character] at {character.transform.position} in room {(rooms != null && room < rooms.Count ? rooms[room] : room.ToString())}");
+                string gestures = string.Concat(Placing.Get<List<BaseFeature>>(character, "_features").Where(f => f.gameObject.activeSelf).Select(f => ", gesture " + f.name));
+                text.AppendLine($"[character] at {character.transform.position} in room {(rooms != null && room < rooms.Count ? rooms[room] : room.ToString())}, " +
+                                $"{CharacterStateProperty.GetValue(character)}{gestures}");
+            }
+            // The URL videos' screens: the video that plays there and what their surface shows.
+            foreach (UrlVideoVisualizer screen in UnityEngine.Object.FindObjectsOfType<UrlVideoVisualizer>())
+            {
+                string url = UrlVideosModel.GetVideoUrl(Placing.Get<int>(screen, "_activityId"));
+                string playing = string.IsNullOrEmpty(url) ? "no video" : !VideoPlayerService.IsVisible(url) ? "not playing " + url : (VideoPlayerService.IsPaused(url) ? "paused " : "playing ") + url;
+                IEnumerable<string> shown = Placing.Get<Renderer[]>(screen, "_renderers")[0].sharedMaterials
+                    .Select(m => m.mainTexture == null ? m.name : $"{m.name} {m.mainTexture.width}x{m.mainTexture.height}");
+                text.AppendLine($"[video] {PathOf(screen.transform)}: {playing}; shows {string.Join(", ", shown)}");
             }
             // The canvases that stand in the world, outside the apps' screens, that show something.
             foreach (Canvas canvas in UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.GetComponentInParent<BaseApp>() == null))
@@ -237,6 +258,10 @@ namespace Start
                     return $"slider   {{path}}: {slider.value.ToString(CultureInfo.InvariantCulture)}{Disabled(slider)}";
                 case RawImage image when image.texture != null:
                     return $"image    {{path}}: {image.texture.width}x{image.texture.height}";
+                case Image image when image.sprite != null:
+                    return $"image    {{path}}: {image.sprite.name} {image.color}";
+                case BaseCustomizationSubview customizer:
+                    return $"preview  {{path}}: turned {Mathf.DeltaAngle(0f, Placing.Get<Transform>(customizer, "_transformAvatarVisualizer").localEulerAngles.y).ToString("0.##", CultureInfo.InvariantCulture)}";
                 case TMP_Text label:
                     return $"text     {{path}}: \"{label.text}\"";
                 case Text label:
@@ -245,6 +270,9 @@ namespace Start
                     return null;
             }
         }
+
+        private static readonly PropertyInfo CharacterStateProperty =
+            typeof(BaseLocalCharacterEntity).GetProperty("CurrentState", BindingFlags.Instance | BindingFlags.NonPublic);
 
         private static bool IsPointerControl(Component component)
         {

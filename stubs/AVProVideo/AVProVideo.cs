@@ -1,8 +1,12 @@
-// Stand-in for the AVPro Video plug-in (RenderHeads.Media.AVProVideo): this machine has no video decoder, so a player
-// that is asked to open a path reports, on its next Update, an Error event with LoadFailed through its Events; it never
-// has media info, a control or a texture. Its settings hold the values set on them.
+// Stand-in for the AVPro Video plug-in (RenderHeads.Media.AVProVideo): this machine has no video decoder. A player that
+// is asked to open what this machine holds (a local file, a file:// URL or a Storage download address, as the web-request
+// stand-in answers them) opens it as a player with no decoder would: on its next Update it reports MetaDataReady,
+// FirstFrameReady and Started through its Events, with an unknown duration, a control that holds the seek time and the
+// volume, and a blank texture of a fixed size as its frame. Anything else reports an Error event with LoadFailed.
+// Its settings hold the values set on them.
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.Networking;
 
 namespace RenderHeads.Media.AVProVideo
 {
@@ -116,7 +120,9 @@ namespace RenderHeads.Media.AVProVideo
             public Windows.VideoApi videoApi;
         }
 
-        bool openFailed;
+        // What was opened and not yet reported: null while nothing is pending.
+        bool? openPending;
+        OpenedMedia opened;
 
         public OptionsAndroid PlatformOptionsAndroid = new OptionsAndroid();
         public OptionsApple PlatformOptionsIOS = new OptionsApple();
@@ -130,21 +136,25 @@ namespace RenderHeads.Media.AVProVideo
         public MediaPlayerEvent Events { get; } = new MediaPlayerEvent();
         public MediaPath MediaPath { get; private set; }
 
-        // Nothing is ever opened, so there is no media to describe, control or draw.
-        public IMediaInfo Info => null;
-        public IMediaControl Control => null;
-        public ITextureProducer TextureProducer => null;
+        // Media is described, controlled and drawn only once it has opened.
+        public IMediaInfo Info => opened;
+        public IMediaControl Control => opened;
+        public ITextureProducer TextureProducer => opened;
 
         public bool OpenMedia(MediaPath path, bool autoPlay = true)
         {
             MediaPath = path;
-            openFailed = true;
+            opened = null;
+            var request = new UnityWebRequest(path.Path);
+            request.SendWebRequest();
+            openPending = request.result == UnityWebRequest.Result.Success;
             return true;
         }
 
         public void CloseMedia()
         {
-            openFailed = false;
+            openPending = null;
+            opened = null;
         }
 
         public void Play() { }
@@ -152,9 +162,35 @@ namespace RenderHeads.Media.AVProVideo
 
         void Update()
         {
-            if (!openFailed) return;
-            openFailed = false;
-            Events.Invoke(this, MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed);
+            if (openPending == null) return;
+            bool success = openPending.Value;
+            openPending = null;
+            if (!success)
+            {
+                Events.Invoke(this, MediaPlayerEvent.EventType.Error, ErrorCode.LoadFailed);
+                return;
+            }
+            opened = new OpenedMedia();
+            Events.Invoke(this, MediaPlayerEvent.EventType.MetaDataReady, ErrorCode.None);
+            Events.Invoke(this, MediaPlayerEvent.EventType.FirstFrameReady, ErrorCode.None);
+            Events.Invoke(this, MediaPlayerEvent.EventType.Started, ErrorCode.None);
+        }
+
+        // Opened media without a decoder: no length is known and the frame stays blank.
+        class OpenedMedia : IMediaInfo, IMediaControl, ITextureProducer
+        {
+            const int FrameWidth = 320, FrameHeight = 180;
+
+            readonly Texture2D frame = new Texture2D(FrameWidth, FrameHeight);
+
+            public double Time { get; private set; }
+            public float Volume { get; private set; } = 1f;
+
+            public double GetDuration() => double.PositiveInfinity;
+            public void SeekFast(double time) => Time = time;
+            public void SetVolume(float volume) => Volume = volume;
+            public Texture GetTexture(int index = 0) => frame;
+            public bool RequiresVerticalFlip() => false;
         }
     }
 }

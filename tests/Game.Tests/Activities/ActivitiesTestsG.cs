@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Components;
@@ -103,9 +105,10 @@ namespace Game.Tests.Activities
             Wait(1.5f);
 
             foreach (string card in new[] { "leftZone/Test with users(Clone)", "rightZone/Launch without news(Clone)" })
-                Start.Program.Drag(Start.Program.Find("popupSubview/" + card), Start.Program.Find("popupSubview/workingZone"));
+                Start.Program.Run("drag popupSubview/" + card + " popupSubview/workingZone", TextWriter.Null);
             Click("popupSubview/buttonOpenSelectBackgroundPopup");
             Click("selectBackgroundPopup/buttons/buttonPicture(Clone)#2");
+            Assert.Contains("image    popupSubview/imageCustomBackground: Whiteboard RGBA(1.000, 1.000, 1.000, 1.000)", Start.Program.Show());
             Assert.Equal("Test with users", Text("popupSubview/workingZone/Test with users(Clone)/text"));
             Click("popupSubview/buttonFinish");
 
@@ -131,6 +134,28 @@ namespace Game.Tests.Activities
             Assert.True(NavigationModule.GetLocationTransform(Stage).position.z < screen.transform.position.z);
             Assert.Equal(new[] { "screenFrame", "screenBlank" }, screen.GetComponentInChildren<Renderer>().sharedMaterials.Select(m => m.name));
             Assert.False(screen.transform.Find("playing").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void UrlVideo_ALocalFile_PlaysOnTheScreen_AndTheHudsRefreshOpensItAgain()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".mp4");
+            File.WriteAllBytes(file, new byte[64]);
+            EnterAsAdmin("UrlVideo");
+            SendSettings("Video by URL", "UrlVideoSettingsSubview", ("inputFieldUrl", new Uri(file).AbsoluteUri));
+            ClickItem("Video by URL", "buttonWakeUp");
+
+            var screen = Object.FindObjectsOfType<UrlVideoVisualizer>().Single();
+            Assert.Contains($"[video] Activities/UrlVideosModule/Video by URL/screen: playing {new Uri(file).AbsoluteUri}; shows screenFrame, video 320x180",
+                Start.Program.Show());
+            Assert.True(screen.transform.Find("playing").gameObject.activeSelf);
+            Assert.False(IsShown("UrlVideosHudSubview(Clone)/progressHelper"));
+
+            Start.Program.Click(Start.Program.Find("UrlVideosHudSubview(Clone)/buttonRefresh"));
+            Assert.True(IsShown("UrlVideosHudSubview(Clone)/progressHelper"));
+            Wait(0.5f);
+            Assert.False(IsShown("UrlVideosHudSubview(Clone)/progressHelper"));
+            Assert.Equal(320, screen.GetComponentInChildren<Renderer>().sharedMaterials[1].mainTexture.width);
         }
 
         [Fact]

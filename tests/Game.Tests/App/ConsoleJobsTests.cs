@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Reflection;
 using SelviVio.Runtime.Activities.Modules.Polls.Model.Data.Settings;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
 using SelviVio.Runtime.App.Modules.Character;
-using SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews;
 using SelviVio.Runtime.App.Screens.Game.Admin.Subviews;
 using SelviVio.Runtime.App.Screens.Game.Gameplay;
 using SelviVio.Runtime.Core.Constants;
@@ -147,9 +145,15 @@ namespace Game.Tests.App
 
             Run("type predefinedAvatarSubview/rotationSlider 0.5");
 
-            var subview = Object.FindObjectOfType<PredefinedAvatarSubview>();
-            var avatar = (Transform)typeof(BaseCustomizationSubview).GetField("_transformAvatarVisualizer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(subview);
-            Assert.Equal(-0.5f, Mathf.DeltaAngle(0f, avatar.localEulerAngles.y), 3);
+            Assert.Contains("preview  predefinedAvatarSubview: turned -0.5", Start.Program.Show());
+        }
+
+        [Fact]
+        public void Show_TellsTheCharactersStateAndGesture()
+        {
+            EnterGame();
+            Run("key Alpha6", "key Alpha9");
+            Assert.Contains("in room Lobby, HandUp, gesture Wave", Start.Program.Show());
         }
     }
 }
