@@ -23,6 +23,7 @@ using SelviVio.Runtime.Activities.Modules.Polls.Subviews;
 using SelviVio.Runtime.Activities.Modules.Questions.Components;
 using SelviVio.Runtime.Activities.Modules.Questions.Entities;
 using SelviVio.Runtime.Activities.Modules.Questions.Model.Data;
+using SelviVio.Runtime.Activities.Modules.Questions.Subviews;
 using SelviVio.Runtime.Activities.Modules.Snowballs.Entities;
 using SelviVio.Runtime.Core.Components.Conditions;
 using SelviVio.Runtime.Core.Models.Users.EnumAttributes;
@@ -226,6 +227,9 @@ namespace Start.Scenes
                     SceneBuilder.Set(c, "_activityIdProvider", c.gameObject.AddComponent<ContestActivityIdProvider>()));
                 Activates(starter, activator.gameObject);
             });
+            // The score, the time and the finish button are in the result, which the contest hides as it opens.
+            foreach (var contest in Prefabbed<ContestTopSubview>(placing))
+                foreach (var part in new[] { "_textResult", "_textTime", "_buttonFinish" }) GameSceneParts.Inside(contest, part, "_gameObjectResult");
         }
 
         // Each questions popup lists the answers of a question in the container of the question's style; the polls

@@ -79,21 +79,21 @@ namespace Start.Scenes
             ChatChannels(placing.Find<ChatConfigHolder>().GetConfig());
             Emoji(placing.Find<SendMessageSubview>());
             var notifications = placing.Find<NotificationsSubview>();
-            InBadge(notifications, "_textNumNotifications", "_gameObjectNotifications");
+            Inside(notifications, "_textNumNotifications", "_gameObjectNotifications");
             foreach (var complaints in ActivityParts.Prefabbed<SanctionsHudSubview>(placing))
-                InBadge(complaints, "_textNumComplaints", "_buttonComplaints");
+                Inside(complaints, "_textNumComplaints", "_buttonComplaints");
             // A reason toggle is drawn over a bar of its share of the complaints, on its own object: the panel reads it
             // before it shows.
             foreach (var sanctions in ActivityParts.Prefabbed<UserSanctionsSubview>(placing))
                 Placing.Get<Toggle>(sanctions, "_reasonPrefab").gameObject.AddComponent<Scrollbar>();
         }
 
-        // A count shows inside its badge, hidden with it.
-        static void InBadge(Component view, string count, string badge)
+        // A view's part shows inside its holder (a count inside its badge), hidden with it.
+        internal static void Inside(Component view, string part, string holder)
         {
-            var badgeObject = Placing.Get<Object>(view, badge);
-            var badgeTransform = badgeObject is Component c ? c.transform : ((GameObject)badgeObject).transform;
-            Placing.Get<Component>(view, count).transform.SetParent(badgeTransform, false);
+            var holderObject = Placing.Get<Object>(view, holder);
+            var holderTransform = holderObject is Component c ? c.transform : ((GameObject)holderObject).transform;
+            Placing.Get<Component>(view, part).transform.SetParent(holderTransform, false);
         }
 
         static void DayNight(DayNightPerformer performer)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using PrinoNo.CoreLib.Runtime.Components.Conditions;
+using PrinoNo.UILib.Runtime.Components.Helpers;
 using SelviVio.Runtime.App.Modules.Character.Components.Common.Features;
 using SelviVio.Runtime.App.Modules.Character.Entities;
 using SelviVio.Runtime.App.Modules.Character.Model.Enumerations;
@@ -24,9 +25,9 @@ namespace Start.Scenes
     /// <summary>
     /// The parts of a user's own jobs that the scenes hold: in the first scene, the language choice on the language
     /// screen and the events list's two toggles in one group under their holder; in the game scene, the exit on the
-    /// gameplay screen, the actions menu's reactions and gestures with their keys, the tutorial's pages, the names on
-    /// the map's location buttons and the eye spot on the stage (acting there looks at the stage's screen); and the
-    /// gestures on the player's own character.
+    /// gameplay screen, the reactions' bar and the actions menu's gestures with their keys, the tutorial's pages, the
+    /// names on the map's location buttons and the eye spot on the stage (acting there looks at the stage's screen); and
+    /// the gestures on the player's own character.
     /// </summary>
     internal static class UserParts
     {
@@ -79,14 +80,19 @@ namespace Start.Scenes
             SceneBuilder.Set(character.GetComponent<MyLocalCharacterEntity>(), "_features", features);
         }
 
-        // The menu's buttons, a reaction's or a gesture's button and key at the same index.
+        // The reactions' buttons in a bar on the HUD that the reactions' toggle shows and hides, the gestures' in the
+        // menu; a reaction's or a gesture's button and key at the same index.
         static void Actions(ActionsHudSubview hud, Transform menu)
         {
+            var bar = Placing.Node("reactions", hud.transform);
+            var helper = Placing.Get<Toggle>(hud, "_toggleReactions").gameObject.AddComponent<ToggleHelper>();
+            SceneBuilder.Set(helper, "_gameObjectsToActivate", new List<GameObject> { bar.gameObject });
+            SceneBuilder.Set(helper, "_gameObjectsToDeactivate", new List<GameObject>());
             var reactions = new List<Button>();
             var keys = new List<KeyCode>();
             for (var state = (CharacterState)FirstReaction; System.Enum.IsDefined(typeof(CharacterState), state); state++)
             {
-                reactions.Add(SceneBuilder.Add<Button>(menu, "button" + state));
+                reactions.Add(SceneBuilder.Add<Button>(bar, "button" + state));
                 keys.Add(KeyCode.Alpha1 + reactions.Count - 1);
             }
             SceneBuilder.Set(hud, "_buttonsAnimatedReactions", reactions.ToArray());

@@ -298,12 +298,12 @@ namespace Game.Tests.Activities
             }
             Wait(1f);
 
-            Assert.Equal(score.ToString(), Text("contestSubview/textResult"));
+            Assert.Equal(score.ToString(), Text("gameObjectResult/textResult"));
             Assert.Equal(ActivityTimeUtil.GetActivityStartId(Contest), Session.Long);
             float[] scores = Board(Contest).Rows.Single().Scores;
             Assert.Equal(score, scores[1]);
             Assert.InRange(scores[0], 30f, 50f);
-            Click("contestSubview/buttonFinish");
+            Click("gameObjectResult/buttonFinish");
             Assert.False(IsShown("contestSubview"));
         }
 

@@ -81,9 +81,9 @@ namespace Game.Tests.Activities
         }
 
         [Fact]
-        public void Contest_OnTheShippedSettings_EndsWithScoreAndTime_OnTheBoard_AndItsFinishNamesTheWinner()
+        public void Contest_OnTheShippedSettings_EndsWithScoreAndTime_OnTheBoard_AndItsFinishNamesTheWinner_ThenTheNextRoundStartsAnew()
         {
-            const string scores = "GameplayScreen/scoresContestShown/scoresContest/";
+            const string scores = "GameplayScreen/scoresContestShown/scoresContest/", page = "contestSubview/pageContainer/";
             EnterAsAdmin("Default");
             ClickItem("Questions contest", "buttonSettings");
             Assert.Equal("1000", InputText("containerScores/visual2ScorePrefab#2"));
@@ -93,17 +93,21 @@ namespace Game.Tests.Activities
             foreach (int answer in new[] { 2, 1, 1 })
             {
                 Wait(1f);
-                Click("contestSubview/pageContainer/answersContainerPrefab(Clone)/answerPrefab(Clone)#" + answer + "/button");
+                Click(page + "answersContainerPrefab(Clone)/answerPrefab(Clone)#" + answer + "/button");
             }
 
-            Assert.Equal("5", Text("contestSubview/textResult"));
-            string time = Text("contestSubview/textTime");
+            Assert.Equal("5", Text("gameObjectResult/textResult"));
+            string time = Text("gameObjectResult/textTime");
             Assert.StartsWith("00:0", time);
             Assert.Equal("5", Text(scores + "ownScore/textScore"));
             Assert.Equal(new[] { "textScore1 " + time, "textScore2 5", "textName " + Name }, Texts(scores + "scoreboard/view/rows/row"));
-            Click("contestSubview/buttonFinish");
+            Click("gameObjectResult/buttonFinish");
             ClickItem("Questions contest", "buttonSleep");
             Assert.Equal("It is over. The winners: " + Name + " (" + Email + ")", Text(Message));
+
+            ClickItem("Questions contest", "buttonWakeUp");
+            Assert.Equal("Which planet is the largest?", Text(page + "questionPrefab(Clone)/text"));
+            Assert.False(IsShown("gameObjectResult/textResult") || IsShown("gameObjectResult/textTime"));
         }
 
         [Fact]

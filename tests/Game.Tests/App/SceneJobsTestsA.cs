@@ -50,22 +50,25 @@ namespace Game.Tests.App
         }
 
         [Fact]
-        public void Actions_ReactionsAndGestures_PlayByTheMenuOrTheirKeys()
+        public void Actions_ReactionsByTheirBarOrKeys_AndGesturesByTheMenuOrKeys_Play()
         {
             EnterGame();
             var character = CharacterModule.GetMyLocalCharacter();
             int State() => character.GetComponentInChildren<AvatarVisualizer>().GetAnimatorValue(AnimatorId.PlayerStateId);
             bool Playing(string gesture) => character.transform.Find(gesture).gameObject.activeSelf;
 
-            Click("ActionsHudSubview/buttonActions");
-            Click("actionsMiddleSubview/buttonDancingB");
-            Assert.Null(Object.FindObjectOfType<ActionsMiddleSubview>());
+            Assert.False(IsShown("ActionsHudSubview/reactions"));
+            Press(KeyCode.R);
+            Click("ActionsHudSubview/reactions/buttonDancingB");
             Assert.Equal((int)CharacterState.DancingB, State());
             Press(KeyCode.Alpha6);
             Assert.Equal((int)CharacterState.HandUp, State());
+            Click("ActionsHudSubview/toggleReactions");
+            Assert.False(IsShown("ActionsHudSubview/reactions"));
 
             Click("ActionsHudSubview/buttonActions");
             Click("actionsMiddleSubview/buttonApplause");
+            Assert.Null(Object.FindObjectOfType<ActionsMiddleSubview>());
             Press(KeyCode.Alpha9);
             Assert.True(Playing("Applause") && Playing("Wave"));
             Wait(6);

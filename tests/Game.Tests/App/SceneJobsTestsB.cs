@@ -123,6 +123,18 @@ namespace Game.Tests.App
         }
 
         [Fact]
+        public void MaterialOverrides_TheScenesMaterials_AreListedByName_AndTheFilterKeepsTheMatches()
+        {
+            OpenAdminTool("MaterialOverridesSubview");
+            Select("FindMaterialsSubview/dropdownMode", 2);
+            string[] Names() => Object.FindObjectsOfType<TextMeshProUGUI>().Where(t => t.transform.parent.name.StartsWith("itemPrefab")).Select(t => t.text).ToArray();
+            Assert.Equal(new[] { "Floor", "Walls", "Stage", "Grass" }, Names());
+
+            Type("FindMaterialsSubview/inputFilter", "Wa");
+            Assert.Equal(new[] { "Walls" }, Names());
+        }
+
+        [Fact]
         public void Avatar_TheRotationSlider_TurnsTheAvatarByItsDegrees()
         {
             EnterAvatars();

@@ -51,7 +51,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
 
         private void UpdateSimplifiedName()
         {
-            var material = MaterialOverridesModule.GetOriginalMaterial(Id);
+            var material = MaterialOverridesModule.GetOriginalMaterial(Id, true);
             SimplifiedName = material != null ? StringUtil.SimplifyName(material.name) : string.Empty;
         }
 
