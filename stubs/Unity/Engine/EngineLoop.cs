@@ -1,5 +1,5 @@
 // Stand-in-only driver of the Unity engine's player loop (UnityEngine.EngineLoop, not a Unity API): the start program and the tests
-// call Frame/Frames/RunFor to run frames (Start, FixedUpdate, Update, coroutines, LateUpdate, end of frame, deferred Destroy, Time),
+// call Frame/Frames/RunFor to run frames (Start, FixedUpdate, physics step, Update, coroutines, LateUpdate, end of frame, deferred Destroy, Time),
 // and Reset to start clean. It also holds the object lifecycle (Awake/OnEnable/OnDisable/OnDestroy) used by GameObject and Object.
 using System;
 using System.Collections;
@@ -85,6 +85,7 @@ namespace UnityEngine
             SceneManager.RunPendingLoads();
             RunStarts();
             CallAll("FixedUpdate");
+            Physics.Simulate(Time.fixedDeltaTime);
             CallAll("Update");
             FrameUpdate?.Invoke();
             context.RunPosted();

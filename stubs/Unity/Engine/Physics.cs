@@ -1,5 +1,9 @@
 // Stand-in for the Unity engine's physics types (UnityEngine: Collider, MeshCollider, RaycastHit, Ray, Physics, Rigidbody, ForceMode):
-// nothing is simulated, so a ray cast hits nothing and a body only holds its velocities; moving a body moves its transform.
+// a ray cast hits nothing. Each frame's physics step (after FixedUpdate) pulls the velocity of every active non-kinematic body down by
+// gravity, and the floor holds it: the start's world has its floors at height 0, where a body stops falling. A body moves only as the
+// code moves it (position, MovePosition), which moves its transform.
+using System.Linq;
+
 namespace UnityEngine
 {
     public class Collider : Component
@@ -40,6 +44,13 @@ namespace UnityEngine
         }
 
         public static int RaycastNonAlloc(Ray ray, RaycastHit[] results, float maxDistance, int layerMask) => 0;
+
+        // One physics step of the player loop, after FixedUpdate.
+        internal static void Simulate(float step)
+        {
+            foreach (var body in GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody>())
+                if (!body.isKinematic) body.Fall(step);
+        }
     }
 
     public enum ForceMode
@@ -67,6 +78,15 @@ namespace UnityEngine
         {
             if (isKinematic) return;
             if (mode == ForceMode.Impulse) velocity += force / massField;
+        }
+
+        // Gravity changes the velocity; the code's own moves carry it. On the floor (height 0) the body stops falling.
+        internal void Fall(float step)
+        {
+            velocity += Physics.gravity * step;
+            if (position.y > 0f) return;
+            position = new Vector3(position.x, 0f, position.z);
+            velocity = new Vector3(velocity.x, Mathf.Max(velocity.y, 0f), velocity.z);
         }
     }
 }

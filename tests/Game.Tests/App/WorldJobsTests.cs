@@ -112,6 +112,25 @@ namespace Game.Tests.App
             Assert.Equal(RoomUtil.GetRoomName(Lobby), PhotonNetwork.CurrentRoom.Name);
         }
 
+        [Fact]
+        public void Jump_TheSpaceKey_LiftsThePlayer_WhoLandsWhereItJumped_AndWalksOnTheFloor()
+        {
+            EnterGame();
+            Transform character = CharacterModule.GetMyLocalCharacter().transform;
+            Vector3 start = character.position;
+
+            Press(KeyCode.Space);
+            Wait(0.25f);
+            Assert.InRange(character.position.y, 1f, 2f);
+
+            Wait(2);
+            Assert.Equal(start, character.position);
+
+            Start.Program.HoldKeys(1f, KeyCode.W);
+            Assert.Equal(0f, character.position.y);
+            Assert.True(Vector3.Distance(start, character.position) > 1f, character.position.ToString());
+        }
+
         #endregion
 
         #region Chat
