@@ -48,8 +48,8 @@ namespace UnityEngine
         // One physics step of the player loop, after FixedUpdate.
         internal static void Simulate(float step)
         {
-            foreach (var body in GameObject.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody>())
-                if (!body.isKinematic) body.Fall(step);
+            foreach (var body in GameObject.all.SelectMany(g => g.components).OfType<Rigidbody>())
+                if (!body.isKinematic && body.gameObject.activeInHierarchy) body.Fall(step);
         }
     }
 
