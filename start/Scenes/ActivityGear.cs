@@ -71,7 +71,7 @@ namespace Start.Scenes
         public static void Character(Transform character, string kind)
         {
             if (kind == nameof(PhotonPunService.PrefabIdKind.NetworkCharacter)) return;
-            SceneBuilder.Add<PaintingPerformer>(character, "painting", true, painting =>
+            WhileRunning<PaintballActivityStateCondition, PaintingPerformer>(character, "painting", painting =>
             {
                 Provider<PaintballActivityIdProvider>(painting);
                 SceneBuilder.Set(painting, "_textureDetail", new Texture2D(16, 16) { name = "paint" });

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Data;
 using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.DataHolders;
+using SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Enumerations;
 using UnityEngine;
 
 namespace Start.Scenes
@@ -9,11 +11,13 @@ namespace Start.Scenes
     /// <summary>
     /// The avatar catalogue that the content steps load: 007_SelviVioRuntime/data/avatars.json holds the items
     /// (ids, roles, which materials and meshes each uses, by index); the art behind the material and mesh keys and
-    /// the avatar body prefab that every item fits are blank objects.
+    /// the avatar body prefab that every item fits are blank objects; every material has a blank detail mask.
     /// </summary>
     internal static class AvatarsCatalogue
     {
         const int NumLods = 3;
+        // The blank detail mask of every material, where the skirmish's paint shows.
+        static readonly Texture2D DetailMask = new Texture2D(16, 16) { name = "detailMask" };
 
         public static AvatarsAssetsObject Load()
         {
@@ -33,6 +37,7 @@ namespace Start.Scenes
                 var material = ScriptableObject.CreateInstance<MaterialObject>();
                 material.name = key;
                 material._data._material = new Material(Shader.Find("Standard")) { name = key };
+                material._data._material.SetTexture(ShadersProperties.IdDetailMask, DetailMask);
                 return material;
             }).ToArray();
             data._meshesObjects = data._meshesObjectsKeys.Select(key =>
@@ -40,6 +45,8 @@ namespace Start.Scenes
                 var meshes = ScriptableObject.CreateInstance<MeshesObject>();
                 meshes.name = key;
                 meshes._data._numMaterials = 1;
+                // Every piece is worn on the body, skinned to it.
+                meshes._data._mode = AvatarAnchorMode.Skinned;
                 meshes._data._lodes = Enumerable.Range(0, NumLods)
                     .Select(lod => new MeshesData.LodData { _mesh = new Mesh { name = key + "-lod" + lod } }).ToArray();
                 return meshes;

@@ -4,6 +4,7 @@ using System.Linq;
 using SelviVio.Runtime.Activities.Models.Scoreboard;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Components;
 using SelviVio.Runtime.Activities.Modules.Flipchart.Entities;
+using SelviVio.Runtime.Activities.Modules.Skirmish.Model.Data;
 using SelviVio.Runtime.Activities.Modules.UrlVideos.Components.Visualizers;
 using SelviVio.Runtime.Activities.Services.Rounds.Model.Enumerations;
 using SelviVio.Runtime.App.Modules.Character;
@@ -88,6 +89,30 @@ namespace Game.Tests.Activities
             Assert.Equal(before + 1, ScoreboardModel.GetOwnVisualScore(Paintball));
             Assert.False(Object.FindObjectsOfType<MeshRenderer>().Single(r => r.name == "ball").enabled);
             Assert.True(Vector3.Distance(bobsCharacter.position, Start.Program.Find("splash").transform.position) < 2f);
+        }
+
+        [Fact]
+        public void Skirmish_APeersHitsOnThePlayer_PaintItsCharacterLevelByLevel_UntilTheSkirmishEnds()
+        {
+            EnterAsAdmin("Default");
+            WakeUp("Paintball skirmish", "PaintballSettingsSubview");
+            var renderers = CharacterModule.GetMyLocalCharacter().GetComponentsInChildren<SkinnedMeshRenderer>();
+            var own = renderers.SelectMany(r => r.sharedMaterials).ToList();
+            string channel = ChannelsUtil.GetVolatileActivityChannelName(Paintball);
+            using var bob = new PeerClient(OtherUser, channel);
+            string[] Hit()
+            {
+                bob.Publish(channel, new HitPlayerVolatileData { ActivityId = Paintball, OtherId = UsersModel.CurrentUserId, SenderUserId = OtherUser, SenderName = "Bob", PositionRelativeToPlayer = Vector3.up });
+                Wait(1f);
+                return renderers.SelectMany(r => r.sharedMaterials).Select(m => m.GetTexture(ShadersProperties.IdDetailMask).name).Distinct().ToArray();
+            }
+
+            Assert.NotEmpty(own);
+            Assert.Equal(new[] { "paintMask1" }, Hit());
+            Assert.Equal(new[] { "paintMask2" }, Hit());
+            ClickItem("Paintball skirmish", "buttonSleep");
+
+            Assert.Equal(own, renderers.SelectMany(r => r.sharedMaterials));
         }
 
         [Fact]
