@@ -82,9 +82,15 @@ namespace PrinoNo.AddressablesLib.Runtime.Models.AddressablesLoader
         public static async void Load(AddressablesLoaderData data, Action onComplete)
         {
             AddInLoading(data);
-            await Load(data);
-            onComplete?.Invoke();
-            RemoveInLoading(data);
+            try
+            {
+                await Load(data);
+                onComplete?.Invoke();
+            }
+            finally
+            {
+                RemoveInLoading(data);
+            }
         }
 
         public static void Release(AddressablesLoaderData data)
@@ -111,6 +117,11 @@ namespace PrinoNo.AddressablesLib.Runtime.Models.AddressablesLoader
             data._isReleased = false;
 
             await AddressablesModel.LoadAssets<Mesh>(data._meshKeys);
+            if (data._isReleased)
+            {
+                return;
+            }
+
             await AddressablesModel.LoadAssets<Material>(data._materialKeys);
 
             AddressablesLoaderUtil.UpdateMaterialsData(data);
