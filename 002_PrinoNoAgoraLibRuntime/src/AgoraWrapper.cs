@@ -116,11 +116,15 @@ namespace PrinoNo.AgoraLib.Runtime
                 {
                     base.OnUserJoined(connection, remoteUid, elapsed);
 
+                    if (IsScreenShareUid(connection.localUid) || IsRemoteUid(remoteUid) == false) return;
+
                     HandleUserJoined(connection.channelId, remoteUid);
                 }
                 public override void OnUserOffline(RtcConnection connection, uint remoteUid, USER_OFFLINE_REASON_TYPE reason)
                 {
                     base.OnUserOffline(connection, remoteUid, reason);
+
+                    if (IsScreenShareUid(connection.localUid) || IsRemoteUid(remoteUid) == false) return;
 
                     HandleUserOffline(connection.channelId, remoteUid);
                 }
