@@ -14,7 +14,7 @@ namespace PrinoNo.CoreLib.Runtime.Attributes
 		private static readonly Type GameObjectType = typeof(GameObject);
 
 		/// <summary>
-		/// Overwrites every marked field on each call, not only null ones; GameObject fields
+		/// Fills only marked fields whose value is null on each call; GameObject fields
 		/// receive the owner itself, and others are taken from the object or added to it.
 		/// </summary>
 		public static void ProcessAutoSet(Component component)
@@ -33,6 +33,7 @@ namespace PrinoNo.CoreLib.Runtime.Attributes
 			var gameObject = component.gameObject;
 			foreach (var (field, instance, _) in autoSetEntries)
 			{
+				if ((field.GetValue(instance) as UnityEngine.Object) != null) continue;
 				var fieldType = field.FieldType;
 				var componentToSet = fieldType == GameObjectType ? (UnityEngine.Object)gameObject : gameObject.GetOrAddComponent(fieldType);
 				field.SetValue(instance, componentToSet);
