@@ -58,14 +58,22 @@ namespace PrinoNo.CoreLib.Runtime.Attributes
 		}
 		
 		/// <summary>
-		/// Recurses into every non-primitive field type, including string and its bases; a type
-		/// that contains its own type would recurse without end.
+		/// Recurses into every non-primitive field type, including string and its bases; each
+		/// type is visited once.
 		/// </summary>
 		private static void GetFieldJsonNames(
 			Type type, 
 			ICollection<FieldJsonName> fieldJsonNames)
 		{
-			while (type != null)
+			GetFieldJsonNames(type, fieldJsonNames, new HashSet<Type>());
+		}
+
+		private static void GetFieldJsonNames(
+			Type type, 
+			ICollection<FieldJsonName> fieldJsonNames,
+			ISet<Type> visited)
+		{
+			while (type != null && visited.Add(type))
 			{
 				foreach (var field in type.GetFields(CoreLibBindingFlags.Fields))
 				{
@@ -82,7 +90,7 @@ namespace PrinoNo.CoreLib.Runtime.Attributes
 
 					if (!fieldType.IsPrimitive)
 					{
-						GetFieldJsonNames(fieldType, fieldJsonNames);
+						GetFieldJsonNames(fieldType, fieldJsonNames, visited);
 					}
 				}
 
