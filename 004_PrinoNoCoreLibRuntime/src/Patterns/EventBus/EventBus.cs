@@ -142,11 +142,12 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.EventBus
 
       /// <summary>
       /// Matching handlers are copied to _buffer first, so handlers may add or remove handlers
-      /// while the event is dispatching. A nested Dispatch of the same type on this container also
-      /// fills _buffer, so it can extend the outer loop mid-enumeration.
+      /// while the event is dispatching. A nested Dispatch of the same type on this container uses
+      /// its own range at the end of _buffer, so it leaves the outer loop's range intact.
       /// </summary>
       private void Dispatch(T data)
       {
+        int start = _buffer.Count;
         foreach (HandlerInfo info in _infos)
         {
           if (info.Predicate == null || info.Predicate(data))
@@ -154,10 +155,11 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.EventBus
         }
 
         // Each handler goes through SafeInvoke, so one handler's failure does not skip the rest.
-        foreach (Action<T> handler in _buffer)
-          ActionsUtil.SafeInvoke(handler, data);
+        int end = _buffer.Count;
+        for (int i = start; i < end; i++)
+          ActionsUtil.SafeInvoke(_buffer[i], data);
 
-        _buffer.Clear();
+        _buffer.RemoveRange(start, end - start);
       }
 
       private readonly struct HandlerInfo
