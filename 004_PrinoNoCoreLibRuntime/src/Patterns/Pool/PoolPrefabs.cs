@@ -125,8 +125,12 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
         {
             Stack<UnityEngine.Object> pool = CollectionsUtil.GetOrAddNew<UnityEngine.Object, Stack<UnityEngine.Object>>(prefab, Dictionary);
 
-            if (pool.Count > 0)
-                return (T) pool.Pop();
+            while (pool.Count > 0)
+            {
+                T pooled = (T) pool.Pop();
+                if (pooled != null)
+                    return pooled;
+            }
 
             T result = UnityEngine.Object.Instantiate(prefab);
             // Unity appends "(Clone)" to instantiated names; restoring the name keeps it equal to
@@ -192,8 +196,10 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
         private static T Create<T>(params Type[] extraComponents) where T : Component
         {
             // Created inactive so components do not run Awake or OnEnable on the template.
-            GameObject go = new GameObject(typeof(T).Name, extraComponents);
+            GameObject go = new GameObject(typeof(T).Name);
             go.SetActive(false);
+            foreach (Type extraComponent in extraComponents)
+                go.AddComponent(extraComponent);
             
             if (Application.isPlaying)
                 UnityEngine.Object.DontDestroyOnLoad(go);
