@@ -3,16 +3,33 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
 {
     public static class AttributesUtil
     {
+        [ThreadStatic] private static HashSet<object> _visited;
+
+        private sealed class ReferenceComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y) => ReferenceEquals(x, y);
+            public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
+        }
         public static List<(FieldInfo fieldInfo, object instance, bool isList)> GetAllWith<T>(object root, BindingFlags flags) where T : Attribute
         {
             var result = new List<(FieldInfo fieldInfo, object instance, bool isList)>();
-            GetAllWith<T>(root, flags, result);
+            var previous = _visited;
+            _visited = new HashSet<object>(new ReferenceComparer());
+            try
+            {
+                GetAllWith<T>(root, flags, result);
+            }
+            finally
+            {
+                _visited = previous;
+            }
             return result;
         }
         
@@ -23,10 +40,12 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
 
         private static void GetAllWith<T>(object root, BindingFlags flags, List<(FieldInfo fieldInfo, object instance, bool isList)> result) where T : Attribute
         {
+            if (!_visited.Add(root))
+                return;
             var type = root.GetType();
             while (type != null)
             {
-                var fieldsInfo = type.GetFields(flags);
+                var fieldsInfo = type.GetFields(flags | BindingFlags.DeclaredOnly);
                 foreach (var fieldInfo in fieldsInfo)
                 {
                     var value = fieldInfo.GetValue(root);
