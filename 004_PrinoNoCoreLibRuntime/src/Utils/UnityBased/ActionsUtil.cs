@@ -15,8 +15,8 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		private const string MessageException = "Exception was during invocation. Will re-invoke using invocation list";
 
 		/// <summary>
-		/// Shared scratch list, filled then drained by SafeInvokeBuffer. A callback that re-enters
-		/// SafeInvoke with a collection would change this list while it is being enumerated.
+		/// Shared scratch list, filled then drained by SafeInvokeBuffer. It is copied and cleared
+		/// before the callbacks run, so a callback may re-enter SafeInvoke with a collection.
 		/// </summary>
 		private static readonly List<Action> Buffer = new List<Action>();
 
@@ -175,12 +175,13 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 
 		private static void SafeInvokeBuffer()
 		{
-			foreach (Action action in Buffer)
+			Action[] snapshot = Buffer.ToArray();
+			Buffer.Clear();
+
+			foreach (Action action in snapshot)
 			{
 				SafeInvoke(action);
 			}
-
-			Buffer.Clear();
 		}
 	}
 }
