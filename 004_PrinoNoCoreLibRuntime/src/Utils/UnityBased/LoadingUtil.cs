@@ -11,13 +11,14 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 			// Null or empty URLs return null without sending a request.
 			if (url?.Length > 0)
 			{
-				UnityWebRequest result = await RequestTexture(url);
-
-				if (result.result == UnityWebRequest.Result.Success)
+				using (UnityWebRequest result = await RequestTexture(url))
 				{
-					// Any failed result also returns null, so callers cannot tell a failure from
-					// an empty URL.
-					return DownloadHandlerTexture.GetContent(result);
+					if (result.result == UnityWebRequest.Result.Success)
+					{
+						// Any failed result also returns null, so callers cannot tell a failure from
+						// an empty URL.
+						return DownloadHandlerTexture.GetContent(result);
+					}
 				}
 			}
 
