@@ -63,9 +63,9 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		{
 			for (int i = collection.Count - 1; i > 0; i--)
 			{
-				// The exclusive upper bound means an element never stays at i, which gives
-				// Sattolo-style cyclic permutations rather than every ordering.
-				int r = Random.Range(0, i);
+				// The upper bound includes i, so an element may stay at i, which gives
+				// Fisher-Yates permutations where every ordering is equally likely.
+				int r = Random.Range(0, i + 1);
 				(collection[i], collection[r]) = (collection[r], collection[i]);
 			}
 		}
