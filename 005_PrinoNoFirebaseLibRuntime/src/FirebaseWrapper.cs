@@ -258,7 +258,11 @@ namespace PrinoNo.FirebaseLib.Runtime
 			{
 				await task.ContinueWithOnMainThread(t =>
 				{
-					if (t.Exception == null)
+					if (t.IsCanceled)
+					{
+						onFail.SafeInvoke(FirebaseFail.Unavailable);
+					}
+					else if (t.Exception == null)
 					{
 						HandleResult(t.Result, onSuccess, onFail);
 					}
@@ -273,7 +277,11 @@ namespace PrinoNo.FirebaseLib.Runtime
 			{
 				await task.ContinueWithOnMainThread(t =>
 				{
-					if (t.Exception == null)
+					if (t.IsCanceled)
+					{
+						onFail.SafeInvoke(FirebaseFail.Unavailable);
+					}
+					else if (t.Exception == null)
 					{
 						onSuccess.SafeInvoke();
 					}
