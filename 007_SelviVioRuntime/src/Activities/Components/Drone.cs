@@ -67,7 +67,12 @@ namespace SelviVio.Runtime.Activities.Components
         private void OnDisable()
         {
             CamerasModule.OnCurrentModeChanged -= CameraCurrentModeHandler;
-            DeactivateIfNeed();
+            if (!_isDroneActive)
+                return;
+
+            _isDroneActive = false;
+            CamerasModule.RemoveCameraAnchor(CameraKind.Main, _transformCameraAnchor);
+            PlayerLoopModule.Remove(this);
         }
 
         void ActivateIfNeed()
