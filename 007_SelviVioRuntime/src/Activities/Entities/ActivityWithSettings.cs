@@ -76,6 +76,7 @@ namespace SelviVio.Runtime.Activities.Entities
         {
             if (ActivitiesModel.HasReceivedSettings(_activityId))
             {
+                RemoveSettingsHandlerIfNeed();
                 StartActivityRunning();
             }
         }
