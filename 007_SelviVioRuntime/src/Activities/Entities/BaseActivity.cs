@@ -63,18 +63,21 @@ namespace SelviVio.Runtime.Activities.Entities
         {
             ActivitiesModel.RegisterActivity(this);
             ActivitiesModel.OnActivityStateChanged += ActivityStateChangedHandler;
-            SleepOrWakeUp(ActivityState.Sleeping, 
-                ActivitiesModel.GetActivityState(_activityId));
+            ActivityState activityState = ActivitiesModel.GetActivityState(_activityId);
+            SleepOrWakeUp(ActivityState.Sleeping, activityState);
+            if (activityState == ActivityState.PreparingToRun || activityState == ActivityState.Running)
+                _conditionsToRun.OnStateChanged += StartOrFinishGameRunning;
         }
 
         /// <summary>
-        /// OnDisable never calls Sleep, so any condition subscription made in WakeUp stays in place
-        /// after the object is disabled.
+        /// OnDisable removes the condition subscription made in WakeUp, so a disabled object no
+        /// longer reacts to condition changes.
         /// </summary>
         protected virtual void OnDisable()
         {
             ActivitiesModel.UnregisterActivity(this);
             ActivitiesModel.OnActivityStateChanged -= ActivityStateChangedHandler;
+            _conditionsToRun.OnStateChanged -= StartOrFinishGameRunning;
         }
 
         protected virtual string GetFinishMessage() => _finishMessage;
