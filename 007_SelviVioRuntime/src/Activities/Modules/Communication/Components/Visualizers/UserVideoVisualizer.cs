@@ -73,6 +73,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Components.Visualize
             {
                 PoolMaterials.Release(_materialInstance, _materialDraft);
 
+                _renderer.sharedMaterial = _materialDraft;
                 _materialDraft = null;
                 _materialInstance.mainTexture = null;
                 _materialInstance = null;
