@@ -82,8 +82,8 @@ namespace Game.Tests.Activities
         [Theory]
         [InlineData("0.625", 0, 8)]
         [InlineData("0.25", 1, 2)]
-        [InlineData("0.25", 2, 4)]
-        public void Gathering_TheGroupIsToppedUpToItsFullCount_OnlyWhenBothTheTotalAndTheGroupAreLow(string multiplier, int gathered, int left)
+        [InlineData("0.25", 2, 3)]
+        public void Gathering_TheGroupIsToppedUpByItsRespawnCount_OnlyWhenBothTheTotalAndTheGroupAreLow(string multiplier, int gathered, int left)
         {
             WakeGathering(multiplier);
             for (int i = 0; i < gathered; i++)

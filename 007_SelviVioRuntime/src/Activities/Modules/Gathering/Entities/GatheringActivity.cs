@@ -93,9 +93,9 @@ namespace SelviVio.Runtime.Activities.Modules.Gathering.Entities
             // at 6 does not respawn even when the total is 3.
             if (_totalNum < minTotalNum && _numBySpawnGroup[spawnGroup] <= maxNumWhenCanReSpawn)
             {
-                // Called without the respawn flag, so this spawns the full initial count rather
-                // than the respawn count.
-                Spawn(spawnGroup);
+                // Called with the respawn flag, so this spawns the respawn count rather than the
+                // full initial count.
+                Spawn(spawnGroup, true);
             }
         }
 
