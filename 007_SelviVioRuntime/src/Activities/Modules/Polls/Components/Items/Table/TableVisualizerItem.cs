@@ -58,6 +58,11 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Components.Items.Table
             var rows = new List<TableRowData>();
             foreach (UniversalSessionUserData userData in userDataCollection)
             {
+                if (userData.Data.FloatArray == null || userData.Data.FloatArray.Length < 2)
+                {
+                    continue;
+                }
+
                 // FloatArray holds score at index 0 and time at index 1.
                 var row = new TableRowData
                 {
