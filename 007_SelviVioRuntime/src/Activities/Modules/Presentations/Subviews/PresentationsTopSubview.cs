@@ -182,13 +182,12 @@ namespace SelviVio.Runtime.Activities.Modules.Presentations.Subviews {
         /// </summary>
         private void PresentationServerHandler(UniversalServerActivityData data) {
             if (data.ActivityId == _presentationActivityId && data.Data.Long == _activityStartId) {
-                // Reads the fields from the previous _dataServer before it is replaced by data.
-                var text = _dataServer.Data.StringArray.FirstOrDefault();
-                float autoInterval = _dataServer.Data.FloatArray.FirstOrDefault();
-                int index = _dataServer.Data.IntArray.FirstOrDefault() + 1;
+                // Reads the fields from the incoming data before it replaces _dataServer.
+                var text = data.Data.StringArray.FirstOrDefault();
+                float autoInterval = data.Data.FloatArray.FirstOrDefault();
+                int index = data.Data.IntArray.FirstOrDefault() + 1;
 
-                // Keep the reads above before this line; moving them below would show the new
-                // values instead.
+                // The reads above take the new values from data.
                 _dataServer = data;
 
                 _inputFieldTextOnSlide.text = text;
@@ -217,9 +216,9 @@ namespace SelviVio.Runtime.Activities.Modules.Presentations.Subviews {
 
         private void SendClickHandler() {
             _dataServer.Data.StringArray[0] = _inputFieldTextOnSlide.text;
-            // Invalid input or 0 turns auto mode off; the text is parsed with the current culture
-            // but displayed with the invariant culture.
-            _dataServer.Data.FloatArray[0] = float.TryParse(_inputFieldAutoInterval.text, out float interval)
+            // Invalid input or 0 turns auto mode off; the text is parsed and displayed with the
+            // invariant culture.
+            _dataServer.Data.FloatArray[0] = float.TryParse(_inputFieldAutoInterval.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float interval)
                 ? interval
                 : 0f;
             SendServerData();
