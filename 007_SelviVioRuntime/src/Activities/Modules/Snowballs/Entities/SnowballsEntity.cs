@@ -166,7 +166,12 @@ public class SnowballsEntity : MonoBehaviour
 
       private void ProcessHandPosition()
       {
-        // Needs TransformRightHand, which Update guarantees by waiting for the animator.
+        // Needs TransformRightHand, which is null for a rig without a humanoid right hand.
+        if (TransformRightHand == null)
+        {
+          return;
+        }
+        
         _transform.position = TransformRightHand.position;
       }
 
