@@ -78,10 +78,10 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
             data.Short1 = activityRound.Turn;
             // Signing up targets the next round, so players who book in during round 3 carry round
             // 4 and match once it starts.
-            if (state == RoundStates.InPreparing) data.Short0 = (short)(activityRound.Round + 1);
+            if ((state & RoundStates.AllStates) == RoundStates.InPreparing) data.Short0 = (short)(activityRound.Round + 1);
 
             // A fresh random seed is attached when entering play.
-            if (state == RoundStates.InProgress) data.IntArray = new int[] { UnityEngine.Random.Range(0, int.MaxValue) };
+            if ((state & RoundStates.AllStates) == RoundStates.InProgress) data.IntArray = new int[] { UnityEngine.Random.Range(0, int.MaxValue) };
 
             CommunicationSystem.SendSessionUser(session, VolatileLevel.NearbyRooms);
         }
@@ -107,7 +107,9 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
             int whoseTurnUserId = activityRound.UserIdWhoseTurn;
             // With MinVotes = 2, one existing vote plus this one gives 1 + 1 = 2, so the decision
             // carries.
-            bool isMajority = oldVotesNum + 1 >= MinVotes;
+            bool isAlreadyCounted = AreCompatible(activityId, userRound) && AreSameRound(activityRound, userRound)
+                                    && AreSameTurn(activityRound, userRound) && userRound.States.HasFlag(vote);
+            bool isMajority = oldVotesNum + (isAlreadyCounted ? 0 : 1) >= MinVotes;
 
             data.Int = activityId;
 
