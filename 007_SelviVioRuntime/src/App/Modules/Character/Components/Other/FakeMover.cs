@@ -108,8 +108,9 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.Other
             var targetPosition = _targetPosition = WasTransitionFromFake ? _getNetworkPositionMethod() : _targetPosition;
             var targetRotation = _targetRotation = WasTransitionFromFake ? _getNetworkRotationMethod() : _targetRotation;
 
-            // Snaps exactly onto the target and raises OnMovingFinish; enabled stays true, so
-            // IsBusy remains true until something else disables the component.
+            // Snaps exactly onto the target, pauses so later frames do nothing until the next move
+            // starts, and raises OnMovingFinish; enabled stays true, so IsBusy remains true until
+            // the owner disables the component.
             if (timeGone >= _currentMovingDuration)
             {
                 _transformCharacter.position = targetPosition;
@@ -178,6 +179,7 @@ namespace SelviVio.Runtime.App.Modules.Character.Components.Other
 
         private void StopMoving()
         {
+            _isMovingPaused = true;
             OnMovingFinish.Invoke();
         }
 
