@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's physics types (UnityEngine: Collider, MeshCollider, RaycastHit, Ray, Physics, Rigidbody, ForceMode):
 // a ray cast hits nothing. Each frame's physics step (after FixedUpdate) pulls the velocity of every active non-kinematic body down by
-// gravity, and the floor holds it: the start's world has its floors at height 0, where a body stops falling. A body moves only as the
-// code moves it (position, MovePosition), which moves its transform.
+// gravity and moves the body by its velocity, and the floor holds it: the start's world has its floors at height 0, where a body stops
+// falling. The code may also move a body itself (position, MovePosition), which moves its transform.
 using System.Linq;
 
 namespace UnityEngine
@@ -80,10 +80,11 @@ namespace UnityEngine
             if (mode == ForceMode.Impulse) velocity += force / massField;
         }
 
-        // Gravity changes the velocity; the code's own moves carry it. On the floor (height 0) the body stops falling.
+        // Gravity changes the velocity, and the velocity moves the body. On the floor (height 0) the body stops falling.
         internal void Fall(float step)
         {
             velocity += Physics.gravity * step;
+            position += velocity * step;
             if (position.y > 0f) return;
             position = new Vector3(position.x, 0f, position.z);
             velocity = new Vector3(velocity.x, Mathf.Max(velocity.y, 0f), velocity.z);

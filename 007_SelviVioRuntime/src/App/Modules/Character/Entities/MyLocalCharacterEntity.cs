@@ -119,11 +119,11 @@ namespace SelviVio.Runtime.App.Modules.Character.Entities
 			CurrentSitData.SitPose = transformSitPosition.GetPose();
 			CurrentSitData.IsSit = true;
 			
+			EnsureAgentDisabled();
+
 			// Kinematic while seated so physics and move input cannot push the avatar off the
 			// seat.
 			_rigidbody.isKinematic = true;
-
-			EnsureAgentDisabled();
 			
 			ApplyTakeSeat(CurrentSitData.SitPose);
 			
@@ -267,8 +267,6 @@ namespace SelviVio.Runtime.App.Modules.Character.Entities
 				speed.y = _rigidbody.velocity.y;
 				
 				_rigidbody.velocity = speed;
-				
-				_rigidbody.MovePosition(_rigidbody.position + speed * Time.fixedDeltaTime);
 			}
 		}
 
