@@ -30,10 +30,11 @@ namespace SelviVio.Runtime.App.Modules.World
         [SerializeField]
         private List<WorldPartsGroupHolder> _worldPartsGroupHolders = new();
         /// <summary>
-        /// Static lists survive scene reloads, and Init only appends to them, so a second Init
-        /// would register duplicates and handlers twice.
+        /// Static lists survive scene reloads, so Init clears them and detaches earlier handlers
+        /// before filling them again.
         /// </summary>
         private static readonly List<int> ActiveWorldPartsIds = new();
+        private static bool _sharedHandlerAdded;
         private static readonly List<SpecialObjectData> SpecialObjects = new();
         private static readonly List<WorldPartData> WorldParts = new();
         private static readonly List<WorldPartsGroupData> WorldPartsGroups = new();
@@ -48,6 +49,7 @@ namespace SelviVio.Runtime.App.Modules.World
 
         public static void Init()
         {
+            ResetState();
             InitFromHolders(Instance._specialObjectHolders, SpecialObjects);
             InitFromHolders(Instance._worldPartHolders, WorldParts);
             InitFromHolders(Instance._worldPartsGroupHolders, WorldPartsGroups);
@@ -75,10 +77,27 @@ namespace SelviVio.Runtime.App.Modules.World
             // holder of that type found in the scene, including inactive ones.
             data.AddRange(holders.Count > 0 ? DataHolderUtil.GetAllFrom(holders) : DataHolderUtil.GetAll<T>(true));
         }
+        private static void ResetState()
+        {
+            LocalModel.OnSpecialObjectLocalIdsChanged -= UpdateSpecialObjectsStates;
+            foreach (WorldPartsGroupData data in WorldPartsGroups)
+            {
+                data._conditions.OnStateChanged -= UpdateWorldPartsStates;
+            }
+            SpecialObjects.Clear();
+            WorldParts.Clear();
+            WorldPartsGroups.Clear();
+            NavMeshObstacles.Clear();
+            ActiveWorldPartsIds.Clear();
+        }
         private static void InitHandlers()
         {
             LocalModel.OnSpecialObjectLocalIdsChanged += UpdateSpecialObjectsStates;
-            SharedModel.DataEvents.AddHandler<SpecialObjectsData>(SpecialObjectsHandler);
+            if (!_sharedHandlerAdded)
+            {
+                SharedModel.DataEvents.AddHandler<SpecialObjectsData>(SpecialObjectsHandler);
+                _sharedHandlerAdded = true;
+            }
             foreach (WorldPartsGroupData data in WorldPartsGroups)
             {
                 data._conditions.OnStateChanged += UpdateWorldPartsStates;
