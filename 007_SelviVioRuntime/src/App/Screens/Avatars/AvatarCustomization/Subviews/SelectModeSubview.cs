@@ -63,18 +63,18 @@ namespace SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews
             // Back shows only from the second entry into customizer mode on. A count of 1 means a
             // first visit, which hides it.
             _buttonBack.gameObject.SetActive(AvatarsModule.NumCustomizerModeEntered > 1);
-            _buttonBack.onClick.AddListener(OnBack.Invoke);
-            _buttonPredefinedMode.onClick.AddListener(OnWantPredefined.Invoke);
-            _buttonWardrobeMode.onClick.AddListener(OnWantWardrobe.Invoke);
+            _buttonBack.onClick.AddListener(HandleBack);
+            _buttonPredefinedMode.onClick.AddListener(HandleWantPredefined);
+            _buttonWardrobeMode.onClick.AddListener(HandleWantWardrobe);
         }
 
         protected override void OnDisable()
         {
             base.OnDisable();
             
-            _buttonBack.onClick.RemoveListener(OnBack.Invoke);
-            _buttonPredefinedMode.onClick.RemoveListener(OnWantPredefined.Invoke);
-            _buttonWardrobeMode.onClick.RemoveListener(OnWantWardrobe.Invoke);
+            _buttonBack.onClick.RemoveListener(HandleBack);
+            _buttonPredefinedMode.onClick.RemoveListener(HandleWantPredefined);
+            _buttonWardrobeMode.onClick.RemoveListener(HandleWantWardrobe);
         }
         
         #endregion
@@ -88,6 +88,12 @@ namespace SelviVio.Runtime.App.Screens.Avatars.AvatarCustomization.Subviews
 
         
         #region Private Methods
+
+        private void HandleBack() => OnBack.Invoke();
+
+        private void HandleWantPredefined() => OnWantPredefined.Invoke();
+
+        private void HandleWantWardrobe() => OnWantWardrobe.Invoke();
 
         #endregion
     }
