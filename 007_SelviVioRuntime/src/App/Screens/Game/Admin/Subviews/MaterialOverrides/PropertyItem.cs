@@ -38,6 +38,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         /// </summary>
         private static readonly List<int> ValuesInDropdown = new();
         private Material _materialOverride;
+        private bool _textureSelected;
         private Action<PropertyItem> _onChanged;
         private Action<PropertyItem> _onRemove;
         private int _propertyId;
@@ -89,7 +90,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         /// Turns the dropdown position into a TextureUrls index.
         /// </summary>
         public short GetTextureIndex()
-            => (short)ValuesInDropdown.GetOrDefault(_dropdownTexture.value);
+            => _textureSelected ? (short)ValuesInDropdown.GetOrDefault(_dropdownTexture.value) : (short)-1;
 
         public Vector2 GetTextureOffset() => GetVector2(2);
         public Vector2 GetTextureScale() => GetVector2(0);
@@ -189,6 +190,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
             _dropdownTexture.ClearOptions();
             _dropdownTexture.AddOptions(Options);
             _dropdownTexture.SetValueWithoutNotify(selectedIndexInDropdown);
+            _textureSelected = selectedIndexInDropdown >= 0;
         }
 
         private void UpdateInputFields()
@@ -262,7 +264,11 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
             }
         }
 
-        private void DropdownHandler(int _) => ProcessChanges();
+        private void DropdownHandler(int _)
+        {
+            _textureSelected = true;
+            ProcessChanges();
+        }
         private void InputHandler(string _) => ProcessChanges();
 
         /// <summary>
