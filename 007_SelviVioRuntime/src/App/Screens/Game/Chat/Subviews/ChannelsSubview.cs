@@ -148,8 +148,8 @@ namespace SelviVio.Runtime.App.Screens.Game.Chat.Subviews
         private void AddUIHandlers()
         {
             _dropdown.onValueChanged.AddListener(DropdownHandler);
-            if (_buttonCreateChat != null) _buttonCreateChat.onClick.AddListener(OnWantCreateChannel.Invoke);
-            if (_buttonFindPlayer != null) _buttonFindPlayer.onClick.AddListener(OnWantFindPlayer.Invoke);
+            if (_buttonCreateChat != null) _buttonCreateChat.onClick.AddListener(CreateChatButtonHandler);
+            if (_buttonFindPlayer != null) _buttonFindPlayer.onClick.AddListener(FindPlayerButtonHandler);
             if (_buttonChannel != null) _buttonChannel.onClick.AddListener(TrySelectChannel);
             if (_buttonMode != null) _buttonMode.onClick.AddListener(ToggleModeIfCan);
         }
@@ -157,10 +157,20 @@ namespace SelviVio.Runtime.App.Screens.Game.Chat.Subviews
         private void RemoveUIHandlers()
         {
             _dropdown.onValueChanged.RemoveListener(DropdownHandler);
-            if (_buttonCreateChat != null) _buttonCreateChat.onClick.RemoveListener(OnWantCreateChannel.Invoke);
-            if (_buttonFindPlayer != null) _buttonFindPlayer.onClick.RemoveListener(OnWantFindPlayer.Invoke);
+            if (_buttonCreateChat != null) _buttonCreateChat.onClick.RemoveListener(CreateChatButtonHandler);
+            if (_buttonFindPlayer != null) _buttonFindPlayer.onClick.RemoveListener(FindPlayerButtonHandler);
             if (_buttonChannel != null) _buttonChannel.onClick.RemoveListener(TrySelectChannel);
             if (_buttonMode != null) _buttonMode.onClick.RemoveListener(ToggleModeIfCan);
+        }
+
+        private void CreateChatButtonHandler()
+        {
+            OnWantCreateChannel.Invoke();
+        }
+
+        private void FindPlayerButtonHandler()
+        {
+            OnWantFindPlayer.Invoke();
         }
 
         private void ChannelSelectedHandler()
