@@ -29,8 +29,11 @@ namespace SelviVio.Runtime.App.Services.DuplicateUsers
 		/// </summary>
 		private const float UsersDelay = 10f;
 
+		private static bool _wasReplied;
+
 		public static void Init()
 		{
+			_wasReplied = false;
 			CommunicationSystem.Data.AddHandler<DuplicateUsersData>(DuplicateUsersHandler);
 			Instance.StartCoroutine(DuplicateUsersRoutine());
 		}
@@ -44,11 +47,15 @@ namespace SelviVio.Runtime.App.Services.DuplicateUsers
 			bool isReceived = data.RandomValue == DuplicateUsersData.Instance.RandomValue;
 			bool isDelaySatisfied = FirebaseService.GetDeltaFromServerTime(data.ServerTime) <= UsersDelay;
 
-			// Replying lets the other session also detect us, and a new token keeps our own echo
-			// distinguishable.
+			// Replying once lets the other session also detect us without an endless exchange, and a
+			// new token keeps our own echo distinguishable.
 			if (!isReceived && isDelaySatisfied)
 			{
-				SendDuplicateUsers();
+				if (!_wasReplied)
+				{
+					_wasReplied = true;
+					SendDuplicateUsers();
+				}
 				OnDuplicateUsers.SafeInvoke();
 			}
 		}
