@@ -91,7 +91,14 @@ namespace SelviVio.Runtime.App.Services.Search
 				return UsersModel.HasCurrentRole(data.SearchRoleId);
 			}
 			
-			return Regex.IsMatch(UsersModel.CurrentName, data.SearchPattern, RegexOptions.IgnoreCase);
+			try
+			{
+				return Regex.IsMatch(UsersModel.CurrentName, data.SearchPattern, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(100));
+			}
+			catch (RegexMatchTimeoutException)
+			{
+				return false;
+			}
 		}
 #endregion
 	}
