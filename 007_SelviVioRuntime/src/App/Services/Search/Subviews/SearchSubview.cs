@@ -51,13 +51,13 @@ namespace SelviVio.Runtime.App.Services.Search.Subviews
 		private void OnEnable()
 		{
 			_inputFieldSearch.onValueChanged.AddListener(InputFieldHandler);
-			SearchService.OnSearchSuccess += OnSearchSuccess.Invoke;
+			SearchService.OnSearchSuccess += SearchSuccessHandler;
 		}
 
 		private void OnDisable()
 		{
 			_inputFieldSearch.onValueChanged.RemoveListener(InputFieldHandler);
-			SearchService.OnSearchSuccess -= OnSearchSuccess.Invoke;
+			SearchService.OnSearchSuccess -= SearchSuccessHandler;
 		}
 
 		private void Update()
@@ -67,6 +67,11 @@ namespace SelviVio.Runtime.App.Services.Search.Subviews
 #endregion
 
 #region External events handling
+		private void SearchSuccessHandler(int value)
+		{
+			OnSearchSuccess.Invoke(value);
+		}
+
 		private void InputFieldHandler(string value)
 		{
 			OnSearchValueChanged.Invoke(value);
