@@ -169,19 +169,20 @@ namespace SelviVio.Runtime.Core.Models.Local
     private static readonly Dictionary<string, LocalSerializedData> DataByKey = new();
 
     /// <summary>
-    /// The cache is keyed by data id and event id only. A later call with another generation gets
-    /// the key made first, so the new generation is never used.
+    /// The cache is keyed by data id and event id only, so it holds generation 0 keys only; other
+    /// generations are formatted on each call.
     /// </summary>
     private static readonly Dictionary<int, int, string> KeyByEventIdDataId = new();
 
     private static string GetKey(int dataId, int eventId, int generation)
     {
-      // Reuses the key so the string is formatted only once per pair.
-      if (KeyByEventIdDataId.TryGetValue(dataId, eventId, out var key))
+      // Reuses the key so the string is formatted only once per pair at generation 0.
+      if (generation == 0 && KeyByEventIdDataId.TryGetValue(dataId, eventId, out var key))
         return key;
 
       key = string.Format(FormatKey, dataId, eventId, generation);
-      KeyByEventIdDataId.Set(dataId, eventId, key);
+      if (generation == 0)
+        KeyByEventIdDataId.Set(dataId, eventId, key);
 
       return key;
     }
