@@ -208,8 +208,8 @@ namespace SelviVio.Runtime.Core.Models.Users
             if (InfoByBadge.ContainsKey(data) == false)
             {
                 var seed = ConfigBadges.BadgeInfoIndices
-                    .Select(i => data.StringArray[i])
-                    .Where(s => s.Length > 0);
+                    .Select(i => data.StringArray.GetOrDefault(i, string.Empty))
+                    .Where(s => string.IsNullOrEmpty(s) == false);
                 InfoByBadge[data] = string.Join(", ", seed);
             }
             return InfoByBadge[data];
