@@ -433,8 +433,8 @@ namespace SelviVio.Runtime.Core.Services.Agora
             if (channel.Options.UseDualStream && AgoraWrapper.IsRemoteUid(uid))
             {
                 var mode = CommunicationModel.IsActiveSpeaker(userId)
-                    ? VideoMode.Low
-                    : VideoMode.High;
+                    ? VideoMode.High
+                    : VideoMode.Low;
                 channel.SetRemote(uid, mode);
             }
         }
