@@ -217,10 +217,13 @@ namespace SelviVio.Runtime.Core.Services.PhotonVoice
             channel.IsActive = false;
             CommunicationModel.ResetUsers(channel);
 
-            // Both maps are cleared whole, not per channel, so leaving any channel drops the links
-            // to every remote speaker.
-            AudioSourceByUserId.Clear();
-            SpeakerByUserId.Clear();
+            // Both maps are cleared whole, not per channel, so leaving the target channel drops the
+            // links to every remote speaker.
+            if (channel == _targetChannel)
+            {
+                AudioSourceByUserId.Clear();
+                SpeakerByUserId.Clear();
+            }
             HandleJoinLeave(channel.Kind, channel.Mode);
         }
 
