@@ -59,7 +59,7 @@ namespace SelviVio.Runtime.Core.Services.VideoPlayer
         {
             var info = GetInfo(url);
             info.Paused = true;
-            PlayOrPause(info);
+            if (info.MediaPlayer != null) PlayOrPause(info);
         }
 
         /// <summary>
