@@ -15,6 +15,8 @@ namespace SelviVio.Runtime.Core.Subviews
 
 		protected virtual bool UseEscapeForHide => true;
 
+		private static int _escapeHideFrame = -1;
+
 		/// <summary>
 		/// Keys are handled only while this subview's mode is on top of the input mode stack, so a
 		/// covered panel ignores Escape.
@@ -61,8 +63,9 @@ namespace SelviVio.Runtime.Core.Subviews
 
 		protected virtual void ProcessKeysInput()
 		{
-			if (Input.GetKeyDown(KeyCode.Escape) && UseEscapeForHide)
+			if (Input.GetKeyDown(KeyCode.Escape) && UseEscapeForHide && _escapeHideFrame != Time.frameCount)
 			{
+				_escapeHideFrame = Time.frameCount;
 				Hide();
 			}
 		}
