@@ -35,6 +35,8 @@ namespace SelviVio.Runtime.Core.Systems.Triggering
         private static readonly List<TriggerData> CurrentManyAtOnce = new();
         private static TriggerData? _currentUserAction = null;
         private static TriggerData? _currentOneAtOnce = null;
+        private static readonly IComparer<RaycastHit> HitDistanceComparer =
+            Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance));
 
         private static DetectingValues Values { get; } = new DetectingValues();
         private static List<TriggerData> ResultManyBuffer { get; } = new();
@@ -114,6 +116,7 @@ namespace SelviVio.Runtime.Core.Systems.Triggering
 
         private static void HandlePhysicsResults(int num, int layer, TriggerDetectMode mode, ref TriggerData? user, ref TriggerData? one, ICollection<TriggerData> many)
         {
+            Array.Sort(PhysicsUtil.Results, 0, num, HitDistanceComparer);
             for (int i = 0; i < num; i++)
             {
                 RaycastHit hit = PhysicsUtil.Results[i];
@@ -123,8 +126,8 @@ namespace SelviVio.Runtime.Core.Systems.Triggering
                 
                 if (PhysicsUtil.Contains(TriggerBlockers, hitLayer))
                 {
-                    // Hits from RaycastNonAlloc are taken in the order returned; once a blocker is
-                    // met, no later hit on this layer is used.
+                    // Hits are taken nearest first; once a blocker is met, no later hit on this
+                    // layer is used.
                     break;  
                 }
                 
@@ -137,7 +140,7 @@ namespace SelviVio.Runtime.Core.Systems.Triggering
                     HandlePhysicsResult(hitPoint, data, TriggerKind.OneAtOnce, ref one);
                     HandlePhysicsResult(hitPoint, data, TriggerKind.ManyAtOnce, ref resultManyAtOnce);
 
-                    if (resultManyAtOnce != null)
+                    if (resultManyAtOnce != null && !many.Contains(data))
                     {
                         many.Add(data);
                     }
