@@ -532,9 +532,9 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Components
         public void AnchorToAvatar(Transform anchored, AvatarAnchorMode mode)
         {
             _modeByAnchored[anchored] = mode;
-            // The parent at the first anchoring is not kept: anchoring again overwrites it with
-            // the current parent, which may already be an avatar bone.
-            _previousParentByAnchored[anchored] = anchored.parent;
+            // The parent at the first anchoring is kept: anchoring again does not overwrite it
+            // with the current parent, which may already be an avatar bone.
+            _previousParentByAnchored.TryAdd(anchored, anchored.parent);
             if (ExistsAvatar)
             {
                 ApplyAnchoring(anchored, mode);
@@ -547,12 +547,14 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Components
         }
         public void UnAnchorFromAvatar(Transform anchored)
         {
-            // UnAnchor keeps the entry in _modeByAnchored, so the object is anchored again
-            // whenever a new body is created.
+            // UnAnchor removes the entry from both maps, so the object is not anchored again
+            // when a new body is created.
             if (_previousParentByAnchored.TryGetValue(anchored, out var parent))
             {
                 anchored.SetParent(parent, false);
             }
+            _modeByAnchored.Remove(anchored);
+            _previousParentByAnchored.Remove(anchored);
         }
         public void UpdateAnimatorController(RuntimeAnimatorController ac)
         {
