@@ -39,7 +39,8 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.EditorAvatars.Components
         MaterialData IAvatarsAssetsProvider.GetMaterialData(short index)
         {
             // The slot uses index % 32, not index - offset, so both agree only while IndexOffset
-            // stays a multiple of IndexStep; it only ever grows by 32.
+            // stays a multiple of IndexStep; it grows by 32 and goes back to 0 before indices leave
+            // the short range.
             return PreviewData.ReadyParts[GetPartIndex(index, PreviewData)]._materialData[index % IndexStep];
         }
 
@@ -98,6 +99,10 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.EditorAvatars.Components
             // Bumping the offset whenever a material CRC or mesh object changed gives every index
             // a new value, so the visualizer sees new indices and fetches assets again.
             PreviewData.IndexOffset += wasUpdated ? IndexStep : 0;
+            if (PreviewData.IndexOffset + readyParts.Count * IndexStep > short.MaxValue + 1)
+            {
+                PreviewData.IndexOffset = 0;
+            }
         }
 
         private static short GetPartIndex(short index, AvatarPreviewData previewData)
