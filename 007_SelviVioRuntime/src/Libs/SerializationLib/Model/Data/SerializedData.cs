@@ -69,7 +69,8 @@ namespace SelviVio.Runtime.Libs.SerializationLib.Model.Data
             if (obj is object[] dataGroup && dataGroup.Length == 2 && dataGroup[0] is int typeId &&
                 dataGroup[1] is object[] bytes)
             {
-                SerializedData data = Activator.CreateInstance(GetType(typeId)) as SerializedData;
+                Type type = GetType(typeId);
+                SerializedData data = type != null ? Activator.CreateInstance(type) as SerializedData : null;
                 data?.Deserialize(bytes);
 
                 return data;
