@@ -39,7 +39,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Culling.Model.Passes
             _rtTargetDepth = RTHandles.Alloc(width, height, 1, DepthBits.Depth32, GraphicsFormat.None);
             
             ConfigureClear(clearFlag, clearColorValue);
-            ConfigureColorStoreAction(RenderBufferStoreAction.DontCare);
+            ConfigureColorStoreAction(RenderBufferStoreAction.Store);
             ConfigureDepthStoreAction(RenderBufferStoreAction.DontCare);
             // Color is passed by ref so the readonly field can be assigned from this helper while
             // the constructor runs; in depth mode it stays null and RenderTexture then has no
