@@ -55,8 +55,8 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Environment
 
 		public static Light GetMainLight() {
 			Light mainLight = RenderSettings.sun;
-			// A reference check, so a destroyed sun light still counts as set here.
-			if (mainLight is null) {
+			// Unity's null check, so a destroyed sun light counts as unset here.
+			if (mainLight == null) {
 				mainLight = GetActiveDirectional().OrderByDescending(FuncIntensity).FirstOrDefault();
 			}
 
