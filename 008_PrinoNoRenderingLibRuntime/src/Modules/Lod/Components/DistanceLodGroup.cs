@@ -144,7 +144,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Lod.Components
 		private void ApplyActiveLod() {
 			int numGroups = _data._subgroups.Count;
 			for (int i = 0; i < numGroups; i++) {
-				ApplyActiveLod(_data._subgroups[i], _activeLod[i]);
+				ApplyActiveLod(_data._subgroups[i], i < _activeLod.Length ? _activeLod[i] : 0);
 			}
 		}
 
