@@ -15,7 +15,7 @@ namespace PrinoNo.UILib.Runtime.Components.Helpers
         void IDragHandler.OnDrag(PointerEventData eventData)
         {
             var position = eventData.position;
-            var camera = eventData.enterEventCamera;
+            var camera = eventData.pressEventCamera;
 
             // Drags whose screen point can't be mapped onto the rectangle's plane raise no event.
             if (RectTransformUtility.ScreenPointToLocalPointInRectangle(_rectTransform, position,
