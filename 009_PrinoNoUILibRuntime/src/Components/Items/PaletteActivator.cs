@@ -35,8 +35,8 @@ namespace PrinoNo.UILib.Runtime.Components.Items
 
         private void ActivatePalette()
         {
-            // Reference check, which also catches a root that was never assigned in the inspector.
-            if (_gameObjectRoot is null)
+            // Engine null check, which also catches a root that was never assigned in the inspector.
+            if (_gameObjectRoot == null)
             {
                 _gameObjectRoot = gameObject;
             }
