@@ -140,9 +140,9 @@ namespace PrinoNo.UILib.Runtime.Model.Utils
             var half = viewportSize * 0.5f;
             var isSizeHorizontal = scrollRect.horizontal && contentSize.x > viewportSize.x;
             var isSizeVertical = scrollRect.vertical && contentSize.y > viewportSize.y;
-            // Example: viewport 200, content 600, item at x 300 gives 1 + (100 - 300) / 400 = 0.5.
+            // Example: viewport 200, content 600, item at x 300 gives (300 - 100) / 400 = 0.5.
             var normalizedPositionX = isSizeHorizontal
-                ? 1f + (half.x - itemPosition.x) / (contentSize.x - viewportSize.x)
+                ? (itemPosition.x - half.x) / (contentSize.x - viewportSize.x)
                 : 0f;
             var normalizedPositionY = isSizeVertical
                 ? 1f + (half.y + itemPosition.y) / (contentSize.y - viewportSize.y)
