@@ -133,7 +133,7 @@ namespace PrinoNo.UILib.Runtime.Model.Utils
                 // In asymmetric mode each quadrant takes its radius from the distance between
                 // center and the rect's own edge, so an off-center point still touches all four
                 // sides.
-                radians %= 2 * Mathf.PI;
+                radians = Mathf.Repeat(radians, 2 * Mathf.PI);
                 radius2.x = radians <= Mathf.PI ? rect.xMax - center.x : center.x - rect.xMin;
                 radius2.y = Mathf.Abs(radians - Mathf.PI) * 2 >= Mathf.PI ? rect.yMax - center.y : center.y - rect.yMin;
             }
