@@ -52,10 +52,9 @@ namespace SelviVio.Runtime.App.Screens.Game.Chat.Subviews
 
         private void AddHandlers()
         {
-            // Binds the event's current delegate; RemoveHandlers must see the same delegate, so
-            // handlers added to OnWantSendMessage in between do not change what the button
-            // invokes.
-            _buttonSendMessage.onClick.AddListener(OnWantSendMessage.Invoke);
+            // The button calls the event's current handlers, and RemoveHandlers removes the same
+            // listener whatever was added to OnWantSendMessage in between.
+            _buttonSendMessage.onClick.AddListener(SendMessageButtonHandler);
             PhotonChatService.OnChannelSelected += ChannelSelectedHandler;
             PhotonChatService.OnMessagesRemoved += MessagesRemovedHandler;
             PhotonChatService.OnVisibleMessageAdded += MessageAddedHandler;
@@ -98,6 +97,11 @@ namespace SelviVio.Runtime.App.Screens.Game.Chat.Subviews
                 // A full rebuild always jumps to the newest message, unlike a single new message.
                 MoveScrollToEnd();
             }
+        }
+
+        private void SendMessageButtonHandler()
+        {
+            OnWantSendMessage.Invoke();
         }
 
         private void ChannelSelectedHandler()
@@ -159,7 +163,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Chat.Subviews
 
         private void RemoveHandlers()
         {
-            _buttonSendMessage.onClick.RemoveListener(OnWantSendMessage.Invoke);
+            _buttonSendMessage.onClick.RemoveListener(SendMessageButtonHandler);
             PhotonChatService.OnChannelSelected -= ChannelSelectedHandler;
             PhotonChatService.OnMessagesRemoved -= MessagesRemovedHandler;
             PhotonChatService.OnVisibleMessageAdded -= MessageAddedHandler;
