@@ -2,6 +2,7 @@ using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using TMPro;
 using UnityEngine.UI;
 using System;
+using System.Globalization;
 
 namespace SelviVio.Runtime.App.Utils
 {
@@ -25,7 +26,7 @@ namespace SelviVio.Runtime.App.Utils
 
         public static float Parse(TMP_InputField input, float defaultValue)
         {
-            return float.TryParse(input.text, out var value)
+            return float.TryParse(input.text, NumberStyles.Float, CultureInfo.InvariantCulture, out var value)
               ? value
               : defaultValue;
         }
