@@ -741,7 +741,7 @@ namespace SelviVio.Runtime.Core.Services.Agora
             LeaveChannel(channel);
         }
 
-        void IVoiceCommunication.PrepareVideoZone(int id, VoiceOptionsData voice)
+        void IVoiceCommunication.PrepareVoiceZone(int id, VoiceOptionsData voice)
         {
             var channel = GetZoneChannel(id, CommunicationMode.Voice);
             SetVoiceOptions(channel, voice);

@@ -660,10 +660,7 @@ namespace SelviVio.Runtime.Core.Services.PhotonVoice
             LeaveChannel(channel);
         }
 
-        /// <summary>
-        /// Despite the name, this configures the voice channel of a zone.
-        /// </summary>
-        void IVoiceCommunication.PrepareVideoZone(int id, VoiceOptionsData voice)
+        void IVoiceCommunication.PrepareVoiceZone(int id, VoiceOptionsData voice)
         {
             var channel = GetZoneChannel(id, CommunicationMode.Voice);
             channel.VoiceOptions = voice;

@@ -28,7 +28,7 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
         {
             base.JoinImpl();
 
-            CommunicationSystem.Voice.PrepareVideoZone(_activityId, Settings.Voice);
+            CommunicationSystem.Voice.PrepareVoiceZone(_activityId, Settings.Voice);
             CommunicationSystem.Voice.JoinVoiceZone(_activityId, out LastChannelName);
         }
 

@@ -39,7 +39,7 @@ namespace SelviVio.Runtime.Core.Models.Communication.Interfaces {
 
         // ---
 
-        void PrepareVideoZone(
+        void PrepareVoiceZone(
                 int id,
                 VoiceOptionsData voice);
 
