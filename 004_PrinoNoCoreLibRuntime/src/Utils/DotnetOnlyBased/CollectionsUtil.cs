@@ -7,13 +7,13 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
 {
     public static class CollectionsUtil
     {
-        public static void CopyTo<T>(this List<T> to, IEnumerable<T> from)
+        public static void ReplaceWith<T>(this List<T> to, IEnumerable<T> from)
         {
             to.Clear();
             to.AddRange(@from);
         }
         
-        public static void CopyToExcept<T>(List<T> to, List<T> from, ICollection<T> except)
+        public static void ReplaceWithExcept<T>(List<T> to, List<T> from, ICollection<T> except)
         {
             to.Clear();
             foreach (var item in from)

@@ -728,7 +728,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Culling
         /// </summary>
         private static void UpdateSwitchers()
         {
-            CollectionsUtil.CopyTo(Switchers, SwitcherByTransform.Values);
+            CollectionsUtil.ReplaceWith(Switchers, SwitcherByTransform.Values);
         }
 
         private static void ProcessSwitchers()

@@ -35,7 +35,7 @@ namespace PrinoNo.UILib.Runtime.Components.Helpers
         public void ChangeOptions(IEnumerable<TMP_Dropdown.OptionData> options, bool resetSearch = true)
         {
             // _optionsAll holds every option and the search filter is applied on top of it.
-            _optionsAll.CopyTo(options);
+            _optionsAll.ReplaceWith(options);
 
             if (resetSearch)
             {

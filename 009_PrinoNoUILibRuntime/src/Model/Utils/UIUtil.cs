@@ -86,7 +86,7 @@ namespace PrinoNo.UILib.Runtime.Model.Utils
         {
             // The dropdown's option list is filled from the given options before the value is
             // applied, so the value indexes the new list.
-            dropdown.options.CopyTo(options);
+            dropdown.options.ReplaceWith(options);
             UpdateDropdownValue(dropdown, value);
         }
 

@@ -106,7 +106,7 @@ namespace SelviVio.Runtime.App.Modules.World
         private static void InitNavMeshObstacles()
         {
             NavMeshObstacle[] obstacles = FindObjectsOfType<NavMeshObstacle>(includeInactive: true);
-            CollectionsUtil.CopyTo(NavMeshObstacles, obstacles);
+            CollectionsUtil.ReplaceWith(NavMeshObstacles, obstacles);
         }
         private static void RequestWorldData()
         {

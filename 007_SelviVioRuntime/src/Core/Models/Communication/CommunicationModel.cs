@@ -305,7 +305,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
         /// </summary>
         public static void UpdateActiveSpeakers(CommunicationKind kind, CommunicationMode mode, IEnumerable<int> idsRemote)
         {
-            GetOtherActiveSpeakersBy(kind, mode).CopyTo(idsRemote);
+            GetOtherActiveSpeakersBy(kind, mode).ReplaceWith(idsRemote);
             UpdateOtherActiveSpeakers();
         }
 
@@ -456,7 +456,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
         {
             var activeByPriority = ChannelsContainer<T>.ByName.Values
                 .Where(ChannelsContainer<T>.FuncIsActive).OrderBy(ChannelsContainer<T>.FuncPriority);
-            ChannelsContainer<T>.ActiveByPriority.CopyTo(activeByPriority);
+            ChannelsContainer<T>.ActiveByPriority.ReplaceWith(activeByPriority);
         }
 
         /// <summary>
@@ -468,7 +468,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
             var activeKindModes = ChannelsContainer<T>.ActiveByKindMode;
             var activeByKindMode = CollectionsUtil.GetOrAddNew(kind, mode, activeKindModes);
             var activeBySame = ChannelsContainer<T>.ActiveByPriority.Where(funcByKindMode);
-            activeByKindMode.CopyTo(activeBySame);
+            activeByKindMode.ReplaceWith(activeBySame);
         }
 
         private static CallZoneState DeterminateCallZoneState()
@@ -520,7 +520,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
         {
             // Saves the old list before rebuilding; the two passes below announce users who
             // started and users who stopped speaking.
-            BufferToCompare.CopyTo(OtherActiveSpeakers);
+            BufferToCompare.ReplaceWith(OtherActiveSpeakers);
             OtherActiveSpeakers.Clear();
             AddToOtherActiveSpeakers();
             DispatchActiveSpeakerStates(OtherActiveSpeakers, BufferToCompare);

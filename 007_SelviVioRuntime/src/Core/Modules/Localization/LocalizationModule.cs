@@ -116,7 +116,7 @@ namespace SelviVio.Runtime.Core.Modules.Localization
         {
             // The language list is replaced before clamping, so a current index beyond the new
             // list resets to 0.
-            CollectionsUtil.CopyTo(Localizations, localizations);
+            CollectionsUtil.ReplaceWith(Localizations, localizations);
             GameSettings.Localization = ClampLocalization(CurrentLocalization);
             // List listeners run before selection listeners so dropdowns rebuild options before
             // setting the value.

@@ -117,14 +117,14 @@ namespace SelviVio.Runtime.Core.Services.PhotonChat
 
         private static void SubscribeUnsubscribe(List<string> current, IEnumerable<int> idsNeed, Func<int, string> funcIdToName)
         {
-            CollectionsUtil.CopyTo(BufferNeed, idsNeed.Select(funcIdToName));
+            CollectionsUtil.ReplaceWith(BufferNeed, idsNeed.Select(funcIdToName));
             SubscribeUnsubscribe(current, BufferNeed);
         }
 
         private static void SubscribeUnsubscribe(List<string> current, List<string> need)
         {
-            CollectionsUtil.CopyToExcept(BufferSubscribe, need, current);
-            CollectionsUtil.CopyToExcept(BufferUnsubscribe, current, need);
+            CollectionsUtil.ReplaceWithExcept(BufferSubscribe, need, current);
+            CollectionsUtil.ReplaceWithExcept(BufferUnsubscribe, current, need);
 
             foreach (var toSubscribe in BufferSubscribe)
             {

@@ -121,7 +121,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities {
                 BotsAvatar.DraftRolesMask => AvatarsModule.GetDraftAvatars(RolesMask),
                 _ => Array.Empty<DraftAvatarData>()
             };
-            _draftAvatars.CopyTo(avatars);
+            _draftAvatars.ReplaceWith(avatars);
         }
 
         private void UpdatePredefinedAvatars() {
@@ -130,7 +130,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities {
                 BotsAvatar.PredefinedRolesMask => AvatarsModule.GetPredefinedAvatars(RolesMask),
                 _ => Array.Empty<PredefinedAvatarData>()
             };
-            _predefinedAvatars.CopyTo(avatars);
+            _predefinedAvatars.ReplaceWith(avatars);
         }
 
         private void UpdateSeats() {
@@ -140,7 +140,7 @@ namespace SelviVio.Runtime.Activities.Modules.Bots.Entities {
                 // The full list is copied, then shuffled, then cut down to NumBots. For example,
                 // 40 seats with NumBots 100 keeps all 40, while 40 seats with NumBots 10 keeps 10
                 // random seats.
-                _seats.CopyTo(_seatsAll);
+                _seats.ReplaceWith(_seatsAll);
                 _seats.Randomize();
                 
                 Int32 number = Mathf.Min(NumBots, _seats.Count);

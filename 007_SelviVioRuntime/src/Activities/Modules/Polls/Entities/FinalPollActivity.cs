@@ -59,7 +59,7 @@ namespace SelviVio.Runtime.Activities.Modules.Polls.Entities
             }
 
             // Copied into the reused list, so a restart replaces the previous questions.
-            CollectionsUtil.CopyTo(_questions, allQuestions);
+            CollectionsUtil.ReplaceWith(_questions, allQuestions);
         }
 
         private void StartPoll()

@@ -134,7 +134,7 @@ namespace SelviVio.Runtime.Activities.Modules.Sanctions.Entities
             
             // The model's id list is replaced with the current ids after clearing, because the
             // clearing step reads the previous list.
-            PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased.CollectionsUtil.CopyTo(
+            PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased.CollectionsUtil.ReplaceWith(
                 SanctionsModel.SanctionsUserIds,
                 userIds
             );

@@ -123,7 +123,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         {
             var name = _dropdownInputMesh.ValueText;
             _selectedIds.Clear();
-            if (_selectedMap.TryGetValue(name, out var ids)) _selectedIds.CopyTo(ids);
+            if (_selectedMap.TryGetValue(name, out var ids)) _selectedIds.ReplaceWith(ids);
             // Add is shown only when the chosen mesh has at least one overridable material.
             _buttonAdd.gameObject.SetActive(_selectedIds.Count > 0);
             UpdateTextNames();

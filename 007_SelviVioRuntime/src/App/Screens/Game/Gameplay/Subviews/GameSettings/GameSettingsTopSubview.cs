@@ -167,7 +167,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Gameplay.Subviews.GameSettings
 
       // Works on a copy of the saved ids: non-vegetation ids are kept, every vegetation id is
       // dropped, then the chosen range is appended.
-      CollectionsUtil.CopyTo(SpecialObjectLocalIds, LocalModel.SpecialObjectLocalIds);
+      CollectionsUtil.ReplaceWith(SpecialObjectLocalIds, LocalModel.SpecialObjectLocalIds);
       SpecialObjectLocalIds.RemoveAll(IsVegetationId);
       SpecialObjectLocalIds.AddRange(enabledVegetationIds);
 
