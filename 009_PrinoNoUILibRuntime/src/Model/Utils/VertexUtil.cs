@@ -75,10 +75,10 @@ namespace PrinoNo.UILib.Runtime.Model.Utils
             var values = new Values(angleStart, angleFill, numSegments, ringRect);
             var offsetRadius2 = values.Radius2 + border2;
             var offsetRect = new Rect(ringRect.position - border2, ringRect.size + border2 * 2f);
-            var radius2Inner = border > 0f ? offsetRadius2 : values.Radius2;
-            var radius2External = border > 0f ? values.Radius2 : offsetRadius2;
-            var rectInner = border > 0f ? offsetRect : ringRect;
-            var rectExternal = border > 0f ? ringRect : offsetRect;
+            var radius2External = border > 0f ? offsetRadius2 : values.Radius2;
+            var radius2Inner = border > 0f ? values.Radius2 : offsetRadius2;
+            var rectExternal = border > 0f ? offsetRect : ringRect;
+            var rectInner = border > 0f ? ringRect : offsetRect;
             // Vertices come in pairs, inner then outer, so segment i uses indices 2i-2 and 2i-1.
             for (var i = 1; i <= numSegments; i++)
             {
@@ -86,21 +86,21 @@ namespace PrinoNo.UILib.Runtime.Model.Utils
                 if (needToAdd)
                 {
                     var radians = values.RadiansStart + values.RadiansDelta * i;
-                    var posittionInner = GetPosition(center, radians, radius2External, rectExternal, isAsymmetric);
-                    var posittionExternal = GetPosition(center, radians, radius2Inner, rectInner, isAsymmetric);
+                    var positionInner = GetPosition(center, radians, radius2Inner, rectInner, isAsymmetric);
+                    var positionExternal = GetPosition(center, radians, radius2External, rectExternal, isAsymmetric);
                     // The starting pair is added once, before the first segment's end pair.
                     if (i == 1)
                     {
-                        var posittionInnerStart = GetPosition(center, values.RadiansStart, radius2External
-                            , rectExternal, isAsymmetric);
-                        var posittionExternalStart =
-                            GetPosition(center, values.RadiansStart, radius2Inner, rectInner, isAsymmetric);
-                        AddVert(vh, colorInner, posittionInnerStart, rect);
-                        AddVert(vh, colorExternal, posittionExternalStart, rect);
+                        var positionInnerStart = GetPosition(center, values.RadiansStart, radius2Inner
+                            , rectInner, isAsymmetric);
+                        var positionExternalStart =
+                            GetPosition(center, values.RadiansStart, radius2External, rectExternal, isAsymmetric);
+                        AddVert(vh, colorInner, positionInnerStart, rect);
+                        AddVert(vh, colorExternal, positionExternalStart, rect);
                     }
 
-                    AddVert(vh, colorInner, posittionInner, rect);
-                    AddVert(vh, colorExternal, posittionExternal, rect);
+                    AddVert(vh, colorInner, positionInner, rect);
+                    AddVert(vh, colorExternal, positionExternal, rect);
                 }
 
                 var start = i * 2 - 2;

@@ -131,11 +131,11 @@ namespace SelviVio.Runtime.Activities.Modules.UrlVideos.Components.Visualizers
     {
       // The frame is stored in the order shown: left, bottom, then one minus right and one minus
       // top. For example left 0.1 and right 0.2 give 0.1 and 0.8.
-      var right = Settings.ChromakeyLeft;
-      var top = Settings.ChromakeyBottom;
-      var left = 1 - Settings.ChromakeyRight;
-      var bottom = 1 - Settings.ChromakeyTop;
-      var frame = new Vector4(right, top, left, bottom);
+      var xMin = Settings.ChromakeyLeft;
+      var yMin = Settings.ChromakeyBottom;
+      var xMax = 1 - Settings.ChromakeyRight;
+      var yMax = 1 - Settings.ChromakeyTop;
+      var frame = new Vector4(xMin, yMin, xMax, yMax);
       var offset = new Vector3(Settings.ChromakeyOffsetX, Settings.ChromakeyOffsetY, Settings.ChromakeyOffsetZ);
 
       material.SetVector(ShadersProperties.IdFrame, frame);
