@@ -331,7 +331,7 @@ namespace PrinoNo.FirebaseLib.Runtime
 						AuthError.WeakPassword => FirebaseFail.WeakPassword,
 						_ => FirebaseFail.Unknown
 					},
-					StorageException storageeException => storageeException.ErrorCode switch
+					StorageException storageException => storageException.ErrorCode switch
 					{
 						StorageException.ErrorCanceled => FirebaseFail.Unavailable,
 						StorageException.ErrorRetryLimitExceeded => FirebaseFail.Unavailable,
@@ -497,9 +497,9 @@ namespace PrinoNo.FirebaseLib.Runtime
 				return CollectionsUtil.GetOrAdd(meta, DictionaryMetadata, FuncMetadata);
 			}
 
-			private static StorageReference GetStorageReference(StorageRefData colRef)
+			private static StorageReference GetStorageReference(StorageRefData storageRef)
 			{
-				return CollectionsUtil.GetOrAdd(colRef, DictionaryStorages, FuncStorage);
+				return CollectionsUtil.GetOrAdd(storageRef, DictionaryStorages, FuncStorage);
 			}
 
 			private static readonly Dictionary<MetadataData, MetadataChange> DictionaryMetadata = new Dictionary<MetadataData, MetadataChange>();

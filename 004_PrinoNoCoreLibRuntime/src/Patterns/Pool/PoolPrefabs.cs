@@ -171,7 +171,7 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Pool
         {
             // Unity's null check also skips destroyed objects; after quitting has begun, releases
             // are ignored.
-            if (instance == null || ApplicationUtil.IsQuiting)
+            if (instance == null || ApplicationUtil.IsQuitting)
                 return;
 
             if (Application.isPlaying)

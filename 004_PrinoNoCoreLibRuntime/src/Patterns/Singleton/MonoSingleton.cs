@@ -18,7 +18,7 @@ namespace PrinoNo.CoreLib.Runtime.Patterns.Singleton
         {
             get
             {
-                if (_instance == null && !ApplicationUtil.IsQuiting)
+                if (_instance == null && !ApplicationUtil.IsQuitting)
                 {
                     _instance = FindObjectOfType<T>();
                     

@@ -20,11 +20,11 @@ namespace PrinoNo.CoreLib.Runtime.Utils.UnityBased
 		/// <summary>
 		/// Set once Application.quitting fires and never reset afterwards.
 		/// </summary>
-		public static bool IsQuiting { get; private set; }
+		public static bool IsQuitting { get; private set; }
 
 		static ApplicationUtil()
 		{
-			Application.quitting += () => { IsQuiting = true; };
+			Application.quitting += () => { IsQuitting = true; };
 		}
 
 		public static void ChangePlayingMode(bool value)

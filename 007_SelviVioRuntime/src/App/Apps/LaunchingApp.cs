@@ -189,9 +189,9 @@ namespace SelviVio.Runtime.App.Apps
 			bool logIn = fail == FirebaseFail.WrongPassword;
 			string headerId = LocalizationModule.GetLocalizationId(fail);
 			// Wrong password returns to log-in; an inactive user goes to sign-up.
-			Action more = logIn ? Go<LogInScreen> : Go<SignUpEmailPassScreen>;
+			Action goToScreen = logIn ? Go<LogInScreen> : Go<SignUpEmailPassScreen>;
 
-			Confirm.Show(headerId, more, BaseLaunchingScreen.LastInputEmail);
+			Confirm.Show(headerId, goToScreen, BaseLaunchingScreen.LastInputEmail);
 		}
 
 		private static void ShowMessagePopupFor(FirebaseFail fail)

@@ -264,11 +264,11 @@ namespace PrinoNo.AssFramework.Runtime.App.Modules.Window
             {
                 // The 0.01 margin lets near-equal aspect ratios count as the widest.
                 var maxRatio = Resolutions.Select(r => r.x * 1f / r.y).Max() - 0.01f;
-                var viaIndex = Resolutions.FindIndex(r => r.x * 1f / r.y >= maxRatio && r.y >= _targetHeight);
+                var widestIndex = Resolutions.FindIndex(r => r.x * 1f / r.y >= maxRatio && r.y >= _targetHeight);
                 var fallbackIndex = Resolutions.FindIndex(r => r.y >= _targetHeight);
                 // Prefers the widest ratio at target height, then any at target height, else the
                 // last, largest-width entry.
-                ResolutionVariant = viaIndex >= 0 ? viaIndex : fallbackIndex >= 0 ? fallbackIndex : ResolutionVariantMax;
+                ResolutionVariant = widestIndex >= 0 ? widestIndex : fallbackIndex >= 0 ? fallbackIndex : ResolutionVariantMax;
             }
             void IPlatformImpl.ApplyResolutionVariant() => SwitchTo(Screen.fullScreenMode, Resolution);
 

@@ -320,13 +320,13 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
             foreach (int id in observedPlayers)
             {
                 UniversalSerializedData data = UsersModel.GetUniversalSession(id).Data;
-                UserRound statesModel = new UserRound(data);
+                UserRound userRound = new UserRound(data);
 
-                bool isCompatible = AreCompatible(activityId, statesModel);
-                bool isSameRound = AreSameRound(activityRound, statesModel);
-                bool isSameTurn = AreSameTurn(activityRound, statesModel);
+                bool isCompatible = AreCompatible(activityId, userRound);
+                bool isSameRound = AreSameRound(activityRound, userRound);
+                bool isSameTurn = AreSameTurn(activityRound, userRound);
 
-                if (isCompatible && isSameRound && isSameTurn && statesModel.States.HasFlag(vote))
+                if (isCompatible && isSameRound && isSameTurn && userRound.States.HasFlag(vote))
                 {
                     votesNum++;
                 }

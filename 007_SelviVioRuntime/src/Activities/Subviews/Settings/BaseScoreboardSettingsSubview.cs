@@ -146,13 +146,13 @@ namespace SelviVio.Runtime.Activities.Subviews.Settings
         private void AddScore(ScoreKind kind, short visual2Score)
         {
             var kindItem = _scoreKindPrefab.Get(_containerScores);
-            var s2vItem = _visual2ScorePrefab.Get(_containerScores);
+            var visual2ScoreItem = _visual2ScorePrefab.Get(_containerScores);
 
             kindItem.InitWith(kind);
-            s2vItem.text = visual2Score.ToString();
+            visual2ScoreItem.text = visual2Score.ToString();
 
             _scoreKindItems.Add(kindItem);
-            _visual2ScoreItems.Add(s2vItem);
+            _visual2ScoreItems.Add(visual2ScoreItem);
         }
         private void AddScoreHandler()
         {
@@ -183,10 +183,10 @@ namespace SelviVio.Runtime.Activities.Subviews.Settings
         private void RemoveScoreHandler()
         {
             var kindItem = _scoreKindItems.RemoveAndGetLast();
-            var s2vItem = _visual2ScoreItems.RemoveAndGetLast();
+            var visual2ScoreItem = _visual2ScoreItems.RemoveAndGetLast();
 
             kindItem.Release(_scoreKindPrefab, _containerScores);
-            s2vItem.Release(_visual2ScorePrefab, _containerScores);
+            visual2ScoreItem.Release(_visual2ScorePrefab, _containerScores);
 
             UpdateButtonsState();
         }

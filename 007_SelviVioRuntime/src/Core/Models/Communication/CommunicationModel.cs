@@ -211,7 +211,7 @@ namespace SelviVio.Runtime.Core.Models.Communication
                 HasActiveDictionary.Set(kind, mode, hasActiveChannel);
                 // The call and zone state is recomputed only on such a change, since it depends
                 // only on those flags.
-                CallZoneState = DeterminateCallZoneState();
+                CallZoneState = DetermineCallZoneState();
                 OnChannelsState.SafeInvoke();
             }
         }
@@ -471,15 +471,15 @@ namespace SelviVio.Runtime.Core.Models.Communication
             activeByKindMode.ReplaceWith(activeBySame);
         }
 
-        private static CallZoneState DeterminateCallZoneState()
+        private static CallZoneState DetermineCallZoneState()
         {
-            return new CallZoneState(DeterminateCallZoneMode());
+            return new CallZoneState(DetermineCallZoneMode());
         }
         /// <summary>
         /// Zone takes precedence over call and video over voice; this order decides the mode when
         /// several are active.
         /// </summary>
-        private static CallZoneMode DeterminateCallZoneMode()
+        private static CallZoneMode DetermineCallZoneMode()
         {
             if (HasActiveChannel(CommunicationKind.Zone, CommunicationMode.Video))
             {

@@ -207,10 +207,10 @@ namespace SelviVio.Runtime.Core.Models.Users
                 return string.Empty;
             if (InfoByBadge.ContainsKey(data) == false)
             {
-                var seed = ConfigBadges.BadgeInfoIndices
+                var infoParts = ConfigBadges.BadgeInfoIndices
                     .Select(i => data.StringArray.GetOrDefault(i, string.Empty))
                     .Where(s => string.IsNullOrEmpty(s) == false);
-                InfoByBadge[data] = string.Join(", ", seed);
+                InfoByBadge[data] = string.Join(", ", infoParts);
             }
             return InfoByBadge[data];
         }
@@ -218,8 +218,7 @@ namespace SelviVio.Runtime.Core.Models.Users
         private static string GetName(BadgeData data)
         {
             // Missing or out-of-range index falls back to an empty name.
-            var studyIndex = ConfigBadges.NameItemIndex;
-            return data.StringArray.GetOrDefault(studyIndex, string.Empty);
+            return data.StringArray.GetOrDefault(ConfigBadges.NameItemIndex, string.Empty);
         }
 
         /// <summary>
@@ -231,19 +230,18 @@ namespace SelviVio.Runtime.Core.Models.Users
             {
                 // Takes the first letter of each space-separated word, e.g. "Ann Lee" gives "AL",
                 // or "A.L." with dots.
-                var seed = name
+                var initials = name
                     .Trim()
                     .Split(' ')
                     .Where(s => s.Length > 0)
                     .Select(s => s[0]);
-                var data = name;
                 var value = ConfigBadges._initialsKind switch
                 {
-                    BadgesConfig.InitialsKind.Default => new string(seed.ToArray()),
-                    BadgesConfig.InitialsKind.UseDots => string.Join(".", seed) + ".",
+                    BadgesConfig.InitialsKind.Default => new string(initials.ToArray()),
+                    BadgesConfig.InitialsKind.UseDots => string.Join(".", initials) + ".",
                     _ => string.Empty,
                 };
-                InitialsByName[data] = value;
+                InitialsByName[name] = value;
             }
             return InitialsByName[name];
         }
@@ -369,13 +367,13 @@ namespace SelviVio.Runtime.Core.Models.Users
 
         #endregion Sanctions
         
-        #region Autility
+        #region Utility
         
         public static bool IsSenderCurrentUser(VolatileSerializedData data) => data.SenderUserId == CurrentUserId;
 
         public static bool IsSenderOtherUser(VolatileSerializedData data) => data.SenderUserId != CurrentUserId;
 
-        #endregion Autility
+        #endregion Utility
 
         /// <summary>
         /// One predicate instance per T, so the same delegate is reused for every handler of that

@@ -229,13 +229,13 @@ namespace SelviVio.Runtime.Core.Services.PhotonChat
 
         private static VisibleChannel GetOrAddVisibleChannel(string withUserId)
         {
-            var inited = GetVisibleChannelOrNull(withUserId);
-            if (inited == null)
+            var channel = GetVisibleChannelOrNull(withUserId);
+            if (channel == null)
             {
-                inited = ChannelsUtil.GetVisibleChannel(withUserId);
-                AddVisibleChannel(inited);
+                channel = ChannelsUtil.GetVisibleChannel(withUserId);
+                AddVisibleChannel(channel);
             }
-            return inited;
+            return channel;
         }
 
         private static void RemoveVisibleChannel(VisibleChannel channel)

@@ -52,14 +52,14 @@ namespace PrinoNo.RenderingLib.Runtime.Models.Materials.Utils
         {
             var cullMode = (UnityEngine.Rendering.CullMode)material.GetInt(ShadersProperties.IdCull);
             bool isReceiveShadows = material.GetInt(ShadersProperties.IdReceiveShadows) > 0;
-            bool isHandRAndRys = material.GetInt(ShadersProperties.IdHighlightsAndReflections) > 0;
+            bool isHighlightsAndReflections = material.GetInt(ShadersProperties.IdHighlightsAndReflections) > 0;
             bool isUseDetails = material.GetInt(ShadersProperties.IdUseDetails) > 0;
 
             // Back culling adds nothing; Front adds 1 and Off adds 2, because CullMode Off, Front
             // and Back are 0, 1 and 2.
             return LitBaseOffset + (int)UnityEngine.Rendering.CullMode.Back - (int)cullMode +
                    ( isReceiveShadows ? 1 : 0 ) * 3 +
-                   ( isHandRAndRys ? 1 : 0 ) * 6 +
+                   ( isHighlightsAndReflections ? 1 : 0 ) * 6 +
                    ( isUseDetails ? 1 : 0 ) * 12;
         }
 

@@ -36,7 +36,7 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Components
         private void OnCompleted(FlipchartResultsData data)
         {
             var teamName = EnumModel.GetEnumName<PlayerRoleEnumAttribute>(_playerRoleId);
-            List<FlipchartCard> initalCards = new List<FlipchartCard>();
+            List<FlipchartCard> initialCards = new List<FlipchartCard>();
             
             var activity = GetComponentInParent<FlipchartActivity>();
             var activityId = activity.GetActivityId();
@@ -56,11 +56,11 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Components
                 return;
 
             // Left cards go before right cards, matching the order the indexes were saved in.
-            initalCards.AddRange(activity.GetLeftCards().GetComponentsInChildren<FlipchartCard>());
-            initalCards.AddRange(activity.GetRightCards().GetComponentsInChildren<FlipchartCard>());
+            initialCards.AddRange(activity.GetLeftCards().GetComponentsInChildren<FlipchartCard>());
+            initialCards.AddRange(activity.GetRightCards().GetComponentsInChildren<FlipchartCard>());
 
             _resultsVisualizer.gameObject.SetActive(true);
-            _resultsVisualizer.Initialize(initalCards, backgrounds, teamName, question, data);
+            _resultsVisualizer.Initialize(initialCards, backgrounds, teamName, question, data);
         }
 
         private void OnDisable()

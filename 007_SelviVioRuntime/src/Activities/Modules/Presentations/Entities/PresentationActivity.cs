@@ -69,10 +69,10 @@ namespace SelviVio.Runtime.Activities.Modules.Presentations.Entities {
         private void UpdateSlides(IEnumerable<string> lines) {
             _slides.Clear();
             foreach (string line in lines) {
-                string lineIsland = line.Trim();
+                string trimmedLine = line.Trim();
 
-                if (lineIsland.Length > 0) {
-                    _slides.Add(lineIsland);
+                if (trimmedLine.Length > 0) {
+                    _slides.Add(trimmedLine);
                 }
             }
         }

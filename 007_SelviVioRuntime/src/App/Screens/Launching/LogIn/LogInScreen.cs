@@ -39,8 +39,8 @@ namespace SelviVio.Runtime.App.Screens.Launching.LogIn
         private void ResetPassHandler()
         {
             //check
-            var existEmail = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
-            if (!existEmail)
+            var isEmailValid = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
+            if (!isEmailValid)
             {
                 return;
             }
@@ -54,10 +54,10 @@ namespace SelviVio.Runtime.App.Screens.Launching.LogIn
         private void HandleNext()
         {
             //info
-            var existEmail = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
+            var isEmailValid = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
             // Both checks run before returning, so both fields get flagged.
-            var existPass = InputFieldsUtil.ValidatePass(_inputFieldPass);
-            if (!existEmail || !existPass)
+            var isPassValid = InputFieldsUtil.ValidatePass(_inputFieldPass);
+            if (!isEmailValid || !isPassValid)
             {
                 return;
             }

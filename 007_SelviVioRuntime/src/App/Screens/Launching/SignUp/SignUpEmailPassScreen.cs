@@ -42,12 +42,12 @@ namespace SelviVio.Runtime.App.Screens.Launching.SignUp
         private void HandleNext()
         {
             //info
-            var existEmail = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
+            var isEmailValid = InputFieldsUtil.ValidateEmail(_inputFieldEmail);
             // All three checks run before the early return, so every invalid field is flagged at
             // once rather than only the first.
-            var existPass = InputFieldsUtil.ValidatePass(_inputFieldPass);
-            var isProvidedPolicy = InputFieldsUtil.ValidatePrivacyPolicy(_togglePolicy);
-            if (!existEmail || !existPass || !isProvidedPolicy)
+            var isPassValid = InputFieldsUtil.ValidatePass(_inputFieldPass);
+            var isPolicyAccepted = InputFieldsUtil.ValidatePrivacyPolicy(_togglePolicy);
+            if (!isEmailValid || !isPassValid || !isPolicyAccepted)
             {
                 return;
             }

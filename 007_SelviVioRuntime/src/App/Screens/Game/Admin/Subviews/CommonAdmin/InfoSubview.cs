@@ -165,8 +165,8 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.CommonAdmin
             var formats = EnumUtil.GetValues<GraphicsFormat>().Where(IsSupportedForRender);
             // Joins the enum names, for example "R8_UNorm, R8G8_UNorm"; an empty result leaves
             // "Graphics Formats: " with nothing after it.
-            var string1 = Join(", ", formats);
-            UpdateText(_textGraphicsFormats, FormatGraphicsFormats, string1);
+            var formatsText = Join(", ", formats);
+            UpdateText(_textGraphicsFormats, FormatGraphicsFormats, formatsText);
         }
         private void UpdateSupportsInfo()
         {

@@ -220,9 +220,9 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
 
                 case ShaderPropertyType.Float:
                 case ShaderPropertyType.Range:
-                    var flt = _materialOverride.GetFloat(_propertyId);
+                    var floatValue = _materialOverride.GetFloat(_propertyId);
                     _inputFields[0]
-                        .SetTextWithoutNotify(flt.ToString(CultureInfo.InvariantCulture));
+                        .SetTextWithoutNotify(floatValue.ToString(CultureInfo.InvariantCulture));
                     break;
 
                 case ShaderPropertyType.Texture:
@@ -241,9 +241,9 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
 
                 // Int and any other type are shown as one integer.
                 default:
-                    var inte = _materialOverride.GetInt(_propertyId);
+                    var intValue = _materialOverride.GetInt(_propertyId);
                     _inputFields[0]
-                        .SetTextWithoutNotify(inte.ToString());
+                        .SetTextWithoutNotify(intValue.ToString());
                     break;
             }
         }

@@ -414,8 +414,8 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Utils
                 // overshoot wins, and on a tie the first candidate found is kept. For example, if
                 // the requirement is 2 bits, a piece covering those 2 plus 1 more scores 1, and
                 // one covering those 2 plus 3 more scores 3, so the first is chosen.
-                var new_requires = ~requires & bodyPiece._bodyParts;
-                var count = BitMaskUtil.CountBits((int)new_requires);
+                var extraParts = ~requires & bodyPiece._bodyParts;
+                var count = BitMaskUtil.CountBits((int)extraParts);
 
                 if (count < min)
                 {
