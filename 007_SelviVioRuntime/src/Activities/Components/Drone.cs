@@ -2,6 +2,7 @@ using PrinoNo.AssFramework.Runtime.App.Modules.Cameras;
 using PrinoNo.AssFramework.Runtime.App.Modules.Cameras.Model.Enumerations;
 using PrinoNo.AssFramework.Runtime.App.Modules.PlayerLoop;
 using PrinoNo.AssFramework.Runtime.App.Modules.PlayerLoop.Model.Interfaces;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Libs.InputLib.Modules.Input;
@@ -16,7 +17,7 @@ namespace SelviVio.Runtime.Activities.Components
     public class Drone : MonoBehaviour, ILateUpdateLooped
     {
         static DroneSettingsData DroneSettings =>
-            LocalModel.GetOrInit<DroneSettingsData>(5, 0, 0);
+            LocalModel.GetOrInit<DroneSettingsData>(DataIds.DroneSettings, 0, 0);
 
         static float RotationFactor => DroneSettings.RotationFactor;
         static float Speed => DroneSettings.Speed;

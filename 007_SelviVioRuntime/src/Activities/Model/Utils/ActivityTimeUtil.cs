@@ -1,3 +1,4 @@
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Firebase;
@@ -8,7 +9,7 @@ namespace SelviVio.Runtime.Activities.Model.Utils
     {
         #region PropertiesAndFields
 
-        private static ActivitiesData Activities => SharedModel.GetOrInitServer<ActivitiesData>(5);
+        private static ActivitiesData Activities => SharedModel.GetOrInitServer<ActivitiesData>(DataIds.Activities);
 
         #endregion
 

@@ -80,7 +80,7 @@ namespace SelviVio.Runtime.Activities.Models.Scoreboard
         {
             // Data id 2 is the same id that ActivityWithScoreboard requests and lists in its
             // server data ids.
-            var scoreboard = ActivitiesModel.GetOrInitServer<ScoreboardData>(activityId, 2);
+            var scoreboard = ActivitiesModel.GetOrInitServer<ScoreboardData>(activityId, DataIds.ActivityScoreboard);
             if (resetIfNeed)
             {
                 ResetScoreboardIfNeed(scoreboard, activityId);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Activities.EnumAttributes;
@@ -142,7 +143,7 @@ namespace SelviVio.Runtime.Core.Models.Activities
         /// Settings always use data id 1, the same slot HasReceivedSettings checks.
         /// </summary>
         public static T GetSettings<T> (int activityId) where T : BaseSettings, new() =>
-            GetOrInitServer<T>(activityId, 1);
+            GetOrInitServer<T>(activityId, DataIds.ActivitySettings);
 
         /// <summary>
         /// Listeners are notified only when the stored data actually changed; null is ignored.
@@ -160,7 +161,7 @@ namespace SelviVio.Runtime.Core.Models.Activities
         }
 
 
-        public static bool HasReceivedSettings (int activityId) => HasServerData(activityId, 1);
+        public static bool HasReceivedSettings (int activityId) => HasServerData(activityId, DataIds.ActivitySettings);
 
         public static bool HasServerData (int activityId, int dataId) => DataContainersMapServer.HasData(activityId, dataId);
 

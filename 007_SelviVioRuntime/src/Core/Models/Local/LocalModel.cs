@@ -69,7 +69,7 @@ namespace SelviVio.Runtime.Core.Models.Local
     /// <summary>
     /// Uses data id 1 with event 0 and generation 0.
     /// </summary>
-    public static GameSettingsData GameSettings => GetOrInit<GameSettingsData>(1);
+    public static GameSettingsData GameSettings => GetOrInit<GameSettingsData>(DataIds.GameSettings);
 
     public static string CameraName => GameSettings.CameraName;
 

@@ -1,6 +1,7 @@
 #region Using Directives
 
 using PrinoNo.CoreLib.Runtime.Patterns.EventBus;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared.Data;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Shared;
@@ -22,7 +23,7 @@ namespace SelviVio.Runtime.Core.Models.Shared
     /// <summary>
     /// Data id 1 is fixed by the EventSettingsData constructor; both must change together.
     /// </summary>
-    public static EventSettingsData EventSettings => GetOrInitServer<EventSettingsData>(1);
+    public static EventSettingsData EventSettings => GetOrInitServer<EventSettingsData>(DataIds.EventSettings);
 
     public static StartEventData StartEventData { get; private set; }
 

@@ -170,9 +170,9 @@ namespace SelviVio.Runtime.Core.Models.Users
         /// <summary>
         /// Data id 3 must match the id set in the AvatarUserData constructor.
         /// </summary>
-        public static bool ContainsAvatar(int userId) => HasSessionData(userId, 3);
+        public static bool ContainsAvatar(int userId) => HasSessionData(userId, DataIds.AvatarUser);
 
-        public static AvatarUserData GetAvatar(int userId) => GetOrInitSession<AvatarUserData>(userId, 3);
+        public static AvatarUserData GetAvatar(int userId) => GetOrInitSession<AvatarUserData>(userId, DataIds.AvatarUser);
 
         #endregion Avatar
 
@@ -182,11 +182,11 @@ namespace SelviVio.Runtime.Core.Models.Users
 
         public static string CurrentName => GetName(CurrentBadge);
 
-        public static BadgeFullData CurrentBadgeFull => GetOrInitServer<BadgeFullData>(CurrentUserId, 1);
+        public static BadgeFullData CurrentBadgeFull => GetOrInitServer<BadgeFullData>(CurrentUserId, DataIds.BadgeFull);
 
-        public static bool ContainsBadge(int userId) => HasSessionData(userId, 1);
+        public static bool ContainsBadge(int userId) => HasSessionData(userId, DataIds.Badge);
 
-        public static BadgeData GetBadge(int userId) => GetOrInitSession<BadgeData>(userId, 1);
+        public static BadgeData GetBadge(int userId) => GetOrInitSession<BadgeData>(userId, DataIds.Badge);
 
         public static string GetBadgeInfo(int userId) => GetBadgeInfo(GetBadge(userId));
 
@@ -252,7 +252,7 @@ namespace SelviVio.Runtime.Core.Models.Users
 
         public static CommunicationData CurrentCommunication => GetCommunication(CurrentUserId);
 
-        public static CommunicationData GetCommunication(int userId) => GetOrInitSession<CommunicationData>(userId, 6);
+        public static CommunicationData GetCommunication(int userId) => GetOrInitSession<CommunicationData>(userId, DataIds.Communication);
 
         #endregion Communication
 
@@ -260,7 +260,7 @@ namespace SelviVio.Runtime.Core.Models.Users
 
         public static RoomAreaData CurrentRoomArea => GetRoomAreaData(CurrentUserId);
 
-        public static RoomAreaData GetRoomAreaData(int userId) => GetOrInitSession<RoomAreaData>(userId, 5);
+        public static RoomAreaData GetRoomAreaData(int userId) => GetOrInitSession<RoomAreaData>(userId, DataIds.RoomArea);
 
         #endregion RoomArea
 
@@ -268,7 +268,7 @@ namespace SelviVio.Runtime.Core.Models.Users
 
         public static SitData CurrentSitData => GetSit(CurrentUserId);
 
-        public static SitData GetSit(int userId) => GetOrInitSession<SitData>(userId, 4);
+        public static SitData GetSit(int userId) => GetOrInitSession<SitData>(userId, DataIds.Sit);
 
         #endregion Sit
 
@@ -327,7 +327,7 @@ namespace SelviVio.Runtime.Core.Models.Users
         
         public static bool HasRole(int userId, int roleId) => PlayerRolesUtil.HasRole(roleId, GetRolesMask(userId));
 
-        private static PlayerRolesData GetPlayerRoles(int userId) => GetOrInitSession<PlayerRolesData>(userId, 2);
+        private static PlayerRolesData GetPlayerRoles(int userId) => GetOrInitSession<PlayerRolesData>(userId, DataIds.PlayerRoles);
 
         private static bool HasGlobalVoiceRole(int userId) => HasAnyRole(userId, ConfigRoles._globalVoiceRoleIds);
 

@@ -1,3 +1,4 @@
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Subviews;
@@ -15,7 +16,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.CommonAdmin
 
         [SerializeField] private Toggle _toggleRequestActivitySettings;
 
-        private static AdminSettingsData AdminSettings => LocalModel.GetOrInit<AdminSettingsData>(6);
+        private static AdminSettingsData AdminSettings => LocalModel.GetOrInit<AdminSettingsData>(DataIds.AdminSettings);
 
         private void OnEnable()
         {

@@ -1,4 +1,5 @@
 using System.Globalization;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Local.Data;
 using SelviVio.Runtime.Core.Subviews;
@@ -18,7 +19,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.CommonAdmin
         [SerializeField] private TMP_InputField _inputFieldSpeed;
         [SerializeField] private TMP_InputField _inputFieldSpeedBoosted;
 
-        private static DroneSettingsData DroneSettings => LocalModel.GetOrInit<DroneSettingsData>(5);
+        private static DroneSettingsData DroneSettings => LocalModel.GetOrInit<DroneSettingsData>(DataIds.DroneSettings);
 
         private void OnEnable()
         {
