@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SelviVio.Runtime.App.Utils;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using UnityEngine;
@@ -45,7 +46,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
 		private readonly List<string> _itemsIds = new List<string>();
 
 		private static MaterialOverridesData Data =>
-			SharedModel.GetOrInitServer<MaterialOverridesData>(6);
+			SharedModel.GetOrInitServer<MaterialOverridesData>(DataIds.MaterialOverrides);
         
         private void OnEnable()
         {

@@ -1,6 +1,7 @@
 using SelviVio.Runtime.App.Modules.Admin;
 using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using UnityEngine;
@@ -29,7 +30,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         private SelectedOverrideSubview _selectedOverrideSubview;
 
         private static MaterialOverridesData Data =>
-	        SharedModel.GetOrInitServer<MaterialOverridesData>(6);
+	        SharedModel.GetOrInitServer<MaterialOverridesData>(DataIds.MaterialOverrides);
 
         protected override void OnEnable()
         {

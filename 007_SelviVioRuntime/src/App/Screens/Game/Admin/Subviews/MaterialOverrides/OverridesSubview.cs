@@ -4,6 +4,7 @@ using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
 using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Loading;
@@ -37,7 +38,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         /// Read fresh on every access rather than cached, because a reset replaces the shared
         /// instance.
         /// </summary>
-        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(6);
+        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(DataIds.MaterialOverrides);
 
         private static void ToggleHandler(bool value) => Data.IsActive = value;
 

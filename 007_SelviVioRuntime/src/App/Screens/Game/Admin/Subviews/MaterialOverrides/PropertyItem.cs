@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Loading;
 using TMPro;
@@ -45,7 +46,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         private Shader _shader;
         public int PropertyIndex { get; private set; }
         public ShaderPropertyType PropertyType { get; private set; }
-        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(6);
+        private static MaterialOverridesData Data => SharedModel.GetOrInitServer<MaterialOverridesData>(DataIds.MaterialOverrides);
         private bool IsColor => PropertyType == ShaderPropertyType.Color;
         private bool IsTexture => PropertyType == ShaderPropertyType.Texture;
 

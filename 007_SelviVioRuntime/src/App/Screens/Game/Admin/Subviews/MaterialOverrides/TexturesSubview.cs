@@ -2,6 +2,7 @@ using SelviVio.Runtime.App.Modules.MaterialOverrides;
 using SelviVio.Runtime.App.Modules.MaterialOverrides.Model.Data;
 using static SelviVio.Runtime.App.Subviews.Popups.BasicPopups;
 using SelviVio.Runtime.App.Utils;
+using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Shared;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.Loading;
@@ -67,7 +68,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.MaterialOverrides
         [SerializeField] private Toggle _toggleToCrop;
 
         private static MaterialOverridesData Data =>
-            SharedModel.GetOrInitServer<MaterialOverridesData>(6);
+            SharedModel.GetOrInitServer<MaterialOverridesData>(DataIds.MaterialOverrides);
 
         private readonly System.Collections.Generic.List<TextureItem> _items =
             new System.Collections.Generic.List<TextureItem>();

@@ -26,7 +26,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.SpecialObjects
 		private readonly List<SpecialObjectItem> _specialObjectItems = new List<SpecialObjectItem>();
         
         private static SpecialObjectsData Data =>
-	        SharedModel.GetOrInitServer<SpecialObjectsData>(4);
+	        SharedModel.GetOrInitServer<SpecialObjectsData>(SpecialObjectsData.Id);
 
         protected override void Awake()
         {

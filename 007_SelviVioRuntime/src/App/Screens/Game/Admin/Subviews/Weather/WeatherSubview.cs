@@ -31,7 +31,7 @@ namespace SelviVio.Runtime.App.Screens.Game.Admin.Subviews.Weather
         {
             // Reuses the server copy of the weather data, so fields not set here keep their
             // current values.
-            var data = SharedModel.GetOrInitServer<WeatherData>(3);
+            var data = SharedModel.GetOrInitServer<WeatherData>(WeatherData.Id);
             // The server time is stamped with the new speed and start hour, so clients can work
             // out the weather from one shared moment.
             data.ServerTime = FirebaseService.GetServerTime();
