@@ -373,9 +373,9 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Components
         {
             var currentActivityStartId = ActivityTimeUtil.GetActivityStartId(_activityId);
 
-            if (ActivitiesModel.HasSessionData(_activityId, 1))
+            if (ActivitiesModel.HasSessionData(_activityId, FlipChartRealtimeData.FlipChartDataId))
             {
-                _lastData = ActivitiesModel.GetOrInitSession<FlipChartRealtimeData>(_activityId, 1);
+                _lastData = ActivitiesModel.GetOrInitSession<FlipChartRealtimeData>(_activityId, FlipChartRealtimeData.FlipChartDataId);
             }
 
             // Session data from an earlier run of the activity, with a different start id, is
@@ -384,7 +384,7 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Components
             {
                 _lastData = new FlipChartRealtimeData
                 {
-                    DataId = 1,
+                    DataId = FlipChartRealtimeData.FlipChartDataId,
                     ActivityId = _activityId,
                     IsFinished = false,
                     ActivityStartId = currentActivityStartId
@@ -408,9 +408,9 @@ namespace SelviVio.Runtime.Activities.Modules.Flipchart.Components
             
             while (true)
             {
-                if (ActivitiesModel.HasSessionData(_activityId, 1))
+                if (ActivitiesModel.HasSessionData(_activityId, FlipChartRealtimeData.FlipChartDataId))
                 {
-                    _lastData = ActivitiesModel.GetOrInitSession<FlipChartRealtimeData>(_activityId, 1);
+                    _lastData = ActivitiesModel.GetOrInitSession<FlipChartRealtimeData>(_activityId, FlipChartRealtimeData.FlipChartDataId);
                     if (_lastData.ActivityStartId == ActivityTimeUtil.GetActivityStartId(_activityId) && _lastData.IsFinished)
                     {
                         Hide();
