@@ -274,7 +274,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Culling
             if(!_passesInitialized)
             { 
                 // Mode 1 is the texture readback mode; mode 0 is the buffer mode.
-                var mode = (CullingPassMode)(_fallbackToTextureReadback ? 1 : 0);
+                var mode = _fallbackToTextureReadback ? CullingPassMode.Color : CullingPassMode.Depth;
                 _cullingPass = CreatePass(_renderSize, mode);
                 _cullingPassDebug = CreatePass(_renderSize, CullingPassMode.Debug);
                 _passesInitialized = true;

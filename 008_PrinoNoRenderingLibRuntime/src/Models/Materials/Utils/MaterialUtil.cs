@@ -301,8 +301,8 @@ namespace PrinoNo.RenderingLib.Runtime.Models.Materials.Utils
             // Keeps the width of the target HSV range and recentres it on the new color. Example:
             // min 0.2 and max 0.4 per channel with a new hue of 0.7 give min 0.6 and max 0.8,
             // before rounding.
-            var hsvMax = (Vector4)material.GetVector(idTargetMax);
-            var hsvMin = (Vector4)material.GetVector(idTargetMin);
+            var hsvMax = material.GetVector(idTargetMax);
+            var hsvMin = material.GetVector(idTargetMin);
             var offset = (hsvMax - hsvMin) / 2f;
             var hsv = (Vector4)ColorUtil.RgbToHsv(color);
             var max = MathUtil.RoundHalf(hsv + offset);

@@ -57,6 +57,6 @@ namespace SelviVio.Runtime.Core.Models.Communication.VO
         /// Hashes the same three fields Equals compares, keeping dictionary and set lookups
         /// consistent.
         /// </summary>
-        public override int GetHashCode () => HashCode.Combine(_channelName, UserId, (int)(byte)VideoKind);
+        public override int GetHashCode () => HashCode.Combine(_channelName, UserId, (int)VideoKind);
     }
 }
