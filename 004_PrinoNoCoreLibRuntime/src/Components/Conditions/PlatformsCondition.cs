@@ -38,9 +38,7 @@ namespace PrinoNo.CoreLib.Runtime.Components.Conditions
 				? ApplicationUtil.CompilationPlatform
 				: Application.platform;
 			
-			var toRespect = _targetPlatforms.Contains(currentPlatform);
-
-			return toRespect;
+			return _targetPlatforms.Contains(currentPlatform);
 		}
 	}
 }

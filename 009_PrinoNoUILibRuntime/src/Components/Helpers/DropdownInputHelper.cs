@@ -72,8 +72,7 @@ namespace PrinoNo.UILib.Runtime.Components.Helpers
             var search = _inputSearch.text;
             // An empty search matches every option, and matching is a case-insensitive substring
             // test.
-            var result = search.Length == 0 || option.text.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0;
-            return result;
+            return search.Length == 0 || option.text.IndexOf(search, StringComparison.OrdinalIgnoreCase) >= 0;
         }
 
         private void UpdateValue()

@@ -187,9 +187,7 @@ namespace SelviVio.Runtime.Core.Modules.Navigation
         {
             float normalizedX = GetNormalizedOnMap(position.x, 0);
             float normalizedY = GetNormalizedOnMap(position.z, 2);
-            var normalized = new Vector2(normalizedX, normalizedY);
-
-            return normalized;
+            return new Vector2(normalizedX, normalizedY);
         }
 
         /// <summary>
@@ -272,9 +270,7 @@ namespace SelviVio.Runtime.Core.Modules.Navigation
             var bounds = MapConfig._mapBounds;
             float start = bounds.min[index];
             float end = bounds.max[index];
-            var normalized = Mathf.InverseLerp(start, end, position);
-
-            return normalized;
+            return Mathf.InverseLerp(start, end, position);
         }
 
         private static LocationData GetLocation(int locationId)

@@ -293,8 +293,7 @@ namespace SelviVio.Runtime.Core.Services.PhotonChat
         {
             get
             {
-                var result = _chatClient?.chatPeer != null && _chatClient.State != ChatState.Uninitialized && _chatClient.State != ChatState.Disconnected;
-                return result;
+                return _chatClient?.chatPeer != null && _chatClient.State != ChatState.Uninitialized && _chatClient.State != ChatState.Disconnected;
             }
         }
 

@@ -143,9 +143,7 @@ namespace SelviVio.Runtime.Core.Modules.Navigation.Model.Utils
         {
             Vector3Int roomXyz = GetXyz(data._numRooms, roomId - data._startRoomId);
             Vector3Int areaXyz = GetXyz(data._numAreas, areaIndex - StartArea);
-            var position = GetPosition(data, roomXyz, areaXyz, normalized);
-
-            return position;
+            return GetPosition(data, roomXyz, areaXyz, normalized);
         }
 
         /// <summary>
