@@ -122,11 +122,11 @@ namespace UnityEngine
 
         Store store;
 
-        Store S => store != null && store.owner == this ? store : store = store?.CopyFor(this) ?? new Store(this);
+        Store OwnStore => store != null && store.owner == this ? store : store = store?.CopyFor(this) ?? new Store(this);
 
         public Material(Shader shader)
         {
-            S.shader = shader;
+            OwnStore.shader = shader;
             name = shader != null ? shader.name : "";
         }
 
@@ -138,36 +138,36 @@ namespace UnityEngine
 
         public Shader shader
         {
-            get => S.shader;
-            set => S.shader = value;
+            get => OwnStore.shader;
+            set => OwnStore.shader = value;
         }
 
         // -1 means "the shader's queue"; a shader here carries no queue, so the geometry queue is reported.
         public int renderQueue
         {
-            get => S.queue >= 0 ? S.queue : 2000;
-            set => S.queue = value;
+            get => OwnStore.queue >= 0 ? OwnStore.queue : 2000;
+            set => OwnStore.queue = value;
         }
 
         public string[] shaderKeywords
         {
-            get => S.keywords.ToArray();
+            get => OwnStore.keywords.ToArray();
             set
             {
-                S.keywords.Clear();
-                if (value != null) S.keywords.UnionWith(value);
+                OwnStore.keywords.Clear();
+                if (value != null) OwnStore.keywords.UnionWith(value);
             }
         }
 
-        public void EnableKeyword(string keyword) => S.keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => S.keywords.Remove(keyword);
+        public void EnableKeyword(string keyword) => OwnStore.keywords.Add(keyword);
+        public void DisableKeyword(string keyword) => OwnStore.keywords.Remove(keyword);
 
-        public void CopyPropertiesFromMaterial(Material source) => store = source.S.CopyFor(this);
+        public void CopyPropertiesFromMaterial(Material source) => store = source.OwnStore.CopyFor(this);
 
         // A property counts as present when the material holds a value for it or its shader declares it.
         public bool HasProperty(int nameID)
         {
-            Store s = S;
+            Store s = OwnStore;
             if (s.floats.ContainsKey(nameID) || s.integers.ContainsKey(nameID) || s.vectors.ContainsKey(nameID) ||
                 s.textures.ContainsKey(nameID) || s.floatArrays.ContainsKey(nameID) || s.buffers.ContainsKey(nameID))
                 return true;
@@ -178,37 +178,37 @@ namespace UnityEngine
         }
 
         // Int properties share the float store, as in the engine; SetInteger has its own integer store.
-        public void SetFloat(int nameID, float value) => S.floats[nameID] = value;
-        public float GetFloat(int nameID) => S.floats.TryGetValue(nameID, out float v) ? v : 0f;
-        public void SetInt(int nameID, int value) => S.floats[nameID] = value;
+        public void SetFloat(int nameID, float value) => OwnStore.floats[nameID] = value;
+        public float GetFloat(int nameID) => OwnStore.floats.TryGetValue(nameID, out float v) ? v : 0f;
+        public void SetInt(int nameID, int value) => OwnStore.floats[nameID] = value;
         public int GetInt(int nameID) => (int)GetFloat(nameID);
-        public void SetInteger(int nameID, int value) => S.integers[nameID] = value;
-        public int GetInteger(int nameID) => S.integers.TryGetValue(nameID, out int v) ? v : 0;
-        public void SetFloatArray(int nameID, float[] values) => S.floatArrays[nameID] = (float[])values.Clone();
+        public void SetInteger(int nameID, int value) => OwnStore.integers[nameID] = value;
+        public int GetInteger(int nameID) => OwnStore.integers.TryGetValue(nameID, out int v) ? v : 0;
+        public void SetFloatArray(int nameID, float[] values) => OwnStore.floatArrays[nameID] = (float[])values.Clone();
 
         // Colours and vectors share one store, so a colour set can be read back as a vector and the reverse.
-        public void SetColor(int nameID, Color value) => S.vectors[nameID] = new Vector4(value.r, value.g, value.b, value.a);
+        public void SetColor(int nameID, Color value) => OwnStore.vectors[nameID] = new Vector4(value.r, value.g, value.b, value.a);
         public Color GetColor(int nameID)
         {
             Vector4 v = GetVector(nameID);
             return new Color(v.x, v.y, v.z, v.w);
         }
-        public void SetVector(int nameID, Vector4 value) => S.vectors[nameID] = value;
-        public Vector4 GetVector(int nameID) => S.vectors.TryGetValue(nameID, out Vector4 v) ? v : Vector4.zero;
+        public void SetVector(int nameID, Vector4 value) => OwnStore.vectors[nameID] = value;
+        public Vector4 GetVector(int nameID) => OwnStore.vectors.TryGetValue(nameID, out Vector4 v) ? v : Vector4.zero;
 
-        public void SetTexture(int nameID, Texture value) => S.textures[nameID] = value;
-        public Texture GetTexture(int nameID) => S.textures.TryGetValue(nameID, out Texture t) ? t : null;
+        public void SetTexture(int nameID, Texture value) => OwnStore.textures[nameID] = value;
+        public Texture GetTexture(int nameID) => OwnStore.textures.TryGetValue(nameID, out Texture t) ? t : null;
 
-        Vector4 GetScaleOffset(int nameID) => S.textureScaleOffsets.TryGetValue(nameID, out Vector4 v) ? v : new Vector4(1f, 1f, 0f, 0f);
+        Vector4 GetScaleOffset(int nameID) => OwnStore.textureScaleOffsets.TryGetValue(nameID, out Vector4 v) ? v : new Vector4(1f, 1f, 0f, 0f);
         public void SetTextureScale(int nameID, Vector2 value)
         {
             Vector4 st = GetScaleOffset(nameID);
-            S.textureScaleOffsets[nameID] = new Vector4(value.x, value.y, st.z, st.w);
+            OwnStore.textureScaleOffsets[nameID] = new Vector4(value.x, value.y, st.z, st.w);
         }
         public void SetTextureOffset(int nameID, Vector2 value)
         {
             Vector4 st = GetScaleOffset(nameID);
-            S.textureScaleOffsets[nameID] = new Vector4(st.x, st.y, value.x, value.y);
+            OwnStore.textureScaleOffsets[nameID] = new Vector4(st.x, st.y, value.x, value.y);
         }
 
         static readonly int MainTexId = Shader.PropertyToID("_MainTex");
@@ -231,7 +231,7 @@ namespace UnityEngine
         public void Lerp(Material start, Material end, float t)
         {
             t = Mathf.Clamp01(t);
-            Store s = S, a = start.S, b = end.S;
+            Store s = OwnStore, a = start.OwnStore, b = end.OwnStore;
             foreach (var p in a.floats.ToList())
                 if (b.floats.TryGetValue(p.Key, out float to)) s.floats[p.Key] = Mathf.LerpUnclamped(p.Value, to, t);
             foreach (var p in a.vectors.ToList())
@@ -250,19 +250,19 @@ namespace UnityEngine
             set => SetTextureOffset(MainTexId, value);
         }
 
-        public void SetBuffer(int nameID, GraphicsBuffer value) => S.buffers[nameID] = value;
+        public void SetBuffer(int nameID, GraphicsBuffer value) => OwnStore.buffers[nameID] = value;
 
         public void SetOverrideTag(string tag, string val)
         {
-            if (string.IsNullOrEmpty(val)) S.tags.Remove(tag);
-            else S.tags[tag] = val;
+            if (string.IsNullOrEmpty(val)) OwnStore.tags.Remove(tag);
+            else OwnStore.tags[tag] = val;
         }
 
         // CRC-32 of the name, shader, queue and every property, keyword and tag held, so any change to them gives
         // another value; equal content gives the same value.
         public int ComputeCRC()
         {
-            Store s = S;
+            Store s = OwnStore;
             using (var stream = new MemoryStream())
             using (var writer = new BinaryWriter(stream))
             {
