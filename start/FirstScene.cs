@@ -122,7 +122,7 @@ namespace Start
     }
 
     /// <summary>
-    /// The data files that ship with the main code (007_SelviVioRuntime/data), copied beside the program.
+    /// The data files that ship with the main code (SelviVio.Runtime/data), copied beside the program.
     /// </summary>
     public static class ShippedData
     {

@@ -13,7 +13,7 @@ namespace Start
 {
     /// <summary>
     /// Registers the scenes that the program loads after the first one, and the content that names them: the event's
-    /// content steps (007_SelviVioRuntime/data/content-steps.json) under ContentStepsAddress, the content objects
+    /// content steps (SelviVio.Runtime/data/content-steps.json) under ContentStepsAddress, the content objects
     /// that the steps load, and each scene under the key that its step names.
     /// </summary>
     public static class LaterScenes
@@ -28,7 +28,7 @@ namespace Start
         public const string GameScene = "GameApp";
 
         /// <summary>
-        /// The address of the avatar catalogue (007_SelviVioRuntime/data/avatars.json), a content step.
+        /// The address of the avatar catalogue (SelviVio.Runtime/data/avatars.json), a content step.
         /// </summary>
         public const string AvatarsAssetsAddress = "avatars-assets";
 

@@ -41,7 +41,7 @@ using ContestQuestionHolder = SelviVio.Runtime.Activities.Modules.Questions.Mode
 namespace Start.Scenes
 {
     /// <summary>
-    /// The parts of the activities that the game scene holds beside their modules (007_SelviVioRuntime/data/activity-parts.json):
+    /// The parts of the activities that the game scene holds beside their modules (SelviVio.Runtime/data/activity-parts.json):
     /// the contest's questions and the object that opens it while it runs, the polls' questions and pictures and the
     /// answer containers of their popups, the groups of the theme of the day, the marketing link's trigger zone, inactive until the
     /// activity arms it, the figure-colour poll's pictures and colours and the spot where a team starts that team poll, the

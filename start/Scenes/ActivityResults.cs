@@ -25,7 +25,7 @@ using UnityEngine.UI;
 namespace Start.Scenes
 {
     /// <summary>
-    /// What the game screen shows of the activities' results (007_SelviVioRuntime/data/activity-parts.json): for each
+    /// What the game screen shows of the activities' results (SelviVio.Runtime/data/activity-parts.json): for each
     /// activity with a scoreboard, while it runs, the player's own score, the last gain (for a moment) and the board of
     /// the best rows, and at its finish the player's score or the winners; for the diagram, table and figure-colour
     /// polls, while they run, their result panels (the figure-colour one by team). Also the lottery's winner message and

@@ -9,7 +9,7 @@ using UnityEngine;
 namespace Start.Scenes
 {
     /// <summary>
-    /// The avatar catalogue that the content steps load: 007_SelviVioRuntime/data/avatars.json holds the items
+    /// The avatar catalogue that the content steps load: SelviVio.Runtime/data/avatars.json holds the items
     /// (ids, roles, which materials and meshes each uses, by index); the art behind the material and mesh keys and
     /// the avatar body prefab that every item fits are blank objects; every material has a blank detail mask.
     /// </summary>

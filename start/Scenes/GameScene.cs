@@ -37,7 +37,7 @@ namespace Start.Scenes
     /// <summary>
     /// The event's world: the game app with its screens (connecting, gameplay with its HUD, chat, admin with its
     /// tools) and popups, the modules and systems of the game, the enum names, the map camera, the rooms and locations
-    /// and the special objects (007_SelviVioRuntime/data/event-world.json) and the activities with their modules.
+    /// and the special objects (SelviVio.Runtime/data/event-world.json) and the activities with their modules.
     /// </summary>
     internal static class GameScene
     {
