@@ -79,5 +79,16 @@ namespace Game.Tests.CoreLib
 
             Assert.Equal(new[] { "chat3" }, _calls);
         }
+
+        [Fact]
+        public void NestedDispatchOfTheSameType_LetsTheOuterHandlersFinish()
+        {
+            Handling.AddHandler<ChatEvent>(e => { if (e.Value == 1) _bus.Dispatching.Dispatch(new ChatEvent { Value = 2 }); });
+            Handling.AddHandler<ChatEvent>(OnChat);
+
+            _bus.Dispatching.Dispatch(new ChatEvent { Value = 1 });
+
+            Assert.Equal(new[] { "chat2", "chat1" }, _calls);
+        }
     }
 }
