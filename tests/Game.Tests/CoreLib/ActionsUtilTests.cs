@@ -40,6 +40,22 @@ namespace Game.Tests.CoreLib
             Assert.Empty(actions);
         }
 
+        [Fact]
+        public void SafeInvokeAndClear_CalledFromAnAction_LetsTheOuterActionsFinish()
+        {
+            var nested = false;
+            var inner = new List<Action> { () => _calls.Add("inner") };
+            var actions = new List<Action>
+            {
+                () => { if (nested) return; nested = true; inner.SafeInvokeAndClear(); },
+                () => _calls.Add("outer")
+            };
+
+            ActionsUtil.SafeInvokeAndClear(actions);
+
+            Assert.Equal(new[] { "inner", "outer" }, _calls);
+        }
+
         [Theory]
         [InlineData(true, "ok")]
         [InlineData(false, "fail")]
