@@ -90,6 +90,7 @@ namespace Game.Tests.Libs
             Assert.Null(SerializedData.Deserialize(new object[] { obj, new object[0] }));
             Assert.Null(SerializedData.Deserialize(new object[] { 0, obj }));
             Assert.Null(SerializedData.Deserialize(new object[] { 0, new object[0], obj }));
+            Assert.Null(SerializedData.Deserialize(new object[] { -1, new object[0] }));
         }
 
         [Theory]
