@@ -85,5 +85,18 @@ namespace Game.Tests.AddressablesLib
             Assert.False(loader.Data._isReleased);
             Assert.Same(_mesh, _filter.sharedMesh);
         }
+
+        [Fact]
+        public void LoadWithAMissingKeyStillEndsLoading()
+        {
+            var loader = CreateLoader("LoaderMissing");
+            loader.Data._meshKeys = new[] { "LoaderMissing.none" };
+            EngineLoop.Frame();
+
+            _gameObject.SetActive(true);
+            EngineLoop.Frames(3);
+
+            Assert.False(AddressablesLoaderModel.IsLoading);
+        }
     }
 }
