@@ -75,5 +75,15 @@ namespace Game.Tests.RenderingLib
             Assert.False(_near.forceRenderingOff);
             Assert.True(_far.forceRenderingOff);
         }
+
+        [Fact]
+        public void ForcingRenderingOffBeforeTheFirstFrameHidesAllBands()
+        {
+            _group.gameObject.SetActive(true);
+            _group.ChangeForceRenderingOff(true);
+
+            Assert.True(_near.forceRenderingOff);
+            Assert.True(_far.forceRenderingOff);
+        }
     }
 }
