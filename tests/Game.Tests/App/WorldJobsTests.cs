@@ -499,6 +499,26 @@ namespace Game.Tests.App
             Assert.Equal(quits, EngineLoop.QuitRequested);
         }
 
+        [Fact]
+        public void DuplicateLogin_FreshTokensFromAnotherSession_AreAnsweredOnlyOnce()
+        {
+            EnterGame();
+            using var elsewhere = new PeerClient(UsersModel.CurrentUserId);
+            var sent = new List<int>();
+            for (int i = 0; i < 2; i++)
+            {
+                int token = DuplicateUsersData.Instance.RandomValue + 1;
+                sent.Add(token);
+                elsewhere.SendPrivate(UsersModel.CurrentUserId, new DuplicateUsersData
+                {
+                    RandomValue = token, ServerTime = FirebaseService.GetServerTime(), SenderUserId = UsersModel.CurrentUserId
+                });
+                Wait(1);
+            }
+
+            Assert.Single(elsewhere.Received.OfType<DuplicateUsersData>().Where(d => !sent.Contains(d.RandomValue)));
+        }
+
         #endregion
 
         private static void OpenAdminTool(string tool)
