@@ -280,6 +280,19 @@ namespace Game.Tests.Activities
         }
 
         [Fact]
+        public void Voting_APlayerVotingNextTwiceAlone_DoesNotCarryTheVote()
+        {
+            WakeTalkingGame();
+            Vote("buttonBookIn");
+
+            Vote("buttonVoteNext");
+            Vote("buttonVoteNext");
+
+            Assert.Equal((0, 0, RoundStates.None, 0), Round());
+            Assert.Equal("1/2", Votes("Next"));
+        }
+
+        [Fact]
         public void Voting_NextTurnInARunningRound_PassesTheTurnToTheNextPlayerInTheRound()
         {
             WakeTalkingGame();
