@@ -31,6 +31,7 @@ using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Modules.Localization;
 using SelviVio.Runtime.Core.Services.Firebase;
 using SelviVio.Runtime.Core.Services.PhotonChat;
+using SelviVio.Runtime.Core.Services.PhotonChat.Model.Utils;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
 using TMPro;
 using UnityEngine;
@@ -274,6 +275,29 @@ namespace Game.Tests.Activities
             Click("presentationsTopSubview/buttonPrev");
             Assert.Equal(0, Shown().Data.IntArray[0]);
             Assert.Equal("", Shown().Data.StringArray[0]);
+        }
+
+        [Fact]
+        public void Presentation_AnUpdateFromAnotherHost_ShowsItsSlideTextAndInterval()
+        {
+            EnterAsAdmin("Presentation");
+            SendSettings("Presentation", "PresentationSettingsSubview", () => Type("inputFieldSlidesUrl", "https://example.org/slides.txt"));
+            WakeUp("Presentation");
+            PresentationsModule.HandlePresentationLoaded(Presentation, new List<string> { "a.png", "b.png" });
+            PresentationsModule.StartPresentationControl();
+            EngineLoop.Frames(FramesPerAction);
+            string channel = ChannelsUtil.GetServerActivityChannelName(Presentation, 0);
+            using var bob = new PeerClient(Bob, channel);
+
+            var update = Stored<UniversalServerActivityData>(Presentation, 0);
+            update.Version++;
+            (update.Data.IntArray, update.Data.StringArray, update.Data.FloatArray) = (new[] { 1 }, new[] { "Questions?" }, new[] { 2.5f });
+            bob.Publish(channel, update);
+            Wait(1);
+
+            Assert.Equal("2 / 2", Text("presentationsTopSubview/textSlideIndex"));
+            Assert.Equal("Questions?", InputText("presentationsTopSubview/inputFieldTextOnSlide"));
+            Assert.Equal("2.5", InputText("presentationsTopSubview/inputFieldAutoInterval"));
         }
 
         [Fact]
