@@ -19,6 +19,7 @@ using SelviVio.Runtime.Core.Models.Activities;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Activities.Enumerations;
 using SelviVio.Runtime.Core.Models.Users;
+using SelviVio.Runtime.Core.Services.PhotonChat.Model.Utils;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
 using TMPro;
@@ -389,6 +390,28 @@ namespace Game.Tests.Activities
 
             Assert.Equal(state, ActivitiesModel.GetActivityState(Timer));
             Assert.Equal(withSettings, IsShown(Message) && Text(Message) == "Go!");
+        }
+
+        [Fact]
+        public void ActivityAwakeOnTheServer_StartsOnce_WhenItsSettingsArriveAgain()
+        {
+            EnterGame(server: () => ServerRuns(Timer));
+            string channel = ChannelsUtil.GetServerActivityChannelName(Timer, 1);
+            using var admin = new PeerClient(777, channel);
+
+            void SendSettings(int version)
+            {
+                admin.Publish(channel, new TimerSettings { ActivityId = Timer, DataId = 1, Version = version, StartMessage = "Go!" });
+                Wait(1f);
+            }
+
+            SendSettings(1);
+            Assert.Equal("Go!", Text(Message));
+            Click("messagePopup/buttonOk");
+
+            SendSettings(2);
+            Assert.False(IsShown(Message));
+            Assert.Equal(ActivityState.Running, ActivitiesModel.GetActivityState(Timer));
         }
 
         [Fact]
