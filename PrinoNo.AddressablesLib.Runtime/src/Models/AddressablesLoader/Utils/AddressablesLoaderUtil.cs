@@ -8,25 +8,25 @@ namespace PrinoNo.AddressablesLib.Runtime.Models.AddressablesLoader.Utils
 {
     public static class AddressablesLoaderUtil
     {
-        public static void ApplyMaterials<T>(IReadOnlyList<T> rs, IReadOnlyList<int> indices,
+        public static void ApplyMaterials<T>(IReadOnlyList<T> renderers, IReadOnlyList<int> indices,
             AddressablesLoaderData data) where T : Renderer
         {
-            for (var i = 0; i < rs.Count; i++)
+            for (var i = 0; i < renderers.Count; i++)
             {
                 // Assigns the shared array itself, so later UpdateMaterialsData writes reach the
                 // data's array but not a renderer until this runs again; every renderer needs a
                 // valid, non-negative index.
-                rs[i].sharedMaterials = data._materialsData[indices[i]]._materials;
+                renderers[i].sharedMaterials = data._materialsData[indices[i]]._materials;
             }
         }
 
-        public static void ApplyMeshes<T>(IReadOnlyList<T> cs, IReadOnlyList<int> indices, Action<T, Mesh> setMesh,
+        public static void ApplyMeshes<T>(IReadOnlyList<T> components, IReadOnlyList<int> indices, Action<T, Mesh> setMesh,
             AddressablesLoaderData data) where T : Component
         {
             var isReleased = data._isReleased;
             var keys = data._meshKeys;
 
-            for (var i = 0; i < cs.Count; i++)
+            for (var i = 0; i < components.Count; i++)
             {
                 var keyIndex = indices[i];
 
@@ -37,7 +37,7 @@ namespace PrinoNo.AddressablesLib.Runtime.Models.AddressablesLoader.Utils
 
                 // When released, the mesh is set to null rather than skipped.
                 var mesh = isReleased ? null : AddressablesModel.GetAsset<Mesh>(keys[keyIndex]);
-                setMesh(cs[i], mesh);
+                setMesh(components[i], mesh);
             }
         }
 

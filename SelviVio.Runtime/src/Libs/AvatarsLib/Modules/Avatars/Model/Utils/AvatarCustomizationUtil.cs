@@ -377,14 +377,14 @@ namespace SelviVio.Runtime.Libs.AvatarsLib.Modules.Avatars.Model.Utils
         {
             // Body parts not covered by any worn garment must be shown by body pieces. The missing
             // set is split into head, legs and torso, and each region is filled on its own.
-            var del = ~customization.SumBodyParts;
-            var delHead = AllHead & del;
-            var delLegs = BodyParts.AllLegs & del;
-            var delTorso = BodyParts.AllTorso & del;
+            var uncovered = ~customization.SumBodyParts;
+            var uncoveredHead = AllHead & uncovered;
+            var uncoveredLegs = BodyParts.AllLegs & uncovered;
+            var uncoveredTorso = BodyParts.AllTorso & uncovered;
 
-            FitBodyPiece(delHead, customization, customizer);
-            FitBodyPiece(delLegs, customization, customizer);
-            FitBodyPiece(delTorso, customization, customizer);
+            FitBodyPiece(uncoveredHead, customization, customizer);
+            FitBodyPiece(uncoveredLegs, customization, customizer);
+            FitBodyPiece(uncoveredTorso, customization, customizer);
         }
 
         private static void FitBodyPiece(BodyParts requires, AvatarCustomizationData customization, AvatarCustomizerData customizer)
