@@ -34,7 +34,6 @@ namespace SelviVio.Runtime.App.Modules.World
         /// before filling them again.
         /// </summary>
         private static readonly List<int> ActiveWorldPartsIds = new();
-        private static bool _sharedHandlerAdded;
         private static readonly List<SpecialObjectData> SpecialObjects = new();
         private static readonly List<WorldPartData> WorldParts = new();
         private static readonly List<WorldPartsGroupData> WorldPartsGroups = new();
@@ -80,6 +79,7 @@ namespace SelviVio.Runtime.App.Modules.World
         private static void ResetState()
         {
             LocalModel.OnSpecialObjectLocalIdsChanged -= UpdateSpecialObjectsStates;
+            SharedModel.DataEvents.RemoveHandler<SpecialObjectsData>(SpecialObjectsHandler);
             foreach (WorldPartsGroupData data in WorldPartsGroups)
             {
                 data._conditions.OnStateChanged -= UpdateWorldPartsStates;
@@ -93,11 +93,7 @@ namespace SelviVio.Runtime.App.Modules.World
         private static void InitHandlers()
         {
             LocalModel.OnSpecialObjectLocalIdsChanged += UpdateSpecialObjectsStates;
-            if (!_sharedHandlerAdded)
-            {
-                SharedModel.DataEvents.AddHandler<SpecialObjectsData>(SpecialObjectsHandler);
-                _sharedHandlerAdded = true;
-            }
+            SharedModel.DataEvents.AddHandler<SpecialObjectsData>(SpecialObjectsHandler);
             foreach (WorldPartsGroupData data in WorldPartsGroups)
             {
                 data._conditions.OnStateChanged += UpdateWorldPartsStates;
