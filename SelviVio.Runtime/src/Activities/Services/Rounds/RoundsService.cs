@@ -107,9 +107,7 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
             int whoseTurnUserId = activityRound.UserIdWhoseTurn;
             // With MinVotes = 2, one existing vote plus this one gives 1 + 1 = 2, so the decision
             // carries.
-            bool isAlreadyCounted = AreCompatible(activityId, userRound) && AreSameRound(activityRound, userRound)
-                                    && AreSameTurn(activityRound, userRound) && userRound.States.HasFlag(vote);
-            bool isMajority = oldVotesNum + (isAlreadyCounted ? 0 : 1) >= MinVotes;
+            bool isMajority = oldVotesNum + (IsVoteCounted(activityId, activityRound, userRound, vote) ? 0 : 1) >= MinVotes;
 
             data.Int = activityId;
 
@@ -322,17 +320,22 @@ namespace SelviVio.Runtime.Activities.Services.Rounds
                 UniversalSerializedData data = UsersModel.GetUniversalSession(id).Data;
                 UserRound userRound = new UserRound(data);
 
-                bool isCompatible = AreCompatible(activityId, userRound);
-                bool isSameRound = AreSameRound(activityRound, userRound);
-                bool isSameTurn = AreSameTurn(activityRound, userRound);
-
-                if (isCompatible && isSameRound && isSameTurn && userRound.States.HasFlag(vote))
+                if (IsVoteCounted(activityId, activityRound, userRound, vote))
                 {
                     votesNum++;
                 }
             }
 
             Votes.Set(activityId, vote, votesNum);
+        }
+
+        private static bool IsVoteCounted(int activityId, ActivityRound activityRound, UserRound userRound, RoundStates vote)
+        {
+            bool isCompatible = AreCompatible(activityId, userRound);
+            bool isSameRound = AreSameRound(activityRound, userRound);
+            bool isSameTurn = AreSameTurn(activityRound, userRound);
+
+            return isCompatible && isSameRound && isSameTurn && userRound.States.HasFlag(vote);
         }
         
         private static bool AreCompatible(int activityId, UserRound userRound)
