@@ -20,18 +20,29 @@ namespace PrinoNo.CoreLib.Runtime.Components.Helpers
     }
 
     /// <summary>
-    /// Queue&lt;T&gt; has no locking of its own.
+    /// Queue&lt;T&gt; has no locking of its own, so every access to it takes its lock.
     /// </summary>
     public static void ExecuteOnMain(Action action)
     {
-      Instance._actions.Enqueue(action);
+      lock (Instance._actions)
+        Instance._actions.Enqueue(action);
     }
 
     private void Update()
     {
-      // Actions queued while draining run in the same frame.
-      while (_actions.Count > 0)
-        ActionsUtil.SafeInvoke(_actions.Dequeue());
+      // Actions queued while draining run in the same frame. Each runs outside the lock, so a
+      // worker thread waits only for the dequeue, not for the action.
+      while (true)
+      {
+        Action action;
+        lock (_actions)
+        {
+          if (_actions.Count == 0)
+            return;
+          action = _actions.Dequeue();
+        }
+        ActionsUtil.SafeInvoke(action);
+      }
     }
   }
 }
