@@ -1,3 +1,6 @@
+using System.Linq;
+using System.Threading.Tasks;
+using PrinoNo.CoreLib.Runtime.Components.Helpers;
 using PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased;
 using PrinoNo.CoreLib.Runtime.Utils.UnityBased;
 using UnityEngine;
@@ -15,6 +18,34 @@ namespace Game.Tests.CoreLib
         public void SimplifyName_DropsLodSuffixNumericPrefixAndTextureSuffix(string name, string expected)
         {
             Assert.Equal(expected, StringUtil.SimplifyName(name));
+        }
+
+        [Theory]
+        [InlineData("a/b", "a/b/c", "a/b")]
+        [InlineData("a/b", "a/bc", "a")]
+        [InlineData("a/bc/d", "a/bx", "a")]
+        [InlineData("a/b", "a/b", "a/b")]
+        public void CommonPath_EndsAtAWholeSegment(string x, string y, string expected)
+        {
+            Assert.Equal(expected, PathsUtil.GetCommonPath(x, y));
+            Assert.Equal(expected, PathsUtil.GetCommonPath(y, x));
+        }
+
+        [Fact]
+        public void ThreadHelper_ActionsQueuedFromWorkerThreadsWhileTheMainThreadDrains_AllRunOnTheMainThread()
+        {
+            ThreadHelper.CreateInstanceIfNotYet();
+            int main = System.Environment.CurrentManagedThreadId, ran = 0, offMain = 0;
+            Task workers = Task.WhenAll(Enumerable.Range(0, 4).Select(_ => Task.Run(() =>
+            {
+                for (int i = 0; i < 20000; i++)
+                    ThreadHelper.ExecuteOnMain(() => { ran++; offMain += System.Environment.CurrentManagedThreadId == main ? 0 : 1; });
+            })));
+
+            while (!workers.IsCompleted) EngineLoop.Frame();
+            EngineLoop.Frame();
+
+            Assert.Equal((80000, 0), (ran, offMain));
         }
 
         [Fact]

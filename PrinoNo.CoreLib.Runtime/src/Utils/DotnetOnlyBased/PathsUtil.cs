@@ -37,21 +37,24 @@ namespace PrinoNo.CoreLib.Runtime.Utils.DotnetOnlyBased
         
         /// <summary>
         /// Returns the longest shared prefix that ends at a character both paths follow with the
-        /// same separator, or at the end of the shorter path. Example: "a/bc/d" and "a/bx" gives
-        /// "a".
+        /// same separator, or at the end of the shorter path where the longer one ends too or goes on
+        /// with a separator. Example: "a/bc/d" and "a/bx" gives "a".
         /// </summary>
         public static string GetCommonPath(string x, string y)
         {
             int minLength = Math.Min(x.Length, y.Length);
+            string longer = x.Length > y.Length ? x : y;
             int index = 0;
 		
             for (int i = 0; i < minLength && x[i] == y[i]; i++)
             {
-                // The first test keeps a full match of the shorter string, so "a/b" and "a/b/c"
-                // gives "a/b", while "a/b" and "a/bc" gives "a".
-                if (i == minLength - 1 ||
-                    ((x[i + 1] == Path.DirectorySeparatorChar && y[i + 1] == Path.DirectorySeparatorChar) ||
-                     (x[i + 1] == Path.AltDirectorySeparatorChar && y[i + 1] == Path.AltDirectorySeparatorChar)))
+                // The first test keeps a full match of the shorter string only where the longer
+                // one ends or goes on with a separator, so "a/b" and "a/b/c" gives "a/b", while
+                // "a/b" and "a/bc" gives "a".
+                if (i == minLength - 1
+                        ? x.Length == y.Length || longer[minLength] == Path.DirectorySeparatorChar || longer[minLength] == Path.AltDirectorySeparatorChar
+                        : ((x[i + 1] == Path.DirectorySeparatorChar && y[i + 1] == Path.DirectorySeparatorChar) ||
+                           (x[i + 1] == Path.AltDirectorySeparatorChar && y[i + 1] == Path.AltDirectorySeparatorChar)))
                 {
                     index = i + 1;
                 }
