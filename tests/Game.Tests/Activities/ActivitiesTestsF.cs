@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Photon.Pun;
 using SelviVio.Runtime.Activities.Modules.Gathering.Components;
@@ -75,9 +76,15 @@ namespace Game.Tests.Activities
             Wait(2f);
             Assert.False(IsShown(scores + "ownScoreDelta/scoreDelta"));
 
+            WalkTo(Object.FindObjectsOfType<GatheringItem>().OrderByDescending(i => i.transform.position.x).First().transform);
+            Wait(1f);
+            string total = Text(scores + "ownScore/textScore");
+            float gain = float.Parse(total, CultureInfo.InvariantCulture) - float.Parse(score, CultureInfo.InvariantCulture);
+            Assert.Equal(gain.ToString(CultureInfo.InvariantCulture), Text(scores + "ownScoreDelta/scoreDelta/textScoreDelta"));
+
             ClickItem("Gathering", "buttonSleep");
             Assert.False(IsShown(scores + "ownScore"));
-            Assert.Equal("It is over. Your score: " + score, Text(Message));
+            Assert.Equal("It is over. Your score: " + total, Text(Message));
         }
 
         [Fact]

@@ -38,10 +38,10 @@ namespace SelviVio.Runtime.Activities.Components.Items
             // ActivityId.
             float score = ScoreboardModel.GetOwnVisualScore(ActivityId, _scoreIndex);
             float delta = score - _lastScore;
-            // Only gains show the popup. The text shows the new total, not the delta.
+            // Only gains show the popup, with the amount gained.
             if (delta > 0f)
             {
-                _textScoreDelta.text = score.ToString(CultureInfo.InvariantCulture);
+                _textScoreDelta.text = delta.ToString(CultureInfo.InvariantCulture);
                 _gameObjectToActivate.SetActive(true);
             }
 
