@@ -398,10 +398,12 @@ namespace Game.Tests.Activities
             Assert.True(IsShown(card + "SendSubview/buttonNextCard"));
             Type(card + "SendSubview/inputName", "Ann Lee");
             Assert.Equal("Ann Lee", Object.FindObjectOfType<CardItem>().transform.Find("textName").GetComponent<TMP_Text>().text);
+            while (Start.Program.Find(card + "SendSubview/buttonPrevCard").GetComponent<Button>().interactable) Click(card + "SendSubview/buttonPrevCard");
+            Click(card + "SendSubview/buttonNextCard");
             Click(card + "SendSubview/buttonSend");
 
             var sent = Assert.IsAssignableFrom<BaseCardData>(Assert.Single(bob.Received));
-            Assert.Equal(card + "Data", sent.GetType().Name);
+            Assert.Equal((card + "Data", 1), (sent.GetType().Name, sent.CardIndex));
             Assert.Equal(new[] { "Ann Lee", Email }, sent.StringArray);
             Assert.Equal(UsersModel.CurrentUserId, sent.SenderUserId);
             Assert.False(IsShown(card + "SendSubview"));

@@ -243,6 +243,7 @@ namespace SelviVio.Runtime.Activities.Modules.Contacts.Subviews
         /// </summary>
         private void SendCard()
         {
+            _data.CardIndex = _currentCardIndex;
             PhotonChatService.SendHiddenPrivate(_userId, _data);
             
             BasicPopups.Message.Show(SentMessageId, "cmn.Cool");
