@@ -201,12 +201,11 @@ namespace SelviVio.Runtime.App.Subviews
 
         private void ProcessHotKeyPressing()
         {
+            // Key down and key up are both handled in the same frame, so a tap that falls within
+            // one frame still ends released.
             if (Input.GetKeyDown(KeyCode.M))
             {
-                // Key down and key up cannot both be handled in the same frame because of the
-                // early return; the release is then seen on a later frame.
                 _pressingHelperAudio.SetState(true);
-                return;
             }
 
             if (Input.GetKeyUp(KeyCode.M))
