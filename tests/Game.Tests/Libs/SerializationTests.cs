@@ -7,6 +7,7 @@ using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Local;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.Activity;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
+using SelviVio.Runtime.Libs.SerializationLib.Model.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -126,6 +127,20 @@ namespace Game.Tests.Libs
             map.ResetDataFor(1);
             Assert.False(map.HasData(1, 4));
             Assert.True(map.UpdateIfNeed(1, new UniversalServerUserData { DataId = 4, Version = -1 }));
+        }
+
+        [Fact]
+        public void Colours_PackedIntoAnArrayOfAnotherLength_ComeBackFromIt()
+        {
+            var colours = new List<Color> { new Color32(255, 0, 128, 255), new Color32(1, 2, 3, 4) };
+            byte[] bytes = Array.Empty<byte>();
+
+            SerializationUtil.Convert(colours, ref bytes);
+            var read = new List<Color>();
+            SerializationUtil.Convert(bytes, read);
+
+            Assert.Equal(new byte[] { 255, 0, 128, 255, 1, 2, 3, 4 }, bytes);
+            Assert.Equal(colours, read);
         }
     }
 }

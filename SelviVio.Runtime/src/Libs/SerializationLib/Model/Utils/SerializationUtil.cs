@@ -9,7 +9,11 @@ namespace SelviVio.Runtime.Libs.SerializationLib.Model.Utils
     /// </summary>
     public static class SerializationUtil
     {
-        public static void Convert(IList<Color> from, byte[] to)
+        /// <summary>
+        /// The array is passed by reference, as Array.Resize gives a new array whenever the length
+        /// differs.
+        /// </summary>
+        public static void Convert(IList<Color> from, ref byte[] to)
         {
             Array.Resize(ref to, from.Count * 4);
             
