@@ -31,6 +31,12 @@ namespace SelviVio.Runtime.App.Systems.Gameplay.Components
             UsersModel.AddHandlerForCurrent<SitData>(SitHandler);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            UsersModel.RemoveHandlerForCurrent<SitData>(SitHandler);
+        }
+
         protected override void HandleConditionsRespected()
         {
             MyLocalCharacterEntity myLocalCharacter = CharacterModule.GetMyLocalCharacter();
