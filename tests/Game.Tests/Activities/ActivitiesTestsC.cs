@@ -16,10 +16,12 @@ using SelviVio.Runtime.Activities.Modules.Sanctions.Model;
 using SelviVio.Runtime.Activities.Modules.Sanctions.Model.Data;
 using SelviVio.Runtime.Activities.Subviews.Admin;
 using SelviVio.Runtime.App.Services.PlayerRoles;
+using SelviVio.Runtime.App.Subviews.Popups;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities.Data;
 using SelviVio.Runtime.Core.Models.Communication;
 using SelviVio.Runtime.Core.Models.Communication.Enumerations;
+using SelviVio.Runtime.Core.Models.Local;
 using SelviVio.Runtime.Core.Models.Users;
 using SelviVio.Runtime.Core.Models.Users.Data;
 using SelviVio.Runtime.Core.Models.Users.Enumerations;
@@ -375,6 +377,31 @@ namespace Game.Tests.Activities
         }
 
         [Fact]
+        public void Call_TheAdminsJoinAll_WhileInAnotherUsersCall_MovesTheUserToTheAdminsCall()
+        {
+            EnterGame(server: () => Running(Settings(VoiceCallId)));
+            using var peer = new PeerClient(Other);
+            var request = new CallPrivateData { SenderUserId = Other, BadgeData = new BadgeData { UserId = Other }, CallAction = CallAction.Request };
+            request.CallData.IdCreator = Other;
+            request.CallData.Mode = CommunicationMode.Voice;
+            peer.SendPrivate(Me, request);
+            Wait(1);
+            Press(KeyCode.Y);
+            Wait(1);
+            Assert.Equal((long)Other * Other, UsersModel.CurrentCommunication.CallZoneHash);
+
+            var joinAll = new CallActivityData { ActivityId = VoiceCallId, SenderUserId = 777, CallAdminAction = CallAdminAction.JoinAll };
+            joinAll.CallData.IdCreator = 777;
+            joinAll.CallData.CreationTicks = 5;
+            joinAll.CallData.Mode = CommunicationMode.Voice;
+            PhotonChatService.SendHiddenPublic(joinAll);
+            Wait(1);
+
+            Assert.Equal(CallZoneMode.VoiceCall, Mode);
+            Assert.Equal(777L * 777 ^ 5, UsersModel.CurrentCommunication.CallZoneHash);
+        }
+
+        [Fact]
         public void Call_AnOutgoingRequest_WaitsForTheAnswer_ThenJoinsTheCallersOwnCall()
         {
             EnterGame(server: () => Running(Settings(VoiceCallId)));
@@ -443,6 +470,28 @@ namespace Game.Tests.Activities
             Click(Transmit + "buttonBasicStop");
             Assert.False(CommunicationModel.BroadcastBasic);
             Assert.True(local.IsAudience);
+        }
+
+        [Fact]
+        public void PushToTalk_TheHotkeyTransmitsWhileHeld_AndATapWithinOneFrameEndsReleased()
+        {
+            EnterGame(Roles(PlayerRoleIds.SpeakerMain), () => Running(Settings(VideoBroadcastId)));
+            LocalModel.ChangeUsePushToTalk(true);
+            Click("BroadcastButtonItem/button");
+            // The hotkey is read in the Hud, Middle and Popup modes, so a popup over the panel lets it through.
+            BasicPopups.Message.Show("cmn.Cool", "cmn.Cool");
+
+            Input.SetKey(KeyCode.M, true);
+            EngineLoop.Frame();
+            Assert.True(CommunicationModel.TransmitAudio);
+            Input.SetKey(KeyCode.M, false);
+            EngineLoop.Frame();
+            Assert.False(CommunicationModel.TransmitAudio);
+
+            Input.SetKey(KeyCode.M, true);
+            Input.SetKey(KeyCode.M, false);
+            EngineLoop.Frames(2);
+            Assert.False(CommunicationModel.TransmitAudio);
         }
 
         [Fact]

@@ -171,6 +171,13 @@ namespace SelviVio.Runtime.Activities.Modules.Communication.Entities
 
         private void Join(CallData data)
         {
+            // A different call already joined is left first, while its own creator id and ticks
+            // still name it.
+            if (data.IdCreator != LastIdCreator || data.CreationTicks != LastCreationTicks)
+            {
+                EnsureLeave();
+            }
+
             // The creator id and ticks must be stored before joining, because the join and the
             // later leave build the channel from them.
             LastCreationTicks = data.CreationTicks;
