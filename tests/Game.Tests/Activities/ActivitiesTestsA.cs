@@ -13,6 +13,7 @@ using SelviVio.Runtime.Activities.Modules.Timer.Model.Data;
 using SelviVio.Runtime.Activities.Subviews.Admin;
 using SelviVio.Runtime.Activities.Subviews.Settings;
 using SelviVio.Runtime.App.Modules.Character;
+using SelviVio.Runtime.App.Subviews.Popups.Dialog;
 using SelviVio.Runtime.App.Subviews.Popups.NativeBrowsing;
 using SelviVio.Runtime.Core.Constants;
 using SelviVio.Runtime.Core.Models.Activities;
@@ -24,6 +25,7 @@ using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Common;
 using SelviVio.Runtime.Libs.SerializationLib.Model.Data.Stored.User;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.App.AppDriver;
 using static Game.Tests.App.GameDriver;
@@ -552,13 +554,15 @@ namespace Game.Tests.Activities
         [InlineData(true, 1, true, false)]
         [InlineData(true, 0, false, true)]
         [InlineData(false, 1, false, false)]
-        public void Marketing_ThePlayerEnteringTheTrigger_OpensTheLinkInTheBrowserSet_OnlyWhileItRuns(bool running, int browser, bool url, bool inApp)
+        [InlineData(true, 2, true, false, 1)]
+        [InlineData(true, 2, false, false, 2)]
+        public void Marketing_ThePlayerEnteringTheTrigger_OpensTheLinkInTheBrowserSet_OnlyWhileItRuns(bool running, int browser, bool url, bool inApp, int dialogButton = -1)
         {
             Admin();
             ClickMarketing("buttonSettings");
             Type("UrlSettingsSubview/inputUrl", "https://example.org/shop");
             Start.Program.Select(Start.Program.Find("UrlSettingsSubview/dropdownBrowser"), browser);
-            Click("UrlSettingsSubview/toggleToShowPopup");
+            if (dialogButton < 0) Click("UrlSettingsSubview/toggleToShowPopup");
             Click("UrlSettingsSubview/buttonSend");
             Click("UrlSettingsSubview/buttonBackground");
             ClickMarketing("buttonWakeUp");
@@ -572,6 +576,11 @@ namespace Game.Tests.Activities
                 Assert.DoesNotContain(logs.Lines, l => l.Contains("OpenURL"));
                 CharacterModule.TeleportMe(Expo);
                 Wait(1f);
+                if (dialogButton >= 0)
+                {
+                    Start.Program.Click(ActiveSubview<DialogPopupSubview>().GetComponentsInChildren<DialogItem>()[dialogButton].GetComponentInChildren<Button>().gameObject);
+                    Wait(1f);
+                }
             }
             finally { Debug.unityLogger.logHandler = console; }
 

@@ -57,9 +57,9 @@ namespace SelviVio.Runtime.Activities.Modules.Marketing.Entities
 
         private void SelectedHandler(int index)
         {
-            // Button indices double as BrowserKind values; any index past Both, such as Cancel,
-            // opens nothing.
-            if (index <= (int)BrowserKind.Both)
+            // Button indices double as BrowserKind values up to External; Cancel, the third button,
+            // shares Both's value and opens nothing.
+            if (index < (int)BrowserKind.Both)
             {
                 OpenUrlIn((BrowserKind)index);
             }
