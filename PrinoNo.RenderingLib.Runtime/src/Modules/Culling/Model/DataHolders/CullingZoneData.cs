@@ -41,7 +41,7 @@ namespace PrinoNo.RenderingLib.Runtime.Modules.Culling.Model.DataHolders
         private static int Compare(CullingZoneData x, CullingZoneData y) => x._kind.CompareTo(y._kind);
         /// <summary>
         /// These filters depend on the declaration order of CullingZoneKind: blocker kinds up to
-        /// BlockerSpherical, visibility kinds from VisibilityOneStrict.
+        /// BlockerCanBeBlocked, visibility kinds from BlockerCanBeBlocked, which is both.
         /// </summary>
         private static bool IsAnyBlocker(CullingZoneData data) => data._kind <= CullingZoneKind.BlockerCanBeBlocked;
         private static bool IsAnyVisibility(CullingZoneData data) => data._kind >= CullingZoneKind.BlockerCanBeBlocked;
