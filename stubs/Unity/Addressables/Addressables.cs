@@ -33,6 +33,28 @@ namespace UnityEngine.AddressableAssets
             return new AsyncOperationHandle<TObject>(Load(key, typeof(TObject)));
         }
 
+        // The registry holds one asset per key, so the key's list is that one asset; the callback gets it once loaded.
+        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
+        {
+            var load = Load(key, typeof(TObject));
+            var op = new ResourceOperation();
+            load.AddCallback(null, () =>
+            {
+                if (load.Status == AsyncOperationStatus.Failed)
+                {
+                    load.Release();
+                    op.Complete(null, load.Exception);
+                    return;
+                }
+
+                var asset = (TObject)load.Result;
+                callback?.Invoke(asset);
+                op.OnReleased = load.Release;
+                op.Complete(new List<TObject> { asset }, null);
+            });
+            return new AsyncOperationHandle<IList<TObject>>(op);
+        }
+
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
         {
             Release(handle.Op);

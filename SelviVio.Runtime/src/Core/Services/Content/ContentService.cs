@@ -310,7 +310,7 @@ namespace SelviVio.Runtime.Core.Services.Content
         {
             foreach (var label in labels)
             {
-                var handle = Addressables.LoadAssetAsync<Object>(label);
+                var handle = Addressables.LoadAssetsAsync<Object>(label, null);
 
                 var task = handle.ToUniTask();
 
@@ -322,8 +322,8 @@ namespace SelviVio.Runtime.Core.Services.Content
 
                 await task;
 
-                // The asset is released right away; this step only needs its data downloaded into
-                // the cache.
+                // The label's assets are released right away; this step only needs their data
+                // downloaded into the cache.
                 Addressables.Release(handle);
             }
 
