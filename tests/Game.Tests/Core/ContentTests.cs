@@ -137,5 +137,45 @@ namespace Game.Tests.Core
             Assert.Equal(new[] { "Lobby: Lobby" }, _built);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
         }
+
+        [Theory]
+        [InlineData(StepKind.ContentObject)]
+        [InlineData(StepKind.DownloadLabels)]
+        public void FailingStep_RetriedOnce_Reported_LoadsOnResume(StepKind failing)
+        {
+            var localization = Content<LocalizationObject>("_textAsset", new TextAsset("c1.title\tLobby"));
+            var label = new TextAsset("bytes");
+            RegisterSteps(
+                new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>("localization") },
+                new ContentStepData { _stepKind = StepKind.DownloadLabels, _labels = { "label-a" } },
+                SceneStep("Lobby"));
+            // The failing step's asset is registered only before the resume.
+            if (failing != StepKind.ContentObject) Addressables.Register("localization", localization);
+            if (failing != StepKind.DownloadLabels) Addressables.Register("label-a", label);
+            var reported = 0;
+            Action onFail = () => reported++;
+            ContentService.OnLoadingFail += onFail;
+            try
+            {
+                ContentService.LoadToNextScene();
+                EngineLoop.RunFor(1.5f);
+                Assert.Equal(0, reported);
+                EngineLoop.RunFor(3f);
+                Assert.Equal(1, reported);
+
+                Addressables.Register("localization", localization);
+                Addressables.Register("label-a", label);
+                ContentService.ResumeLoading();
+                EngineLoop.RunFor(0.5f);
+            }
+            finally
+            {
+                ContentService.OnLoadingFail -= onFail;
+            }
+
+            Assert.Equal(1, reported);
+            Assert.Equal(new[] { "Lobby: Lobby" }, _built);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
     }
 }

@@ -221,7 +221,7 @@ namespace SelviVio.Runtime.Core.Services.Content
                         Load<BaseContentObject>(stepData._contentReference.RuntimeKey, LoadNextNonScene, HandleLoadingFail);
                         break;
                     case StepKind.DownloadLabels:
-                        DownloadLabels(stepData._labels, LoadNextNonScene);
+                        DownloadLabels(stepData._labels, LoadNextNonScene, HandleLoadingFail);
                         break;
                     case StepKind.Scene:
                         // Scene steps are skipped here; the scene coroutine loads them.
@@ -291,7 +291,15 @@ namespace SelviVio.Runtime.Core.Services.Content
 
             FuncNonSceneProgress = () => handle.PercentComplete;
 
-            await task;
+            try
+            {
+                await task;
+            }
+            catch (Exception)
+            {
+                // A failed load throws here; its status is read below, so the failure still
+                // reaches onFail.
+            }
 
             if (handle.Status == AsyncOperationStatus.Succeeded)
             {
@@ -306,7 +314,7 @@ namespace SelviVio.Runtime.Core.Services.Content
             }
         }
 
-        private static async void DownloadLabels(IEnumerable labels, Action onSuccess)
+        private static async void DownloadLabels(IEnumerable labels, Action onSuccess, Action onFail)
         {
             foreach (var label in labels)
             {
@@ -320,7 +328,19 @@ namespace SelviVio.Runtime.Core.Services.Content
                                              ? 1f
                                              : handle.GetDownloadStatus().Percent;
 
-                await task;
+                try
+                {
+                    await task;
+                }
+                catch (Exception)
+                {
+                    // A failed download throws here. As in Load, the failure is reported after a
+                    // delay; the step index is not advanced, so the retry downloads this step again.
+                    Addressables.Release(handle);
+                    await UniTask.Delay(FailDelayMs);
+                    onFail();
+                    return;
+                }
 
                 // The label's assets are released right away; this step only needs their data
                 // downloaded into the cache.
