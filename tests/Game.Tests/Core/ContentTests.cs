@@ -25,6 +25,13 @@ namespace Game.Tests.Core
         public override void HandleLoaded() => Seen.Add(ContentService.GetProgress());
     }
 
+    public class OrderProbe : BaseContentObject
+    {
+        public static readonly List<string> Loaded = new List<string>();
+
+        public override void HandleLoaded() => Loaded.Add(name);
+    }
+
     public class ContentTests : EngineTest
     {
         private const BindingFlags Statics = BindingFlags.NonPublic | BindingFlags.Static;
@@ -37,6 +44,7 @@ namespace Game.Tests.Core
             ((List<ContentStepData>)type.GetField("Steps", Statics).GetValue(null)).Clear();
             type.GetProperty("CurrentNonSceneStep", Statics).SetValue(null, -1);
             type.GetProperty("NeedSceneCoroutine", Statics).SetValue(null, false);
+            type.GetProperty("IsNonSceneLoading", Statics).SetValue(null, false);
             NewObject("Services").AddComponent<ContentService>();
             SharedModel.PrepareEventWith(new StartEventData { _contentStepsAddress = "event-steps" });
         }
@@ -176,6 +184,28 @@ namespace Game.Tests.Core
             Assert.Equal(1, reported);
             Assert.Equal(new[] { "Lobby: Lobby" }, _built);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void ResumeWhileStepLoads_EachStepLoadsOnce_InOrder()
+        {
+            OrderProbe.Loaded.Clear();
+            var probe1 = ScriptableObject.CreateInstance<OrderProbe>();
+            probe1.name = "probe-1";
+            var probe2 = ScriptableObject.CreateInstance<OrderProbe>();
+            probe2.name = "probe-2";
+            RegisterSteps(ContentStep("probe-1", probe1), ContentStep("probe-2", probe2), SceneStep("Hall", false));
+            SceneManager.Register("Hall", () => OrderProbe.Loaded.Add("Hall"));
+
+            // One frame loads the steps asset and starts the first probe's load, which is still in
+            // flight when loading is resumed.
+            ContentService.LoadToNextScene();
+            EngineLoop.Frame();
+            Assert.Empty(OrderProbe.Loaded);
+            ContentService.ResumeLoading();
+            EngineLoop.RunFor(0.5f);
+
+            Assert.Equal(new[] { "probe-1", "probe-2", "Hall" }, OrderProbe.Loaded);
         }
     }
 }

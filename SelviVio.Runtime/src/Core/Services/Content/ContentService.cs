@@ -47,6 +47,12 @@ namespace SelviVio.Runtime.Core.Services.Content
 
         private static bool NeedSceneCoroutine { get; set; }
 
+        /// <summary>
+        /// True while a non-scene load (the steps asset, a content step or a label step) is in
+        /// flight; that load goes on to the next step by itself, so a resume starts nothing then.
+        /// </summary>
+        private static bool IsNonSceneLoading { get; set; }
+
         private const float FailDelay = 1f;
         private const int FailDelayMs = 1000;
 
@@ -196,6 +202,12 @@ namespace SelviVio.Runtime.Core.Services.Content
 
         private static void ResumeNonSceneSteps()
         {
+            // A second load of the step in flight would advance the index twice and skip a step.
+            if (IsNonSceneLoading)
+            {
+                return;
+            }
+
             // An empty list means the steps asset has not loaded yet, so that is loaded first and
             // its handler fills the list.
             if (Steps.Count <= 0)
@@ -285,6 +297,8 @@ namespace SelviVio.Runtime.Core.Services.Content
         /// </summary>
         private static async void Load<TObject>(object key, Action onSuccess, Action onFail) where TObject : BaseContentObject
         {
+            IsNonSceneLoading = true;
+
             var handle = Addressables.LoadAssetAsync<TObject>(key);
 
             var task = handle.ToUniTask();
@@ -303,6 +317,9 @@ namespace SelviVio.Runtime.Core.Services.Content
 
             if (handle.Status == AsyncOperationStatus.Succeeded)
             {
+                // Cleared first, since onSuccess may start the next load.
+                IsNonSceneLoading = false;
+
                 handle.Result.HandleLoaded();
 
                 onSuccess();
@@ -310,12 +327,15 @@ namespace SelviVio.Runtime.Core.Services.Content
             else
             {
                 await UniTask.Delay(FailDelayMs);
+                IsNonSceneLoading = false;
                 onFail();
             }
         }
 
         private static async void DownloadLabels(IEnumerable labels, Action onSuccess, Action onFail)
         {
+            IsNonSceneLoading = true;
+
             foreach (var label in labels)
             {
                 var handle = Addressables.LoadAssetsAsync<Object>(label, null);
@@ -338,6 +358,7 @@ namespace SelviVio.Runtime.Core.Services.Content
                     // delay; the step index is not advanced, so the retry downloads this step again.
                     Addressables.Release(handle);
                     await UniTask.Delay(FailDelayMs);
+                    IsNonSceneLoading = false;
                     onFail();
                     return;
                 }
@@ -347,6 +368,7 @@ namespace SelviVio.Runtime.Core.Services.Content
                 Addressables.Release(handle);
             }
 
+            IsNonSceneLoading = false;
             onSuccess();
         }
 
