@@ -37,22 +37,13 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
         {
             var load = Load(key, typeof(TObject));
-            var op = new ResourceOperation();
-            load.AddCallback(null, () =>
+            return new AsyncOperationHandle<IList<TObject>>(After(load, op =>
             {
-                if (load.Status == AsyncOperationStatus.Failed)
-                {
-                    load.Release();
-                    op.Complete(null, load.Exception);
-                    return;
-                }
-
                 var asset = (TObject)load.Result;
                 callback?.Invoke(asset);
                 op.OnReleased = load.Release;
                 op.Complete(new List<TObject> { asset }, null);
-            });
-            return new AsyncOperationHandle<IList<TObject>>(op);
+            }));
         }
 
         public static void Release<TObject>(AsyncOperationHandle<TObject> handle)
@@ -157,6 +148,23 @@ namespace UnityEngine.AddressableAssets
         internal static ResourceOperation Instantiate(object key)
         {
             var load = Load(key, typeof(GameObject));
+            return After(load, op =>
+            {
+                var instance = Object.Instantiate((GameObject)load.Result);
+                Instances[instance] = op;
+                op.OnReleased = () =>
+                {
+                    Instances.Remove(instance);
+                    Object.Destroy(instance);
+                    load.Release();
+                };
+                op.Complete(instance, null);
+            });
+        }
+
+        // An operation that follows the load: a failed load is released and its error passed on, a done one goes to onLoaded.
+        private static ResourceOperation After(ResourceOperation load, Action<ResourceOperation> onLoaded)
+        {
             var op = new ResourceOperation();
             load.AddCallback(null, () =>
             {
@@ -167,15 +175,7 @@ namespace UnityEngine.AddressableAssets
                     return;
                 }
 
-                var instance = Object.Instantiate((GameObject)load.Result);
-                Instances[instance] = op;
-                op.OnReleased = () =>
-                {
-                    Instances.Remove(instance);
-                    Object.Destroy(instance);
-                    load.Release();
-                };
-                op.Complete(instance, null);
+                onLoaded(op);
             });
             return op;
         }

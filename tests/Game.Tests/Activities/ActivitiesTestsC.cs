@@ -361,11 +361,7 @@ namespace Game.Tests.Activities
         {
             EnterGame(server: () => Running(Settings(VoiceCallId)));
             using var peer = new PeerClient(Other);
-            var request = new CallPrivateData { SenderUserId = Other, BadgeData = new BadgeData { UserId = Other }, CallAction = CallAction.Request };
-            request.CallData.IdCreator = Other;
-            request.CallData.Mode = CommunicationMode.Voice;
-            peer.SendPrivate(Me, request);
-            Wait(1);
+            RequestVoiceCall(peer);
             Assert.Equal(Shown("act.cmu.WantsVoiceCall"), Text("callRequestSubview/textContent"));
 
             Press(key);
@@ -376,16 +372,22 @@ namespace Game.Tests.Activities
             Assert.False(IsShown("callRequestSubview"));
         }
 
-        [Fact]
-        public void Call_TheAdminsJoinAll_WhileInAnotherUsersCall_MovesTheUserToTheAdminsCall()
+        // The other user's request for a voice call of its own.
+        private static void RequestVoiceCall(PeerClient peer)
         {
-            EnterGame(server: () => Running(Settings(VoiceCallId)));
-            using var peer = new PeerClient(Other);
             var request = new CallPrivateData { SenderUserId = Other, BadgeData = new BadgeData { UserId = Other }, CallAction = CallAction.Request };
             request.CallData.IdCreator = Other;
             request.CallData.Mode = CommunicationMode.Voice;
             peer.SendPrivate(Me, request);
             Wait(1);
+        }
+
+        [Fact]
+        public void Call_TheAdminsJoinAll_WhileInAnotherUsersCall_MovesTheUserToTheAdminsCall()
+        {
+            EnterGame(server: () => Running(Settings(VoiceCallId)));
+            using var peer = new PeerClient(Other);
+            RequestVoiceCall(peer);
             Press(KeyCode.Y);
             Wait(1);
             Assert.Equal((long)Other * Other, UsersModel.CurrentCommunication.CallZoneHash);

@@ -117,36 +117,8 @@ namespace Game.Tests.Core
             Assert.Equal(0.5f, ProgressProbe.Seen[1], 3);
         }
 
-        [Fact]
-        public void FailingScene_RetriedOnce_Reported_LoadsOnResume()
-        {
-            RegisterSteps(ContentStep("localization", Content<LocalizationObject>("_textAsset", new TextAsset("c1.title\tLobby"))), SceneStep("Lobby", false));
-            var reported = 0;
-            Action onFail = () => reported++;
-            ContentService.OnLoadingFail += onFail;
-            try
-            {
-                ContentService.LoadToNextScene();
-                EngineLoop.RunFor(1.5f);
-                Assert.Equal(0, reported);
-                EngineLoop.RunFor(3f);
-                Assert.Equal(1, reported);
-
-                RegisterScene("Lobby");
-                ContentService.ResumeLoading();
-                EngineLoop.RunFor(0.5f);
-            }
-            finally
-            {
-                ContentService.OnLoadingFail -= onFail;
-            }
-
-            Assert.Equal(1, reported);
-            Assert.Equal(new[] { "Lobby: Lobby" }, _built);
-            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
-        }
-
         [Theory]
+        [InlineData(StepKind.Scene)]
         [InlineData(StepKind.ContentObject)]
         [InlineData(StepKind.DownloadLabels)]
         public void FailingStep_RetriedOnce_Reported_LoadsOnResume(StepKind failing)
@@ -156,7 +128,7 @@ namespace Game.Tests.Core
             RegisterSteps(
                 new ContentStepData { _stepKind = StepKind.ContentObject, _contentReference = new AssetReferenceT<BaseContentObject>("localization") },
                 new ContentStepData { _stepKind = StepKind.DownloadLabels, _labels = { "label-a" } },
-                SceneStep("Lobby"));
+                SceneStep("Lobby", failing != StepKind.Scene));
             // The failing step's asset is registered only before the resume.
             if (failing != StepKind.ContentObject) Addressables.Register("localization", localization);
             if (failing != StepKind.DownloadLabels) Addressables.Register("label-a", label);
@@ -173,6 +145,7 @@ namespace Game.Tests.Core
 
                 Addressables.Register("localization", localization);
                 Addressables.Register("label-a", label);
+                if (failing == StepKind.Scene) RegisterScene("Lobby");
                 ContentService.ResumeLoading();
                 EngineLoop.RunFor(0.5f);
             }
